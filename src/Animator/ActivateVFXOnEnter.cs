@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace AdventureCore
+{
+    public class ActivateVFXOnEnter : StateMachineBehaviour
+    {
+        public string _vfxName;
+
+        public VFX _vfxToActivate;
+
+        public float _vfxDelay;
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (_vfxToActivate != null)
+            {
+                _vfxToActivate.StartCoroutine("Activate");
+                return;
+            }
+            GameObject vfx = GameObject.Find(_vfxName);
+            if (vfx != null)
+            {
+                VFX vfxComp = vfx.GetComponent<VFX>();
+                vfxComp.SetDelay(_vfxDelay);
+                vfxComp.StartCoroutine("Activate");
+            }
+            else
+            {
+                Debug.LogError(_vfxName + " could not be found");
+            }
+        }
+    }
+}

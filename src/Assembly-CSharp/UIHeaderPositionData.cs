@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIHeaderPositionData : ScriptableObject {
+	public int	fontSize;
+	public float		xPosition;
+	public float		yPosition;
+}

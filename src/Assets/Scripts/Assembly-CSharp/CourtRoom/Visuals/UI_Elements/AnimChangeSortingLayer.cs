@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AnimChangeSortingLayer : MonoBehaviour
+{
+    public SpriteRenderer SpriteToChange;
+
+    public void SetSortingLayer(int layerNum)
+    {
+        SpriteToChange.sortingOrder = layerNum;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+namespace AdventureCore
+{
+	public class PauseMenu : ButtonMenu
+	{
+		public override void Prep ()
+		{
+			transform.parent.gameObject.SetActive (true);
+			base.Prep ();
+		}
+	}
+}

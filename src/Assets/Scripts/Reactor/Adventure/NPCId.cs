@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace AdventureCore {
+	public class NPCId : StaticDataObj {}
+}

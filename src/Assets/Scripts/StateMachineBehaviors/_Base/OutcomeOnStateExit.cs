@@ -1,0 +1,12 @@
+using UnityEngine;
+using AdventureCore;
+
+public class OutcomeOnStateExit : StateMachineBehaviour
+{
+    public OutcomeSequence Outcome;
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        Outcome.RunSequence();
+    }
+}

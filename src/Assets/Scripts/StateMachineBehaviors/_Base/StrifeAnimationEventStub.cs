@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class StrifeAnimationEventStub : MonoBehaviour
+{
+
+    public void PauseMovement(){ }
+
+    public void UnPauseMovement(){ }
+
+}

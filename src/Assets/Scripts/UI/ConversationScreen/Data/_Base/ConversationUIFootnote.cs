@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ConversationUIFootnote : MonoBehaviour
+{
+    public TMPro.TextMeshProUGUI Content;
+    public UnityEngine.UI.Image BackgroundImage;
+}
