@@ -34,7 +34,8 @@ public class TrialWindow : MonoBehaviour
         /// <summary>
         /// Displaying Timeline
         /// </summary>
-        Timeline
+        Timeline,
+        List
     }
 
     public TrialItemView EvidenceItemTemplate;

@@ -1,4 +1,4 @@
-using RenderHeads.Media;
+using AVProVideo = RenderHeads.Media.AVProVideo;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.Video;

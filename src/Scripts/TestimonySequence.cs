@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using AdvancedInspector;
-using AdventureCore.Audio;
 
 namespace AdventureCore
 {

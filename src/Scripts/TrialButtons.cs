@@ -72,7 +72,7 @@ namespace AdventureCore
             if (!IsCooldownReady())
                 return;
             _buttonCooldown = Time.time;
-            GameManager.instance.Hud.ShowCourtRecord();
+            GameManager.instance.Hud.ShowCourtRecord(TrialWindow.TrialWindowViews.Default, false, false, false);
         }
 
         public void OnStandButtonClick()

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using AdvancedInspector;
 
 /// <summary>
 /// Verbs are player actions. Each verb can have many interactable targets.
@@ -390,7 +391,7 @@ namespace AdventureCore
                                     string[] parsedMessages = GameManager.instance.ParseSpecialCharacters(currentTarget.ImportedInteractMessage);
                                     if (parsedMessages != null && parsedMessages.Length > 0)
                                     {
-                                        GameManager.instance.QueueMessages(parsedMessages);
+                                        GameManager.instance.QueueMessages(parsedMessages, null);
                                     }
                                 }
                                 else if (currentTarget.ImportedInteractConversation != null)
@@ -398,7 +399,7 @@ namespace AdventureCore
                                     GameManager.instance.Hud.ShowConversation(currentTarget.ImportedInteractConversation);
                                     _lastConvoId = currentTarget.ImportedInteractConversation.ConvoId;
                                 }
-                                if (currentTarget.ImportedAnimOneShot != OneShotAnimation.None)
+                                if (currentTarget.ImportedAnimOneShot != OneShotAnimation.Id.None)
                                 {
                                     GameManager.instance.PlayOneShotAnimation(currentTarget.ImportedAnimOneShot);
                                 }
@@ -450,7 +451,7 @@ namespace AdventureCore
                                 string[] parsedMessages = GameManager.instance.ParseSpecialCharacters(itemTarget.ImportedInteractMessage);
                                 if (parsedMessages != null && parsedMessages.Length > 0)
                                 {
-                                    GameManager.instance.QueueMessages(parsedMessages);
+                                    GameManager.instance.QueueMessages(parsedMessages, null);
                                 }
                             }
                             else if (itemTarget.ImportedInteractConversation != null)
@@ -458,7 +459,7 @@ namespace AdventureCore
                                 GameManager.instance.Hud.ShowConversation(itemTarget.ImportedInteractConversation);
                                 _lastConvoId = itemTarget.ImportedInteractConversation.ConvoId;
                             }
-                            if (itemTarget.ImportedAnimOneShot != OneShotAnimation.None)
+                            if (itemTarget.ImportedAnimOneShot != OneShotAnimation.Id.None)
                             {
                                 GameManager.instance.PlayOneShotAnimation(itemTarget.ImportedAnimOneShot);
                             }
@@ -502,7 +503,7 @@ namespace AdventureCore
                                 string[] parsedMessages = GameManager.instance.ParseSpecialCharacters(abilityTarget.ImportedInteractMessage);
                                 if (parsedMessages != null && parsedMessages.Length > 0)
                                 {
-                                    GameManager.instance.QueueMessages(parsedMessages);
+                                    GameManager.instance.QueueMessages(parsedMessages, null);
                                 }
                             }
                             else if (abilityTarget.ImportedInteractConversation != null)
@@ -510,7 +511,7 @@ namespace AdventureCore
                                 GameManager.instance.Hud.ShowConversation(abilityTarget.ImportedInteractConversation);
                                 _lastConvoId = abilityTarget.ImportedInteractConversation.ConvoId;
                             }
-                            if (abilityTarget.ImportedAnimOneShot != OneShotAnimation.None)
+                            if (abilityTarget.ImportedAnimOneShot != OneShotAnimation.Id.None)
                             {
                                 GameManager.instance.PlayOneShotAnimation(abilityTarget.ImportedAnimOneShot);
                             }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using AdvancedInspector;
 using UnityEngine.Events;
 
 namespace AdventureCore

@@ -8,8 +8,8 @@ namespace AdventureCore {
 
         // additively loads the global module scene, if not yet loaded, to initialise everything
         void Awake () {
-            if (!SceneManager.GetSceneByName(GLOBAL_MODULE).IsValid()) {
-                SceneManager.LoadScene(GLOBAL_MODULE, LoadSceneMode.Additive);
+            if (!UnityEngine.SceneManagement.SceneManager.GetSceneByName(GLOBAL_MODULE).IsValid()) {
+                UnityEngine.SceneManagement.SceneManager.LoadScene(GLOBAL_MODULE, LoadSceneMode.Additive);
             }
             enabled = false;
         }

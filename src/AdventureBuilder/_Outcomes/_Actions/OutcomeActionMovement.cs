@@ -37,7 +37,7 @@ public class OutcomeActionMovement : OutcomeActionBase
             hero.SwitchFacing(HeroFacingDir);
         }
 
-        Follower follower = SceneManager.instance.CurrentParty.GetAnyFollower();
+        Hero follower = SceneManager.instance.CurrentParty.GetAnyFollower();
         if (follower != null)
         {
             // Update follower movement

@@ -1,5 +1,5 @@
 using AdventureCore;
-using AdventureCore.TrialZoom;
+using static AdventureCore.TrialZoom;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

@@ -576,7 +576,7 @@ namespace AdventureCore
             }
 
             Color32 lineColor = playerSpeaker.TextColor;
-            if (line.TextColorOverride != ConversationSpeaker.BloodColorTypes.None) {
+            if (line.TextColorOverride != ConversationSpeaker.BloodTypeTextColor.None) {
                 lineColor = ConversationSpeaker.GetBloodColor(line.TextColorOverride);
             }
 
@@ -691,7 +691,7 @@ namespace AdventureCore
             }
 
             Color32 lineColor = npcSpeaker.TextColor;
-            if (line.TextColorOverride != ConversationSpeaker.BloodColorTypes.None) {
+            if (line.TextColorOverride != ConversationSpeaker.BloodTypeTextColor.None) {
                 lineColor = ConversationSpeaker.GetBloodColor(line.TextColorOverride);
             }
 
@@ -753,7 +753,7 @@ namespace AdventureCore
             option = _playerUIOptions[i];
 
             Color32 lineColor = Conversation.FindSpeakerInScene(ConversationSpeaker.SpeakerIdTypes.JOEY).TextColor;
-            if (line.TextColorOverride != ConversationSpeaker.BloodColorTypes.None) {
+            if (line.TextColorOverride != ConversationSpeaker.BloodTypeTextColor.None) {
                 lineColor = ConversationSpeaker.GetBloodColor(line.TextColorOverride);
             }
 

@@ -22,5 +22,7 @@ public class ConversationHeroEmotions
         Objection = 13,
         Shocked = 14,           // SHOCK NOT TOWN
         Thinking = 15,           // NOT TOWN        
+        Speaking = 16,
+        Speaking2 = 17,
     }
 }

@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using AdventureCore.UI;
 using System.Text.RegularExpressions;
 
 namespace AdventureCore

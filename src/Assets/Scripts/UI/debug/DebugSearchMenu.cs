@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AdventureCore;
-using AdventureCore.Resources;
 using UnityEngine;
 using UnityEngine.UI;
-using AdventureCore.AssetBundles;
 using UnityEngine.SceneManagement;
 
 namespace AdventureCore

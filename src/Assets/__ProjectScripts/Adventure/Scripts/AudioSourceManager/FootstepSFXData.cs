@@ -5,7 +5,7 @@ namespace AdventureCore
 {
 public class FootstepSFXData : AudioSourceManager{
 
-	public enum CharacterModifier { Generic };
+	public enum CharacterModifier { Generic, None };
 
 	[SerializeField]
 	private AudioClip[] genericFloorSFX;

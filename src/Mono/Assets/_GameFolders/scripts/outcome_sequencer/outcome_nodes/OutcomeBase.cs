@@ -247,7 +247,7 @@ public class OutcomeBase : Node
     private void ShowAddActionMenu()
     {
         GenericMenu menu = new GenericMenu();
-        string[] outcomeActions = OutcomeActionBase.GetAvailableOutcomeActions();
+        string[] outcomeActions = OutcomeActionBase.GetAvailableOutcomeActions().ToArray();
         foreach (var actionType in outcomeActions)
         {
             menu.AddItem(new GUIContent(actionType), false, AddNewAction, actionType);

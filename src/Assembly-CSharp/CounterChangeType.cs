@@ -1,0 +1,10 @@
+namespace AdventureCore
+{
+    public enum CounterChangeType
+    {
+        Increment,
+        Decrement,
+        Equals,
+        Reset
+    }
+}

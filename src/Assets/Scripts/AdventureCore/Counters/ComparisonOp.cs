@@ -1,0 +1,10 @@
+namespace AdventureCore
+{
+    public enum ComparisonOp
+    {
+        Equals,
+        DoesNotEqual,
+        LessThan,
+        GreaterThan
+    }
+}

@@ -1,0 +1,7 @@
+namespace AdventureCore
+{
+    public interface ICounterListener
+    {
+        void CounterChanged(CounterData counter, int newValue);
+    }
+}

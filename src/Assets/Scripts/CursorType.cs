@@ -1,0 +1,7 @@
+namespace AdventureCore
+{
+    public enum CursorType
+    {
+        HotSpot
+    }
+}

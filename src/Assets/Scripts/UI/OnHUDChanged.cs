@@ -1,0 +1,4 @@
+namespace AdventureCore
+{
+    public delegate void OnHUDChanged(int hudIndex);
+}

@@ -1,0 +1,8 @@
+namespace AdventureCore
+{
+    public enum DataScope
+    {
+        World,
+        Hero
+    }
+}

@@ -1,0 +1,10 @@
+namespace RockMinigame
+{
+    public enum Direction
+    {
+        Up,
+        Down,
+        Left,
+        Right
+    }
+}

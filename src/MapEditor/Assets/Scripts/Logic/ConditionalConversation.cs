@@ -1,0 +1,11 @@
+using System;
+
+namespace AdventureCore
+{
+    [Serializable]
+    public class ConditionalConversation
+    {
+        public Condition condition;
+        public Conversation conversation;
+    }
+}

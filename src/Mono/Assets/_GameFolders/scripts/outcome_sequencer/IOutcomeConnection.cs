@@ -1,0 +1,5 @@
+public interface IOutcomeConnection
+{
+    OutcomeConnectionType GetConnectionType();
+    string Identifier { get; }
+}

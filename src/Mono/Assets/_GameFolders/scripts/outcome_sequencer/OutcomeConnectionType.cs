@@ -1,0 +1,8 @@
+public enum OutcomeConnectionType
+{
+    Immediate,
+    Actions_Finished,
+    Confirm,
+    Cancel,
+    Activate_Failed
+}

@@ -1,0 +1,10 @@
+namespace AdventureCore
+{
+    public enum FadeType
+    {
+        None,
+        FadeIn,
+        FadeOut,
+        WakeUp
+    }
+}

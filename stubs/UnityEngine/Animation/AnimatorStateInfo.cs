@@ -1,0 +1,44 @@
+// Stand-in for Unity's UnityEngine.AnimatorStateInfo: a snapshot of a layer's current state (the engine is not available here).
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        private readonly string m_Name;
+        private readonly string m_FullPath;
+        private readonly string m_Tag;
+
+        internal AnimatorStateInfo(AnimatorState state, string layerName, float normalizedTime, AnimationClip clip)
+        {
+            m_Name = state.name;
+            m_FullPath = layerName + "." + state.name;
+            m_Tag = state.tag ?? "";
+            this.normalizedTime = normalizedTime;
+            length = clip != null && clip.length > 0f ? clip.length : 1f;
+            loop = clip != null && clip.isLooping;
+        }
+
+        public float normalizedTime { get; }
+        public float length { get; }
+        public bool loop { get; }
+
+        public int shortNameHash
+        {
+            get { return Animator.StringToHash(m_Name); }
+        }
+
+        public int fullPathHash
+        {
+            get { return Animator.StringToHash(m_FullPath); }
+        }
+
+        public bool IsName(string name)
+        {
+            return name == m_Name || name == m_FullPath;
+        }
+
+        public bool IsTag(string tag)
+        {
+            return tag == m_Tag;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity's UnityEngine.UI.InputField (the engine is not available here): the text with its character
+// limit and events, shown in its text component. There is no keyboard focus: the host types with TypeText and EndEdit.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable
+    {
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        private string m_Text = "";
+
+        public Text textComponent;
+        public int characterLimit;
+
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                value = value ?? "";
+                if (characterLimit > 0 && value.Length > characterLimit)
+                {
+                    value = value.Substring(0, characterLimit);
+                }
+                if (value == m_Text)
+                {
+                    return;
+                }
+                m_Text = value;
+                if (textComponent != null)
+                {
+                    textComponent.text = value;
+                }
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        // Focus for typing is the EventSystem's selection here.
+        public void ActivateInputField()
+        {
+            Select();
+        }
+
+        // Host stand-in: the player types these characters at the end of the text.
+        public void TypeText(string typed)
+        {
+            if (IsInteractable())
+            {
+                text = m_Text + typed;
+            }
+        }
+
+        // Host stand-in: the player finishes editing (Enter or leaving the field).
+        public void EndEdit()
+        {
+            onEndEdit.Invoke(m_Text);
+        }
+    }
+}
