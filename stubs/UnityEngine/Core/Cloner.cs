@@ -168,6 +168,10 @@ namespace UnityEngine
                     : RuntimeHelpers.GetUninitializedObject(type);
                 map[value] = copy;
                 CopyFields(value, copy, map);
+                if (value is Events.UnityEventBase unityEvent)
+                {
+                    unityEvent.CopyPersistentCalls((Events.UnityEventBase)copy, target => map.TryGetValue(target, out object mapped) ? mapped : target);
+                }
                 return copy;
             }
             return value;

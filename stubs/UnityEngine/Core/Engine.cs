@@ -92,6 +92,12 @@ namespace UnityEngine
             }
         }
 
+        // True while a scene builder runs or assets are made: what is wired then is what a scene or prefab file holds.
+        internal static bool IsWiring
+        {
+            get { return s_BuildingScene != 0 || s_AssetDepth > 0; }
+        }
+
         public static void BeginAssets()
         {
             s_AssetDepth++;
@@ -106,6 +112,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_Objects.ToArray())
             {
+                go.m_Components.ForEach(c => c.m_Destroyed = true);
                 go.m_Destroyed = true;
             }
             s_Objects.Clear();
@@ -304,7 +311,7 @@ namespace UnityEngine
             }
         }
 
-        private static void Report(Exception e)
+        internal static void Report(Exception e)
         {
             Exceptions.Add(e);
             Debug.LogException(e);

@@ -273,14 +273,15 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (Transform child in m_Transform.m_Children.ToArray())
-            {
-                child.gameObject.DestroyNow();
-            }
             bool was = activeInHierarchy;
             if (was)
             {
                 Engine.Deactivate(this);
+            }
+            m_ActiveSelf = false;
+            foreach (Transform child in m_Transform.m_Children.ToArray())
+            {
+                child.gameObject.DestroyNow();
             }
             foreach (Component c in m_Components.ToArray())
             {

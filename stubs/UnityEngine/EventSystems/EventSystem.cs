@@ -205,13 +205,20 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        // Unity's ExecuteEvents: every enabled component of the object that implements T gets the event.
+        // Unity's ExecuteEvents: every enabled component of the object that implements T gets the event; what a handler throws is logged.
         private static bool Execute<T>(GameObject target, Action<T> handler) where T : class, IEventSystemHandler
         {
             List<T> handlers = Handlers<T>(target);
             foreach (T h in handlers)
             {
-                handler(h);
+                try
+                {
+                    handler(h);
+                }
+                catch (Exception e)
+                {
+                    Engine.Report(e);
+                }
             }
             return handlers.Count > 0;
         }

@@ -11,16 +11,23 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    // Listeners are runtime calls: kept beside the event, so Instantiate and serialization do not copy them (as in Unity).
-    // The host wires in code what a scene would wire as persistent calls, so those count as the persistent ones.
+    // Listeners are kept beside the event, so serialization does not copy them. The host wires in code what a scene
+    // would wire as persistent calls: calls added while a scene is built or an asset is made count as persistent, so
+    // RemoveAllListeners keeps them and Instantiate copies them, re-aimed at the clone (as in Unity); others are runtime calls.
     [Serializable]
     public abstract class UnityEventBase
     {
         private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> s_Calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
+        private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> s_Persistent = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
 
         private List<Delegate> Calls
         {
             get { return s_Calls.GetOrCreateValue(this); }
+        }
+
+        private List<Delegate> Persistent
+        {
+            get { return s_Persistent.GetOrCreateValue(this); }
         }
 
         protected void AddCall(Delegate call)
@@ -28,12 +35,17 @@ namespace UnityEngine.Events
             if (call != null)
             {
                 Calls.Add(call);
+                if (Engine.IsWiring)
+                {
+                    Persistent.Add(call);
+                }
             }
         }
 
         protected void RemoveCall(Delegate call)
         {
             Calls.RemoveAll(c => c.Equals(call));
+            Persistent.RemoveAll(c => c.Equals(call));
         }
 
         protected Delegate[] CurrentCalls()
@@ -43,12 +55,22 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners()
         {
-            Calls.Clear();
+            Calls.RemoveAll(c => !Persistent.Contains(c));
         }
 
         public int GetPersistentEventCount()
         {
             return Calls.Count;
+        }
+
+        // Instantiate: the clone gets the persistent calls, those aimed at an object of the copied hierarchy aimed at its copy.
+        internal void CopyPersistentCalls(UnityEventBase clone, Func<object, object> remap)
+        {
+            foreach (Delegate call in Persistent)
+            {
+                object target = call.Target != null ? remap(call.Target) : null;
+                clone.AddCall(target != null && target != call.Target ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : call);
+            }
         }
     }
 

@@ -121,7 +121,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneByName(string name)
         {
-            return new Scene(s_Loaded.Where(p => p.Value == name).Select(p => p.Key).FirstOrDefault());
+            return new Scene(s_Loaded.Where(p => p.Value == name).Select(p => p.Key).OrderBy(h => h).FirstOrDefault());
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
