@@ -9,26 +9,12 @@ using Xunit;
 
 namespace AdventureCore.Tests
 {
-    public class StartTests : IDisposable
+    public class StartTests : HostTest
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "adventure-" + Guid.NewGuid().ToString("N"));
-        private readonly string _dataPath;
-
-        public StartTests()
-        {
-            _dataPath = Directory.CreateDirectory(Path.Combine(_root, "AdventureCore")).FullName;
-            Environment.SetEnvironmentVariable("ADVENTURE_DATA_PATH", _dataPath);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_root, true);
-        }
-
         [Fact]
         public void A1_StartLoadsGlobalModuleAndStartMenuWithOptionsApplied()
         {
-            File.WriteAllText(Path.Combine(_dataPath, "Options.json"), "{\"MusicVolume\":0.25,\"EffectsVolume\":0.75,\"VsyncOn\":false,\"WindowedMode\":true,\"ScreenWidth\":1280,\"ScreenHeight\":720}");
+            File.WriteAllText(Path.Combine(DataPath, "Options.json"), "{\"MusicVolume\":0.25,\"EffectsVolume\":0.75,\"VsyncOn\":false,\"WindowedMode\":true,\"ScreenWidth\":1280,\"ScreenHeight\":720}");
 
             Host.Start();
 
