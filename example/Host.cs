@@ -29,18 +29,51 @@ namespace AdventureHost
 
         public static bool Click(string name, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
-            GameObject target = GameObject.Find(name);
+            GameObject target = Find(name);
             bool taken = target != null && EventSystem.current != null && EventSystem.current.SendPointerClick(target, button);
             Engine.Step();
             return taken;
         }
 
+        // A click with the mouse at a screen point (pixels), for code that reads Input.mousePosition.
+        public static bool Click(string name, Vector2 screenPoint)
+        {
+            Input.mousePosition = screenPoint;
+            return Click(name);
+        }
+
+        // Types at the end of the selected input field (a click on the field selects it), as the keyboard would.
+        public static bool Type(string text)
+        {
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            InputField field = selected != null ? selected.GetComponent<InputField>() : null;
+            if (field != null)
+            {
+                field.TypeText(text);
+            }
+            Engine.Step();
+            return field != null;
+        }
+
         public static bool Hover(string name)
         {
-            GameObject target = GameObject.Find(name);
+            GameObject target = Find(name);
             bool taken = target != null && EventSystem.current != null && EventSystem.current.SendPointerEnter(target);
             Engine.Step();
             return taken;
+        }
+
+        // The named object; "NAME#2" is the second active object of that name; failing a name, the object of a visible text that reads NAME.
+        public static GameObject Find(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int index))
+            {
+                return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name.Substring(0, hash)).Select(t => t.gameObject).ElementAtOrDefault(index - 1);
+            }
+            return GameObject.Find(name)
+                ?? UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text == name).Select(t => t.gameObject).FirstOrDefault()
+                ?? UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == name).Select(t => t.gameObject).FirstOrDefault();
         }
 
         public static void Key(KeyCode key)
@@ -55,6 +88,11 @@ namespace AdventureHost
         {
             StringBuilder screen = new StringBuilder();
             screen.AppendLine("scenes: " + string.Join(", ", SceneManager.LoadedSceneNames));
+            AdventureCore.Cursor cursor = UnityEngine.Object.FindObjectOfType<AdventureCore.Cursor>();
+            if (cursor != null)
+            {
+                screen.AppendLine("cursor: " + cursor.CursorState + (cursor.ItemSelected ? ", item selected" : "") + (cursor.visible ? "" : ", hidden"));
+            }
             foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
             {
                 if (!string.IsNullOrWhiteSpace(text.text))
@@ -69,6 +107,17 @@ namespace AdventureHost
                     screen.AppendLine(text.name + ": " + text.text);
                 }
             }
+            foreach (AdventureCore.Character character in UnityEngine.Object.FindObjectsOfType<AdventureCore.Character>())
+            {
+                screen.AppendLine(Scenes.Describe(character));
+            }
+            foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+            {
+                Blur blur = camera.GetComponent<Blur>();
+                PostProcess.BlinkEffect blink = camera.GetComponent<PostProcess.BlinkEffect>();
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera {0}: ({1:0.##}, {2:0.##}) size {3:0.##}{4}{5}", camera.name, camera.transform.position.x, camera.transform.position.y, camera.orthographicSize,
+                    blur != null && blur.BlurAmount > 0f ? string.Format(CultureInfo.InvariantCulture, " blur {0:0.##}", blur.BlurAmount) : "", blink != null && blink.Closed > 0f ? string.Format(CultureInfo.InvariantCulture, " blink {0:0.##}", blink.Closed) : ""));
+            }
             return screen.ToString();
         }
 
@@ -82,7 +131,9 @@ namespace AdventureHost
                 case "":
                     break;
                 case "click":
-                    if (!Click(argument))
+                    string[] at = argument.Split('@');
+                    float[] xy = at.Length == 2 ? at[1].Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
+                    if (!(xy != null ? Click(at[0].Trim(), new Vector2(xy[0], xy[1])) : Click(argument)))
                     {
                         output.WriteLine("nothing to click: " + argument);
                     }
@@ -108,6 +159,12 @@ namespace AdventureHost
                     break;
                 case "screen":
                     output.Write(Screen());
+                    break;
+                case "type":
+                    if (!Type(argument))
+                    {
+                        output.WriteLine("nothing to type into: click an input field first");
+                    }
                     break;
                 case "quit":
                     return false;

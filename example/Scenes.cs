@@ -14,6 +14,16 @@ namespace AdventureHost
             SceneManager.RegisterScene(GlobalModule, BuildGlobalModule);
             SceneManager.RegisterScene(StartMenu, BuildStartMenu);
             SceneManager.RegisterScene(FirstScene, BuildFirstScene);
+            SceneManager.RegisterScene(CameraCourtroom, BuildCameraCourtroom);
+            SceneManager.RegisterScene(AnimatorStage, BuildAnimatorStage);
+            SceneManager.RegisterScene(Backyard, BuildBackyard);
+            SceneManager.RegisterScene(Street, BuildStreet);
+            SceneManager.RegisterScene(DataRoom, BuildDataRoom);
+            SceneManager.RegisterScene(BeeDance, BuildBeeDance);
+            SceneManager.RegisterScene(RockLift, BuildRockLift);
+            SceneManager.RegisterScene(OutcomeHall, BuildOutcomeHall);
+            SceneManager.RegisterScene(MusicRoom, BuildMusicRoom);
+            SceneManager.RegisterScene(HiveHallway, BuildHiveHallway);
         }
     }
 }

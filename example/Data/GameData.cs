@@ -30,6 +30,13 @@ namespace AdventureHost
             Item("Ep1 Keepsake");
             Ability("Psiioniics");
             Named("Lusus", "{lusus}", "lusus");
+            CameraData.Build();
+            AnimatorData.Build();
+            DataJobsData.Build();
+            MinigameData.Build();
+            OutcomeData.Build();
+            AudioData.Build();
+            InteractionData.Build();
 
             Heroes = new[]
             {
@@ -38,6 +45,7 @@ namespace AdventureHost
                 Party(HeroNum.Xefros, "Xefros Start")
             };
             NPCStartingStates = Kit.Asset<NPCStartingStates>("NPC Starting States");
+            CharacterData.Build();
             SceneBackgrounds = Kit.Asset<LevelToBackgrounds>("Level To Backgrounds", "levelBackgrounds", new LevelToBackgrounds.LevelBackgroundEntry[0], "defaultSprite", Kit.Sprite("Default Save Preview"));
 
             Ep1Import = new Ep1LoadData

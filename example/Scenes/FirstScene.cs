@@ -28,6 +28,14 @@ namespace AdventureHost
                 "_arrivalOutcome", new OutcomeSequence(),
                 "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
                 "OnSceneEnd", new UnityEvent());
+            BuildCameraContent(environment.transform);
+            BuildAnimatorStageDoor(environment.transform);
+            BuildBackyardDoor(environment.transform);
+            BuildOutcomeHallDoor(environment.transform);
+            BuildDataRoomDoor(environment.transform);
+            BuildMinigameEntrances(environment.transform);
+            AddAudioToFirstScene(environment);
+            BuildInteractionContent(environment);
         }
 
         // A hero prefab asset as StaticHeroData points to it: Hero with its sprite (renderer, animator), follower position and PolyNavAgent.
@@ -35,6 +43,7 @@ namespace AdventureHost
         {
             Engine.BeginAssets();
             GameObject go = Kit.Go(name);
+            go.tag = "Player";
             go.transform.position = new Vector3(-2f, -2f, 0f);
             GameObject sprite = Kit.Go(name + " Sprite", go.transform);
             sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
@@ -42,6 +51,7 @@ namespace AdventureHost
             go.AddComponent<PolyNavAgent>();
             Hero hero = Kit.Add<Hero>(go, "SpriteTransform", sprite.transform, "FollowerPos", Kit.Go(name + " Follower Position", go.transform).transform);
             hero.FollowerPos.localPosition = new Vector3(-1f, 0f, 0f);
+            DressHeroPrefab(hero);
             Engine.EndAssets();
             return hero;
         }

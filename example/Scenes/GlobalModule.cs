@@ -30,6 +30,7 @@ namespace AdventureHost
             GameManager gameManager = Kit.Add<GameManager>(managers, "_saveManager", saveManager, "_staticDataManager", staticData,
                 "_dynamicDataManager", dynamicData, "NPCManager", npcManager, "_globalCounterChangeOutcomes", new CounterChangeOutcome[0],
                 "itemAddedSound", AudioClip.Create("Item Added", 22050, 1, 44100, false));
+            Kit.Set(gameManager, "_globalCounterChangeOutcomes", DataJobsData.GlobalOutcomes);
 
             GameObject mainCamera = Kit.Go("Main Camera");
             mainCamera.tag = "MainCamera";
@@ -41,6 +42,12 @@ namespace AdventureHost
             GameObject closeupCamera = Kit.Go("Closeup Camera", null, false);
             closeupCamera.AddComponent<Camera>();
             ZoomCamera zoomCamera = closeupCamera.AddComponent<ZoomCamera>();
+            zoomCamera.TargetCamera = closeupCamera.GetComponent<Camera>();
+            Kit.Add<Blur>(closeupCamera, "rbShader", new Shader { name = "Blur" });
+            closeupCamera.AddComponent<Physics2DRaycaster>();
+            Kit.Add<Blur>(mainCamera, "rbShader", new Shader { name = "Blur" });
+            Kit.Add<RadialBlur>(mainCamera, "rbShader", new Shader { name = "Radial Blur" }, "blurAmount", 0f);
+            mainCamera.AddComponent<PostProcess.BlinkEffect>();
             Camera uiCamera = Kit.Go("UI Camera").AddComponent<Camera>();
 
             GameObject music = Kit.Go("Music Manager");
@@ -50,6 +57,8 @@ namespace AdventureHost
                 "_sceneMusic", new SceneMusic[0], "_silence", mixer.AddSnapshot("Silence"),
                 "_mixerSnapshots", new[] { mixer.AddSnapshot("Music A"), mixer.AddSnapshot("Music B") },
                 "StopMusicCounter", GameData.Counter("Stop Music"), "MuteMusicCounter", GameData.Counter("Mute Music"));
+            AnimatorData.AddMusic(musicManager);
+            AudioData.AddTo(mixer, master, musicManager);
 
             AudioSourceObject soundTemplate = BuildSoundPlayer("Sound Player", null);
             GameObject sounds = BuildSoundPool("Audio Source Manager", "Sound", 4);
@@ -74,7 +83,7 @@ namespace AdventureHost
             Kit.Add<Canvas>(cursorCanvas, "renderMode", RenderMode.ScreenSpaceOverlay);
             GameObject cursor = Kit.Ui("Cursor", cursorCanvas.transform);
             cursor.AddComponent<Image>();
-            cursor.AddComponent<Animator>();
+            cursor.AddComponent<Animator>().runtimeAnimatorController = BuildCursorController();
             Kit.Add<Cursor>(cursor, "_cursorImg", new Texture2D(32, 32) { name = "Cursor" }, "_transparentCursor", new Texture2D(32, 32) { name = "Transparent Cursor" });
 
             Kit.Go("EventSystem").AddComponent<EventSystem>();

@@ -36,6 +36,8 @@ namespace AdventureHost
             messageGo.AddComponent<Image>();
             Kit.Add<HUDImgColorSwapper>(messageGo, "colors", new[] { Color.white, new Color(0.6f, 1f, 0.6f) });
             MessageBox messageBox = Kit.Add<MessageBox>(messageGo, "_text", Kit.Text("Message", messageGo.transform));
+            messageBox.LinkMappings.Add(new MessageBox.LinkIdMapping { LinkID = "confirm", TriggerConfirm = true });
+            messageBox.LinkMappings.Add(new MessageBox.LinkIdMapping { LinkID = "cancel", TriggerCancel = true });
 
             Button showUi = Kit.Button("Show UI", hudRoot, "Show UI", hud.ShowHUD);
             Button back = Kit.Button("Back", hudRoot, "Back", () => GameManager.instance.ZoomBack());
@@ -95,6 +97,7 @@ namespace AdventureHost
                 "_portraitClickyHighlight", portraitHighlight,
                 "_debugMenu", BuildDebugSearchMenu(hudRoot),
                 "DebugCameraMenu", BuildDebugCameraMenu(hudRoot));
+            BuildInteractionHud(hud);
             return hud;
         }
 
@@ -213,9 +216,9 @@ namespace AdventureHost
             Image image = go.AddComponent<Image>();
             Kit.Add<HintButton>(go,
                 "_icon", Kit.Image("Hint Icon", go.transform),
-                "_hints", new[] { Kit.Asset<Hints>("Joey Hints", "_hintVerbs", new Verb[0]) },
-                "_judeHints", new[] { Kit.Asset<Hints>("Jude Hints", "_hintVerbs", new Verb[0]) },
-                "_xefrosHints", new[] { Kit.Asset<Hints>("Xefros Hints", "_hintVerbs", new Verb[0]) });
+                "_hints", InteractionData.JoeyHints,
+                "_judeHints", InteractionData.JudeHints,
+                "_xefrosHints", InteractionData.XefrosHints);
             Kit.Add<HUDTransformSwapper>(go, "transformAdjustments", new[] { Vector3.zero, Vector3.zero });
             return image;
         }

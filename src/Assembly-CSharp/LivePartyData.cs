@@ -98,7 +98,7 @@ public class LivePartyData
 		
 		for(int i = 0; i < Followers.Length; ++i)
 		{
-			if(Followers[i] != null)
+			if(Followers[i] == null)
 			{
 				Followers[i] = new LiveHeroData();
 			}

@@ -24,6 +24,11 @@ namespace NodeEditorFramework
 
         protected abstract void NodeGUI();
 
+        protected internal virtual void DrawNode()
+        {
+            NodeGUI();
+        }
+
         public virtual ScriptableObject[] GetScriptableObjects()
         {
             return new ScriptableObject[0];

@@ -349,9 +349,9 @@ namespace AdventureCore
 
         public bool UnlockHero(int index)
         {
-            if (Parties[index].Unlocked == false)
+            if (GetHero(index).Unlocked == false)
             {
-                Parties[index].Unlocked = true;
+                GetHero(index).Unlocked = true;
                 return true;
             }
             return false;
@@ -359,9 +359,9 @@ namespace AdventureCore
 
         public bool DisableHero(int index)
         {
-            if (Parties[index].Unlocked == true)
+            if (GetHero(index).Unlocked == true)
             {
-                Parties[index].Unlocked = false;
+                GetHero(index).Unlocked = false;
                 return true;
             }
             return false;

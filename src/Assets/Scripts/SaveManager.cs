@@ -634,7 +634,7 @@ namespace AdventureCore
 		if (_file.Contains(counter.Guid)) {
 			int index = _file.IndexOf (counter.Guid);
 			index += 42;														//corresponds to counter value
-			return (_file [index]);
+			return Int32.Parse(new string(_file[index], 1));
 		}
 		return 0;
 	}
@@ -655,7 +655,7 @@ namespace AdventureCore
 		if (_file.Contains(counter.Guid)) {
 			int index = _file.IndexOf (counter.Guid);
 			index += 42;													//corresponds to counter value
-			counter.Set (_file [index]);
+			counter.Set (Int32.Parse(new string(_file[index], 1)));
 		}
 	}
 

@@ -83,7 +83,7 @@ using UnityEngine.Audio;
 			{
 				// otherwise, instantiate a new audio source
 				AudioSourceObject newAudio = GameObject.Instantiate(ObjectTemplate, this.transform);
-				newAudio.PlaySound(_audio, mixer, _looped, null);
+				newAudio.PlaySound(_audio, mixer, _looped, _mixGroup);
 				activeAudioObjects.Add(newAudio);
 				return newAudio;
 			}

@@ -81,6 +81,11 @@ namespace UnityEngine
                     s_SceneOperations.Remove(operation);
                 }
             }
+            // As in Unity, a coroutine waiting on a scene operation goes on as soon as it completes, before the loaded scene's Start.
+            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Waiting is AsyncOperation op && op.isDone).ToArray())
+            {
+                Advance(co);
+            }
             Input.EndFrame();
         }
 

@@ -193,11 +193,15 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        // As in Unity, a method that returns an IEnumerator is started as a coroutine of its component.
         public void SendMessage(string methodName, object value = null)
         {
             foreach (Component c in m_Components.ToArray())
             {
-                Engine.Invoke(c, methodName, value);
+                if (Engine.Invoke(c, methodName, value) is System.Collections.IEnumerator routine && c is MonoBehaviour owner)
+                {
+                    Engine.StartCoroutine(owner, routine);
+                }
             }
         }
 

@@ -63,6 +63,7 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         private float m_Alpha = 1f;
+        private Material m_Material;
 
         public float GetAlpha()
         {
@@ -74,9 +75,15 @@ namespace UnityEngine
             m_Alpha = alpha;
         }
 
-        // Nothing is drawn, so the material has no use here.
+        // Nothing is drawn; the material is only kept.
         public void SetMaterial(Material material, Texture texture)
         {
+            m_Material = material;
+        }
+
+        public Material GetMaterial()
+        {
+            return m_Material;
         }
     }
 

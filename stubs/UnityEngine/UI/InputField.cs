@@ -18,6 +18,7 @@ namespace UnityEngine.UI
         }
 
         private string m_Text = "";
+        private CanvasRenderer m_CaretRenderer;
 
         public Text textComponent;
         public int characterLimit;
@@ -46,6 +47,19 @@ namespace UnityEngine.UI
                     textComponent.text = value;
                 }
                 onValueChanged.Invoke(value);
+            }
+        }
+
+        // As Unity's InputField does when it is first drawn: the caret object "<name> Input Caret", first beside the text.
+        private void LateUpdate()
+        {
+            if (m_CaretRenderer == null && textComponent != null)
+            {
+                GameObject caret = new GameObject(transform.name + " Input Caret");
+                caret.AddComponent<RectTransform>();
+                caret.transform.SetParent(textComponent.transform.parent, false);
+                caret.transform.SetAsFirstSibling();
+                m_CaretRenderer = caret.AddComponent<CanvasRenderer>();
             }
         }
 

@@ -166,7 +166,7 @@ namespace AdventureCore
 		{
 			foreach( string s in abilityNames )
 			{
-				if(s == ability.DisplayName)
+				if(s == ability.Guid)
 				{
 					return true;
 				}
@@ -179,7 +179,7 @@ namespace AdventureCore
 		{
 			foreach( InventoryRecord r in inventory )
 			{
-				if(r.Data == item)
+				if(r.Guid == item.Guid)
 				{
 					return true;
 				}

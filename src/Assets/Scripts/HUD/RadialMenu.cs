@@ -63,6 +63,10 @@ namespace AdventureCore
 				}
 			}
 			_verbNames.Clear();
+			for (int i = 0; i < _buttons.Length; ++i)
+			{
+				_buttons[i].gameObject.SetActive(i < buttonIndex);
+			}
 
 			//Play opening noise
 			GameManager.instance.PlayWorldSound(OpenNoise);

@@ -274,7 +274,7 @@ namespace AdventureCore
         /// <returns> string[] of strings that have been parsed for special characters</returns>
         public string[] ParseSpecialCharacters(string[] messages)
         {
-            string[] parsedMessages = messages;
+            string[] parsedMessages = new string[messages.Length];
             for (int index = 0; index < messages.Length; index++)
             {
                 string message = messages[index];
@@ -371,7 +371,7 @@ namespace AdventureCore
         {
             if (heroIndex >= 0)
             {
-                if (!_dynamicDataManager.UnlockHero(heroIndex))
+                if (_dynamicDataManager.UnlockHero(heroIndex))
                 {
                     _hud.UnlockHero(heroIndex);
                 }
@@ -382,7 +382,7 @@ namespace AdventureCore
         {
             if (heroIndex >= 0)
             {
-                if (!_dynamicDataManager.DisableHero(heroIndex))
+                if (_dynamicDataManager.DisableHero(heroIndex))
                 {
                     _hud.DisableHero(heroIndex);
                 }

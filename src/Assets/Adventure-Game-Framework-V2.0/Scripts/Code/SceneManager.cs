@@ -24,6 +24,10 @@ namespace AdventureCore
         [SerializeField]
         private CounterChangeOutcome[] _localCounterChangeOutcomes;
 
+        [Tooltip("Events invoked on counter changes.")]
+        [SerializeField]
+        private CounterChangeEvent[] _localCounterChangeEvents = new CounterChangeEvent[0];
+
         [Space(20)]
         [Header("Extents")]
         
@@ -284,6 +288,22 @@ namespace AdventureCore
                 }
 
                 outcomeList.Add(outcome);
+            }
+
+            foreach (var counterEvent in _localCounterChangeEvents)
+            {
+                if(counterEvent.Counter == null)
+                {
+                    continue;
+                }
+
+                if(!_counterChangeEventDict.TryGetValue(counterEvent.Counter, out var eventList))
+                {
+                    eventList = new List<CounterChangeEvent>();
+                    _counterChangeEventDict[counterEvent.Counter] = eventList;
+                }
+
+                eventList.Add(counterEvent);
             }
 
             if (HideHUDOnArrival)
@@ -1110,6 +1130,8 @@ namespace AdventureCore
 
         public void EnterLookingMode()
         {
+            _lookingAtItem = true;
+            _cursor.CursorState = Cursor.State.LookAtItem;
         }
 
         public void ExitLookingMode()
@@ -1413,7 +1435,7 @@ namespace AdventureCore
         {
             var condition = currentZoomTarget.ConditionPreventingReturn;
             
-            if (condition != null && condition.IsSatisfied)
+            if (condition != null)
             {
                 return;
             }

@@ -72,7 +72,8 @@ public class RhythmDebugManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        
+        LoadStageData();
+        RefreshDebugPanel();
     }
 
     // Update is called once per frame

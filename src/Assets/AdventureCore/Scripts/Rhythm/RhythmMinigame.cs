@@ -325,14 +325,14 @@ public class RhythmMinigame : MonoBehaviour
         {
             stageData.StageNoteData.LoadBeatChart();
 
-            int prevTime = -1;
+            float prevTime = -1;
             for (int i = 0; i < stageData.StageNoteData.NoteEntries.Count; i++)
             {
-                if (stageData.StageNoteData.NoteEntries[i].NoteTargetIndex == prevTime)
+                if (stageData.StageNoteData.NoteEntries[i].NoteTime == prevTime)
                 {
                     Debug.LogWarning("Duplicate note found at  " + i + "  stageNum  " + stageNum);
                 }
-                prevTime = stageData.StageNoteData.NoteEntries[i].NoteTargetIndex;
+                prevTime = stageData.StageNoteData.NoteEntries[i].NoteTime;
             }
             stageNum++;
         }

@@ -109,7 +109,7 @@ namespace AdventureCore {
 			}
 			// scene manager null is used to prevent issues with always calling update sorting in heroitems system (but actually maybe this function needs to be disabled during pause/cutscenes in general now in scene)
 			if (SceneManager.instance != null && SceneManager.instance.CurrentHero != null && SceneManager.instance.CurrentParty != null) {
-				if (SceneManager.instance.CurrentHero != this && SceneManager.instance.CurrentParty.GetHero(hero) != null && SceneManager.instance.CurrentParty.GetHero(hero).SpriteRenderer.sortingOrder == SpriteRenderer.sortingOrder) {
+				if (SceneManager.instance.CurrentHero != this && SceneManager.instance.CurrentParty.GetHero(hero) != null && SceneManager.instance.CurrentHero.SpriteRenderer.sortingOrder == SpriteRenderer.sortingOrder) {
 					SpriteRenderer.sortingOrder = SpriteRenderer.sortingOrder - 1;
 
 				}

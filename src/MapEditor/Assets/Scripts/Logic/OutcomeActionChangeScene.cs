@@ -33,7 +33,7 @@ public class OutcomeActionChangeScene : OutcomeActionBase
             }
             else
             {
-                GameManager.instance.ChangeScene( GoToScene, false );
+                GameManager.instance.ChangeScene( GoToScene, ForceSceneChange );
                 this.OnActionFinished();
             }
         }
@@ -50,7 +50,7 @@ public class OutcomeActionChangeScene : OutcomeActionBase
             AdventureCore.Cursor.instance.visible = true;
         }
 
-        SceneWrangler.instance.ChangeScene( GoToScene, false );
+        SceneWrangler.instance.ChangeScene( GoToScene, ForceSceneChange );
         this.OnActionFinished();
     }
 

@@ -116,6 +116,10 @@ public class OutcomeBase : Node
 
         // run actions, brah
         RunOutcomeActions();
+        if (_abortNodeRun)
+        {
+            yield break;
+        }
 
         // wait until all actions are finished
         while (true)

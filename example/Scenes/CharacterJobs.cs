@@ -1,0 +1,284 @@
+// The character scenes (jobs G1-G6): the backyard (walking, party, NPC, scripted moves, one-shots) and the street (the NPC's second goal), the door to them and the heroes' animators.
+using System.Globalization;
+using System.Linq;
+using AdventureCore;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace AdventureHost
+{
+    public static partial class Scenes
+    {
+        public const string Backyard = "201 Joey Backyard";
+        public const string Street = "202 Joey Street";
+
+        static void BuildBackyardDoor(Transform environment)
+        {
+            Hotspot("Backyard Door", environment, new Vector3(-7f, -2f, 0f), "Go", false, CharacterData.ToBackyard);
+        }
+
+        static void BuildBackyard()
+        {
+            AdventureCore.SceneManager manager = Kit.Go("Scene Manager").AddComponent<AdventureCore.SceneManager>();
+            GameObject environment = Kit.Go("Environment");
+            Transform env = environment.transform;
+            Walkable("Backyard", env, new Vector2(-9f, -5f), new Vector2(9f, 1f));
+            Transform rear = Place(Kit.Go("Rear Floor Marker", env), -4f, 1f, 1f);
+            rear.localScale = new Vector3(0.6f, 0.6f, 1f);
+            Transform front = Place(Kit.Go("Front Floor Marker", env), -4f, -5f, -1f);
+            front.localScale = new Vector3(1.2f, 1.2f, 1f);
+            Transform left = Place(Kit.Go("Left Scene Marker", env), -9.6f, 0f);
+            FloorPatch("Porch Boards", env, Floor.Material.Wood, new Vector2(-6f, -2f), new Vector2(6f, 6f));
+            FloorPatch("Lawn", env, Floor.Material.Grass, new Vector2(6f, -2f), new Vector2(6f, 6f));
+
+            Interactable shed = Hotspot("Shed", env, new Vector3(-6f, 1.5f, 0f), "Open", true, CharacterData.OpenShed);
+            shed.InteractionPosition = Place(Kit.Go("Shed Door", shed.transform), -6f, 0f);
+            shed.FollowerInteractPosition = Place(Kit.Go("Shed Side", shed.transform), -7.5f, -0.5f);
+            Interactable gate = Hotspot("Yard Gate", env, new Vector3(9f, 0f, 0f), "Go", true, CharacterData.ToStreet);
+            gate.InteractionPosition = Place(Kit.Go("Yard Gate Step", gate.transform), 8.5f, -0.5f);
+            GameObject flowers = Kit.Go("Flower Bed", env);
+            Place(flowers, -5f, -4.2f);
+            Kit.Add<BoxCollider2D>(flowers, "size", new Vector2(2f, 1f));
+            flowers.AddComponent<MoveActionTarget>();
+            Place(Kit.Go("Porch Steps", env), -4f, 0.5f);
+            Place(Kit.Go("Garden Bench", env), 3f, -1.5f);
+            Place(Kit.Go("Wheelbarrow", env), 0f, -4f).gameObject.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Wheelbarrow");
+            Place(Kit.Go("Garden Lift", env), -2f, -4.5f).gameObject.AddComponent<ElevatorMoveHelper>();
+            Hotspot("Dinner Bell", env, new Vector3(-2f, 2f, 0f), "Ring", false, CharacterData.RingBell);
+            Hotspot("Whistle", env, new Vector3(-1f, 2f, 0f), "Blow", false, CharacterData.Whistle);
+            Hotspot("Trampoline", env, new Vector3(0f, 2f, 0f), "Bounce", false, CharacterData.Trampoline);
+            Hotspot("Sprinkler Tap", env, new Vector3(1f, 2f, 0f), "Turn", false, CharacterData.SprinklerTap);
+            GameObject sprinkler = Kit.Go("Sprinkler", env);
+            Place(sprinkler, 2f, -3f);
+            RuntimeAnimatorController spray = SprinklerController();
+            Kit.Go("Sprinkler Left Head", sprinkler.transform).AddComponent<Animator>().runtimeAnimatorController = spray;
+            Kit.Go("Sprinkler Right Head", sprinkler.transform).AddComponent<Animator>().runtimeAnimatorController = spray;
+            BuildMarvus(env, new Vector3(4f, -1f, 0f));
+
+            Transform fromStart = Place(Kit.Go("Spawn From Joey Start", env), -8f, -3f);
+            Transform fromStreet = Place(Kit.Go("Spawn From Street", env), 7.5f, -1f);
+            Place(Kit.Go("Jude Spawn", env), -8.5f, -4f);
+            Kit.Set(manager, "_environmentRoot", environment, "_heroTint", new Color[0], "_rearMarker", rear, "_frontMarker", front, "_leftMarker", left,
+                "_heroSpawnPoints", new[]
+                {
+                    new HeroSpawnPoint { PreviousScene = FirstScene, Location = fromStart, Facing = Facing.Right, Outcome = new OutcomeSequence { Sequence = CharacterData.JudeJoins } },
+                    new HeroSpawnPoint { PreviousScene = Street, Location = fromStreet, Facing = Facing.Left, Outcome = new OutcomeSequence() }
+                });
+            FinishGameScene(manager, env);
+        }
+
+        static void BuildStreet()
+        {
+            AdventureCore.SceneManager manager = Kit.Go("Scene Manager").AddComponent<AdventureCore.SceneManager>();
+            GameObject environment = Kit.Go("Environment");
+            Transform env = environment.transform;
+            Walkable("Street", env, new Vector2(-9f, -5f), new Vector2(9f, 0f));
+            GameObject scale = Kit.Go("Street Scale", env);
+            Transform rear = Place(Kit.Go("Street Rear", scale.transform), 0f, 0f);
+            rear.localScale = new Vector3(0.7f, 0.7f, 1f);
+            Transform middle = Place(Kit.Go("Street Middle", scale.transform), 0f, -2.5f);
+            Transform front = Place(Kit.Go("Street Front", scale.transform), 0f, -5f);
+            front.localScale = new Vector3(1.1f, 1.1f, 1f);
+            manager.ThreePointScaleObject = Kit.Add<HeroScaleHandler>(scale, "_rearMarker", rear, "_middleMarker", middle, "_frontMarker", front);
+            Place(Kit.Go("Street Corner", env), -6f, -2f);
+            Place(Kit.Go("Bus Stop", env), 6f, -2.5f);
+            Interactable gate = Hotspot("Street Gate", env, new Vector3(-9.2f, -1f, 0f), "Go", true, CharacterData.BackToBackyard);
+            gate.InteractionPosition = Place(Kit.Go("Street Gate Step", gate.transform), -8.5f, -1.5f);
+            BuildMarvus(env, new Vector3(0f, -2f, 0f));
+            Transform fromBackyard = Place(Kit.Go("Spawn From Backyard", env), -7f, -3f);
+            Kit.Set(manager, "_environmentRoot", environment, "_heroTint", new[] { new Color(1f, 0.8f, 0.6f) },
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = Backyard, Location = fromBackyard, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+            FinishGameScene(manager, env);
+        }
+
+        static void FinishGameScene(AdventureCore.SceneManager manager, Transform env)
+        {
+            GameObject extents = Kit.Go("Camera Extents", env);
+            Transform lowerLeft = Place(Kit.Go("Lower Left Extent", extents.transform), -9.6f, -5.4f);
+            Transform upperRight = Place(Kit.Go("Upper Right Extent", extents.transform), 9.6f, 5.4f);
+            Kit.Set(manager, "_localCounterChangeOutcomes", new CounterChangeOutcome[0], "ambientSounds", new AudioClip[0],
+                "PreArrivalOutcome", new OutcomeSequence(), "_arrivalOutcome", new OutcomeSequence(), "OnSceneEnd", new UnityEvent(),
+                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft.gameObject, "UpperRightExtent", upperRight.gameObject));
+        }
+
+        // The floor the player clicks to walk (the whole view), with the PolyNav map of its walkable rectangle.
+        static void Walkable(string name, Transform env, Vector2 min, Vector2 max)
+        {
+            GameObject go = Kit.Go(name, env);
+            Kit.Add<BoxCollider2D>(go, "size", new Vector2(19.2f, 10.8f));
+            go.AddComponent<WalkableArea>();
+            go.AddComponent<PolyNav2D>().polygons.Add(new[] { min, new Vector2(max.x, min.y), max, new Vector2(min.x, max.y) });
+        }
+
+        static void FloorPatch(string name, Transform env, Floor.Material material, Vector2 centre, Vector2 size)
+        {
+            GameObject go = Kit.Go(name, env);
+            go.layer = LayerMask.NameToLayer("Floor");
+            Place(go, centre.x, centre.y);
+            Kit.Add<BoxCollider2D>(go, "size", size);
+            Kit.Add<Floor>(go, "mat", material);
+        }
+
+        // A hotspot with one verb (the menu bypassed) that runs the canvas, walking to it first when it must be approached.
+        static Interactable Hotspot(string name, Transform parent, Vector3 position, string verb, bool approach, OutcomeCanvas canvas)
+        {
+            GameObject go = Kit.Go(name, parent);
+            go.transform.position = position;
+            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Verb(verb, approach, canvas) });
+        }
+
+        static Verb Verb(string name, bool approach, OutcomeCanvas canvas)
+        {
+            return Kit.Set(new Verb(name), "_mustApproach", approach, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
+                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
+                "_heroTargets", new HeroTarget[0], "_outcome", new OutcomeSequence { Sequence = canvas });
+        }
+
+        static Transform Place(GameObject go, float x, float y, float z = 0f)
+        {
+            go.transform.position = new Vector3(x, y, z);
+            return go.transform;
+        }
+
+        // The NPC Marvus as his prefab places him in each scene: sprite with talk animations, brain animator, agent, interactable, speaker.
+        static NPC BuildMarvus(Transform parent, Vector3 position)
+        {
+            GameObject go = Kit.Go("Marvus", parent);
+            go.transform.position = position;
+            GameObject sprite = Kit.Go("Marvus Sprite", go.transform);
+            sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Marvus");
+            sprite.AddComponent<Animator>().runtimeAnimatorController = MarvusTalkController();
+            go.AddComponent<Animator>().runtimeAnimatorController = BrainController();
+            go.AddComponent<PolyNavAgent>().maxSpeed = 2f;
+            Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Verb("Talk", true, CharacterData.TalkToMarvus) });
+            interactable.InteractionPosition = Kit.Go("Marvus Interaction Position", go.transform).transform;
+            interactable.InteractionPosition.localPosition = new Vector3(-1.5f, 0f, 0f);
+            Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.MARVUS);
+            return Kit.Add<NPC>(go, "Id", CharacterData.Marvus, "SpriteTransform", sprite.transform, "UseOneShotOneAsIdleInterrupt", true, "AllowFacingChangeOnInteract", true);
+        }
+
+        static readonly string[] TalkNames = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
+
+        // The NPCs' shared talk controller (idle with its interrupt, walk, talk intro and loop per emotion), overridden with Marvus' clips: three talks, the first with an intro.
+        static AnimatorOverrideController MarvusTalkController()
+        {
+            RuntimeAnimatorController npc = new RuntimeAnimatorController { name = "NPC Talk" };
+            foreach (string bool_ in new[] { "Walk", "_IdleActive", "BlockTalk" })
+            {
+                npc.AddParameter(bool_, AnimatorControllerParameterType.Bool);
+            }
+            npc.AddParameter("OneshotOne", AnimatorControllerParameterType.Trigger);
+            npc.AddParameter("TalkDone", AnimatorControllerParameterType.Trigger);
+            AnimatorState idle = npc.AddState("Idle", 1f, true);
+            idle.behaviours.Add(Kit.Asset<SetBooleanAnimationParameterOnEnter>("Idle Active", "objTag", "", "parameter", "_IdleActive", "value", true));
+            idle.behaviours.Add(Kit.Asset<SetBooleanAnimationParameterOnExit>("Idle Inactive", "objTag", "", "parameter", "_IdleActive", "value", false));
+            AnimatorState walk = npc.AddState("Walk", 1f, true);
+            AnimatorState interrupt = npc.AddState("Oneshot One", 1.5f);
+            idle.AddTransition(walk, new AnimatorCondition(AnimatorConditionMode.If, "Walk"));
+            walk.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.IfNot, "Walk"));
+            idle.AddTransition(interrupt, new AnimatorCondition(AnimatorConditionMode.If, "OneshotOne"));
+            interrupt.AddTransition(idle, true, 1f);
+            foreach (string talk in TalkNames)
+            {
+                npc.AddParameter("Talk" + talk, AnimatorControllerParameterType.Trigger);
+                npc.AddParameter("Talk" + talk + "HasIntro", AnimatorControllerParameterType.Bool);
+                AnimatorState intro = npc.AddState("Talk " + talk + " Intro", 0.5f);
+                AnimatorState loop = npc.AddState("Talk " + talk + " Loop", 1f, true);
+                npc.AddAnyStateTransition(intro, new AnimatorCondition(AnimatorConditionMode.If, "Talk" + talk), new AnimatorCondition(AnimatorConditionMode.If, "Talk" + talk + "HasIntro"));
+                npc.AddAnyStateTransition(loop, new AnimatorCondition(AnimatorConditionMode.If, "Talk" + talk), new AnimatorCondition(AnimatorConditionMode.IfNot, "Talk" + talk + "HasIntro"));
+                intro.AddTransition(loop, true, 1f);
+                loop.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.If, "TalkDone"));
+            }
+            AnimatorOverrideController marvus = new AnimatorOverrideController(npc) { name = "Marvus Talk" };
+            foreach (string clip in new[] { "Talk One Intro", "Talk One Loop", "Talk Two Loop", "Talk Three Loop" })
+            {
+                marvus[clip] = new AnimationClip { name = "Marvus " + clip, length = 0.8f, isLooping = clip.EndsWith("Loop") };
+            }
+            return marvus;
+        }
+
+        // The NPC brain: idles, and waits in Paused while an interaction or conversation holds it.
+        static RuntimeAnimatorController BrainController()
+        {
+            RuntimeAnimatorController brain = new RuntimeAnimatorController { name = "NPC Brain" };
+            brain.AddParameter("Abort", AnimatorControllerParameterType.Trigger);
+            brain.AddParameter("Pause", AnimatorControllerParameterType.Bool);
+            AnimatorState idle = brain.AddState("Wander", 1f, true);
+            AnimatorState paused = brain.AddState("Paused", 1f, true);
+            idle.AddTransition(paused, new AnimatorCondition(AnimatorConditionMode.If, "Pause"));
+            paused.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.IfNot, "Pause"));
+            return brain;
+        }
+
+        static RuntimeAnimatorController SprinklerController()
+        {
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Sprinkler" };
+            controller.AddParameter("Running", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("Burst", AnimatorControllerParameterType.Trigger);
+            controller.AddParameter("Pressure", AnimatorControllerParameterType.Float);
+            controller.AddParameter("Heads", AnimatorControllerParameterType.Int);
+            AnimatorState off = controller.AddState("Off", 1f, true);
+            AnimatorState spraying = controller.AddState("Spraying", 1f, true);
+            AnimatorState burst = controller.AddState("Burst", 0.5f);
+            off.AddTransition(spraying, new AnimatorCondition(AnimatorConditionMode.If, "Running"));
+            spraying.AddTransition(burst, new AnimatorCondition(AnimatorConditionMode.If, "Burst"));
+            burst.AddTransition(spraying, true, 1f);
+            return controller;
+        }
+
+        // The hero prefab's animators: the sprite's (idle, walk, talk; Moving, Facing, MoveDirection) and the root's one-shots, each reporting its end through AnimFinishMessenger.
+        static void DressHeroPrefab(Hero hero)
+        {
+            hero.SpriteTransform.GetComponent<Animator>().runtimeAnimatorController = HeroController();
+            RuntimeAnimatorController oneShots = new RuntimeAnimatorController { name = "Hero One Shots" };
+            AnimatorState ready = oneShots.AddState("Ready", 1f, true);
+            foreach (string trigger in OneShotAnimation.Trigger.Where(t => t != null))
+            {
+                oneShots.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
+                AnimatorState shot = oneShots.AddState(trigger, 1.5f);
+                shot.behaviours.Add(Kit.Asset<AnimFinishMessenger>("Anim Finish Messenger", "FireOnExit", true));
+                oneShots.AddAnyStateTransition(shot, new AnimatorCondition(AnimatorConditionMode.If, trigger));
+                shot.AddTransition(ready, true, 1f);
+            }
+            hero.gameObject.AddComponent<Animator>().runtimeAnimatorController = oneShots;
+        }
+
+        static RuntimeAnimatorController HeroController()
+        {
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Hero" };
+            controller.AddParameter("Moving", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("Facing", AnimatorControllerParameterType.Int);
+            controller.AddParameter("MoveDirection", AnimatorControllerParameterType.Int);
+            controller.AddParameter("DisableIdleInterrupt", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("IdleInterrupt", AnimatorControllerParameterType.Trigger);
+            controller.AddParameter("BlockTalk", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("Talk/TalkDone", AnimatorControllerParameterType.Trigger);
+            AnimatorState idle = controller.AddState("Idle", 1f, true);
+            AnimatorState walk = controller.AddState("Walk", 0.6f, true);
+            AnimatorState talk = controller.AddState("Talk", 1f, true);
+            AnimatorState interrupt = controller.AddState("Idle Interrupt", 2f);
+            idle.AddTransition(walk, new AnimatorCondition(AnimatorConditionMode.If, "Moving"));
+            walk.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.IfNot, "Moving"));
+            idle.AddTransition(interrupt, new AnimatorCondition(AnimatorConditionMode.If, "IdleInterrupt"), new AnimatorCondition(AnimatorConditionMode.IfNot, "DisableIdleInterrupt"));
+            interrupt.AddTransition(idle, true, 1f);
+            talk.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.If, "Talk/TalkDone"));
+            foreach (string emotion in System.Enum.GetNames(typeof(ConversationHeroEmotions.Emotions)))
+            {
+                controller.AddParameter("Talk/" + emotion, AnimatorControllerParameterType.Trigger);
+                controller.AddAnyStateTransition(talk, new AnimatorCondition(AnimatorConditionMode.If, "Talk/" + emotion));
+            }
+            return controller;
+        }
+
+        // A character as the screen shows it: where it stands, which way it faces, its size, depth and draw order, and the animation each of its animators plays.
+        public static string Describe(Character character)
+        {
+            Vector3 position = character.transform.position;
+            string states = string.Join(" + ", character.GetComponentsInChildren<Animator>().Select(animator =>
+                animator.runtimeAnimatorController == null ? "-" : animator.runtimeAnimatorController.layers[0].states.Select(s => s.name).FirstOrDefault(n => animator.GetCurrentAnimatorStateInfo(0).IsName(n))));
+            return string.Format(CultureInfo.InvariantCulture, "{0}: ({1:F2}, {2:F2}) facing {3}, scale {4:F2}, depth {5:F2}, order {6}, {7}{8}", character.name, position.x, position.y,
+                character.GetFacing(), character.transform.localScale.y, character.SpriteTransform.localPosition.z, character.SpriteTransform.GetComponent<SpriteRenderer>().sortingOrder,
+                states, character.IsMoving() ? ", moving" : "");
+        }
+    }
+}

@@ -1,0 +1,188 @@
+// Interaction content (E1-E8): the first scene's interactables, the "102 Hive Hallway" scene (Alternia HUD), the Hud's hint verb list and interaction wiring, the cursor's animator controller.
+using System.Linq;
+using AdventureCore;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace AdventureHost
+{
+    public static partial class Scenes
+    {
+        public const string HiveHallway = "102 Hive Hallway";
+
+        static void BuildInteractionContent(GameObject environment)
+        {
+            ItemData crowbar = GameData.Item("Crowbar");
+            Kit.Go("PolyNav Map", environment.transform).AddComponent<PolyNav2D>();
+
+            Interactable backpack = InteractionThing("Backpack", environment, new Vector3(-3f, -2.5f, 0f), null, "_bypassMenu", true);
+            backpack.Verbs[0] = InteractionData.MakeVerb("Open", InteractionData.Run(
+                InteractionData.Give(new[] { crowbar }, new[] { GameData.Ability("Strength"), GameData.Ability("Whistle") }, new[] { GameData.Ability("Phone") }),
+                InteractionData.Message("Inside the backpack: a crowbar and Joey's phone.")),
+                "_visibilityConditions", new[] { InteractionData.MakeCondition("_mustNotHaveTheseItems", new[] { crowbar }) });
+
+            Interactable bookshelf = InteractionThing("Bookshelf", environment, new Vector3(4f, 0f, 0f), InteractionData.BookshelfTarget);
+            bookshelf.InteractionPosition = Kit.Go("Bookshelf Interaction Position", bookshelf.transform).transform;
+            bookshelf.InteractionPosition.localPosition = new Vector3(-1f, -2f, 0f);
+            Kit.Set(bookshelf, "_verbs", new[]
+            {
+                InteractionData.MakeVerb("Look", InteractionData.Say("Dusty books. One shelf is loose.")),
+                InteractionData.MakeVerb("Search", InteractionData.Say("Nothing behind the books but dust."), "_mustApproach", true),
+                InteractionData.MakeVerb("look", InteractionData.Say("Still dusty.")),
+                InteractionData.MakeVerb("Read", InteractionData.Say("By the light you read: 'Property of Joey Claire'."), "_visibilityConditions", new[] { InteractionData.When(GameData.Counter("Lights On"), 1) })
+            });
+
+            Interactable coinJar = InteractionThing("Coin Jar", environment, new Vector3(-4f, -1f, 0f), InteractionData.CoinJarTarget, "_bypassMenu", true);
+            coinJar.Verbs[0] = InteractionData.MakeVerb("Take", InteractionData.Run(InteractionData.Give(new[] { GameData.Item("Coin") }, new AbilityData[0], new AbilityData[0])));
+
+            Interactable lightSwitch = InteractionThing("Light Switch", environment, new Vector3(-6f, 0f, 0f), null);
+            CounterChange flip = new CounterChange { counter = GameData.Counter("Lights On"), ChangeType = CounterChangeType.Increment };
+            OutcomeActionCounters flipAction = ScriptableObject.CreateInstance<OutcomeActionCounters>();
+            flipAction.counterChanges = new[] { flip };
+            lightSwitch.Verbs[0] = InteractionData.MakeVerb("Flip", InteractionData.Run(flipAction, InteractionData.Message("Click.")));
+
+            GameObject closeups = Kit.Go("Closeups");
+            ZoomTarget windowCloseup = Kit.Add<ZoomTarget>(Kit.Go("Window Closeup", closeups.transform),
+                "_topExtent", Kit.Go("Window Closeup Top", closeups.transform).transform,
+                "_bottomExtent", Kit.Go("Window Closeup Bottom", closeups.transform).transform,
+                "_enterCounters", new CounterData[0], "_exitCounters", new CounterData[0], "_backConditions", new Condition[0], "_showHUD", true,
+                "OnBackEvent", new UnityEvent(), "OnZoomInOutcome", new OutcomeSequence(), "OnZoomOutOutcome", new OutcomeSequence());
+            windowCloseup.transform.position = new Vector3(0f, 2f, 0f);
+            Kit.Get<Transform>(windowCloseup, "_topExtent").position = new Vector3(0f, 3f, 0f);
+            Kit.Get<Transform>(windowCloseup, "_bottomExtent").position = new Vector3(0f, 1f, 0f);
+            OutcomeActionZoom zoom = ScriptableObject.CreateInstance<OutcomeActionZoom>();
+            zoom.ZoomTarget = windowCloseup;
+            Interactable window = InteractionThing("Window", environment, new Vector3(0f, 2f, 0f), InteractionData.WindowTarget);
+            window.Verbs[0] = InteractionData.MakeVerb("Look Closer", InteractionData.Run(zoom));
+
+            Interactable door = InteractionThing("Door", environment, new Vector3(7f, -1f, 0f), InteractionData.DoorTarget);
+            door.InteractionPosition = Kit.Go("Door Interaction Position", door.transform).transform;
+            door.InteractionPosition.localPosition = new Vector3(-0.5f, -1f, 0f);
+            door.Verbs[0] = InteractionData.MakeVerb("Leave", InteractionData.Run(InteractionExit(HiveHallway)), "_mustApproach", true);
+            GameObject fromHallway = Kit.Go("Spawn From Hive Hallway", environment.transform);
+            fromHallway.transform.position = new Vector3(6f, -2f, 0f);
+            AdventureCore.SceneManager manager = environment.scene.GetRootGameObjects().Select(root => root.GetComponent<AdventureCore.SceneManager>()).First(m => m != null);
+            Kit.Set(manager, "_heroSpawnPoints", Kit.Get<HeroSpawnPoint[]>(manager, "_heroSpawnPoints").Append(
+                new HeroSpawnPoint { PreviousScene = HiveHallway, Location = fromHallway.transform, Facing = Facing.Left, Outcome = new OutcomeSequence() }).ToArray());
+
+            Interactable cobweb = InteractionThing("Cobweb", environment, new Vector3(-7f, 3f, 0f), null);
+            cobweb.Verbs[0] = InteractionData.MakeVerb("Brush", InteractionData.Say("Eww."), "_visibilityConditions", new[] { InteractionData.MakeCondition("_never", true) });
+
+            Kit.Add<CounterIconSwapper>(Kit.Go("Crowbar Icon Swapper", environment.transform), "_counterSwaps", new[]
+            {
+                new CounterAbilitySwap { isItem = true, Counter = GameData.Counter("Crowbar Bent"), AbilityName = "Crowbar", swapIcons = new[] { crowbar.Icon, InteractionData.BentCrowbarIcon } }
+            });
+        }
+
+        static void BuildHiveHallway()
+        {
+            GameObject environment = Kit.Go("Environment");
+            GameObject spawn = Kit.Go("Spawn From Joey Start", environment.transform);
+            spawn.transform.position = new Vector3(-5f, -2f, 0f);
+            GameObject extents = Kit.Go("Camera Extents", environment.transform);
+            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
+            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
+            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
+            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            Kit.Go("PolyNav Map", environment.transform).AddComponent<PolyNav2D>();
+            Interactable door = InteractionThing("Hallway Door", environment, new Vector3(-7f, -1f, 0f), null);
+            door.Verbs[0] = InteractionData.MakeVerb("Go Back", InteractionData.Run(InteractionExit(FirstScene)));
+            GameObject darkness = Kit.Go("Darkness", environment.transform, false);
+            darkness.AddComponent<DisableCursor>();
+            OutcomeActionUtility lightsOut = ScriptableObject.CreateInstance<OutcomeActionUtility>();
+            lightsOut.EventOutcome = new UnityEvent();
+            lightsOut.EventOutcome.AddListener(() => darkness.SetActive(true));
+            Interactable lamp = InteractionThing("Hallway Lamp", environment, new Vector3(2f, 1f, 0f), null, "_bypassMenu", true);
+            lamp.Verbs[0] = InteractionData.MakeVerb("Switch Off", InteractionData.Run(lightsOut, InteractionData.Message("It's pitch dark. The way back is to the left.")));
+
+            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
+                "_environmentRoot", environment,
+                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
+                "_heroTint", new Color[0],
+                "ambientSounds", new AudioClip[0],
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
+                "PreArrivalOutcome", new OutcomeSequence(),
+                "_arrivalOutcome", new OutcomeSequence(),
+                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
+                "_hudIndex", 1,
+                "OnSceneEnd", new UnityEvent());
+        }
+
+        static void BuildInteractionHud(Hud hud)
+        {
+            DeviceSlot device = Kit.Get<DeviceSlot>(hud, "_deviceSlot");
+            Kit.Set(device, "_messageSound", AudioClip.Create("Phone Buzz", 22050, 1, 44100, false), "_sceneBlockers", new[]
+            {
+                new DeviceSlot.DeviceSceneBlocker { sceneName = HiveHallway, blockerVerbs = new[] { InteractionData.MakeVerb("Check Signal", InteractionData.Say("No signal in here.")) } }
+            });
+            HeroPortraitBar portraits = Kit.Get<HeroPortraitBar>(hud, "_heroPortraitBar");
+            foreach (HeroPortraitBar.HeroSlotData slot in Kit.Get<HeroPortraitBar.HeroSlotData[]>(portraits, "_heroSlots"))
+            {
+                slot.HeroLeaderCounter = GameData.Counter(slot.HeroButton.name.Replace(" Portrait", "") + " Leader");
+            }
+            portraits.CustomSwitchOutcome = InteractionData.SwitchRefusal;
+
+            HintButton hint = hud.GetComponentInChildren<HintButton>(true);
+            GameObject list = Kit.Ui("Hint List", hint.transform.parent, false);
+            list.AddComponent<CanvasGroup>();
+            VerticalLayoutGroup layout = list.AddComponent<VerticalLayoutGroup>();
+            layout.padding = new RectOffset(8, 8, 6, 6);
+            layout.spacing = 4f;
+            VerbMenu menu = list.AddComponent<VerbMenu>();
+            Button[] buttons = new Button[4];
+            Text[] labels = new Text[buttons.Length];
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                int index = i;
+                buttons[i] = Kit.Button("Hint Verb " + (i + 1), list.transform, null, () => menu.OnMenuButtonClicked(index));
+                buttons[i].gameObject.AddComponent<LayoutElement>().preferredHeight = 40f;
+                labels[i] = HudLabel("Hint Verb " + (i + 1) + " Label", buttons[i].transform);
+            }
+            Kit.Button("Close Hint List", list.transform, "Close", menu.Cancel).onClick.AddListener(() => list.SetActive(false));
+            Kit.Set(menu, "_buttons", buttons, "_labels", labels);
+            Button open = Kit.Button("Hints", hint.transform.parent, "Hints", () => list.SetActive(true));
+            open.onClick.AddListener(() => menu.SetVerbs(hint));
+        }
+
+        public static RuntimeAnimatorController BuildCursorController()
+        {
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Cursor" };
+            controller.AddParameter("CursorState", AnimatorControllerParameterType.Int);
+            controller.AddParameter("Troll", AnimatorControllerParameterType.Int);
+            controller.AddParameter("TextureOverride", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("ClickedOnItem", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("Hidden", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("OverHUD", AnimatorControllerParameterType.Bool);
+            AnimatorCondition shown = new AnimatorCondition(AnimatorConditionMode.IfNot, "Hidden");
+            foreach (AdventureCore.Cursor.State state in System.Enum.GetValues(typeof(AdventureCore.Cursor.State)))
+            {
+                controller.AddAnyStateTransition(controller.AddState(state.ToString(), 1f, true),
+                    new AnimatorCondition(AnimatorConditionMode.Equals, "CursorState", (int)state), new AnimatorCondition(AnimatorConditionMode.IfNot, "ClickedOnItem"), shown);
+            }
+            controller.AddAnyStateTransition(controller.AddState("Item Selected", 1f, true), new AnimatorCondition(AnimatorConditionMode.If, "ClickedOnItem"), shown);
+            controller.AddAnyStateTransition(controller.AddState("Hidden", 1f, true), new AnimatorCondition(AnimatorConditionMode.If, "Hidden"));
+            AnimatorControllerLayer race = controller.AddLayer("Race");
+            foreach (HeroRace kind in System.Enum.GetValues(typeof(HeroRace)))
+            {
+                race.AddAnyStateTransition(race.AddState(kind.ToString(), 1f, true), new AnimatorCondition(AnimatorConditionMode.Equals, "Troll", (int)kind));
+            }
+            return controller;
+        }
+
+        static Interactable InteractionThing(string name, GameObject environment, Vector3 position, TargetId target, params object[] fields)
+        {
+            GameObject go = Kit.Go(name, environment.transform);
+            go.transform.position = position;
+            Interactable thing = Kit.Add<Interactable>(go, "_verbs", new Verb[1], "TargetId", target);
+            return Kit.Set(thing, fields);
+        }
+
+        static OutcomeActionChangeScene InteractionExit(string scene)
+        {
+            OutcomeActionChangeScene exit = ScriptableObject.CreateInstance<OutcomeActionChangeScene>();
+            exit.GoToScene = scene;
+            return exit;
+        }
+    }
+}
