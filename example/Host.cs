@@ -55,6 +55,46 @@ namespace AdventureHost
             return field != null;
         }
 
+        // Sets a slider's value or picks a dropdown's option by its text, as dragging the handle or choosing from the open list would.
+        public static bool Set(string name, string value)
+        {
+            GameObject target = Find(name);
+            Slider slider = target != null ? target.GetComponent<Slider>() : null;
+            Dropdown dropdown = target != null ? target.GetComponent<Dropdown>() : null;
+            int option = dropdown != null ? dropdown.options.FindIndex(o => o.text == value) : -1;
+            bool taken = false;
+            if (slider != null && slider.IsInteractable() && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+            {
+                slider.value = number;
+                taken = true;
+            }
+            else if (option >= 0 && dropdown.IsInteractable())
+            {
+                dropdown.value = option;
+                taken = true;
+            }
+            Engine.Step();
+            return taken;
+        }
+
+        // A click on link LINK (0 = the first) of the named text: the pointer is over that link while the mouse button goes down.
+        public static bool ClickLink(string name, int link)
+        {
+            GameObject target = Find(name);
+            TMP_Text text = target != null ? target.GetComponent<TMP_Text>() : null;
+            if (text == null)
+            {
+                return false;
+            }
+            text.PointerLinkIndex = link;
+            Input.PressKey(KeyCode.Mouse0);
+            Click(name);
+            Input.ReleaseKey(KeyCode.Mouse0);
+            Engine.Step();
+            text.PointerLinkIndex = -1;
+            return true;
+        }
+
         public static bool Hover(string name)
         {
             GameObject target = Find(name);
@@ -107,9 +147,32 @@ namespace AdventureHost
                     screen.AppendLine(text.name + ": " + text.text);
                 }
             }
+            foreach (Slider slider in UnityEngine.Object.FindObjectsOfType<Slider>())
+            {
+                screen.AppendLine(slider.name + " slider: " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + (slider.IsInteractable() ? "" : ", locked"));
+            }
+            foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
+            {
+                screen.AppendLine(toggle.name + (toggle.isOn ? " toggle: on" : " toggle: off"));
+            }
+            foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => !b.IsInteractable()))
+            {
+                screen.AppendLine(button.name + " button: locked");
+            }
+            foreach (AdventureCore.SaveGameDialogEntry entry in UnityEngine.Object.FindObjectsOfType<AdventureCore.SaveGameDialogEntry>())
+            {
+                screen.AppendLine(entry.name + " preview: " + (entry.PreviewImg != null ? entry.PreviewImg.name : "none"));
+            }
+            Camera main = Camera.main;
+            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "display {0}x{1}{2}, vsync {3}{4}", UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen ? " fullscreen" : " windowed",
+                QualitySettings.vSyncCount, main != null ? string.Format(CultureInfo.InvariantCulture, ", main camera rect ({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", main.rect.x, main.rect.y, main.rect.width, main.rect.height) : ""));
             foreach (AdventureCore.Character character in UnityEngine.Object.FindObjectsOfType<AdventureCore.Character>())
             {
                 screen.AppendLine(Scenes.Describe(character));
+            }
+            foreach (Animator vfx in UnityEngine.Object.FindObjectsOfType<ScreenVFXManager>().SelectMany(m => m.GetComponentsInChildren<Animator>()).Where(a => a.GetCurrentAnimatorStateInfo(0).IsName("Play")))
+            {
+                screen.AppendLine("screen vfx: " + vfx.name);
             }
             foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
             {
@@ -132,6 +195,14 @@ namespace AdventureHost
                     break;
                 case "click":
                     string[] at = argument.Split('@');
+                    if (at.Length == 2 && at[1].Trim().StartsWith("link ", StringComparison.Ordinal))
+                    {
+                        if (!ClickLink(at[0].Trim(), int.Parse(at[1].Trim().Substring(5), CultureInfo.InvariantCulture)))
+                        {
+                            output.WriteLine("no text to click: " + at[0].Trim());
+                        }
+                        break;
+                    }
                     float[] xy = at.Length == 2 ? at[1].Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
                     if (!(xy != null ? Click(at[0].Trim(), new Vector2(xy[0], xy[1])) : Click(argument)))
                     {
@@ -159,6 +230,13 @@ namespace AdventureHost
                     break;
                 case "screen":
                     output.Write(Screen());
+                    break;
+                case "set":
+                    int space = argument.LastIndexOf(' ');
+                    if (space < 0 || !Set(argument.Substring(0, space), argument.Substring(space + 1)))
+                    {
+                        output.WriteLine("nothing to set: " + argument);
+                    }
                     break;
                 case "type":
                     if (!Type(argument))

@@ -67,8 +67,7 @@ namespace AdventureHost
             TalkToMarvus = Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat, "ConditionalConversations", new ConditionalConversation[0])));
         }
 
-        // A MovementAction as the inspector leaves it: strings empty, not null.
-        public static MovementAction Move(string mover, string target, bool teleport, Facing endFacing, NPCId npc = null)
+        static MovementAction Move(string mover, string target, bool teleport, Facing endFacing, NPCId npc = null)
         {
             MovementAction move = Kit.Set(new MovementAction(), "_object", mover, "_targetDestination", target, "_anim", "", "_teleportMove", teleport);
             move.EndingFacingDir = endFacing;

@@ -37,6 +37,8 @@ namespace AdventureHost
             OutcomeData.Build();
             AudioData.Build();
             InteractionData.Build();
+            ConversationData.Build();
+            TrialData.Build();
 
             Heroes = new[]
             {
@@ -46,7 +48,9 @@ namespace AdventureHost
             };
             NPCStartingStates = Kit.Asset<NPCStartingStates>("NPC Starting States");
             CharacterData.Build();
+            NPCStartingStates.StartingStates.Add(OutcomeData.PorterStart);
             SceneBackgrounds = Kit.Asset<LevelToBackgrounds>("Level To Backgrounds", "levelBackgrounds", new LevelToBackgrounds.LevelBackgroundEntry[0], "defaultSprite", Kit.Sprite("Default Save Preview"));
+            SaveData.Build();
 
             Ep1Import = new Ep1LoadData
             {

@@ -30,6 +30,14 @@ namespace AdventureHost
         public static OutcomeCanvas Ledger;
         public static OutcomeCanvas PuzzleBox;
         public static TrialItemData HallEvidence;
+        public static OutcomeCanvas PorterCall;
+        public static NPCId Porter;
+        public static NPCStateData PorterStart;
+        public static OutcomeCanvas Chatterbox;
+        public static OutcomeCanvas GossipStone;
+        public static OutcomeCanvas StorytellerSeat;
+        public static OutcomeCanvas PartyHorn;
+        public static VerbData PartyTalk;
 
         public static void Build()
         {
@@ -108,6 +116,49 @@ namespace AdventureHost
             Hourglass = Canvas("Hourglass", Node("Turn", Kit.Asset<OutcomeActionUtility>("Utility", "LoadCheckpointSave", true, "ResumeAutosaveTimer", true)));
             Ledger = Canvas("Ledger", Node("Sign", Kit.Asset<OutcomeActionUtility>("Utility", "DoFinalSave", true, "ClearCheckpointSave", true)));
 
+            Porter = Kit.Asset<NPCId>("Hall Porter");
+            Porter.Guid = GameData.Guid("NPCId/Hall Porter");
+            GameData.Catalog.NPCIds.Add(Porter);
+            PorterStart = new NPCStateData { Id = Porter, Scene = "Porter Lodge", StartPosObject = "Lodge Door", FacingDir = Facing.Right };
+            NPCGoalSequence rounds = Kit.Asset<NPCGoalSequence>("Porter Rounds", "NPCTarget", Porter, "Entries", new List<NPCGoalSequence.GoalEntry>
+            {
+                new NPCGoalSequence.GoalEntry { SceneName = "Porter Lodge", StartDelay = 0.5f, SequenceDuration = 1f, StartingLocation = "Lodge Desk",
+                    MoveAction = Kit.Set(new MovementAction(), "_object", "", "_targetDestination", "", "_anim", ""), EndFacingDir = Facing.Left }
+            });
+            rounds.Guid = GameData.Guid("NPCGoalSequence/Porter Rounds");
+            GameData.Catalog.NPCGoalSequences.Add(rounds);
+            OutcomeBase sendOff = Node("Rounds", Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "Sequence", rounds));
+            OutcomeBase upstairs = Node("Upstairs", Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "NPCStateUpdates", new List<NPCStateData>
+            {
+                new NPCStateData { Id = Porter, Scene = "Porter Attic", StartPosObject = "Attic Stairs" }
+            }));
+            upstairs.StartDelay = 2f;
+            Connect(sendOff, ActionsFinished, upstairs);
+            PorterCall = Canvas("Porter Call", sendOff, upstairs);
+
+            const ConversationSpeaker.SpeakerIdTypes box = ConversationSpeaker.SpeakerIdTypes.KUPRUM;
+            Conversation chat = Convo("Hall Chat", Line(box, "Hello, {lusus}! Watch this.", Sequence(Canvas("Chat Flash", Node("Flash",
+                Kit.Asset<OutcomeActionConversation>("Conversation", "ConditionalConversations", new ConditionalConversation[0], "LineVFXToPlay", ConversationLine.LineVFXTypes.Flash))))),
+                Line(box, "Ta-da."));
+            OutcomeBase talk = Node("Talk", Talk("ConversationToTrigger", chat));
+            OutcomeBase silence = Node("Silence", Message("The chatterbox falls silent."));
+            Connect(talk, ActionsFinished, silence);
+            Chatterbox = Canvas("Chatterbox", talk, silence);
+            GossipStone = Canvas("Gossip Stone", Node("Gossip", Talk("ConditionalConversations", new[]
+            {
+                new ConditionalConversation { condition = When(new CounterTest(GameData.Counter("Outcome Tally"), ComparisonOp.Equals, 9)), conversation = Convo("Secret Gossip", Line(box, "Nine marks! You found the secret.")) },
+                new ConditionalConversation { condition = When(), conversation = Convo("Plain Gossip", Line(box, "Nothing new in the hall today.")) }
+            })));
+            StorytellerSeat = Canvas("Storyteller Seat", Node("Tell", Talk("ConversationToTrigger", Convo("Long Story",
+                Line(box, "Once upon a time... oh, never mind.", Sequence(Canvas("Cut Short", Node("Cut", Talk("EndActiveConversation", true))))),
+                Line(box, "And then the hall grew a second bell."),
+                Line(box, "The end.")))));
+            PartyHorn = Canvas("Party Horn", Node("Toot", Talk("TriggerPartyConversation", true)));
+            PartyTalk = Kit.Asset<VerbData>("Party Talk", "_verbs", new[] { Kit.Set(new Verb("Talk"), "_mustApproach", false, "_visibilityConditions", new Condition[0],
+                "_activationConditions", new Condition[0], "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0],
+                "_abilityTargets", new AbilityTarget[0], "_heroTargets", new HeroTarget[0],
+                "_outcome", Sequence(Canvas("Party Chat", Node("Chat", Talk("ConversationToTrigger", Convo("Party Chat", Line(box, "Jude and Joey huddle by the chatterbox."))))))) });
+
             InteractionMessageData riddle = Kit.Asset<InteractionMessageData>("Puzzle Box Riddle");
             riddle.Add(HeroNum.Joey, "The box asks: what opens with a click?");
             OutcomeBase puzzle = Node("Puzzle", Kit.Asset<CustomOutcome>("Custom", "customScriptToRun", Kit.Asset<PuzzleBoxRoutine>("Puzzle Box Routine", "Riddle", riddle,
@@ -172,6 +223,24 @@ namespace AdventureHost
         {
             return Kit.Asset<OutcomeActionInventory>("Inventory", "HeroTarget", hero, "ItemsToAdd", add, "ItemsToRemove", remove, "AbilitiesToAdd", abilities,
                 "AbilitiesToRemove", new AbilityData[0], "DevicesToAdd", devices, "DevicesToRemove", new AbilityData[0], "TrialItemsToUnlock", trialItems);
+        }
+
+        public static OutcomeActionConversation Talk(string field, object value)
+        {
+            return Kit.Asset<OutcomeActionConversation>("Conversation", "ConditionalConversations", new ConditionalConversation[0], field, value);
+        }
+
+        public static Conversation Convo(string name, params ConversationLine[] lines)
+        {
+            Conversation convo = Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", new OutcomeSequence(), "ConvoId", new ConversationId { IdString = name });
+            convo.Guid = GameData.Guid("Conversation/" + name);
+            return convo;
+        }
+
+        public static ConversationLine Line(ConversationSpeaker.SpeakerIdTypes speaker, string text, OutcomeSequence outcome = null)
+        {
+            return new ConversationLine { SpeakerId = speaker, LineText = text, Condition = When(), DisplaySpeed = ConversationLine.TextSpeed.Fast,
+                Outcome = outcome ?? new OutcomeSequence(), OptionConvoId = new ConversationId() };
         }
 
         public static CounterChange Change(CounterData counter, CounterChangeType type, int value = 0)

@@ -101,7 +101,6 @@ namespace AdventureHost
                 "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft.gameObject, "UpperRightExtent", upperRight.gameObject));
         }
 
-        // The floor the player clicks to walk (the whole view), with the PolyNav map of its walkable rectangle.
         static void Walkable(string name, Transform env, Vector2 min, Vector2 max)
         {
             GameObject go = Kit.Go(name, env);
@@ -119,7 +118,6 @@ namespace AdventureHost
             Kit.Add<Floor>(go, "mat", material);
         }
 
-        // A hotspot with one verb (the menu bypassed) that runs the canvas, walking to it first when it must be approached.
         static Interactable Hotspot(string name, Transform parent, Vector3 position, string verb, bool approach, OutcomeCanvas canvas)
         {
             GameObject go = Kit.Go(name, parent);
@@ -140,7 +138,6 @@ namespace AdventureHost
             return go.transform;
         }
 
-        // The NPC Marvus as his prefab places him in each scene: sprite with talk animations, brain animator, agent, interactable, speaker.
         static NPC BuildMarvus(Transform parent, Vector3 position)
         {
             GameObject go = Kit.Go("Marvus", parent);
@@ -159,7 +156,6 @@ namespace AdventureHost
 
         static readonly string[] TalkNames = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
 
-        // The NPCs' shared talk controller (idle with its interrupt, walk, talk intro and loop per emotion), overridden with Marvus' clips: three talks, the first with an intro.
         static AnimatorOverrideController MarvusTalkController()
         {
             RuntimeAnimatorController npc = new RuntimeAnimatorController { name = "NPC Talk" };
@@ -197,7 +193,6 @@ namespace AdventureHost
             return marvus;
         }
 
-        // The NPC brain: idles, and waits in Paused while an interaction or conversation holds it.
         static RuntimeAnimatorController BrainController()
         {
             RuntimeAnimatorController brain = new RuntimeAnimatorController { name = "NPC Brain" };
@@ -226,7 +221,6 @@ namespace AdventureHost
             return controller;
         }
 
-        // The hero prefab's animators: the sprite's (idle, walk, talk; Moving, Facing, MoveDirection) and the root's one-shots, each reporting its end through AnimFinishMessenger.
         static void DressHeroPrefab(Hero hero)
         {
             hero.SpriteTransform.GetComponent<Animator>().runtimeAnimatorController = HeroController();
@@ -270,15 +264,18 @@ namespace AdventureHost
             return controller;
         }
 
-        // A character as the screen shows it: where it stands, which way it faces, its size, depth and draw order, and the animation each of its animators plays.
         public static string Describe(Character character)
         {
             Vector3 position = character.transform.position;
+            SpriteRenderer sprite = character.SpriteTransform != null ? character.SpriteTransform.GetComponent<SpriteRenderer>() : null;
+            if (sprite == null)
+            {
+                return string.Format(CultureInfo.InvariantCulture, "{0}: ({1:F2}, {2:F2})", character.name, position.x, position.y);
+            }
             string states = string.Join(" + ", character.GetComponentsInChildren<Animator>().Select(animator =>
                 animator.runtimeAnimatorController == null ? "-" : animator.runtimeAnimatorController.layers[0].states.Select(s => s.name).FirstOrDefault(n => animator.GetCurrentAnimatorStateInfo(0).IsName(n))));
             return string.Format(CultureInfo.InvariantCulture, "{0}: ({1:F2}, {2:F2}) facing {3}, scale {4:F2}, depth {5:F2}, order {6}, {7}{8}", character.name, position.x, position.y,
-                character.GetFacing(), character.transform.localScale.y, character.SpriteTransform.localPosition.z, character.SpriteTransform.GetComponent<SpriteRenderer>().sortingOrder,
-                states, character.IsMoving() ? ", moving" : "");
+                character.GetFacing(), character.transform.localScale.y, character.SpriteTransform.localPosition.z, sprite.sortingOrder, states, character.IsMoving() ? ", moving" : "");
         }
     }
 }

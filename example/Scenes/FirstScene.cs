@@ -36,6 +36,9 @@ namespace AdventureHost
             BuildMinigameEntrances(environment.transform);
             AddAudioToFirstScene(environment);
             BuildInteractionContent(environment);
+            BuildParlorDoor(environment.transform);
+            BuildSaveContent(environment.transform);
+            BuildTrialDoor(environment.transform);
         }
 
         // A hero prefab asset as StaticHeroData points to it: Hero with its sprite (renderer, animator), follower position and PolyNavAgent.
@@ -52,6 +55,8 @@ namespace AdventureHost
             Hero hero = Kit.Add<Hero>(go, "SpriteTransform", sprite.transform, "FollowerPos", Kit.Go(name + " Follower Position", go.transform).transform);
             hero.FollowerPos.localPosition = new Vector3(-1f, 0f, 0f);
             DressHeroPrefab(hero);
+            DressHeroSpeaker(hero);
+            Kit.Add<Interactable>(go, "_verbs", new Verb[0]);
             Engine.EndAssets();
             return hero;
         }

@@ -39,6 +39,7 @@ namespace AdventureHost
             mainCamera.AddComponent<Physics2DRaycaster>();
             mainCamera.AddComponent<FollowCamera>();
             mainCamera.AddComponent<ZoomCamera>();
+            mainCamera.AddComponent<Letterboxing>();
             GameObject closeupCamera = Kit.Go("Closeup Camera", null, false);
             closeupCamera.AddComponent<Camera>();
             ZoomCamera zoomCamera = closeupCamera.AddComponent<ZoomCamera>();

@@ -91,6 +91,7 @@ namespace AdventureHost
                 "_popupZoomManager", BuildPopupZoom(hudRoot),
                 "ConversationParent", Kit.Ui("Conversations", hudRoot).transform,
                 "CourtRecordParent", Kit.Ui("Court Records", hudRoot).transform,
+                "CourtRecordTemplate", BuildCourtRecordTemplate(),
                 "CourtTrialButtons", BuildTrialButtons(hudRoot),
                 "ChittrHandle", BuildChittr(hudRoot),
                 "ScreenVFX", BuildScreenVfx(hudRoot),
@@ -98,6 +99,7 @@ namespace AdventureHost
                 "_debugMenu", BuildDebugSearchMenu(hudRoot),
                 "DebugCameraMenu", BuildDebugCameraMenu(hudRoot));
             BuildInteractionHud(hud);
+            BuildConversationHud(hud);
             return hud;
         }
 
@@ -409,6 +411,7 @@ namespace AdventureHost
             Image dot = Kit.Image("Testimony Dot", null);
             ((RectTransform)dot.transform).sizeDelta = new Vector2(24f, 24f);
             Kit.Image("Tyzias Head", dot.transform, false);
+            Caption(dot, dot.transform.GetChild(0).gameObject, " + Tyzias head");
             Engine.EndAssets();
             trial.CourtTestimonyButtons = testimony;
             trial.CourtPressButton = press;
@@ -424,6 +427,8 @@ namespace AdventureHost
             trial.CourtConvoIcon = Kit.Image("Court Convo Icon", convoImage.transform);
             trial.CourtCenteredConvoImage = centeredImage.gameObject;
             trial.CourtCenteredConvoIcon = Kit.Image("Court Centered Convo Icon", centeredImage.transform);
+            Caption(trial.CourtConvoIcon);
+            Caption(trial.CourtCenteredConvoIcon);
             trial.TestimonyIndicatorParent = dots;
             trial.InactiveTestimonyDotTemplate = dot.gameObject;
             trial.ActiveTestimonyDotSprite = Kit.Sprite("Testimony Dot Active");

@@ -1,5 +1,6 @@
-// The minigame scenes (rhythm bee dance with its debug panel, rock lift) and their entrances in the first scene.
+// The minigame scenes (rhythm bee dance with its debug panel, rock lift), their entrances in the first scene, an overlay of what their sprites show, and the clip event that returns a bee to its pool.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using AdventureCore;
 using RockMinigame;
@@ -15,7 +16,6 @@ namespace AdventureHost
         public const string BeeDance = "230 Bee Dance";
         public const string RockLift = "240 Rock Lift";
 
-        // Hotspots in the first scene whose only verb takes the player into a minigame, as an outcome's ChangeScene does.
         static void BuildMinigameEntrances(Transform environment)
         {
             MinigameEntrance("Bee Hive", "Dance", BeeDance, environment, new Vector3(3f, 0f, 0f));
@@ -33,7 +33,6 @@ namespace AdventureHost
             Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { enter });
         }
 
-        // A game scene without heroes: the HUD hidden, pausing allowed at any time.
         static Transform MinigameSceneManager()
         {
             GameObject environment = Kit.Go("Environment");
@@ -134,7 +133,6 @@ namespace AdventureHost
             Kit.Add<MinigameOverlay>(canvas, "Text", Kit.Text("Bee Dance Overlay", canvas.transform));
         }
 
-        // The bee that flies to its flower: hit and miss animations, each ending with the clip's event that hands the bee back to the pool.
         static RhythmNoteVisual BuildBeePrefab()
         {
             RuntimeAnimatorController bee = new RuntimeAnimatorController { name = "Bee" };
@@ -240,7 +238,6 @@ namespace AdventureHost
         }
     }
 
-    // What the player would see of the minigame's sprites and hear of its music (the stand-ins draw and play nothing), written each frame for `screen`.
     public class MinigameOverlay : MonoBehaviour
     {
         public TMPro.TMP_Text Text;
@@ -257,13 +254,13 @@ namespace AdventureHost
         private static string DescribeBeeDance(RhythmMinigame game, string heard)
         {
             RhythmScoreBar bar = game.ScoreBar;
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "stage {0} time {1:0.00} | {2} | score {3} of {4} | bar {5}\nresults {6} | passed {7} failed {8} | finished {9}\nflowers {10}\nbees {11}\nchart {12}",
-                game.ActiveStageIndex, game.ActiveStageTime, heard, game.CurrentScore, game.PassingScore, bar.ScoreBar.activeSelf ? "mask " + bar.MaskSprite.localScale.x.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "hidden",
+            return string.Format(CultureInfo.InvariantCulture, "stage {0} time {1:0.00} | {2} | score {3} of {4} | bar {5}\nresults {6} | passed {7} failed {8} | finished {9}\nflowers {10}\nbees {11}\nchart {12}",
+                game.ActiveStageIndex, game.ActiveStageTime, heard, game.CurrentScore, game.PassingScore, bar.ScoreBar.activeSelf ? "mask " + bar.MaskSprite.localScale.x.ToString("0.00", CultureInfo.InvariantCulture) : "hidden",
                 string.Join(", ", game.GetComponentsInChildren<RhythmResultIndicator>().Select(r => r.name + " " + SpriteName(r.GetComponent<SpriteRenderer>()))),
                 GameData.Counter("Bee Dance Rounds Passed").GetValue(), GameData.Counter("Bee Dance Rounds Failed").GetValue(), GameData.Counter("Bee Dance Finished").GetValue(),
                 string.Join(", ", game.GetComponentsInChildren<RhythmMouseoverTarget>().Select(t => t.TargetIndex + " " + SpriteName(t.VFXSpriteRenderer))),
-                string.Join(", ", game.GetComponentsInChildren<RhythmNoteVisual>().Select(b => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", b.transform.position.x, b.transform.position.y))),
-                game.ActiveStageIndex >= 0 && game.ActiveStageIndex < game.Stages.Count ? string.Join(", ", game.Stages[game.ActiveStageIndex].StageNoteData.NoteEntries.Select(n => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}>{1}", n.NoteTime, n.NoteTargetIndex))) : "");
+                string.Join(", ", game.GetComponentsInChildren<RhythmNoteVisual>().Select(b => string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", b.transform.position.x, b.transform.position.y))),
+                game.ActiveStageIndex >= 0 && game.ActiveStageIndex < game.Stages.Count ? string.Join(", ", game.Stages[game.ActiveStageIndex].StageNoteData.NoteEntries.Select(n => string.Format(CultureInfo.InvariantCulture, "{0:0.##}>{1}", n.NoteTime, n.NoteTargetIndex))) : "");
         }
 
         private static string DescribeRock(RockMinigameController rock)
@@ -274,10 +271,10 @@ namespace AdventureHost
             mixer.GetFloat("MelodyVol", out float melody);
             mixer.GetFloat("MasterVol", out float master);
             IEnumerable<RockArrow> arrows = rock.transform.root.GetComponentsInChildren<RockArrow>();
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "rock ({0:0.0}, {1:0.0}) stage {2} {3} | MelodyVol {4:0.0} MasterVol {5:0.0} | moved left {6} right {7}\narrows {8}",
+            return string.Format(CultureInfo.InvariantCulture, "rock ({0:0.0}, {1:0.0}) stage {2} {3} | MelodyVol {4:0.0} MasterVol {5:0.0} | moved left {6} right {7}\narrows {8}",
                 debris.transform.localPosition.x, debris.transform.localPosition.y, animator.GetInteger("RockStage"), animator.GetBool("Lifted") ? "lifted" : "down", melody, master,
                 GameData.Counter("Rock Moved Left").GetValue(), GameData.Counter("Rock Moved Right").GetValue(),
-                string.Join(", ", arrows.Select(a => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} ({2:0.0}, {3:0.0})", a.name, a.currentDirection, a.GetPosition().x, a.GetPosition().y))));
+                string.Join(", ", arrows.Select(a => string.Format(CultureInfo.InvariantCulture, "{0} {1} ({2:0.0}, {3:0.0})", a.name, a.currentDirection, a.GetPosition().x, a.GetPosition().y))));
         }
 
         private static string SpriteName(SpriteRenderer renderer)
@@ -286,7 +283,6 @@ namespace AdventureHost
         }
     }
 
-    // Stands in for an animation event on the last frame of a clip: calls the named function on the animator's object.
     public class AnimationEventAtEnd : StateMachineBehaviour
     {
         public string Function;

@@ -39,6 +39,12 @@ namespace AdventureHost
             OutcomeHotspot("Hourglass", room, OutcomeData.Hourglass, new Vector3(3f, 2f, 0f));
             OutcomeHotspot("Ledger", room, OutcomeData.Ledger, new Vector3(4f, 2f, 0f));
             OutcomeHotspot("Puzzle Box", room, OutcomeData.PuzzleBox, new Vector3(-1f, -4f, 0f));
+            OutcomeHotspot("Porter Call", room, OutcomeData.PorterCall, new Vector3(-7f, -1f, 0f));
+            Kit.Add<ConversationSpeaker>(OutcomeHotspot("Chatterbox", room, OutcomeData.Chatterbox, new Vector3(3f, -1f, 0f)).gameObject,
+                "SpeakerId", ConversationSpeaker.SpeakerIdTypes.KUPRUM, "SpeakerColor", ConversationSpeaker.BloodTypeTextColor.RUST);
+            OutcomeHotspot("Gossip Stone", room, OutcomeData.GossipStone, new Vector3(4f, -1f, 0f));
+            OutcomeHotspot("Storyteller Seat", room, OutcomeData.StorytellerSeat, new Vector3(5f, -1f, 0f));
+            OutcomeHotspot("Party Horn", room, OutcomeData.PartyHorn, new Vector3(6f, -1f, 0f));
             BuildHallSounds(room);
             BuildHallProps(room);
             BuildHallViews(room);
@@ -57,7 +63,9 @@ namespace AdventureHost
                 "_arrivalOutcome", OutcomeData.Sequence(OutcomeData.HallArrival),
                 "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
                 "OnSceneEnd", new UnityEvent(),
-                "SceneMoviePlayer", BuildHallProjector(room));
+                "SceneMoviePlayer", BuildHallProjector(room),
+                "ConversationUIOverride", BuildHallConversationWindow(),
+                "HeroConversationData", OutcomeData.PartyTalk);
         }
 
         // The music box (local sound, world chime with an end-of-sound event, wind chimes played by target id, a looped fountain) and the hush bell that stops them.
@@ -195,6 +203,44 @@ namespace AdventureHost
             OutcomeData.Connect(roll, OutcomeData.ActionsFinished, end);
             OutcomeHotspot("Projector", room, OutcomeData.Canvas("Projector", roll, end), new Vector3(-8f, 2f, 0f));
             return movie;
+        }
+
+        // The hall's conversation window (the scene's override): player and NPC lines, nameplate, footnote, options, and the Next Line button.
+        static ConversationUi BuildHallConversationWindow()
+        {
+            Engine.BeginAssets();
+            GameObject root = Kit.Ui("Hall Conversation", null);
+            GameObject dialog = Kit.Ui("Hall Dialog", root.transform);
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Hall Conversation" };
+            controller.AddState("Idle", 1f, true);
+            foreach (string parameter in new[] { "IsTalking", "IsTalkingFast", "ShowChoices" })
+            {
+                controller.AddParameter(parameter, AnimatorControllerParameterType.Bool);
+            }
+            Animator animator = dialog.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            dialog.AddComponent<ConversationUIAnimHelper>();
+            GameObject footnote = Kit.Ui("Hall Footnote", dialog.transform, false);
+            ConversationUi window = root.AddComponent<ConversationUi>();
+            Kit.Set(window,
+                "PlayerUILine", HallConversationLine("Hall Player Line", dialog.transform),
+                "NPCUILine", HallConversationLine("Hall NPC Line", dialog.transform),
+                "Nameplate", HallConversationLine("Hall Nameplate", dialog.transform),
+                "FootnoteUI", Kit.Add<ConversationUIFootnote>(footnote, "Content", Kit.Text("Hall Footnote Text", footnote.transform), "BackgroundImage", footnote.AddComponent<UnityEngine.UI.Image>()),
+                "OptionsParent", Kit.Ui("Hall Options", dialog.transform, false),
+                "DialogParent", dialog,
+                "ConversationAnimator", animator,
+                "AdvanceLineButton", Kit.Button("Hall Next Line", root.transform, null, window.OnAdvanceLineClick));
+            Engine.EndAssets();
+            return window;
+        }
+
+        static ConversationUiLine HallConversationLine(string name, Transform parent)
+        {
+            GameObject go = Kit.Ui(name, parent);
+            TMPro.TextMeshProUGUI text = Kit.Text(name + " Text", go.transform);
+            ((RectTransform)text.transform).sizeDelta = new Vector2(1400f, 240f);
+            return Kit.Add<ConversationUiLine>(go, "Content", text, "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
         }
 
         // A hotspot whose one verb (no approach, the menu bypassed) runs the canvas.

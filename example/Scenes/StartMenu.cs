@@ -83,6 +83,7 @@ namespace AdventureHost
             SaveGameDialogEntry entry = Kit.Add<SaveGameDialogEntry>(go, "_toggle", go.AddComponent<Toggle>(),
                 "saveSlotText", Kit.Ui("Slot", go.transform).AddComponent<Text>(), "_label", Kit.Ui("Name", go.transform).AddComponent<Text>(),
                 "_TimeText", Kit.Ui("Time", go.transform).AddComponent<Text>(), "_previewImage", Kit.Image("Preview", go.transform));
+            go.AddComponent<SubmitTrigger>().Submit.AddListener(entry.OnSubmit);
             Engine.EndAssets();
             return entry;
         }

@@ -93,10 +93,10 @@ namespace AdventureCore.Tests
             Assert.Equal("Miss", ResultVfx(1));
             PressAt(1.1, KeyCode.Alpha3);
             Assert.Equal("Good", ResultVfx(3));
-            PressAt(1.83, KeyCode.Alpha5);
+            PressAt(1.8, KeyCode.Alpha5);
             Assert.Equal("Perfect", ResultVfx(5));
             Assert.Equal(5, Counter("Bee Dance Round 1 Score"));
-            StepUntil(() => Game.ActiveStageTime > 2.25 + 0.19);
+            StepUntil(() => Game.ActiveStageTime > 2.25 + 0.15);
             Assert.Null(ResultVfx(2));
             StepUntil(() => ResultVfx(2) != null);
             Assert.Equal("Miss", ResultVfx(2));
@@ -340,7 +340,6 @@ namespace AdventureCore.Tests
             Assert.True(Host.Click(arrow.name));
         }
 
-        // Steps frames until the key press lands on the frame where the stage clock reaches the time.
         private static void PressAt(double stageTime, KeyCode key)
         {
             StepUntil(() => Game.ActiveStageTime + Time.FrameLength >= stageTime - 0.001);

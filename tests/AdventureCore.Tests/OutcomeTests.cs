@@ -620,5 +620,115 @@ namespace AdventureCore.Tests
             Assert.Equal("The reel flaps to its end.", MessageText);
             Assert.Empty(Engine.Exceptions);
         }
+    
+        private static CrystalNPCStateData PorterState()
+        {
+            CrystalGameState state = new CrystalGameState();
+            GameManager.instance.NPCManager.FreezeNPCState(ref state);
+            return state.NPCData.Single(npc => npc.IdGuid == OutcomeData.Porter.Guid);
+        }
+
+        [Fact]
+        public void D2_NPCGoalStartsTheGoalSequenceThenMovesTheNpcElsewhere()
+        {
+            EnterHall();
+
+            Host.Click("Porter Call");
+            Host.Wait(0.3f);
+            Assert.Equal("Porter Lodge", PorterState().Scene);
+            Assert.Equal("Lodge Desk", PorterState().StartPosObject);
+            Assert.Equal(GameData.Guid("NPCGoalSequence/Porter Rounds"), PorterState().ActiveSequenceGuid);
+            Host.Wait(1.5f);
+            Assert.Null(PorterState().ActiveSequenceGuid);
+            Assert.Equal(Facing.Left, PorterState().FacingDir);
+            Host.Wait(0.5f);
+
+            Assert.Equal("Porter Attic", PorterState().Scene);
+            Assert.Equal("Attic Stairs", PorterState().StartPosObject);
+            Assert.Empty(Engine.Exceptions);
+        }
+    
+        private static string ConversationLineText
+        {
+            get
+            {
+                ConversationUi window = GameManager.instance.Hud.GetActiveConversationUI();
+                return window != null && window.NPCUILine.isActiveAndEnabled ? window.NPCUILine.Content.text : null;
+            }
+        }
+
+        private static void NextLine()
+        {
+            Host.Key(KeyCode.Return);
+            Host.Wait(0.5f);
+        }
+
+        [Fact]
+        public void D2_ConversationRunsToItsEndBeforeTheNodeFinishesAndPlaysALineVFX()
+        {
+            EnterHall();
+
+            Host.Click("Chatterbox");
+            Host.Wait(2f);
+            Assert.Equal("Hello, Bec Noir! Watch this.", ConversationLineText);
+            Assert.True(GameObject.Find("White Flash").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Play"));
+            NextLine();
+            Assert.Equal("Ta-da.", ConversationLineText);
+            Assert.Null(MessageText);
+            NextLine();
+
+            Assert.False(GameManager.instance.Hud.IsConversationActive());
+            Assert.Equal("The chatterbox falls silent.", MessageText);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void D2_ConversationPicksTheFirstConditionalConversationThatHolds()
+        {
+            EnterHall();
+
+            Host.Click("Gossip Stone");
+            Host.Wait(2f);
+            Assert.Equal("Plain Gossip", GameManager.instance.Hud.GetActiveConversation().name);
+            NextLine();
+            Host.Wait(0.5f);
+            GameData.Counter("Outcome Tally").Set(9);
+
+            Host.Click("Gossip Stone");
+            Host.Wait(2f);
+            Assert.Equal("Nine marks! You found the secret.", ConversationLineText);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void D2_ConversationEndsTheActiveConversationOnItsNextLine()
+        {
+            EnterHall();
+
+            Host.Click("Storyteller Seat");
+            Host.Wait(2f);
+            Assert.Equal("Once upon a time... oh, never mind.", ConversationLineText);
+            NextLine();
+
+            Assert.Null(GameManager.instance.Hud.GetActiveConversation());
+            Assert.False(HotspotSequence("Storyteller Seat").IsSequenceRunning());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void D2_ConversationTriggersTheHeroConversationWithTheFollower()
+        {
+            EnterHall();
+            Host.Click("Mirror");
+            Host.Wait(0.2f);
+
+            Host.Click("Party Horn");
+            Host.Wait(2f);
+
+            Assert.Equal("Party Chat", GameManager.instance.Hud.GetActiveConversation().name);
+            Assert.Equal("Jude and Joey huddle by the chatterbox.", ConversationLineText);
+            Assert.False(HotspotSequence("Party Horn").IsSequenceRunning());
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

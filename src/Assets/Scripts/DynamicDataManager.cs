@@ -86,6 +86,7 @@ namespace AdventureCore
             }
 
             //Named Things
+            _gameState.NamedThings.Clear();
             for (int i = 0; i < NamedThings.Count; i++)
             {
                 _gameState.NamedThings.Add(new CrystalNamedThing(NamedThings[i]));
@@ -121,7 +122,7 @@ namespace AdventureCore
                     {
                         if (NamedThings[j].GUID == _gameState.NamedThings[i].GUID)
                         {
-                            _gameState.NamedThings[i].ReplaceWith = NamedThings[j].ReplaceWith;
+                            NamedThings[j].ReplaceWith = _gameState.NamedThings[i].ReplaceWith;
                             break;
                         }
                     }

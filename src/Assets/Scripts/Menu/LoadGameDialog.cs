@@ -84,6 +84,7 @@ namespace AdventureCore
 		{
 			var currentSelectedEntry = EventSystem.current.currentSelectedGameObject.GetComponent<SaveGameDialogEntry> ();
 			_fileNameBase = currentSelectedEntry.Text;
+			_fileInfo = currentSelectedEntry.EntryInfo;
 			GameManager.instance._saveManager.GetParsedFiles (currentSelectedEntry.Text, currentSelectedEntry.EntryInfo.IsAutosave);
 		}
 

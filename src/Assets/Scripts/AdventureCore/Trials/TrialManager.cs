@@ -431,7 +431,7 @@ namespace AdventureCore {
 					}
 					if (ShowTyziasTestimonyHint) {
 						if (sequence.Statements[ctr].SuccessEvidence != null || sequence.Statements[ctr].HasSpecialPresentButtonOutcome) {
-							tyziasHintIndex = ctr;
+							tyziasHintIndex = numStatements;
 						}
 					}
 					numStatements++;

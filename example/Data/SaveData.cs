@@ -1,0 +1,24 @@
+// Save-slot previews (C2): the LevelToBackgrounds entries of the first scene and the Data Room, one read on the saved inventory.
+using AdventureCore;
+using AdventureCore.Editor;
+
+namespace AdventureHost
+{
+    public static class SaveData
+    {
+        public static void Build()
+        {
+            GameData.SceneBackgrounds.levelBackgrounds = new[]
+            {
+                Preview(Scenes.DataRoom, "Data Room By Torchlight", Kit.Set(OutcomeData.When(), "_requiresOneOfTheseItems", new[] { GameData.Item("Torch") })),
+                Preview(Scenes.DataRoom, "Data Room", OutcomeData.When()),
+                Preview(Scenes.FirstScene, "Joey's Room", OutcomeData.When())
+            };
+        }
+
+        private static LevelToBackgrounds.LevelBackgroundEntry Preview(string scene, string sprite, Condition condition)
+        {
+            return new LevelToBackgrounds.LevelBackgroundEntry { LevelName = scene, backgroundConditional = condition, LevelBackground = Kit.Sprite(sprite) };
+        }
+    }
+}
