@@ -107,8 +107,11 @@ namespace AdventureHost
             Connect(reflect, ActionsFinished, fade);
             Mirror = Canvas("Mirror", reflect, fade);
 
-            OutcomeBase draw = Node("Draw", Kit.Asset<OutcomeActionUI>("UI", "HideHUDComplete", true));
-            OutcomeBase reveal = Node("Open", Kit.Asset<OutcomeActionUI>("UI", "ShowHUD", true));
+            OutcomeBase draw = Node("Draw", Kit.Asset<OutcomeActionUI>("UI", "HideHUDComplete", true, "ShowChalkboard", true));
+            OutcomeBase reveal = Node("Open", Kit.Asset<OutcomeActionUI>("UI", "ShowHUD", true, "HideChalkboard", true, "HeaderMessages", new List<HeaderMessage>
+            {
+                new HeaderMessage { DisplayText = "Curtain up!", time = 1f, fontColor = Color.white, fontColor2 = Color.white }
+            }));
             reveal.StartDelay = 1f;
             Connect(draw, ActionsFinished, reveal);
             Curtain = Canvas("Curtain", draw, reveal);

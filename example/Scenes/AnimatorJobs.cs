@@ -160,7 +160,7 @@ namespace AdventureHost
             {
                 GameObject header = Kit.Ui("HeaderMessage", canvas.transform);
                 Text[] lines = { Kit.Ui("Header Line 1", header.transform).AddComponent<Text>(), Kit.Ui("Header Line 2", header.transform).AddComponent<Text>(), Kit.Ui("Header Line 3", header.transform).AddComponent<Text>() };
-                Kit.Add<UIHeader>(header, "_lines", lines, "_strokeLines", new Text[0], "_textRoot", (RectTransform)header.transform);
+                Kit.Add<UIHeader>(header, "_lines", lines);
             }
         }
     }

@@ -4,6 +4,8 @@ using System.Linq;
 using AdventureCore;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using PointerTrigger = UnityEngine.EventSystems.EventTrigger;
 
 namespace AdventureHost
 {
@@ -105,8 +107,18 @@ namespace AdventureHost
         {
             GameObject go = Kit.Go(name, env);
             Kit.Add<BoxCollider2D>(go, "size", new Vector2(19.2f, 10.8f));
-            go.AddComponent<WalkableArea>();
+            PointerTrigger floor = go.AddComponent<PointerTrigger>();
+            Trigger(floor, EventTriggerType.PointerEnter, () => AdventureCore.SceneManager.instance.ShowWalkable(true));
+            Trigger(floor, EventTriggerType.PointerExit, () => AdventureCore.SceneManager.instance.ShowWalkable(false));
+            Trigger(floor, EventTriggerType.PointerClick, () => AdventureCore.SceneManager.instance.CurrentParty.WalkToPointer());
             go.AddComponent<PolyNav2D>().polygons.Add(new[] { min, new Vector2(max.x, min.y), max, new Vector2(min.x, max.y) });
+        }
+
+        static void Trigger(PointerTrigger trigger, EventTriggerType type, UnityAction call)
+        {
+            PointerTrigger.Entry entry = new PointerTrigger.Entry { eventID = type };
+            entry.callback.AddListener(_ => call());
+            trigger.triggers.Add(entry);
         }
 
         static void FloorPatch(string name, Transform env, Floor.Material material, Vector2 centre, Vector2 size)

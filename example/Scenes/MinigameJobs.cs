@@ -107,7 +107,7 @@ namespace AdventureHost
             canvas.AddComponent<Canvas>();
             GameObject headerGo = Kit.Ui("Bee Dance Header", canvas.transform);
             Text[] lines = { UiText("Header Line 1", headerGo.transform), UiText("Header Line 2", headerGo.transform), UiText("Header Line 3", headerGo.transform) };
-            UIHeader header = Kit.Add<UIHeader>(headerGo, "_lines", lines, "_strokeLines", new Text[0]);
+            UIHeader header = Kit.Add<UIHeader>(headerGo, "_lines", lines);
 
             CounterData passed = GameData.Counter("Bee Dance Rounds Passed");
             CounterData failed = GameData.Counter("Bee Dance Rounds Failed");

@@ -178,6 +178,14 @@ namespace AdventureHost
             PopupZoomTarget card = Kit.Add<PopupZoomTarget>(postcard, "PopUpSprite", Kit.Sprite("Postcard Close-up"));
             OutcomeHotspot("Postcard Rack", room, OutcomeData.Canvas("Postcard Rack", OutcomeData.Node("Pick Card", Kit.Asset<OutcomeActionZoom>("Zoom", "PopupZoom", card))), new Vector3(-5f, 2f, 0f));
 
+            if (GameObject.Find("HeaderMessage") == null)
+            {
+                GameObject canvas = Kit.Ui("Hall Canvas", room);
+                canvas.AddComponent<Canvas>();
+                GameObject header = Kit.Ui("HeaderMessage", canvas.transform);
+                Kit.Add<UIHeader>(header, "_lines", new[] { Kit.Ui("Hall Header Line", header.transform).AddComponent<UnityEngine.UI.Text>() });
+            }
+
             OutcomeBase call = OutcomeData.Node("Call Court", Kit.Asset<OutcomeActionTrial>("Trial", "ShowCourtMenuButton", true, "ShowCourtHintButton", true,
                 "ConvoImageToShow", OutcomeData.HallEvidence, "ShowCourtDefenseButtons", true));
             OutcomeBase adjourn = OutcomeData.Node("Adjourn", Kit.Asset<OutcomeActionTrial>("Trial", "HideCourtMenuButton", true, "HideCourtHintButton", true, "HideConvoImage", true));

@@ -105,6 +105,7 @@ namespace AdventureHost
             Slider effectsVolume = OptionSlider("Effects Volume", audioTab.transform, options.EffectsVolumeSliderChanged);
             effectsVolume.onValueChanged.AddListener(v => options.PlayEffectsSliderBlip());
             Toggle vsync = OptionToggle("Vsync", videoTab.transform, options.OnVsyncChanged);
+            Kit.Set(vsync, "m_IsOn", true);
             Toggle windowed = OptionToggle("Windowed Mode", videoTab.transform, options.OnWindowedModeChanged);
             Dropdown resolution = Kit.Ui("Resolution", videoTab.transform).AddComponent<Dropdown>();
             resolution.captionText = Kit.Ui("Resolution Caption", resolution.transform).AddComponent<Text>();

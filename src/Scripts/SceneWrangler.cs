@@ -290,9 +290,9 @@ namespace AdventureCore
                 return;
             }
 
-            _sceneFadeAndChangeInProgess = true;
             if (_scene != _activeScene || _force)
             {
+                _sceneFadeAndChangeInProgess = true;
                 StartCoroutine(ChangeScene(_scene));
             }
         }
@@ -408,6 +408,7 @@ namespace AdventureCore
             }
 
             if (GameManager.instance._saveManager.IsAutosaveTimerRunning() &&
+               SceneManager.instance != null &&
                !SceneManager.instance.BlockSaving &&
                !OverrideNewSceneFadeIn)
             {

@@ -422,18 +422,23 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void D2_UIHidesTheHudCompletelyThenShowsIt()
+        public void D2_UIHidesTheHudAndShowsTheChalkboardThenShowsTheHudWithAHeader()
         {
             EnterHall();
             GameObject fixtures = GameObject.Find("Fixtures");
+
+            GameObject chalkboard = GameManager.instance.Hud._chalkboardManager.gameObject;
 
             Host.Click("Curtain");
             Host.Wait(0.2f);
             Assert.False(fixtures.activeSelf);
             Assert.Null(GameObject.Find("Show UI"));
+            Assert.True(chalkboard.activeSelf);
             Host.Wait(1.2f);
 
             Assert.True(fixtures.activeSelf);
+            Assert.False(chalkboard.activeSelf);
+            Assert.Contains("Curtain up!", GameObject.Find("HeaderMessage").GetComponentsInChildren<Text>().Select(t => t.text));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -669,9 +674,10 @@ namespace AdventureCore.Tests
             EnterHall();
 
             Host.Click("Chatterbox");
-            Host.Wait(2f);
-            Assert.Equal("Hello, Bec Noir! Watch this.", ConversationLineText);
+            Host.Wait(0.2f);
             Assert.True(GameObject.Find("White Flash").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Play"));
+            Host.Wait(1.8f);
+            Assert.Equal("Hello, Bec Noir! Watch this.", ConversationLineText);
             NextLine();
             Assert.Equal("Ta-da.", ConversationLineText);
             Assert.Null(MessageText);

@@ -39,11 +39,6 @@ namespace AdventureCore
         {
             GameManager.instance.Hud.UnsubscribeHUDChange(HUDChange);
         }
-
-        private void OnDisable()
-        {
-            GameManager.instance.Hud.UnsubscribeHUDChange(HUDChange);
-        }
     }
 
 }

@@ -292,7 +292,7 @@ namespace AdventureCore
 			float countdownTimer = 10.0f;
 			while (_confirmPopupActive)
 			{
-				countdownTimer -= Time.deltaTime;
+				countdownTimer -= Time.unscaledDeltaTime;
 				if (countdownTimer <= 0.0f && _confirmPopupActive)
 				{
 					OnCancel ();

@@ -443,6 +443,8 @@ namespace AdventureCore {
 			if (playTakeThatVFX) {
 				GameManager.instance.Hud.ScreenVFX.TriggerTakeThatVFX();
 				yield return new WaitForSeconds(0.75f);
+			} else {
+				yield return null;
 			}
 
 			if (SceneWrangler.instance.ActiveScene == "007 Trial Minigame") {
