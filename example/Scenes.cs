@@ -24,6 +24,8 @@ namespace AdventureHost
             SceneManager.RegisterScene(OutcomeHall, BuildOutcomeHall);
             SceneManager.RegisterScene(MusicRoom, BuildMusicRoom);
             SceneManager.RegisterScene(HiveHallway, BuildHiveHallway);
+            SceneManager.RegisterScene(XefrosStart, BuildXefrosStart);
+            SceneManager.RegisterScene(SceneLoadModule, BuildSceneLoadModule);
             SceneManager.RegisterScene(Parlor, BuildParlor);
             SceneManager.RegisterScene(TrialScene, BuildTrialScene);
         }

@@ -1,4 +1,4 @@
-// The conversation area's static data (F1-F6): Polypa's conversations imported from script text, the notice board and guest book messages, the Chittr conversations, their counters and sounds.
+// The conversation area's static data (F1-F5): Polypa's conversations imported from script text, the notice board and guest book messages, the Chittr conversations, their counters and sounds.
 using System.Collections.Generic;
 using AdventureCore;
 using NodeEditorFramework;
@@ -105,7 +105,6 @@ namespace AdventureHost
             RantPing = CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("ChittrConversation", CharunRant, "ShowAllTextImmediately", true));
         }
 
-        // As the game's conversation import reads a script: "Choice N: text" lines are options, "SPEAKER: text" lines are spoken; a line the parser refuses is left out.
         public static Conversation Import(string name, string script, OutcomeSequence finalOutcome)
         {
             Conversation convo = CameraKit.Fill(Kit.Asset<Conversation>(name, "FinalOutcome", finalOutcome));

@@ -37,6 +37,7 @@ namespace AdventureHost
             OutcomeData.Build();
             AudioData.Build();
             InteractionData.Build();
+            SceneFlowData.Build();
             ConversationData.Build();
             TrialData.Build();
 

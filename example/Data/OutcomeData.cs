@@ -140,8 +140,7 @@ namespace AdventureHost
             PorterCall = Canvas("Porter Call", sendOff, upstairs);
 
             const ConversationSpeaker.SpeakerIdTypes box = ConversationSpeaker.SpeakerIdTypes.KUPRUM;
-            Conversation chat = Convo("Hall Chat", Line(box, "Hello, {lusus}! Watch this.", Sequence(Canvas("Chat Flash", Node("Flash",
-                Kit.Asset<OutcomeActionConversation>("Conversation", "ConditionalConversations", new ConditionalConversation[0], "LineVFXToPlay", ConversationLine.LineVFXTypes.Flash))))),
+            Conversation chat = Convo("Hall Chat", Line(box, "Hello, {lusus}! Watch this.", Sequence(Canvas("Chat Flash", Node("Flash", Talk("LineVFXToPlay", ConversationLine.LineVFXTypes.Flash))))),
                 Line(box, "Ta-da."));
             OutcomeBase talk = Node("Talk", Talk("ConversationToTrigger", chat));
             OutcomeBase silence = Node("Silence", Message("The chatterbox falls silent."));
@@ -157,10 +156,8 @@ namespace AdventureHost
                 Line(box, "And then the hall grew a second bell."),
                 Line(box, "The end.")))));
             PartyHorn = Canvas("Party Horn", Node("Toot", Talk("TriggerPartyConversation", true)));
-            PartyTalk = Kit.Asset<VerbData>("Party Talk", "_verbs", new[] { Kit.Set(new Verb("Talk"), "_mustApproach", false, "_visibilityConditions", new Condition[0],
-                "_activationConditions", new Condition[0], "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0],
-                "_abilityTargets", new AbilityTarget[0], "_heroTargets", new HeroTarget[0],
-                "_outcome", Sequence(Canvas("Party Chat", Node("Chat", Talk("ConversationToTrigger", Convo("Party Chat", Line(box, "Jude and Joey huddle by the chatterbox."))))))) });
+            PartyTalk = Kit.Asset<VerbData>("Party Talk", "_verbs", new[] { Verb("Talk", Canvas("Party Chat", Node("Chat", Talk("ConversationToTrigger",
+                Convo("Party Chat", Line(box, "Jude and Joey huddle by the chatterbox.")))))) });
 
             InteractionMessageData riddle = Kit.Asset<InteractionMessageData>("Puzzle Box Riddle");
             riddle.Add(HeroNum.Joey, "The box asks: what opens with a click?");
@@ -183,7 +180,6 @@ namespace AdventureHost
             return Node(name, When(), actions);
         }
 
-        // A node as the editor's Create makes it, with its condition (Unity keeps an empty one when none is set) and actions.
         public static OutcomeBase Node(string name, Condition condition, params OutcomeActionBase[] actions)
         {
             OutcomeBase node = (OutcomeBase)ScriptableObject.CreateInstance<OutcomeBase>().Create(Vector2.zero);
@@ -193,7 +189,6 @@ namespace AdventureHost
             return node;
         }
 
-        // An output of the connection type on from (one per type, as the editor adds it) joined to a new input of to.
         public static void Connect(OutcomeBase from, string connection, OutcomeBase to)
         {
             NodeOutput output = from.Outputs.Find(o => o.typeID == connection) ?? from.CreateOutput(connection, connection);
@@ -203,6 +198,13 @@ namespace AdventureHost
         public static OutcomeSequence Sequence(OutcomeCanvas canvas)
         {
             return new OutcomeSequence { Sequence = canvas };
+        }
+
+        public static Verb Verb(string name, OutcomeCanvas canvas)
+        {
+            return Kit.Set(new Verb(name), "_mustApproach", false, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
+                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
+                "_heroTargets", new HeroTarget[0], "_outcome", Sequence(canvas));
         }
 
         public static Condition When(params CounterTest[] tests)
@@ -252,7 +254,6 @@ namespace AdventureHost
         }
     }
 
-    // The puzzle box's custom script: asks its riddle through ActionMacro.Message, waits for it to be read, then marks the box solved.
     public class PuzzleBoxRoutine : CustomRoutineBase
     {
         public InteractionMessageData Riddle;

@@ -1,4 +1,4 @@
-// Save-slot previews (C2): the LevelToBackgrounds entries of the first scene and the Data Room, one read on the saved inventory.
+// Save-slot previews (C2): the Data Room's LevelToBackgrounds entries, the first read on the saved inventory; other scenes show the default sprite.
 using AdventureCore;
 using AdventureCore.Editor;
 
@@ -11,8 +11,7 @@ namespace AdventureHost
             GameData.SceneBackgrounds.levelBackgrounds = new[]
             {
                 Preview(Scenes.DataRoom, "Data Room By Torchlight", Kit.Set(OutcomeData.When(), "_requiresOneOfTheseItems", new[] { GameData.Item("Torch") })),
-                Preview(Scenes.DataRoom, "Data Room", OutcomeData.When()),
-                Preview(Scenes.FirstScene, "Joey's Room", OutcomeData.When())
+                Preview(Scenes.DataRoom, "Data Room", OutcomeData.When())
             };
         }
 

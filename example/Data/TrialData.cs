@@ -124,7 +124,7 @@ namespace AdventureHost
             return Steps(Step(OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Increment))),
                 Step(OutcomeData.When(new CounterTest(FinalProofs, ComparisonOp.GreaterThan, 1)), Talk(Convo("Verdict", null,
                     Line(Speaker.DIEMEN, "The witness left her hive that night. This court finds the defendant... not guilty!")))),
-                Step(OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 2)), Trial("HideCourtHintButton", true, "HideConvoImage", true, "EndTrialZoom", true)));
+                Step(OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 2)), Trial("EndTestimony", true, "HideConvoImage", true, "EndTrialZoom", true)));
         }
 
         private static OutcomeSequence ProvesNothing()

@@ -52,7 +52,6 @@ namespace AdventureHost
                 "OnSceneEnd", new UnityEvent());
         }
 
-        // Polypa as her prefab places her: sprite with two talks, brain animator, agent, the Talk verb, and her speaker (jade, nameplate hidden until her name is learned).
         static NPC BuildPolypa(Transform parent, Vector3 position)
         {
             GameObject go = CameraKit.Point("Polypa", parent, position.x, position.y);
@@ -94,7 +93,6 @@ namespace AdventureHost
             return Kit.Add<NPC>(go, "SpriteTransform", sprite.transform, "RegisterWithNPCManager", false);
         }
 
-        // A hero speaks as their ConversationSpeaker says: Joey in Joey's colour; a hero without a speaker id (Jude) has none.
         static void DressHeroSpeaker(Hero hero)
         {
             if (System.Enum.TryParse(hero.name.ToUpperInvariant(), out ConversationSpeaker.SpeakerIdTypes id))
@@ -104,7 +102,6 @@ namespace AdventureHost
             }
         }
 
-        // The Hud's conversation pieces: the default conversation window, the message box's own links, and the Chittr app's posts, history, contacts, profiles and post maker.
         static void BuildConversationHud(Hud hud)
         {
             hud.DefaultConversationUI = BuildDefaultConversationUi();
@@ -198,7 +195,6 @@ namespace AdventureHost
             return ui;
         }
 
-        // A line box filling the dialog, its text inset so that about three lines of normal text fit before the text would have to shrink below the window's minimum.
         static ConversationUiLine UiLine(string name, Transform parent)
         {
             GameObject go = Kit.Ui(name, parent);
@@ -216,7 +212,6 @@ namespace AdventureHost
             rect.sizeDelta = sizeDelta;
         }
 
-        // A Chittr post prefab for one speaker: blood tab, text, name, handle and the heart/spade/diamond counts.
         static ChittrPostAttributes ChittrPostTemplate(ConversationSpeaker.SpeakerIdTypes speaker, string name, string handle, ConversationSpeaker.BloodTypeTextColor blood)
         {
             Engine.BeginAssets();
@@ -238,7 +233,6 @@ namespace AdventureHost
             return post;
         }
 
-        // A contact button prefab: a click runs the Chittr action that shows the contact's profile and switches the feed to their conversations.
         static GameObject ChittrContick(string name, ConversationSpeaker.SpeakerIdTypes speaker)
         {
             Engine.BeginAssets();

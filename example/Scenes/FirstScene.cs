@@ -36,6 +36,7 @@ namespace AdventureHost
             BuildMinigameEntrances(environment.transform);
             AddAudioToFirstScene(environment);
             BuildInteractionContent(environment);
+            BuildSceneFlowContent(environment);
             BuildParlorDoor(environment.transform);
             BuildSaveContent(environment.transform);
             BuildTrialDoor(environment.transform);

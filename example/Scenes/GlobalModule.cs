@@ -60,6 +60,7 @@ namespace AdventureHost
                 "StopMusicCounter", GameData.Counter("Stop Music"), "MuteMusicCounter", GameData.Counter("Mute Music"));
             AnimatorData.AddMusic(musicManager);
             AudioData.AddTo(mixer, master, musicManager);
+            BuildSceneFlowGlobals(musicManager);
 
             AudioSourceObject soundTemplate = BuildSoundPlayer("Sound Player", null);
             GameObject sounds = BuildSoundPool("Audio Source Manager", "Sound", 4);

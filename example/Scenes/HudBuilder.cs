@@ -99,6 +99,7 @@ namespace AdventureHost
                 "_debugMenu", BuildDebugSearchMenu(hudRoot),
                 "DebugCameraMenu", BuildDebugCameraMenu(hudRoot));
             BuildInteractionHud(hud);
+            BuildSceneFlowHud(hud);
             BuildConversationHud(hud);
             return hud;
         }

@@ -68,7 +68,6 @@ namespace AdventureHost
                 "HeroConversationData", OutcomeData.PartyTalk);
         }
 
-        // The music box (local sound, world chime with an end-of-sound event, wind chimes played by target id, a looped fountain) and the hush bell that stops them.
         static void BuildHallSounds(Transform room)
         {
             AudioSource fountain = Kit.Go("Fountain", room).AddComponent<AudioSource>();
@@ -94,7 +93,6 @@ namespace AdventureHost
                 "LocalSoundStop", fountain, "WorldSoundStop", chime, "OnSoundEndCancel", onEnd))), new Vector3(-2f, 3f, 0f));
         }
 
-        // The marked spot (the hero walks to the window), the shrine (utility, its glow lit by the outcome's UnityEvent) and the sparkler (a VFX in the hall, a screen flash).
         static void BuildHallProps(Transform room)
         {
             GameObject window = Kit.Go("Hall Window", room);
@@ -127,7 +125,6 @@ namespace AdventureHost
                 "VFXName", "Hall Sparkles", "VFXStartDelay", 0.5f, "LineVFXToTrigger", ConversationLine.LineVFXTypes.Flash))), new Vector3(0f, 3f, 0f));
         }
 
-        // The puppet (animator parameters set by object name, the hero's one-shot throw), the telescope (camera), the peephole and the postcard (zoom), the court bell (trial buttons) and the phone (Chittr).
         static void BuildHallViews(Transform room)
         {
             RuntimeAnimatorController strings = new RuntimeAnimatorController { name = "Puppet" };
@@ -200,7 +197,6 @@ namespace AdventureHost
             OutcomeHotspot("Phone", room, OutcomeData.Canvas("Phone", ring, hangUp), new Vector3(5f, 3f, 0f));
         }
 
-        // The hall's movie player (a reel of 2 s) and the projector that plays it as a cutscene.
         static MoviePlayer BuildHallProjector(Transform room)
         {
             GameObject screen = Kit.Go("Hall Screen", room);
@@ -213,7 +209,6 @@ namespace AdventureHost
             return movie;
         }
 
-        // The hall's conversation window (the scene's override): player and NPC lines, nameplate, footnote, options, and the Next Line button.
         static ConversationUi BuildHallConversationWindow()
         {
             Engine.BeginAssets();
@@ -251,15 +246,11 @@ namespace AdventureHost
             return Kit.Add<ConversationUiLine>(go, "Content", text, "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
         }
 
-        // A hotspot whose one verb (no approach, the menu bypassed) runs the canvas.
         public static Interactable OutcomeHotspot(string name, Transform parent, OutcomeCanvas canvas, Vector3 position)
         {
             GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
-            Verb use = Kit.Set(new Verb("Use"), "_mustApproach", false, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
-                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
-                "_heroTargets", new HeroTarget[0], "_outcome", OutcomeData.Sequence(canvas));
-            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { use });
+            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb("Use", canvas) });
         }
     }
 }

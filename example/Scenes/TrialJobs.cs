@@ -42,8 +42,7 @@ namespace AdventureHost
                 "PreArrivalOutcome", new OutcomeSequence(),
                 "_arrivalOutcome", TrialData.Arrival,
                 "extents", courtExtents,
-                "OnSceneEnd", new UnityEvent(),
-                "ConversationUIOverride", BuildCameraConversationUi());
+                "OnSceneEnd", new UnityEvent());
         }
 
         // A speaker's place in the courtroom with the trial zoom that frames it.

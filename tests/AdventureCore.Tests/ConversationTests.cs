@@ -1,5 +1,4 @@
 // Jobs F1-F5 played in the host's "301 Joey Parlor": Polypa's conversation, footnotes, the notice board and guest book messages, Chittr, and the conversation listeners.
-using System.Collections.Generic;
 using System.Linq;
 using AdventureHost;
 using TMPro;
@@ -101,6 +100,14 @@ namespace AdventureCore.Tests
             return (Time.time - start) / (characters - 1);
         }
 
+        // Picks an option once options may be chosen.
+        private static void Choose(int option)
+        {
+            Host.Wait(0.3f);
+            Host.Click("Option " + option);
+            Host.Wait(0.1f);
+        }
+
         private static string[] Options()
         {
             return Window.OptionsParent.GetComponentsInChildren<ConversationUiOption>().Select(o => o.Cue.text).ToArray();
@@ -166,13 +173,13 @@ namespace AdventureCore.Tests
             Assert.True(StepUntil(() => Options().Length == 3));
             Assert.Equal(new[] { "What do the clocks do?", "Can I wind one?", "I have to go." }, Options());
 
-            Host.Click("Option 2");
+            Choose(2);
             Assert.Equal(1, ConversationData.ClocksWound.GetValue());
             Assert.Equal((Color)ConversationSpeaker.GetBloodColor(ConversationSpeaker.BloodTypeTextColor.RUST), Shown("Careful, they bite.").Content.color);
             Next();
             Assert.True(StepUntil(() => Options().Length == 2));
             Assert.Equal(new[] { "What do the clocks do?", "I have to go." }, Options());
-            Host.Click("Option 1");
+            Choose(1);
             Say(ConversationData.PolypaChat.Lines[8].LineText);
             Say("That's all I know about clocks.");
 
@@ -237,7 +244,7 @@ namespace AdventureCore.Tests
             Say("Tick, tock, and when the big hand finally reaches twelve, the hour strikes!");
             Assert.True(StepUntil(() => Options().Length == 3));
 
-            Host.Click("Option 3");
+            Choose(3);
 
             Assert.Equal(1, ConversationData.PolypaChatDone.GetValue());
             Assert.True(StepUntil(() => Hud.State == HudState.Explore && Window == null, 2f));
@@ -288,6 +295,7 @@ namespace AdventureCore.Tests
             Assert.StartsWith("Sign up to wind the clocks?", box.Text);
             Assert.Equal(0, ConversationData.NoticeSigned.GetValue());
             Assert.True(Host.ClickLink("Message", 0));
+            Host.Wait(0.1f);
             Assert.Equal("Small print: winders wind at their own risk.", box.Text);
             Assert.Equal(1, ConversationData.NoticeSigned.GetValue());
             Host.Key(KeyCode.Space);
@@ -304,7 +312,7 @@ namespace AdventureCore.Tests
         {
             EnterParlor();
             Host.Click("Guest Book");
-            MessageBox box = Kit.Get<MessageBox>(Hud, "_messageBox");
+            Assert.Equal(HudState.Message, Hud.State);
             Host.Key(KeyCode.Space);
             Assert.Equal(HudState.Message, Hud.State);
             Host.Wait(0.1f);
@@ -328,6 +336,7 @@ namespace AdventureCore.Tests
             Assert.StartsWith("Sign up to wind the clocks?", box.Text);
 
             Assert.True(Host.ClickLink("Message", 1));
+            Host.Wait(0.1f);
 
             Assert.Equal("Maybe another time.", box.Text);
             Assert.Equal(0, ConversationData.NoticeSigned.GetValue());
@@ -448,7 +457,7 @@ namespace AdventureCore.Tests
             EnterParlor();
             TalkUpToTheOptions();
             Assert.Equal(1, ConversationData.ParlorHush.GetValue());
-            Host.Click("Option 3");
+            Choose(3);
             Assert.True(StepUntil(() => Window == null, 3f));
             Assert.Equal(0, ConversationData.ParlorHush.GetValue());
             Assert.Equal(0, ConversationData.PolypaRefreshed.GetValue());
@@ -471,7 +480,7 @@ namespace AdventureCore.Tests
             ConversationUIAnimHelper helper = dialog.GetComponent<ConversationUIAnimHelper>();
             float height = dialog.sizeDelta.y;
 
-            Host.Click("Option 1");
+            Choose(1);
             Assert.True(StepUntil(() => Window.NPCUILine.IsTextDisplayAnimActive() && Typed(Window.NPCUILine) != ""));
 
             Assert.Equal(height + 250f, dialog.sizeDelta.y);
@@ -479,7 +488,7 @@ namespace AdventureCore.Tests
             Say(ConversationData.PolypaChat.Lines[8].LineText);
             Assert.True(StepUntil(() => Options().Length == 2));
             Assert.Equal(height + 250f, dialog.sizeDelta.y);
-            Host.Click("Option 1");
+            Choose(1);
             Assert.True(StepUntil(() => Window.NPCUILine.IsTextDisplayAnimActive()));
 
             Assert.Equal(height, dialog.sizeDelta.y);

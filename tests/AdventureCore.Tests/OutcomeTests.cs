@@ -127,7 +127,6 @@ namespace AdventureCore.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // Node updates (OutcomeBase.NodeUpdate) the engine still runs: the engine stand-in keeps its coroutines in a private list.
         private static int NodeUpdatesRunning()
         {
             IList running = (IList)typeof(Engine).GetField("s_Coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -425,8 +424,7 @@ namespace AdventureCore.Tests
         public void D2_UIHidesTheHudAndShowsTheChalkboardThenShowsTheHudWithAHeader()
         {
             EnterHall();
-            GameObject fixtures = GameObject.Find("Fixtures");
-
+            GameObject fixtures = GameManager.instance.Hud.transform.Find("Fixtures").gameObject;
             GameObject chalkboard = GameManager.instance.Hud._chalkboardManager.gameObject;
 
             Host.Click("Curtain");

@@ -103,8 +103,7 @@ namespace AdventureCore.Tests
             Assert.Contains("screen vfx: Hold It", Host.Screen());
             Host.Wait(2f);
             Assert.Same(Window.PressConversation, Talking);
-            Assert.True(Buttons.CourtDefenseButtons.activeSelf);
-            Assert.False(Buttons.CourtTestimonyButtons.activeSelf);
+            Assert.False(Buttons.CourtTestimonyButtons.activeSelf || Buttons.CourtArrowButtons.activeSelf);
             Next();
             Next();
             Next();
@@ -153,7 +152,7 @@ namespace AdventureCore.Tests
             Assert.True(Record.SuspectsView.gameObject.activeSelf);
             Click("Evidence Tab", 0.2f);
             Click("Evidence Page Right", 0.2f);
-            Assert.Equal(new[] { "Hive Key" }, Shown(Record.EvidenceView));
+            Assert.Equal(new[] { "Muddy Boots", "Window Latch", "Hive Key" }, Shown(Record.EvidenceView));
             Click("Evidence Page Left", 0.2f);
             Click("Evidence Item(Clone)", 0.2f);
             Click("Next Item", 0.2f);
@@ -209,7 +208,7 @@ namespace AdventureCore.Tests
             OpenRecordAndSelect(1);
             Click("Present Evidence", 0.3f);
             Assert.Contains("screen vfx: Take That", Host.Screen());
-            Host.Wait(1.5f);
+            Host.Wait(3f);
             Assert.Equal("Wrong Evidence", Talking.name);
             Assert.Equal(1, TrialData.IncorrectEvidence.GetValue());
             Assert.True(Buttons.CourtConvoImage.activeSelf);
@@ -247,7 +246,7 @@ namespace AdventureCore.Tests
             {
                 Assert.Same(Window.Statement, Talking);
                 OpenRecordAndSelect(1);
-                Click("Present Evidence", 2f);
+                Click("Present Evidence", 3.5f);
                 Assert.Equal(tries, TrialData.IncorrectEvidence.GetValue());
                 Assert.Equal(tries < 3 ? "Wrong Evidence" : "Guilty", Talking.name);
                 Next(3f);

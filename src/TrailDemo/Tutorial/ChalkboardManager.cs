@@ -10,7 +10,7 @@ public class ChalkboardManager : MonoBehaviour
         if (_evidenceShowers == null)
         {
             // Horrible hack to get me a new set of this up
-            _evidenceShowers = GetComponentsInChildren<ChalkboardEvidenceShower>();
+            _evidenceShowers = GetComponentsInChildren<ChalkboardEvidenceShower>(true);
         }
 
         foreach(ChalkboardEvidenceShower evidenceShower in _evidenceShowers)

@@ -372,8 +372,8 @@ namespace AdventureCore
 
         private void StartDebugMenu()
         {
-            _debugMenu.Setup();
             ShowElement(_debugMenu);
+            _debugMenu.Setup();
             _debugMenu.Start();
         }
 
@@ -407,7 +407,6 @@ namespace AdventureCore
 
         private void EndMessage()
         {
-            _messageBox.OnMouseClick();
             HideElement(_messageBox);
 
             AbstractInteractable highlightedThing = SceneManager.instance.HighlightedThing;

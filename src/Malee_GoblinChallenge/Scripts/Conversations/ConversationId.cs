@@ -36,7 +36,7 @@ namespace AdventureCore
 
 				var result = r.Match(aSourceId);
 
-				if (result.Groups.Count > 1)
+				if (result.Success)
 				{
 					int.TryParse(result.Groups[1].Value, out BranchNum);
 					BranchString = aSourceId;

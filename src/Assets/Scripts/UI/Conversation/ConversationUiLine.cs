@@ -108,7 +108,7 @@ namespace AdventureCore
                     {
                         StoredColorTag tempTag = new StoredColorTag();
                         tempTag.Tag = matchCollection[i].Value.ToUpper();
-                        tempTag.TagStartIndex = matchCollection[i].Index;
+                        tempTag.TagStartIndex = _currLineText.IndexOf(matchCollection[i].Value);
                         int nextCharIndex = tempTag.TagStartIndex + tempTag.Tag.Length;
                         if (_currLineText.Length > nextCharIndex && _currLineText[nextCharIndex] == ' ')
                         {
@@ -176,7 +176,7 @@ namespace AdventureCore
                 {
                     StoredColorTag tempTag = new StoredColorTag();
                     tempTag.Tag = matchCollection[i].Value.ToUpper();
-                    tempTag.TagStartIndex = matchCollection[i].Index;
+                    tempTag.TagStartIndex = _currLineText.IndexOf(matchCollection[i].Value);
                     int nextCharIndex = tempTag.TagStartIndex + tempTag.Tag.Length;
                     if (_currLineText.Length > nextCharIndex && _currLineText[nextCharIndex] == ' ')
                     {

@@ -1,0 +1,104 @@
+// Static data of the scene-flow and HUD jobs (A2, A3, A5, M1-M6): counters, clips, the scene music of Xefros's hive, header messages and the outcome canvases its things run.
+using System.Collections.Generic;
+using AdventureCore;
+using UnityEngine;
+
+namespace AdventureHost
+{
+    public static class SceneFlowData
+    {
+        public static CounterData HiveVisits, HiveLights, LususAccused;
+        public static CounterData[] Evidence, EvidenceSlots;
+        public static readonly string[] EvidenceNames = { "Muddy Boots", "Torn Letter", "Broken Clock" };
+        public static AudioClip HiveTheme, HiveHum;
+        public static SceneMusic HiveMusic;
+        public static OutcomeCanvas ToHive, ToJoeyStart, HiveArrival, SpawnFromJoey, SwitchLights, Nap, ShowBoard, Accuse, HideHud, ReadSign;
+        public static OutcomeCanvas[] NoteEvidence;
+        public static OutcomeCanvas Flash, MinorFlash, LongFlash, HoldIt, TakeThat, Objection, Announce;
+        public static HeaderMessage[] Announcement;
+
+        public static void Build()
+        {
+            HiveVisits = GameData.Counter("Hive Visits", 0, 99);
+            HiveLights = GameData.Counter("Hive Lights", 0, 2, 0, DataScope.World, true);
+            LususAccused = GameData.Counter("Lusus Accused");
+            Evidence = new CounterData[EvidenceNames.Length];
+            EvidenceSlots = new CounterData[EvidenceNames.Length];
+            NoteEvidence = new OutcomeCanvas[EvidenceNames.Length];
+            for (int i = 0; i < EvidenceNames.Length; i++)
+            {
+                Evidence[i] = GameData.Counter("Evidence " + EvidenceNames[i]);
+                EvidenceSlots[i] = GameData.Counter("Chalkboard Slot " + (i + 1), -1, EvidenceNames.Length - 1, -1);
+                NoteEvidence[i] = Canvas("Note " + EvidenceNames[i], Node("Note", 0f, SetCounter(Evidence[i], 1)));
+            }
+            HiveTheme = AudioData.Clip("Hive Theme", 30f);
+            HiveHum = AudioData.Clip("Hive Hum", 5f);
+            HiveMusic = new SceneMusic { SceneName = Scenes.XefrosStart, Music = new[] { new Music { Conditions = AudioData.When(), Clip = HiveTheme } } };
+
+            ToHive = Canvas("To Xefros's Hive", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.XefrosStart)));
+            ToJoeyStart = Canvas("Back To Joey's Room", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
+            HiveArrival = Canvas("Hive Arrival", Node("Banner", 0f, Kit.Asset<OutcomeActionUI>("UI", "HeaderMessages", new List<HeaderMessage> { Header("XEFROS'S HIVE", "Alternia", 2f) })));
+            SpawnFromJoey = Canvas("Spawn From Joey Start", Node("Count", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+                new[] { new CounterChange { counter = HiveVisits, ChangeType = CounterChangeType.Increment } })));
+            SwitchLights = Canvas("Switch The Lights", Node("Switch", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+                new[] { new CounterChange { counter = HiveLights, ChangeType = CounterChangeType.Increment } })));
+            Nap = Canvas("Nap", Node("Doze", 0f, Fade(FadeType.FadeOut, 1f)), Node("Stir", 1.5f, Fade(FadeType.FadeIn, 1f)), Node("Wake", 3f, Fade(FadeType.WakeUp, 1f)));
+            ShowBoard = Canvas("Study The Board", Node("Show", 0f, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
+            HideHud = Canvas("Gaze Outside", Node("Hide", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
+            OutcomeActionMessage verdict = ScriptableObject.CreateInstance<OutcomeActionMessage>();
+            verdict.Messages = new[] { "The lusus did it! The muddy boots, the torn letter and the broken clock all point to it." };
+            Accuse = Canvas("Accuse", Node("Accuse", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
+            OutcomeActionMessage welcome = ScriptableObject.CreateInstance<OutcomeActionMessage>();
+            welcome.Messages = new[] { "Welcome to Xefros's hive. Mind the slime." };
+            ReadSign = Canvas("Read The Sign", Node("Read", 0f, welcome));
+
+            Flash = Vfx(ConversationLine.LineVFXTypes.Flash);
+            MinorFlash = Vfx(ConversationLine.LineVFXTypes.Flash_Minor);
+            LongFlash = Vfx(ConversationLine.LineVFXTypes.Long_Flash);
+            HoldIt = Vfx(ConversationLine.LineVFXTypes.HoldIt);
+            TakeThat = Vfx(ConversationLine.LineVFXTypes.TakeThat);
+            Objection = Vfx(ConversationLine.LineVFXTypes.Objection);
+
+            Announcement = new[] { Header("HEAR YE", null, 1f), Header("THE HIVE IS OPEN", "all welcome", 1f) };
+            Announce = Canvas("Blow The Horn", Node("Blow", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
+                new[] { new AnimParamSet { ObjectName = "Announcer Horn", ParamName = "Announce", Type = AnimatorControllerParameterType.Trigger } })));
+        }
+
+        public static HeaderMessage Header(string line1, string line2, float time)
+        {
+            return new HeaderMessage { DisplayText = line1, DisplayTextLine2 = line2, time = time };
+        }
+
+        private static OutcomeCanvas Vfx(ConversationLine.LineVFXTypes type)
+        {
+            return Canvas("VFX " + type, Node("Play", 0f, Kit.Asset<OutcomeActionVFX>("VFX", "LineVFXToTrigger", type)));
+        }
+
+        private static OutcomeActionFade Fade(FadeType type, float seconds)
+        {
+            return Kit.Asset<OutcomeActionFade>("Fade", "TypeOfFade", type, "FadeDuration", seconds);
+        }
+
+        private static OutcomeActionCounters SetCounter(CounterData counter, int value)
+        {
+            return Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges", new[] { new CounterChange { counter = counter, ChangeType = CounterChangeType.Equals, Value = value } });
+        }
+
+        private static OutcomeCanvas Canvas(string name, params OutcomeBase[] nodes)
+        {
+            OutcomeCanvas canvas = Kit.Asset<OutcomeCanvas>(name);
+            canvas.nodes.AddRange(nodes);
+            return canvas;
+        }
+
+        private static OutcomeBase Node(string name, float delay, params OutcomeActionBase[] actions)
+        {
+            OutcomeBase node = (OutcomeBase)ScriptableObject.CreateInstance<OutcomeBase>().Create(Vector2.zero);
+            node.name = name;
+            node.ActivateCondition = OutcomeData.When();
+            node.StartDelay = delay;
+            node.ActionsList.AddRange(actions);
+            return node;
+        }
+    }
+}
