@@ -46,7 +46,7 @@ namespace AdventureHost
             ShowBoard = Canvas("Study The Board", Node("Show", 0f, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
             HideHud = Canvas("Gaze Outside", Node("Hide", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
             OutcomeActionMessage verdict = ScriptableObject.CreateInstance<OutcomeActionMessage>();
-            verdict.Messages = new[] { "The lusus did it! The muddy boots, the torn letter and the broken clock all point to it." };
+            verdict.Messages = new[] { "The lusus did it! The evidence on the board points to it." };
             Accuse = Canvas("Accuse", Node("Accuse", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
             OutcomeActionMessage welcome = ScriptableObject.CreateInstance<OutcomeActionMessage>();
             welcome.Messages = new[] { "Welcome to Xefros's hive. Mind the slime." };

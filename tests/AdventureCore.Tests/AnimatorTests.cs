@@ -324,7 +324,7 @@ namespace AdventureCore.Tests
             Assert.Equal(1, Count("Stage Gong Begun"));
             Assert.Equal(1, Count("Stage Gong Rung"));
             Assert.Equal(0, Count("Stage Gong Triggered"));
-            Assert.Contains(">G</color>", Host.Screen());
+            Assert.Contains("Header Line 1: Gong!", Host.Screen());
 
             Host.Wait(1.6f);
             Assert.True(In("Stage Gong", "Echo"));
