@@ -39,6 +39,17 @@ namespace AdventureHost
             return controller;
         }
 
+        public static RuntimeAnimatorController Toggle(string name, string off, string on, string parameter)
+        {
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = name };
+            AnimatorState offState = controller.AddState(off, 1f, true);
+            AnimatorState onState = controller.AddState(on, 1f, true);
+            controller.AddParameter(parameter, AnimatorControllerParameterType.Bool);
+            offState.AddTransition(onState, new AnimatorCondition(AnimatorConditionMode.If, parameter));
+            onState.AddTransition(offState, new AnimatorCondition(AnimatorConditionMode.IfNot, parameter));
+            return controller;
+        }
+
         public static T Behaviour<T>(AnimatorState state, params object[] fields) where T : StateMachineBehaviour
         {
             T behaviour = Kit.Asset<T>(typeof(T).Name, fields);

@@ -24,7 +24,7 @@ namespace AdventureHost
             DeskNotesRead = GameData.Counter("Desk Notes Read");
             SafeVisits = GameData.Counter("Safe Visits", 0, 9);
             SafeDialSet = GameData.Counter("Safe Dial Set");
-            ConversationUi window = Scenes.BuildCameraConversationUi();
+            ConversationUi window = Scenes.BuildConversationWindow("Camera", "Next Line");
             RadioChat = Convo("Radio Chat", window, new OutcomeSequence(),
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Testing, testing."),
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Is this thing on?"));

@@ -28,11 +28,11 @@ namespace AdventureHost
             Errands.Guid = GameData.Guid("NPCGoalSequence/Marvus Errands");
             GameData.Catalog.NPCGoalSequences.Add(Errands);
 
-            ToBackyard = Canvas("To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
-            ToStreet = Canvas("To The Street", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Street)));
-            BackToBackyard = Canvas("Back To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
-            JudeJoins = Canvas("Jude Joins", Node("Add Jude", 0.1f, Kit.Asset<OutcomeActionChangeHero>("Change Hero", "AddHeroToParty", HeroNum.Jude, "AddHeroSpawnLocation", "Jude Spawn", "AddHeroFacing", Facing.Right)));
-            RingBell = Canvas("Ring The Dinner Bell", Node("Errands", 0f, Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "Sequence", Errands)));
+            ToBackyard = OutcomeData.Canvas("To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
+            ToStreet = OutcomeData.Canvas("To The Street", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Street)));
+            BackToBackyard = OutcomeData.Canvas("Back To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
+            JudeJoins = OutcomeData.Canvas("Jude Joins", Node("Add Jude", 0.1f, Kit.Asset<OutcomeActionChangeHero>("Change Hero", "AddHeroToParty", HeroNum.Jude, "AddHeroSpawnLocation", "Jude Spawn", "AddHeroFacing", Facing.Right)));
+            RingBell = OutcomeData.Canvas("Ring The Dinner Bell", Node("Errands", 0f, Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "Sequence", Errands)));
 
             OutcomeBase walk = Node("Places Everyone", 0f, Kit.Asset<OutcomeActionMovement>("Movement", "LockFollowerFacing", true, "MovementActions", new[]
             {
@@ -43,28 +43,28 @@ namespace AdventureHost
             }));
             OutcomeBase open = Node("Open The Shed", 0f, Kit.Asset<OutcomeActionMovement>("Movement", "MovementActions", new[] { Kit.Set(Move("Hero", "Shed", false, Facing.None), "ForceInteractWithTarget", true) }));
             Connect(walk, OutcomeConnectionType.Actions_Finished, open);
-            Whistle = Canvas("Whistle", walk, open);
+            Whistle = OutcomeData.Canvas("Whistle", walk, open);
 
             OutcomeBase bounce = Node("Bounce", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "Animation", OneShotAnimation.Id.Flail));
-            OutcomeBase land = Node("Land", 0f, Message("Joey lands in a heap."));
+            OutcomeBase land = Node("Land", 0f, OutcomeData.Message("Joey lands in a heap."));
             Connect(bounce, OutcomeConnectionType.Actions_Finished, land);
-            Trampoline = Canvas("Trampoline", bounce, land);
+            Trampoline = OutcomeData.Canvas("Trampoline", bounce, land);
 
-            SprinklerTap = Canvas("Sprinkler Tap", Node("Spray", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
+            SprinklerTap = OutcomeData.Canvas("Sprinkler Tap", Node("Spray", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
             {
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Running", Type = AnimatorControllerParameterType.Bool, Value = "true" },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Burst", Type = AnimatorControllerParameterType.Trigger },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Pressure", Type = AnimatorControllerParameterType.Float, Value = "2.5" },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Heads", Type = AnimatorControllerParameterType.Int, Value = "3" }
             })));
-            OpenShed = Canvas("Open The Shed", Node("Creak", 0f, Message("The shed door creaks open.")));
-            MarvusChat = CameraKit.Fill(Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildCameraConversationUi(), "Lines", new List<ConversationLine>
+            OpenShed = OutcomeData.Canvas("Open The Shed", Node("Creak", 0f, OutcomeData.Message("The shed door creaks open.")));
+            MarvusChat = CameraKit.Fill(Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildConversationWindow("Camera", "Next Line"), "Lines", new List<ConversationLine>
             {
                 CameraKit.Fill(new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 0, LineText = "Honk.", DisplaySpeed = ConversationLine.TextSpeed.Fast }),
                 CameraKit.Fill(new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 1, LineText = "Honk honk!", DisplaySpeed = ConversationLine.TextSpeed.Fast })
             }));
             MarvusChat.Guid = GameData.Guid("Conversation/Marvus Chat");
-            TalkToMarvus = Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat, "ConditionalConversations", new ConditionalConversation[0])));
+            TalkToMarvus = OutcomeData.Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat, "ConditionalConversations", new ConditionalConversation[0])));
         }
 
         static MovementAction Move(string mover, string target, bool teleport, Facing endFacing, NPCId npc = null)
@@ -73,13 +73,6 @@ namespace AdventureHost
             move.EndingFacingDir = endFacing;
             move.TargetNPC = npc;
             return move;
-        }
-
-        static OutcomeCanvas Canvas(string name, params OutcomeBase[] nodes)
-        {
-            OutcomeCanvas canvas = Kit.Asset<OutcomeCanvas>(name);
-            canvas.nodes.AddRange(nodes);
-            return canvas;
         }
 
         static OutcomeBase Node(string name, float startDelay, OutcomeActionBase action)
@@ -95,11 +88,6 @@ namespace AdventureHost
         {
             string id = OutcomeConnections.GetOutcomeConnectionID(type);
             to.CreateInput(id, id).ApplyConnection(from.CreateOutput(id, id));
-        }
-
-        static OutcomeActionMessage Message(string line)
-        {
-            return Kit.Asset<OutcomeActionMessage>("Message", "Messages", new[] { line });
         }
     }
 }

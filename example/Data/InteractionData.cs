@@ -41,13 +41,7 @@ namespace AdventureHost
             AbilityData whistle = GameData.Ability("Whistle");
             AbilityData phone = GameData.Ability("Phone");
 
-            RuntimeAnimatorController coinController = new RuntimeAnimatorController { name = "Coin" };
-            AnimatorState dull = coinController.AddState("Dull", 1f, true);
-            AnimatorState shiny = coinController.AddState("Shiny", 1f, true);
-            coinController.AddParameter("Shiny", AnimatorControllerParameterType.Bool);
-            dull.AddTransition(shiny, new AnimatorCondition(AnimatorConditionMode.If, "Shiny"));
-            shiny.AddTransition(dull, new AnimatorCondition(AnimatorConditionMode.IfNot, "Shiny"));
-            Kit.Set(coin, "_animatorController", coinController,
+            Kit.Set(coin, "_animatorController", AnimatorData.Toggle("Coin", "Dull", "Shiny", "Shiny"),
                 "_counterAnimDrivers", new[] { new CounterAnimParam { Counter = lightsOn, ParamName = "Shiny" } },
                 "_verbs", new[] { MakeVerb("Look", Say("A coin from the jar.")), MakeVerb("Flip", Say("Heads.")) });
 
@@ -175,12 +169,7 @@ namespace AdventureHost
 
         private static GameObject PhoneIconPrefab()
         {
-            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Phone Icon" };
-            AnimatorState idle = controller.AddState("Idle", 1f, true);
-            AnimatorState ringing = controller.AddState("Ringing", 1f, true);
-            controller.AddParameter("ConvoAvailable", AnimatorControllerParameterType.Bool);
-            idle.AddTransition(ringing, new AnimatorCondition(AnimatorConditionMode.If, "ConvoAvailable"));
-            ringing.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.IfNot, "ConvoAvailable"));
+            RuntimeAnimatorController controller = AnimatorData.Toggle("Phone Icon", "Idle", "Ringing", "ConvoAvailable");
             Engine.BeginAssets();
             GameObject icon = Kit.Image("Phone Icon", null).gameObject;
             icon.GetComponent<UnityEngine.UI.Image>().sprite = Kit.Sprite("Phone");

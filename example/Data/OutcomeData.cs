@@ -200,9 +200,9 @@ namespace AdventureHost
             return new OutcomeSequence { Sequence = canvas };
         }
 
-        public static Verb Verb(string name, OutcomeCanvas canvas)
+        public static Verb Verb(string name, OutcomeCanvas canvas, bool approach = false)
         {
-            return Kit.Set(new Verb(name), "_mustApproach", false, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
+            return Kit.Set(new Verb(name), "_mustApproach", approach, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
                 "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
                 "_heroTargets", new HeroTarget[0], "_outcome", Sequence(canvas));
         }

@@ -29,28 +29,28 @@ namespace AdventureHost
             {
                 Evidence[i] = GameData.Counter("Evidence " + EvidenceNames[i]);
                 EvidenceSlots[i] = GameData.Counter("Chalkboard Slot " + (i + 1), -1, EvidenceNames.Length - 1, -1);
-                NoteEvidence[i] = Canvas("Note " + EvidenceNames[i], Node("Note", 0f, SetCounter(Evidence[i], 1)));
+                NoteEvidence[i] = OutcomeData.Canvas("Note " + EvidenceNames[i], Node("Note", 0f, SetCounter(Evidence[i], 1)));
             }
             HiveTheme = AudioData.Clip("Hive Theme", 30f);
             HiveHum = AudioData.Clip("Hive Hum", 5f);
             HiveMusic = new SceneMusic { SceneName = Scenes.XefrosStart, Music = new[] { new Music { Conditions = AudioData.When(), Clip = HiveTheme } } };
 
-            ToHive = Canvas("To Xefros's Hive", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.XefrosStart)));
-            ToJoeyStart = Canvas("Back To Joey's Room", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
-            HiveArrival = Canvas("Hive Arrival", Node("Banner", 0f, Kit.Asset<OutcomeActionUI>("UI", "HeaderMessages", new List<HeaderMessage> { Header("XEFROS'S HIVE", "Alternia", 2f) })));
-            SpawnFromJoey = Canvas("Spawn From Joey Start", Node("Count", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+            ToHive = OutcomeData.Canvas("To Xefros's Hive", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.XefrosStart)));
+            ToJoeyStart = OutcomeData.Canvas("Back To Joey's Room", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
+            HiveArrival = OutcomeData.Canvas("Hive Arrival", Node("Banner", 0f, Kit.Asset<OutcomeActionUI>("UI", "HeaderMessages", new List<HeaderMessage> { Header("XEFROS'S HIVE", "Alternia", 2f) })));
+            SpawnFromJoey = OutcomeData.Canvas("Spawn From Joey Start", Node("Count", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
                 new[] { new CounterChange { counter = HiveVisits, ChangeType = CounterChangeType.Increment } })));
-            SwitchLights = Canvas("Switch The Lights", Node("Switch", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+            SwitchLights = OutcomeData.Canvas("Switch The Lights", Node("Switch", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
                 new[] { new CounterChange { counter = HiveLights, ChangeType = CounterChangeType.Increment } })));
-            Nap = Canvas("Nap", Node("Doze", 0f, Fade(FadeType.FadeOut, 1f)), Node("Stir", 1.5f, Fade(FadeType.FadeIn, 1f)), Node("Wake", 3f, Fade(FadeType.WakeUp, 1f)));
-            ShowBoard = Canvas("Study The Board", Node("Show", 0f, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
-            HideHud = Canvas("Gaze Outside", Node("Hide", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
+            Nap = OutcomeData.Canvas("Nap", Node("Doze", 0f, Fade(FadeType.FadeOut, 1f)), Node("Stir", 1.5f, Fade(FadeType.FadeIn, 1f)), Node("Wake", 3f, Fade(FadeType.WakeUp, 1f)));
+            ShowBoard = OutcomeData.Canvas("Study The Board", Node("Show", 0f, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
+            HideHud = OutcomeData.Canvas("Gaze Outside", Node("Hide", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
             OutcomeActionMessage verdict = ScriptableObject.CreateInstance<OutcomeActionMessage>();
             verdict.Messages = new[] { "The lusus did it! The evidence on the board points to it." };
-            Accuse = Canvas("Accuse", Node("Accuse", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
+            Accuse = OutcomeData.Canvas("Accuse", Node("Accuse", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
             OutcomeActionMessage welcome = ScriptableObject.CreateInstance<OutcomeActionMessage>();
             welcome.Messages = new[] { "Welcome to Xefros's hive. Mind the slime." };
-            ReadSign = Canvas("Read The Sign", Node("Read", 0f, welcome));
+            ReadSign = OutcomeData.Canvas("Read The Sign", Node("Read", 0f, welcome));
 
             Flash = Vfx(ConversationLine.LineVFXTypes.Flash);
             MinorFlash = Vfx(ConversationLine.LineVFXTypes.Flash_Minor);
@@ -60,7 +60,7 @@ namespace AdventureHost
             Objection = Vfx(ConversationLine.LineVFXTypes.Objection);
 
             Announcement = new[] { Header("HEAR YE", null, 1f), Header("THE HIVE IS OPEN", "all welcome", 1f) };
-            Announce = Canvas("Blow The Horn", Node("Blow", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
+            Announce = OutcomeData.Canvas("Blow The Horn", Node("Blow", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
                 new[] { new AnimParamSet { ObjectName = "Announcer Horn", ParamName = "Announce", Type = AnimatorControllerParameterType.Trigger } })));
         }
 
@@ -71,7 +71,7 @@ namespace AdventureHost
 
         private static OutcomeCanvas Vfx(ConversationLine.LineVFXTypes type)
         {
-            return Canvas("VFX " + type, Node("Play", 0f, Kit.Asset<OutcomeActionVFX>("VFX", "LineVFXToTrigger", type)));
+            return OutcomeData.Canvas("VFX " + type, Node("Play", 0f, Kit.Asset<OutcomeActionVFX>("VFX", "LineVFXToTrigger", type)));
         }
 
         private static OutcomeActionFade Fade(FadeType type, float seconds)
@@ -82,13 +82,6 @@ namespace AdventureHost
         private static OutcomeActionCounters SetCounter(CounterData counter, int value)
         {
             return Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges", new[] { new CounterChange { counter = counter, ChangeType = CounterChangeType.Equals, Value = value } });
-        }
-
-        private static OutcomeCanvas Canvas(string name, params OutcomeBase[] nodes)
-        {
-            OutcomeCanvas canvas = Kit.Asset<OutcomeCanvas>(name);
-            canvas.nodes.AddRange(nodes);
-            return canvas;
         }
 
         private static OutcomeBase Node(string name, float delay, params OutcomeActionBase[] actions)

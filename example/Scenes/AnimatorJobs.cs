@@ -20,13 +20,8 @@ namespace AdventureHost
             GameObject sceneManager = Kit.Go("Scene Manager");
             GameObject environment = Kit.Go("Environment");
             Transform env = environment.transform;
-            GameObject entrance = Kit.Go("Stage Entrance", env);
-            entrance.transform.position = new Vector3(-2f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", env);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-19.2f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(19.2f, 5.4f, 0f);
+            GameObject entrance = CameraKit.Point("Stage Entrance", env, -2f, -2f);
+            CameraExtents extents = SceneExtents(env, 19.2f);
             Kit.Go("Stage Floor", env).AddComponent<PolyNav2D>();
 
             StageProp("Stage Lamp", env, new Vector3(-8f, 2f, 0f), AnimatorData.Lamp());
@@ -99,16 +94,8 @@ namespace AdventureHost
 
             BuildStageCanvas();
 
-            Kit.Add<AdventureCore.SceneManager>(sceneManager,
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent());
+            GameSceneManager(sceneManager, environment, extents,
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
         }
 
         static GameObject StageProp(string name, Transform parent, Vector3 position, RuntimeAnimatorController controller, bool clickable = true)

@@ -35,13 +35,8 @@ namespace AdventureHost
         {
             GameObject environment = Kit.Go("Environment");
             environment.tag = "Environment";
-            GameObject spawn = Kit.Go("Spawn From Joey Start", environment.transform);
-            spawn.transform.position = new Vector3(1f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            GameObject spawn = CameraKit.Point("Spawn From Joey Start", environment.transform, 1f, -2f);
+            CameraExtents extents = SceneExtents(environment.transform);
 
             MoviePlayer sceneMovie = BuildMoviePlayer("Scene Movie", 3f, null, AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Started", CounterChangeType.Increment))),
                 AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Finished", CounterChangeType.Increment))));
@@ -95,16 +90,9 @@ namespace AdventureHost
             TutorialTemplate tutorial = BuildRhythmTutorial();
             Kit.Button("Tutorial Poster", props, "Tutorial", () => GameManager.instance.Hud.SpawnTutorial(tutorial));
 
-            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
+            GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "ambientSounds", new[] { AudioData.Wind, AudioData.Fountain },
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Left, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent(),
                 "SceneMoviePlayer", sceneMovie);
             BuildSoundOverlay();
         }

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using AdventureCore;
 using NodeEditorFramework;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace AdventureHost
 {
@@ -97,16 +96,8 @@ namespace AdventureHost
             CameraKit.Thing("Gavel", environment.transform, 0f, -1f, CameraKit.Action<OutcomeActionTrial>("TrialZoomTarget", TrialZoom.TrialZoomTargets.Witness),
                 CameraKit.Action<OutcomeActionConversation>("ConversationToTrigger", CameraData.Hearing));
 
-            Kit.Add<AdventureCore.SceneManager>(managerGo,
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", courtExtents,
-                "OnSceneEnd", new UnityEvent());
+            GameSceneManager(managerGo, environment, courtExtents,
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
         }
 
         static void BuildTrialZoom(string name, Transform parent, TrialZoom.TrialZoomTargets target, float x, float y, float halfHeight, GameObject hide, ConversationSpeaker.SpeakerIdTypes speaker)
@@ -117,12 +108,12 @@ namespace AdventureHost
                 "AssignedSpeakers", new List<ConversationSpeaker.SpeakerIdTypes> { speaker });
         }
 
-        public static ConversationUi BuildCameraConversationUi()
+        public static ConversationUi BuildConversationWindow(string prefix, string nextLine, Vector2? textSize = null)
         {
             Engine.BeginAssets();
-            GameObject root = Kit.Ui("Camera Conversation", null);
-            GameObject dialog = Kit.Ui("Camera Dialog", root.transform);
-            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Camera Conversation" };
+            GameObject root = Kit.Ui(prefix + " Conversation", null);
+            GameObject dialog = Kit.Ui(prefix + " Dialog", root.transform);
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = prefix + " Conversation" };
             controller.AddState("Idle", 1f, true);
             foreach (string parameter in new[] { "IsTalking", "IsTalkingFast", "ShowChoices" })
             {
@@ -131,17 +122,17 @@ namespace AdventureHost
             Animator animator = dialog.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
             dialog.AddComponent<ConversationUIAnimHelper>();
-            GameObject footnote = Kit.Ui("Camera Footnote", dialog.transform, false);
+            GameObject footnote = Kit.Ui(prefix + " Footnote", dialog.transform, false);
             ConversationUi ui = root.AddComponent<ConversationUi>();
             Kit.Set(ui,
-                "PlayerUILine", CameraKit.Line("Camera Player Line", dialog.transform),
-                "NPCUILine", CameraKit.Line("Camera NPC Line", dialog.transform),
-                "Nameplate", CameraKit.Line("Camera Nameplate", dialog.transform),
-                "FootnoteUI", Kit.Add<ConversationUIFootnote>(footnote, "Content", Kit.Text("Camera Footnote Text", footnote.transform), "BackgroundImage", footnote.AddComponent<UnityEngine.UI.Image>()),
-                "OptionsParent", Kit.Ui("Camera Options", dialog.transform, false),
+                "PlayerUILine", CameraKit.Line(prefix + " Player Line", dialog.transform, textSize),
+                "NPCUILine", CameraKit.Line(prefix + " NPC Line", dialog.transform, textSize),
+                "Nameplate", CameraKit.Line(prefix + " Nameplate", dialog.transform, textSize),
+                "FootnoteUI", Kit.Add<ConversationUIFootnote>(footnote, "Content", Kit.Text(prefix + " Footnote Text", footnote.transform), "BackgroundImage", footnote.AddComponent<UnityEngine.UI.Image>()),
+                "OptionsParent", Kit.Ui(prefix + " Options", dialog.transform, false),
                 "DialogParent", dialog,
                 "ConversationAnimator", animator,
-                "AdvanceLineButton", Kit.Button("Next Line", root.transform, null, ui.OnAdvanceLineClick));
+                "AdvanceLineButton", Kit.Button(nextLine, root.transform, null, ui.OnAdvanceLineClick));
             Engine.EndAssets();
             return ui;
         }
@@ -216,10 +207,15 @@ namespace AdventureHost
             return new OutcomeSequence { Sequence = canvas };
         }
 
-        public static ConversationUiLine Line(string name, Transform parent)
+        public static ConversationUiLine Line(string name, Transform parent, Vector2? textSize = null)
         {
             GameObject go = Kit.Ui(name, parent);
-            return Kit.Add<ConversationUiLine>(go, "Content", Kit.Text(name + " Text", go.transform), "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
+            TMPro.TextMeshProUGUI text = Kit.Text(name + " Text", go.transform);
+            if (textSize != null)
+            {
+                ((RectTransform)text.transform).sizeDelta = textSize.Value;
+            }
+            return Kit.Add<ConversationUiLine>(go, "Content", text, "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
         }
 
         public static T Fill<T>(T target)

@@ -60,13 +60,12 @@ namespace AdventureHost
             Transform fromStart = Place(Kit.Go("Spawn From Joey Start", env), -8f, -3f);
             Transform fromStreet = Place(Kit.Go("Spawn From Street", env), 7.5f, -1f);
             Place(Kit.Go("Jude Spawn", env), -8.5f, -4f);
-            Kit.Set(manager, "_environmentRoot", environment, "_heroTint", new Color[0], "_rearMarker", rear, "_frontMarker", front, "_leftMarker", left,
+            GameSceneManager(manager.gameObject, environment, SceneExtents(env), "_rearMarker", rear, "_frontMarker", front, "_leftMarker", left,
                 "_heroSpawnPoints", new[]
                 {
                     new HeroSpawnPoint { PreviousScene = FirstScene, Location = fromStart, Facing = Facing.Right, Outcome = new OutcomeSequence { Sequence = CharacterData.JudeJoins } },
                     new HeroSpawnPoint { PreviousScene = Street, Location = fromStreet, Facing = Facing.Left, Outcome = new OutcomeSequence() }
                 });
-            FinishGameScene(manager, env);
         }
 
         static void BuildStreet()
@@ -88,19 +87,8 @@ namespace AdventureHost
             gate.InteractionPosition = Place(Kit.Go("Street Gate Step", gate.transform), -8.5f, -1.5f);
             BuildMarvus(env, new Vector3(0f, -2f, 0f));
             Transform fromBackyard = Place(Kit.Go("Spawn From Backyard", env), -7f, -3f);
-            Kit.Set(manager, "_environmentRoot", environment, "_heroTint", new[] { new Color(1f, 0.8f, 0.6f) },
+            GameSceneManager(manager.gameObject, environment, SceneExtents(env), "_heroTint", new[] { new Color(1f, 0.8f, 0.6f) },
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = Backyard, Location = fromBackyard, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
-            FinishGameScene(manager, env);
-        }
-
-        static void FinishGameScene(AdventureCore.SceneManager manager, Transform env)
-        {
-            GameObject extents = Kit.Go("Camera Extents", env);
-            Transform lowerLeft = Place(Kit.Go("Lower Left Extent", extents.transform), -9.6f, -5.4f);
-            Transform upperRight = Place(Kit.Go("Upper Right Extent", extents.transform), 9.6f, 5.4f);
-            Kit.Set(manager, "_localCounterChangeOutcomes", new CounterChangeOutcome[0], "ambientSounds", new AudioClip[0],
-                "PreArrivalOutcome", new OutcomeSequence(), "_arrivalOutcome", new OutcomeSequence(), "OnSceneEnd", new UnityEvent(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft.gameObject, "UpperRightExtent", upperRight.gameObject));
         }
 
         static void Walkable(string name, Transform env, Vector2 min, Vector2 max)
@@ -134,14 +122,7 @@ namespace AdventureHost
         {
             GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
-            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Verb(verb, approach, canvas) });
-        }
-
-        static Verb Verb(string name, bool approach, OutcomeCanvas canvas)
-        {
-            return Kit.Set(new Verb(name), "_mustApproach", approach, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
-                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
-                "_heroTargets", new HeroTarget[0], "_outcome", new OutcomeSequence { Sequence = canvas });
+            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb(verb, canvas, approach) });
         }
 
         static Transform Place(GameObject go, float x, float y, float z = 0f)
@@ -157,9 +138,9 @@ namespace AdventureHost
             GameObject sprite = Kit.Go("Marvus Sprite", go.transform);
             sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Marvus");
             sprite.AddComponent<Animator>().runtimeAnimatorController = MarvusTalkController();
-            go.AddComponent<Animator>().runtimeAnimatorController = BrainController();
+            go.AddComponent<Animator>().runtimeAnimatorController = BrainController("NPC Brain");
             go.AddComponent<PolyNavAgent>().maxSpeed = 2f;
-            Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Verb("Talk", true, CharacterData.TalkToMarvus) });
+            Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb("Talk", CharacterData.TalkToMarvus, true) });
             interactable.InteractionPosition = Kit.Go("Marvus Interaction Position", go.transform).transform;
             interactable.InteractionPosition.localPosition = new Vector3(-1.5f, 0f, 0f);
             Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.MARVUS);
@@ -205,9 +186,9 @@ namespace AdventureHost
             return marvus;
         }
 
-        static RuntimeAnimatorController BrainController()
+        static RuntimeAnimatorController BrainController(string name)
         {
-            RuntimeAnimatorController brain = new RuntimeAnimatorController { name = "NPC Brain" };
+            RuntimeAnimatorController brain = new RuntimeAnimatorController { name = name };
             brain.AddParameter("Abort", AnimatorControllerParameterType.Trigger);
             brain.AddParameter("Pause", AnimatorControllerParameterType.Bool);
             AnimatorState idle = brain.AddState("Wander", 1f, true);

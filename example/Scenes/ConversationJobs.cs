@@ -2,7 +2,6 @@
 using AdventureCore;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace AdventureHost
@@ -22,9 +21,7 @@ namespace AdventureHost
             GameObject environment = Kit.Go("Environment");
             Transform env = environment.transform;
             GameObject spawn = CameraKit.Point("Spawn From Joey Start", env, -5f, -2f);
-            GameObject extents = Kit.Go("Camera Extents", env);
-            GameObject lowerLeft = CameraKit.Point("Lower Left Extent", extents.transform, -9.6f, -5.4f);
-            GameObject upperRight = CameraKit.Point("Upper Right Extent", extents.transform, 9.6f, 5.4f);
+            CameraExtents extents = SceneExtents(env);
             Kit.Go("PolyNav Map", env).AddComponent<PolyNav2D>();
 
             BuildPolypa(env, new Vector3(3f, -1f, 0f));
@@ -40,16 +37,8 @@ namespace AdventureHost
             Kit.Add<RefresherConvoListener>(Kit.Go("Polypa Refresher Listener", env), "Speaker", ConversationSpeaker.SpeakerIdTypes.POLYPA,
                 "OutcomeToRun", CameraKit.Sequence(CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = ConversationData.PolypaRefreshed } })));
 
-            Kit.Set(manager,
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent());
+            GameSceneManager(manager.gameObject, environment, extents,
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
         }
 
         static NPC BuildPolypa(Transform parent, Vector3 position)
@@ -77,14 +66,7 @@ namespace AdventureHost
             polypa["Talk One Loop"] = new AnimationClip { name = "Polypa Talk One Loop", isLooping = true };
             polypa["Talk Two Loop"] = new AnimationClip { name = "Polypa Talk Two Loop", isLooping = true };
             sprite.AddComponent<Animator>().runtimeAnimatorController = polypa;
-            RuntimeAnimatorController brain = new RuntimeAnimatorController { name = "Polypa Brain" };
-            brain.AddParameter("Abort", AnimatorControllerParameterType.Trigger);
-            brain.AddParameter("Pause", AnimatorControllerParameterType.Bool);
-            AnimatorState wander = brain.AddState("Wander", 1f, true);
-            AnimatorState paused = brain.AddState("Paused", 1f, true);
-            wander.AddTransition(paused, new AnimatorCondition(AnimatorConditionMode.If, "Pause"));
-            paused.AddTransition(wander, new AnimatorCondition(AnimatorConditionMode.IfNot, "Pause"));
-            go.AddComponent<Animator>().runtimeAnimatorController = brain;
+            go.AddComponent<Animator>().runtimeAnimatorController = BrainController("Polypa Brain");
             go.AddComponent<PolyNavAgent>();
             Interactable interactable = CameraKit.Hotspot(go, ConversationData.TalkToPolypa);
             interactable.InteractionPosition = CameraKit.Point("Polypa Interaction Position", go.transform, position.x - 1.5f, position.y).transform;

@@ -22,14 +22,9 @@ namespace AdventureHost
         {
             AdventureCore.SceneManager sceneManager = Kit.Go("Scene Manager").AddComponent<AdventureCore.SceneManager>();
             GameObject environment = Kit.Go("Environment");
-            GameObject entrance = Kit.Go("Data Room Entrance", environment.transform);
-            entrance.transform.position = new Vector3(-3f, -2f, 0f);
-            Kit.Go("Jude Spot", environment.transform).transform.position = new Vector3(-1f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            GameObject entrance = CameraKit.Point("Data Room Entrance", environment.transform, -3f, -2f);
+            CameraKit.Point("Jude Spot", environment.transform, -1f, -2f);
+            CameraExtents extents = SceneExtents(environment.transform);
 
             CounterData lamp = GameData.Counter("Lamp Power");
             CounterData dial = GameData.Counter("Dial");
@@ -158,8 +153,7 @@ namespace AdventureHost
 
             UnityEvent chime = new UnityEvent();
             chime.AddListener(GameData.Counter("Dial Chimes").Increment);
-            Kit.Set(sceneManager,
-                "_environmentRoot", environment,
+            GameSceneManager(sceneManager.gameObject, environment, extents,
                 "_localCounterChangeOutcomes", new[]
                 {
                     DataJobsData.Tally(dial, CounterChangedType.Changed, 0, OutcomeData.When(), "Dial Clicks"),
@@ -168,12 +162,7 @@ namespace AdventureHost
                 "_localCounterChangeEvents", new[] { new CounterChangeEvent { Counter = dial, ChangeType = CounterChangedType.Incremented, Event = chime } },
                 "_heroColorControlCounter", lamp,
                 "_heroTint", new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.8f, 0.8f, 0.6f), new Color(1f, 0.9f, 0.7f), Color.white },
-                "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent());
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
         }
 
         // A cat NPC whose hotspot works only while its counter is above zero (Character.InteractableCounter).

@@ -1,4 +1,5 @@
 // The first game scene (the party leader's start scene) and the hero prefabs it spawns.
+using System.Linq;
 using AdventureCore;
 using UnityEngine;
 using UnityEngine.Events;
@@ -10,24 +11,11 @@ namespace AdventureHost
         static void BuildFirstScene()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject spawn = Kit.Go("Spawn From Start Menu", environment.transform);
-            spawn.transform.position = new Vector3(-2f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            GameObject spawn = CameraKit.Point("Spawn From Start Menu", environment.transform, -2f, -2f);
+            CameraExtents extents = SceneExtents(environment.transform);
 
-            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = StartMenu, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent());
+            GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = StartMenu, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
             BuildCameraContent(environment.transform);
             BuildAnimatorStageDoor(environment.transform);
             BuildBackyardDoor(environment.transform);
@@ -40,6 +28,20 @@ namespace AdventureHost
             BuildParlorDoor(environment.transform);
             BuildSaveContent(environment.transform);
             BuildTrialDoor(environment.transform);
+        }
+
+        static AdventureCore.SceneManager GameSceneManager(GameObject go, GameObject environment, CameraExtents extents, params object[] fields)
+        {
+            object[] defaults = { "_environmentRoot", environment, "_localCounterChangeOutcomes", new CounterChangeOutcome[0], "_heroTint", new Color[0], "ambientSounds", new AudioClip[0],
+                "PreArrivalOutcome", new OutcomeSequence(), "_arrivalOutcome", new OutcomeSequence(), "extents", extents, "OnSceneEnd", new UnityEvent() };
+            return Kit.Add<AdventureCore.SceneManager>(go, defaults.Concat(fields).ToArray());
+        }
+
+        static CameraExtents SceneExtents(Transform parent, float halfWidth = 9.6f)
+        {
+            GameObject extents = Kit.Go("Camera Extents", parent);
+            return Kit.Add<CameraExtents>(extents, "LowerLeftExtent", CameraKit.Point("Lower Left Extent", extents.transform, -halfWidth, -5.4f),
+                "UpperRightExtent", CameraKit.Point("Upper Right Extent", extents.transform, halfWidth, 5.4f));
         }
 
         // A hero prefab asset as StaticHeroData points to it: Hero with its sprite (renderer, animator), follower position and PolyNavAgent.

@@ -150,7 +150,7 @@ namespace AdventureHost
             GameObject go = Kit.Ui("Ability Bar", parent);
             Image background = Kit.Image("Ability Background", go.transform);
             HUDImageSwapper swapper = Kit.Add<HUDImageSwapper>(background.gameObject, "sprites", HudThemeSprites("Ability Bar"));
-            RuntimeAnimatorController controller = HudAssignedController("Ability Slot");
+            RuntimeAnimatorController controller = AnimatorData.Toggle("Ability Slot", "Empty", "Assigned", "Assigned");
             AbilitySlot[] slots = new AbilitySlot[HudAbilitySlots];
             Sprite[] earth = new Sprite[HudAbilitySlots + 1];
             Sprite[] alternia = new Sprite[HudAbilitySlots + 1];
@@ -179,7 +179,7 @@ namespace AdventureHost
             GameObject go = Kit.Ui("Device", parent);
             go.AddComponent<Image>();
             go.AddComponent<Button>();
-            go.AddComponent<Animator>().runtimeAnimatorController = HudAssignedController("Device Slot");
+            go.AddComponent<Animator>().runtimeAnimatorController = AnimatorData.Toggle("Device Slot", "Empty", "Assigned", "Assigned");
             return Kit.Add<DeviceSlot>(go,
                 "frameDisabled", Kit.Image("Device Frame", go.transform).gameObject,
                 "frameEnabled", Kit.Image("Device Frame Lit", go.transform, false).gameObject,
@@ -578,17 +578,6 @@ namespace AdventureHost
         private static Sprite[] HudThemeSprites(string name)
         {
             return new[] { Kit.Sprite(HudThemes[0] + " " + name), Kit.Sprite(HudThemes[1] + " " + name) };
-        }
-
-        private static RuntimeAnimatorController HudAssignedController(string name)
-        {
-            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = name };
-            AnimatorState empty = controller.AddState("Empty", 1f, true);
-            AnimatorState assigned = controller.AddState("Assigned", 1f, true);
-            controller.AddParameter("Assigned", AnimatorControllerParameterType.Bool);
-            empty.AddTransition(assigned, new AnimatorCondition(AnimatorConditionMode.If, "Assigned"));
-            assigned.AddTransition(empty, new AnimatorCondition(AnimatorConditionMode.IfNot, "Assigned"));
-            return controller;
         }
     }
 }

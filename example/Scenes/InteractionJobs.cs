@@ -78,13 +78,8 @@ namespace AdventureHost
         static void BuildHiveHallway()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject spawn = Kit.Go("Spawn From Joey Start", environment.transform);
-            spawn.transform.position = new Vector3(-5f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            GameObject spawn = CameraKit.Point("Spawn From Joey Start", environment.transform, -5f, -2f);
+            CameraExtents extents = SceneExtents(environment.transform);
             Kit.Go("PolyNav Map", environment.transform).AddComponent<PolyNav2D>();
             Interactable door = InteractionThing("Hallway Door", environment, new Vector3(-7f, -1f, 0f), null);
             door.Verbs[0] = InteractionData.MakeVerb("Go Back", InteractionData.Run(InteractionExit(FirstScene)));
@@ -96,17 +91,9 @@ namespace AdventureHost
             Interactable lamp = InteractionThing("Hallway Lamp", environment, new Vector3(2f, 1f, 0f), null, "_bypassMenu", true);
             lamp.Verbs[0] = InteractionData.MakeVerb("Switch Off", InteractionData.Run(lightsOut, InteractionData.Message("It's pitch dark. The way back is to the left.")));
 
-            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
+            GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "_hudIndex", 1,
-                "OnSceneEnd", new UnityEvent());
+                "_hudIndex", 1);
         }
 
         static void BuildInteractionHud(Hud hud)

@@ -6,7 +6,6 @@ using AdventureCore;
 using RockMinigame;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace AdventureHost
@@ -27,24 +26,15 @@ namespace AdventureHost
             GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
             go.AddComponent<BoxCollider2D>();
-            Verb enter = Kit.Set(new Verb(), "_name", verb, "_mustApproach", false, "_outcome", new OutcomeSequence { Sequence = MinigameData.Outcome(name + " " + verb, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", scene)) },
-                "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0], "_interactableTargets", new InteractableTarget[0],
-                "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0], "_heroTargets", new HeroTarget[0]);
+            Verb enter = OutcomeData.Verb(verb, MinigameData.Outcome(name + " " + verb, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", scene)));
             Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { enter });
         }
 
         static Transform MinigameSceneManager()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
-            AdventureCore.SceneManager manager = Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"), "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0], "_heroTint", new Color[0], "ambientSounds", new AudioClip[0],
-                "_heroSpawnPoints", new HeroSpawnPoint[0], "PreArrivalOutcome", new OutcomeSequence(), "_arrivalOutcome", new OutcomeSequence(),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight), "OnSceneEnd", new UnityEvent());
+            CameraExtents extents = SceneExtents(environment.transform);
+            AdventureCore.SceneManager manager = GameSceneManager(Kit.Go("Scene Manager"), environment, extents, "_heroSpawnPoints", new HeroSpawnPoint[0]);
             manager.HideHUDOnArrival = true;
             manager.ShowHUDOnArrival = false;
             manager.AllowPauseAnytime = true;

@@ -17,13 +17,8 @@ namespace AdventureHost
         static void BuildOutcomeHall()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject entrance = Kit.Go("Hall Entrance", environment.transform);
-            entrance.transform.position = new Vector3(-3f, -2f, 0f);
-            GameObject extents = Kit.Go("Camera Extents", environment.transform);
-            GameObject lowerLeft = Kit.Go("Lower Left Extent", extents.transform);
-            lowerLeft.transform.position = new Vector3(-9.6f, -5.4f, 0f);
-            GameObject upperRight = Kit.Go("Upper Right Extent", extents.transform);
-            upperRight.transform.position = new Vector3(9.6f, 5.4f, 0f);
+            GameObject entrance = CameraKit.Point("Hall Entrance", environment.transform, -3f, -2f);
+            CameraExtents extents = SceneExtents(environment.transform);
 
             Transform room = environment.transform;
             Kit.Go("Hall Floor", room).AddComponent<PolyNav2D>().polygons.Add(new[] { new Vector2(-9f, -5f), new Vector2(9f, -5f), new Vector2(9f, 0f), new Vector2(-9f, 0f) });
@@ -49,22 +44,15 @@ namespace AdventureHost
             BuildHallProps(room);
             BuildHallViews(room);
 
-            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
+            GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "_heroSpawnPoints", new[]
                 {
                     new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() },
                     new HeroSpawnPoint { PreviousScene = OutcomeHall, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() }
                 },
-                "PreArrivalOutcome", new OutcomeSequence(),
                 "_arrivalOutcome", OutcomeData.Sequence(OutcomeData.HallArrival),
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft, "UpperRightExtent", upperRight),
-                "OnSceneEnd", new UnityEvent(),
                 "SceneMoviePlayer", BuildHallProjector(room),
-                "ConversationUIOverride", BuildHallConversationWindow(),
+                "ConversationUIOverride", BuildConversationWindow("Hall", "Hall Next Line", new Vector2(1400f, 240f)),
                 "HeroConversationData", OutcomeData.PartyTalk);
         }
 
@@ -209,48 +197,9 @@ namespace AdventureHost
             return movie;
         }
 
-        static ConversationUi BuildHallConversationWindow()
-        {
-            Engine.BeginAssets();
-            GameObject root = Kit.Ui("Hall Conversation", null);
-            GameObject dialog = Kit.Ui("Hall Dialog", root.transform);
-            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Hall Conversation" };
-            controller.AddState("Idle", 1f, true);
-            foreach (string parameter in new[] { "IsTalking", "IsTalkingFast", "ShowChoices" })
-            {
-                controller.AddParameter(parameter, AnimatorControllerParameterType.Bool);
-            }
-            Animator animator = dialog.AddComponent<Animator>();
-            animator.runtimeAnimatorController = controller;
-            dialog.AddComponent<ConversationUIAnimHelper>();
-            GameObject footnote = Kit.Ui("Hall Footnote", dialog.transform, false);
-            ConversationUi window = root.AddComponent<ConversationUi>();
-            Kit.Set(window,
-                "PlayerUILine", HallConversationLine("Hall Player Line", dialog.transform),
-                "NPCUILine", HallConversationLine("Hall NPC Line", dialog.transform),
-                "Nameplate", HallConversationLine("Hall Nameplate", dialog.transform),
-                "FootnoteUI", Kit.Add<ConversationUIFootnote>(footnote, "Content", Kit.Text("Hall Footnote Text", footnote.transform), "BackgroundImage", footnote.AddComponent<UnityEngine.UI.Image>()),
-                "OptionsParent", Kit.Ui("Hall Options", dialog.transform, false),
-                "DialogParent", dialog,
-                "ConversationAnimator", animator,
-                "AdvanceLineButton", Kit.Button("Hall Next Line", root.transform, null, window.OnAdvanceLineClick));
-            Engine.EndAssets();
-            return window;
-        }
-
-        static ConversationUiLine HallConversationLine(string name, Transform parent)
-        {
-            GameObject go = Kit.Ui(name, parent);
-            TMPro.TextMeshProUGUI text = Kit.Text(name + " Text", go.transform);
-            ((RectTransform)text.transform).sizeDelta = new Vector2(1400f, 240f);
-            return Kit.Add<ConversationUiLine>(go, "Content", text, "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
-        }
-
         public static Interactable OutcomeHotspot(string name, Transform parent, OutcomeCanvas canvas, Vector3 position)
         {
-            GameObject go = Kit.Go(name, parent);
-            go.transform.position = position;
-            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb("Use", canvas) });
+            return Hotspot(name, parent, position, "Use", false, canvas);
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Text;
 using AdventureCore;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace AdventureHost
@@ -73,9 +72,7 @@ namespace AdventureHost
             Kit.Go("PolyNav Map", env).AddComponent<PolyNav2D>();
             Transform fromJoey = FlowPoint("Spawn From Joey Start", env, 5f, -3f);
             Transform fromLoader = FlowPoint("Spawn From Loader", env, 0f, -4f);
-            GameObject extents = Kit.Go("Camera Extents", env);
-            Transform lowerLeft = FlowPoint("Lower Left Extent", extents.transform, -9.6f, -5.4f);
-            Transform upperRight = FlowPoint("Upper Right Extent", extents.transform, 9.6f, 5.4f);
+            CameraExtents extents = SceneExtents(env);
 
             FlowThing("Joey Hatch", env, 6f, -1f, true, FlowVerb("Climb Down", SceneFlowData.ToJoeyStart));
             FlowThing("Hive Lights", env, -6f, 2f, true, FlowVerb("Switch", SceneFlowData.SwitchLights));
@@ -98,9 +95,7 @@ namespace AdventureHost
             banner.runtimeAnimatorController = BannerController();
             Kit.Add<UIHeader>(header, "_lines", new[] { HudLabel("Banner Line 1", header.transform), HudLabel("Banner Line 2", header.transform), HudLabel("Banner Line 3", header.transform) }, "_animator", banner);
 
-            Kit.Add<AdventureCore.SceneManager>(Kit.Go("Scene Manager"),
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
+            GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "_heroColorControlCounter", SceneFlowData.HiveLights,
                 "_heroTint", new[] { Color.white, new Color(0.7f, 0.8f, 1f), new Color(0.4f, 0.4f, 0.6f) },
                 "ambientSounds", new[] { SceneFlowData.HiveHum },
@@ -109,14 +104,11 @@ namespace AdventureHost
                     new HeroSpawnPoint { PreviousScene = FirstScene, Location = fromJoey, Facing = Facing.Left, Outcome = new OutcomeSequence { Sequence = SceneFlowData.SpawnFromJoey } },
                     new HeroSpawnPoint { PreviousScene = "", Location = fromLoader, Facing = Facing.Right, Outcome = new OutcomeSequence(), UseForLoader = true }
                 },
-                "PreArrivalOutcome", new OutcomeSequence(),
                 "_arrivalOutcome", new OutcomeSequence { Sequence = SceneFlowData.HiveArrival },
                 "orthoSize", 4.5f,
                 "setOrthoSize", true,
-                "extents", Kit.Add<CameraExtents>(extents, "LowerLeftExtent", lowerLeft.gameObject, "UpperRightExtent", upperRight.gameObject),
                 "_hudIndex", 1,
-                "debugHero", "",
-                "OnSceneEnd", new UnityEvent());
+                "debugHero", "");
         }
 
         // The debug loader a debug new game lands in: a button per game scene, as its loader script offers them.
@@ -171,9 +163,7 @@ namespace AdventureHost
 
         static Verb FlowVerb(string name, OutcomeCanvas outcome)
         {
-            return Kit.Set(new Verb(name), "_mustApproach", false, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
-                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
-                "_heroTargets", new HeroTarget[0], "_defaultTargetFail", new OutcomeSequence(), "_outcome", new OutcomeSequence { Sequence = outcome });
+            return InteractionData.MakeVerb(name, new OutcomeSequence { Sequence = outcome });
         }
 
         static Transform FlowPoint(string name, Transform parent, float x, float y)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AdventureCore;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace AdventureHost
@@ -33,16 +32,9 @@ namespace AdventureHost
             TrialStand("Judge's Bench", environment.transform, TrialZoom.TrialZoomTargets.Judge, 0f, 3f, ConversationSpeaker.SpeakerIdTypes.DIEMEN, ConversationSpeaker.BloodTypeTextColor.GREY, null);
             TrialStand("Gallery", environment.transform, TrialZoom.TrialZoomTargets.Gallery, -3f, 3f, ConversationSpeaker.SpeakerIdTypes.TYZIAS, ConversationSpeaker.BloodTypeTextColor.TEAL, null);
 
-            Kit.Add<AdventureCore.SceneManager>(managerGo,
-                "_environmentRoot", environment,
-                "_localCounterChangeOutcomes", new CounterChangeOutcome[0],
-                "_heroTint", new Color[0],
-                "ambientSounds", new AudioClip[0],
+            GameSceneManager(managerGo, environment, courtExtents,
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
-                "PreArrivalOutcome", new OutcomeSequence(),
-                "_arrivalOutcome", TrialData.Arrival,
-                "extents", courtExtents,
-                "OnSceneEnd", new UnityEvent());
+                "_arrivalOutcome", TrialData.Arrival);
         }
 
         // A speaker's place in the courtroom with the trial zoom that frames it.

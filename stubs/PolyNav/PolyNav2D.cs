@@ -25,7 +25,7 @@ public class PolyNav2D : MonoBehaviour
     {
         for (int i = 0; i < polygons.Count; i++)
         {
-            if (PolyNav.Polygon.Contains(polygons[i], point) != (i == 0))
+            if (UnityEngine.Geometry2D.Contains(polygons[i], point) != (i == 0))
             {
                 return false;
             }
@@ -34,24 +34,10 @@ public class PolyNav2D : MonoBehaviour
     }
 }
 
+// The game imports the PolyNav namespace; the stand-in's types sit in the global namespace, as PolyNavAgent does.
 namespace PolyNav
 {
-    internal static class Polygon
+    internal static class Namespace
     {
-        // Even-odd ray casting test.
-        internal static bool Contains(Vector2[] points, Vector2 p)
-        {
-            bool inside = false;
-            for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
-            {
-                Vector2 a = points[i];
-                Vector2 b = points[j];
-                if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x)
-                {
-                    inside = !inside;
-                }
-            }
-            return inside;
-        }
     }
 }

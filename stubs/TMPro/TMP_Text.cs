@@ -210,32 +210,24 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         private string m_Id;
-        private string m_Text;
 
         internal TMP_LinkInfo(string id, int firstCharacter)
         {
             linkTextfirstCharacterIndex = firstCharacter;
             linkTextLength = 0;
             m_Id = id;
-            m_Text = "";
         }
 
         internal TMP_LinkInfo Closed(List<TMP_CharacterInfo> characters)
         {
             TMP_LinkInfo closed = this;
             closed.linkTextLength = characters.Count - linkTextfirstCharacterIndex;
-            closed.m_Text = new string(characters.Skip(linkTextfirstCharacterIndex).Select(c => c.character).ToArray());
             return closed;
         }
 
         public string GetLinkID()
         {
             return m_Id;
-        }
-
-        public string GetLinkText()
-        {
-            return m_Text;
         }
     }
 

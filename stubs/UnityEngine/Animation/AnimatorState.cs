@@ -51,7 +51,6 @@ namespace UnityEngine
     public class AnimatorState
     {
         public string name;
-        public string tag;
         public AnimationClip clip;
         public float speed = 1f;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();

@@ -5,13 +5,11 @@ namespace UnityEngine
     {
         private readonly string m_Name;
         private readonly string m_FullPath;
-        private readonly string m_Tag;
 
         internal AnimatorStateInfo(AnimatorState state, string layerName, float normalizedTime, AnimationClip clip)
         {
             m_Name = state.name;
             m_FullPath = layerName + "." + state.name;
-            m_Tag = state.tag ?? "";
             this.normalizedTime = normalizedTime;
             length = clip != null && clip.length > 0f ? clip.length : 1f;
             loop = clip != null && clip.isLooping;
@@ -21,24 +19,9 @@ namespace UnityEngine
         public float length { get; }
         public bool loop { get; }
 
-        public int shortNameHash
-        {
-            get { return Animator.StringToHash(m_Name); }
-        }
-
-        public int fullPathHash
-        {
-            get { return Animator.StringToHash(m_FullPath); }
-        }
-
         public bool IsName(string name)
         {
             return name == m_Name || name == m_FullPath;
-        }
-
-        public bool IsTag(string tag)
-        {
-            return tag == m_Tag;
         }
     }
 }

@@ -26,10 +26,5 @@ namespace UnityEngine
         {
             Engine.StopCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
     }
 }

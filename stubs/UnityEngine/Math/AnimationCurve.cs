@@ -58,15 +58,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
         // Cubic Hermite between neighbouring keys; clamped to the first/last key outside them.
         public float Evaluate(float time)
         {

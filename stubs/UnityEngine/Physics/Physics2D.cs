@@ -51,11 +51,6 @@ namespace UnityEngine
             return best;
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-        }
-
         private static IEnumerable<Collider2D> Colliders(int layerMask)
         {
             return Object.FindObjectsOfType<Collider2D>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0);

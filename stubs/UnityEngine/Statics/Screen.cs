@@ -44,12 +44,6 @@ namespace UnityEngine
             get { return (Resolution[])Supported.Clone(); }
         }
 
-        // Like Unity: the screen's mode when fullscreen, the desktop's when windowed.
-        public static Resolution currentResolution
-        {
-            get { return fullScreen ? new Resolution(width, height) : Desktop; }
-        }
-
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
