@@ -1,9 +1,12 @@
 // The host: what the Unity player does. It registers the scenes, runs frames and passes the player's input on.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using NodeEditorFramework;
+using NodeEditorFramework.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,9 +17,13 @@ namespace AdventureHost
 {
     public static class Host
     {
+        // The canvas open in the Unity editor's Node Editor window, which the host plays.
+        private static NodeCanvas _editedCanvas;
+
         public static void Start(string firstScene = Scenes.GlobalModule)
         {
             Engine.Reset();
+            _editedCanvas = null;
             Scenes.Register();
             SceneManager.LoadScene(firstScene, LoadSceneMode.Single);
             Wait(0.1f);
@@ -124,6 +131,56 @@ namespace AdventureHost
             Engine.Step();
         }
 
+        // Opens the outcome canvas of the named hotspot's first verb in the node editor, which then draws it each frame; no name closes it.
+        public static bool Edit(string name)
+        {
+            Engine.FrameUpdate -= DrawEditedCanvas;
+            GameObject target = name.Length > 0 ? Find(name) : null;
+            AdventureCore.Interactable interactable = target != null ? target.GetComponent<AdventureCore.Interactable>() : null;
+            _editedCanvas = interactable != null ? interactable.Verbs.Select(verb => verb.Outcome.Sequence).FirstOrDefault(canvas => canvas != null) : null;
+            if (_editedCanvas != null)
+            {
+                if (_editedCanvas.editorStates.Length == 0)
+                {
+                    _editedCanvas.editorStates = new[] { new NodeEditorState() };
+                }
+                Engine.FrameUpdate += DrawEditedCanvas;
+            }
+            Engine.Step();
+            return _editedCanvas != null;
+        }
+
+        private static void DrawEditedCanvas()
+        {
+            NodeEditor.DrawCanvas(_editedCanvas, _editedCanvas.editorStates[0]);
+        }
+
+        // The edited canvas: each node with its inputs, outputs and actions, each with the index of its X button (press X N), then the open menu or box.
+        private static void DescribeEditedCanvas(StringBuilder screen)
+        {
+            screen.AppendLine("node editor: " + _editedCanvas.name);
+            int deleteButton = 0;
+            string Buttons(IEnumerable<string> labels)
+            {
+                string[] listed = labels.Select(label => label + " (X " + deleteButton++ + ")").ToArray();
+                return listed.Length > 0 ? string.Join(", ", listed) : "none";
+            }
+            foreach (OutcomeBase node in _editedCanvas.nodes)
+            {
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "node {0} at ({1:0.##}, {2:0.##}): inputs {3}; outputs {4}; actions {5}", node.name, node.rect.x, node.rect.y,
+                    Buttons(node.Inputs.Select(input => input.connection != null ? input.name + " from " + input.connection.body.name : input.typeID)),
+                    Buttons(node.Outputs.Select(output => output.name)), Buttons(node.ActionsList.Where(action => action).Select(action => action.ActionName))));
+            }
+            if (GenericMenu.Shown != null)
+            {
+                screen.AppendLine("menu: " + string.Join(", ", GenericMenu.Shown.Items));
+            }
+            if (ConfirmationBox.Shown != null)
+            {
+                screen.AppendLine("box " + ConfirmationBox.Shown.Title + ": " + ConfirmationBox.Shown.Message);
+            }
+        }
+
         public static string Screen()
         {
             StringBuilder screen = new StringBuilder();
@@ -181,6 +238,10 @@ namespace AdventureHost
                 screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera {0}: ({1:0.##}, {2:0.##}) size {3:0.##}{4}{5}", camera.name, camera.transform.position.x, camera.transform.position.y, camera.orthographicSize,
                     blur != null && blur.BlurAmount > 0f ? string.Format(CultureInfo.InvariantCulture, " blur {0:0.##}", blur.BlurAmount) : "", blink != null && blink.Closed > 0f ? string.Format(CultureInfo.InvariantCulture, " blink {0:0.##}", blink.Closed) : ""));
             }
+            if (_editedCanvas != null)
+            {
+                DescribeEditedCanvas(screen);
+            }
             return screen.ToString();
         }
 
@@ -189,6 +250,11 @@ namespace AdventureHost
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 2);
             string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            if (_editedCanvas == null && new[] { "menu", "press", "pick", "confirm", "cancel" }.Contains(parts[0]))
+            {
+                output.WriteLine("the node editor is not open: edit NAME first");
+                return true;
+            }
             switch (parts[0])
             {
                 case "":
@@ -243,6 +309,53 @@ namespace AdventureHost
                     {
                         output.WriteLine("nothing to type into: click an input field first");
                     }
+                    break;
+                case "edit":
+                    if (!Edit(argument) && argument.Length > 0)
+                    {
+                        output.WriteLine("no outcome sequence to edit: " + argument);
+                    }
+                    break;
+                case "menu":
+                    string[] point = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    NodeEditor.ShowCanvasMenu(_editedCanvas, _editedCanvas.editorStates[0], new Vector2(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture)));
+                    Engine.Step();
+                    break;
+                case "press":
+                    int lastSpace = argument.LastIndexOf(' ');
+                    int nth = 0;
+                    bool counted = lastSpace > 0 && int.TryParse(argument.Substring(lastSpace + 1), out nth);
+                    GUILayout.Click(counted ? argument.Substring(0, lastSpace) : argument, nth);
+                    Engine.Step();
+                    // A press that met no such button in that draw lapses with it.
+                    GUILayout.Click(null);
+                    break;
+                case "pick":
+                    if (GenericMenu.Shown != null && GenericMenu.Shown.Items.Contains(argument))
+                    {
+                        GenericMenu.Shown.Pick(argument);
+                    }
+                    else
+                    {
+                        output.WriteLine("no menu item: " + argument);
+                    }
+                    Engine.Step();
+                    break;
+                case "confirm":
+                case "cancel":
+                    if (ConfirmationBox.Shown == null)
+                    {
+                        output.WriteLine("no confirmation box to answer");
+                    }
+                    else if (parts[0] == "confirm")
+                    {
+                        ConfirmationBox.Shown.Confirm();
+                    }
+                    else
+                    {
+                        ConfirmationBox.Shown.Cancel();
+                    }
+                    Engine.Step();
                     break;
                 case "quit":
                     return false;

@@ -1,5 +1,7 @@
-// Stand-in for the Node Editor Framework's NodeEditor and NodeEditorCallbacks (the framework is not available here; no editor window exists).
+// Stand-in for the Node Editor Framework's NodeEditor (with its input controls' canvas context menu) and NodeEditorCallbacks (the framework is not available here; no editor window exists).
 using System;
+using System.Reflection;
+using NodeEditorFramework.Utilities;
 using UnityEngine;
 
 namespace NodeEditorFramework
@@ -19,6 +21,23 @@ namespace NodeEditorFramework
             {
                 node.DrawNode();
             }
+        }
+
+        // The canvas's context menu, as a right click on empty canvas shows it: each node kind that is not hidden, by its context text;
+        // the pick creates that node at the click and adds it to the canvas.
+        public static void ShowCanvasMenu(NodeCanvas nodeCanvas, NodeEditorState editorState, Vector2 canvasPos)
+        {
+            editorState.lastMouseClickPos = canvasPos;
+            GenericMenu menu = new GenericMenu();
+            foreach (Node kind in AssemblySearcher.GetImplementations<Node>())
+            {
+                NodeAttribute attribute = kind.GetType().GetCustomAttribute<NodeAttribute>();
+                if (attribute != null && !attribute.hide)
+                {
+                    menu.AddItem(new GUIContent(attribute.contextText), false, picked => nodeCanvas.nodes.Add(((Node)picked).Create(canvasPos)), kind);
+                }
+            }
+            menu.ShowRaw(canvasPos, 40f);
         }
 
         public static void RepaintClients()

@@ -1,11 +1,10 @@
-// Jobs D1-D3: outcome sequences run from the Outcome Hall's hotspots, each outcome action inside a sequence, the node editor's calls.
+// Jobs D1-D3: outcome sequences run from the Outcome Hall's hotspots, each outcome action inside a sequence, the node editor played through the host's commands.
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using AdventureCore;
 using AdventureHost;
-using NodeEditorFramework;
-using NodeEditorFramework.Utilities;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
@@ -164,19 +163,32 @@ namespace AdventureCore.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // Runs host command lines as the designer types them; returns what they print.
+        private static string Commands(params string[] lines)
+        {
+            StringWriter output = new StringWriter();
+            foreach (string line in lines)
+            {
+                Host.Command(line, output);
+            }
+            return output.ToString();
+        }
+
+        private static string[] MenuItems(string screen)
+        {
+            return screen.Split('\n').Last(line => line.StartsWith("menu: ")).Substring(6).Trim().Split(", ").OrderBy(item => item).ToArray();
+        }
+
         [Fact]
         public void D3_NodeEditorCreatesANodeAddsAnActionAndPortsAndDeletesAfterConfirmation()
         {
-            OutcomeCanvas canvas = ScriptableObject.CreateInstance<OutcomeCanvas>();
-            canvas.editorStates = new[] { new NodeEditorState() };
-            OutcomeBase node = (OutcomeBase)ScriptableObject.CreateInstance<OutcomeBase>().Create(new Vector2(40f, 60f));
-            canvas.nodes.Add(node);
-            Assert.Equal(OutcomeBase.ID, node.name);
-            Assert.Equal(new Rect(40f, 60f, 300f, 205f), node.rect);
-
+            Host.Start();
+            Commands("click New Game", "wait 0.5", "click Decline", "wait 3", "click Outcome Hall Door", "wait 3", "key Space", "wait 0.5", "edit Marked Spot");
+            string screen = Commands("menu 400 300", "pick Outcome/Outcome Node", "press + 2", "screen");
+            Assert.Contains("node Outcome at (400, 300): inputs none; outputs none; actions none", screen);
             string[] actions = { "Message", "Inventory", "Counters", "Conversation", "ChangeScene", "Fade", "Sound", "Animation", "Movement", "NPC Goal",
                 "Polynav", "ChangeHeroes", "Chittr", "Cutscene", "Trial", "UI", "Utility", "VFX", "Zoom", "ChangeCameraTarget", "Custom Outcome" };
-            Assert.Equal(actions.OrderBy(a => a), OutcomeActionBase.GetAvailableOutcomeActions().OrderBy(a => a));
+            Assert.Equal(actions.OrderBy(a => a), MenuItems(screen));
             foreach (string action in actions)
             {
                 OutcomeActionBase created = OutcomeActionBase.CreateNewOutcomeAction(action);
@@ -184,41 +196,23 @@ namespace AdventureCore.Tests
                 created.DrawAction();
             }
 
-            ScriptableObject added = null;
-            NodeEditorCallbacks.OnNodeObjectAdded += (n, so) => added = so;
-            GUILayout.Click("+");
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            Assert.Equal(actions.OrderBy(a => a), GenericMenu.Shown.Items.OrderBy(a => a));
-            GenericMenu.Shown.Pick("Counters");
-            Assert.IsType<OutcomeActionCounters>(Assert.Single(node.ActionsList));
-            Assert.Same(node.ActionsList[0], added);
+            screen = Commands("pick Counters", "press Add Output 2", "screen");
+            Assert.Equal(new[] { "Actions Finished", "Activate Failed", "Cancel", "Confirm", "Immediate" }, MenuItems(screen));
+            screen = Commands("pick Confirm", "press Add Input 2", "pick Immediate", "press X 2", "screen");
+            Assert.Contains("node Outcome at (400, 300): inputs Immediate (X 4); outputs Confirm (X 5); actions Counters (X 6)", screen);
+            Assert.Contains("box Delete Input: Are you sure you want to delete this Actions Finished input?", screen);
+            screen = Commands("cancel", "screen");
+            Assert.Contains("node Look Out at (0, 0): inputs Actions Finished from Walk (X 2); outputs none; actions Message (X 3)", screen);
+            Assert.DoesNotContain("box ", screen);
+            screen = Commands("press X 2", "confirm", "press X 4", "confirm", "screen");
+            Assert.Contains("node Look Out at (0, 0): inputs none; outputs none; actions Message (X 2)", screen);
+            Assert.Contains("node Outcome at (400, 300): inputs Immediate (X 3); outputs none; actions Counters (X 4)", screen);
 
-            GUILayout.Click("Add Output");
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            Assert.Equal(new[] { "Immediate", "Actions Finished", "Confirm", "Cancel", "Activate Failed" }.OrderBy(c => c), GenericMenu.Shown.Items.OrderBy(c => c));
-            GenericMenu.Shown.Pick("Confirm");
-            GUILayout.Click("Add Input");
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            GenericMenu.Shown.Pick("Immediate");
-            Assert.Equal("Confirm", Assert.Single(node.Outputs).typeID);
-            Assert.Equal("Immediate", Assert.Single(node.Inputs).typeID);
-
-            GUILayout.Click("X", 1);
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            Assert.Equal("Are you sure you want to delete this Confirm output?", ConfirmationBox.Shown.Message);
-            ConfirmationBox.Shown.Cancel();
-            Assert.Single(node.Outputs);
-            GUILayout.Click("X", 1);
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            ConfirmationBox.Shown.Confirm();
-            Assert.Empty(node.Outputs);
-            GUILayout.Click("X", 0);
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            Assert.Equal("Are you sure you want to delete this Immediate input?", ConfirmationBox.Shown.Message);
-            ConfirmationBox.Shown.Confirm();
-            Assert.Empty(node.Inputs);
-            NodeEditor.DrawCanvas(canvas, canvas.editorStates[0]);
-            Assert.Single(node.ActionsList);
+            screen = Commands("edit", "click Marked Spot", "wait 0.2", "screen");
+            Assert.DoesNotContain("node editor", screen);
+            Assert.Contains("Message: You look out of the hall window.", screen);
+            Assert.Contains("Ready + Walk, moving", screen);
+            Assert.Empty(Engine.Exceptions);
         }
     
         private static LiveHeroData Leader

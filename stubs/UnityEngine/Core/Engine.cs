@@ -21,7 +21,8 @@ namespace UnityEngine
 
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        internal static event Action FrameUpdate;
+        // Per-frame work after the Updates: stand-ins' own (tweens, layout) and the host's (the node editor window's draw).
+        public static event Action FrameUpdate;
 
         public static void Step()
         {
