@@ -269,6 +269,12 @@ namespace AdventureHost
             AnimatorState still = c.AddState("Still", 1f, true);
             AnimatorState ring = c.AddState("Ring", 1f, true);
             AnimatorState echo = c.AddState("Echo", 1f);
+            ring.clip.events = new[]
+            {
+                new AnimationEvent { time = 0f, functionName = "DoEvent" },
+                new AnimationEvent { time = 0f, functionName = "SetSortingLayer", intParameter = 3 },
+                new AnimationEvent { time = 0.5f, functionName = "ChangePlaybackSpeed", floatParameter = 1.5f }
+            };
             still.AddTransition(ring, Trigger("Use"));
             ring.AddTransition(echo, Trigger("Next"));
             echo.AddTransition(still, true, 1f);

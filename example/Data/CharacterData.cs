@@ -11,7 +11,7 @@ namespace AdventureHost
         public static NPCId Marvus;
         public static NPCGoalSequence Errands;
         public static Conversation MarvusChat;
-        public static OutcomeCanvas ToBackyard, ToStreet, BackToBackyard, JudeJoins, RingBell, Whistle, Trampoline, SprinklerTap, OpenShed, TalkToMarvus;
+        public static OutcomeCanvas ToBackyard, ToStreet, BackToBackyard, JudeJoins, RingBell, Whistle, Trampoline, SprinklerTap, OpenShed, TalkToMarvus, RideLift;
 
         public static void Build()
         {
@@ -56,6 +56,10 @@ namespace AdventureHost
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Burst", Type = AnimatorControllerParameterType.Trigger },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Pressure", Type = AnimatorControllerParameterType.Float, Value = "2.5" },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Heads", Type = AnimatorControllerParameterType.Int, Value = "3" }
+            })));
+            RideLift = OutcomeData.Canvas("Ride The Garden Lift", Node("Ride", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
+            {
+                new AnimParamSet { ObjectName = "Garden Lift", ParamName = "Ride", Type = AnimatorControllerParameterType.Trigger }
             })));
             OpenShed = OutcomeData.Canvas("Open The Shed", Node("Creak", 0f, OutcomeData.Message("The shed door creaks open.")));
             MarvusChat = CameraKit.Fill(Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildConversationWindow("Camera", "Next Line"), "Lines", new List<ConversationLine>

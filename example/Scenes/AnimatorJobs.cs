@@ -54,16 +54,17 @@ namespace AdventureHost
             StageProp("Stage Pigeon", env, new Vector3(-8f, -1f, 0f), AnimatorData.Pigeon());
 
             GameObject gong = StageProp("Stage Gong", env, new Vector3(-6f, -1f, 0f), AnimatorData.Gong());
-            Kit.Go("Gong Ripple", gong.transform).AddComponent<SpriteRenderer>();
+            GameObject ripple = Kit.Go("Gong Ripple", gong.transform, false);
+            ripple.AddComponent<SpriteRenderer>();
             Kit.Add<global::EventTrigger>(gong, "ThingToTrigger", AnimatorData.CounterOutcome("Stage Gong Triggered"), "stringToOutcomes", new System.Collections.Generic.List<StringToOutcome>
             {
                 Kit.Set(new StringToOutcome { _Name = "Begin" }, "_outcome", AnimatorData.CounterOutcome("Stage Gong Begun")),
                 Kit.Set(new StringToOutcome { _Name = "End" }, "_outcome", AnimatorData.CounterOutcome("Stage Gong Ended"))
             });
-            AnimChangePlaybackSpeed speed = Kit.Add<AnimChangePlaybackSpeed>(gong, "AnimatorToChange", gong.GetComponent<Animator>(), "AnimatorParamName", "Speed", "MaxSpeed", 3f);
-            UnityEvent faster = new UnityEvent();
-            faster.AddListener(() => speed.ChangePlaybackSpeed(1.5f));
-            Kit.Add<UnityEventTrigger>(gong, "trigger", faster);
+            Kit.Add<AnimChangePlaybackSpeed>(gong, "AnimatorToChange", gong.GetComponent<Animator>(), "AnimatorParamName", "Speed", "MaxSpeed", 3f);
+            UnityEvent showRipple = new UnityEvent();
+            showRipple.AddListener(() => ripple.SetActive(true));
+            Kit.Add<UnityEventTrigger>(gong, "trigger", showRipple);
             Kit.Add<AnimChangeSortingLayer>(gong, "SpriteToChange", gong.GetComponent<SpriteRenderer>());
             Kit.Add<SetTriggerFromKeyFrame>(gong, "objectName", "Stage Bell", "triggerName", "Ring");
 

@@ -45,7 +45,10 @@ namespace AdventureHost
             Place(Kit.Go("Porch Steps", env), -4f, 0.5f);
             Place(Kit.Go("Garden Bench", env), 3f, -1.5f);
             Place(Kit.Go("Wheelbarrow", env), 0f, -4f).gameObject.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Wheelbarrow");
-            Place(Kit.Go("Garden Lift", env), -2f, -4.5f).gameObject.AddComponent<ElevatorMoveHelper>();
+            Interactable lift = Hotspot("Garden Lift", env, new Vector3(-2f, -4.5f, 0f), "Ride", true, CharacterData.RideLift);
+            lift.InteractionPosition = lift.transform;
+            lift.gameObject.AddComponent<ElevatorMoveHelper>();
+            lift.gameObject.AddComponent<Animator>().runtimeAnimatorController = LiftController();
             Hotspot("Dinner Bell", env, new Vector3(-2f, 2f, 0f), "Ring", false, CharacterData.RingBell);
             Hotspot("Whistle", env, new Vector3(-1f, 2f, 0f), "Blow", false, CharacterData.Whistle);
             Hotspot("Trampoline", env, new Vector3(0f, 2f, 0f), "Bounce", false, CharacterData.Trampoline);
@@ -214,9 +217,25 @@ namespace AdventureHost
             return controller;
         }
 
+        // The lift's ride clip moves the party up as its doors close, by the animation event Unity's clip would hold.
+        static RuntimeAnimatorController LiftController()
+        {
+            RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "Garden Lift" };
+            controller.AddParameter("Ride", AnimatorControllerParameterType.Trigger);
+            AnimatorState idle = controller.AddState("Idle", 1f, true);
+            AnimatorState ride = controller.AddState("Ride", 2f);
+            ride.clip.events = new[] { new AnimationEvent { time = 1f, functionName = "MoveHeroes", floatParameter = 3f } };
+            idle.AddTransition(ride, new AnimatorCondition(AnimatorConditionMode.If, "Ride"));
+            ride.AddTransition(idle, true, 1f);
+            return controller;
+        }
+
         static void DressHeroPrefab(Hero hero)
         {
             hero.SpriteTransform.GetComponent<Animator>().runtimeAnimatorController = HeroController();
+            UnityEvent footstep = new UnityEvent();
+            footstep.AddListener(hero.TriggerFootstep);
+            Kit.Add<UnityEventTrigger>(hero.SpriteTransform.gameObject, "trigger", footstep);
             RuntimeAnimatorController oneShots = new RuntimeAnimatorController { name = "Hero One Shots" };
             AnimatorState ready = oneShots.AddState("Ready", 1f, true);
             foreach (string trigger in OneShotAnimation.Trigger.Where(t => t != null))
@@ -242,6 +261,7 @@ namespace AdventureHost
             controller.AddParameter("Talk/TalkDone", AnimatorControllerParameterType.Trigger);
             AnimatorState idle = controller.AddState("Idle", 1f, true);
             AnimatorState walk = controller.AddState("Walk", 0.6f, true);
+            walk.clip.events = new[] { new AnimationEvent { time = 0.15f, functionName = "DoEvent" }, new AnimationEvent { time = 0.45f, functionName = "DoEvent" } };
             AnimatorState talk = controller.AddState("Talk", 1f, true);
             AnimatorState interrupt = controller.AddState("Idle Interrupt", 2f);
             idle.AddTransition(walk, new AnimatorCondition(AnimatorConditionMode.If, "Moving"));

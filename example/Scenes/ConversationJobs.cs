@@ -141,7 +141,7 @@ namespace AdventureHost
             AnimatorState shown = controller.AddState("Shown", 1f, true);
             AnimatorState up = controller.AddState("Choices Up", 1f, true);
             AnimatorState down = controller.AddState("Choices Down", 0.25f);
-            down.behaviours.Add(Kit.Set(ScriptableObject.CreateInstance<AnimationEventAtEnd>(), "Function", "OnChoicesDownFinished"));
+            down.clip.events = new[] { new AnimationEvent { time = 0.25f, functionName = "OnChoicesDownFinished" } };
             hidden.AddTransition(shown, new AnimatorCondition(AnimatorConditionMode.If, "IsTalking"));
             shown.AddTransition(hidden, new AnimatorCondition(AnimatorConditionMode.IfNot, "IsTalking"));
             shown.AddTransition(up, new AnimatorCondition(AnimatorConditionMode.If, "ShowChoices"));

@@ -132,7 +132,7 @@ namespace AdventureHost
             foreach (string end in new[] { "Hit", "Miss" })
             {
                 AnimatorState state = bee.AddState(end, 0.25f);
-                state.behaviours.Add(Kit.Set(ScriptableObject.CreateInstance<AnimationEventAtEnd>(), "Function", "ClearNote"));
+                state.clip.events = new[] { new AnimationEvent { time = 0.25f, functionName = "ClearNote" } };
                 bee.AddAnyStateTransition(state, new AnimatorCondition(AnimatorConditionMode.If, end));
                 state.AddTransition(fly, true, 1f);
             }
@@ -270,16 +270,6 @@ namespace AdventureHost
         private static string SpriteName(SpriteRenderer renderer)
         {
             return renderer.sprite != null ? renderer.sprite.name : "-";
-        }
-    }
-
-    public class AnimationEventAtEnd : StateMachineBehaviour
-    {
-        public string Function;
-
-        public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-            animator.SendMessage(Function);
         }
     }
 }

@@ -316,10 +316,9 @@ namespace AdventureCore.Tests
         public void L1_GongRunsItsOutcomesAndHeaderThenEchoes()
         {
             EnterStage();
-            GameObject ripple = GameObject.Find("Gong Ripple");
-
             Assert.True(Host.Click("Stage Gong"));
             Host.Wait(0.1f);
+            GameObject ripple = GameObject.Find("Gong Ripple");
             Assert.True(In("Stage Gong", "Ring"));
             Assert.Equal(1, Count("Stage Gong Begun"));
             Assert.Equal(1, Count("Stage Gong Rung"));
@@ -362,15 +361,20 @@ namespace AdventureCore.Tests
             EnterStage();
             GameObject gong = GameObject.Find("Stage Gong");
 
-            gong.SendMessage("DoEvent");
+            Assert.False(gong.transform.Find("Gong Ripple").gameObject.activeSelf);
+            Assert.True(Host.Click("Stage Gong"));
+            Host.Wait(0.1f);
+            Assert.True(gong.transform.Find("Gong Ripple").gameObject.activeSelf);
+            Assert.Equal(3, gong.GetComponent<SpriteRenderer>().sortingOrder);
+            Assert.Equal(1f, Anim("Stage Gong").GetFloat("Speed"));
+            Host.Wait(0.5f);
             Assert.Equal(2.5f, Anim("Stage Gong").GetFloat("Speed"));
-            gong.SendMessage("DoEvent");
-            gong.SendMessage("DoEvent");
+            Host.Wait(3f);
+            Assert.True(In("Stage Gong", "Still"));
+            Assert.True(Host.Click("Stage Gong"));
+            Host.Wait(0.6f);
             Assert.Equal(3f, Anim("Stage Gong").GetFloat("Speed"));
-            gong.SendMessage("SetSortingLayer", 4);
-            Assert.Equal(4, gong.GetComponent<SpriteRenderer>().sortingOrder);
 
-            Host.Wait(0.2f);
             Assert.True(In("Stage Bell", "Quiet"));
             SetTriggerFromKeyFrame keyed = gong.GetComponent<SetTriggerFromKeyFrame>();
             keyed.trigger = true;

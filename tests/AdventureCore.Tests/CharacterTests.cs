@@ -168,26 +168,29 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void G1_FootstepsPlayTheFloorMaterialsClipInTheLeaderOrFollowerGroup()
+        public void G1_WalkStepsPlayTheFloorMaterialsClipInTheLeaderOrFollowerGroup()
         {
             EnterBackyard();
-            Leader.TriggerFootstep();
-            Follower.TriggerFootstep();
-            Assert.Equal(new[] { "Step Wood Follower Footsteps", "Step Wood Leader Footsteps" }, PlayingSteps());
-            Host.Wait(0.5f);
-
-            ClickFloor("Backyard", 6f, -2f);
-            Host.Wait(5f);
-            Leader.TriggerFootstep();
-            Follower.TriggerFootstep();
-            Assert.Equal(new[] { "Step Grass Follower Footsteps", "Step Grass Leader Footsteps" }, PlayingSteps());
-            Host.Wait(0.5f);
-
-            ClickFloor("Backyard", 0.5f, -2f);
-            Host.Wait(3f);
-            Leader.TriggerFootstep();
-            Assert.Equal(new[] { "Step Generic Leader Footsteps" }, PlayingSteps());
+            ClickFloor("Backyard", -5f, -3f);
+            Assert.Equal(new[] { "Step Wood Follower Footsteps", "Step Wood Leader Footsteps" }, StepsHeard(2f));
+            ClickFloor("Backyard", 6f, -3f);
+            string[] steps = StepsHeard(5f);
+            Assert.Contains("Step Generic Leader Footsteps", steps);
+            Assert.Contains("Step Grass Leader Footsteps", steps);
+            Assert.Contains("Step Grass Follower Footsteps", steps);
+            Assert.Empty(StepsHeard(1f));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        private static string[] StepsHeard(float seconds)
+        {
+            System.Collections.Generic.HashSet<string> heard = new System.Collections.Generic.HashSet<string>();
+            StepUntil(() =>
+            {
+                heard.UnionWith(PlayingSteps());
+                return false;
+            }, seconds);
+            return heard.OrderBy(n => n).ToArray();
         }
 
         private static string[] PlayingSteps()
@@ -261,14 +264,19 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void G2_GardenLiftMovesLeaderAndFollowerByY()
+        public void G2_RidingTheGardenLiftMovesLeaderAndFollowerUp()
         {
             EnterBackyard();
+            Animator lift = GameObject.Find("Garden Lift").GetComponent<Animator>();
+            Host.Click("Garden Lift");
+            Assert.True(StepUntil(() => State(lift) == "Ride"));
             Vector3 leaderAt = Leader.transform.position;
             Vector3 followerAt = Follower.transform.position;
-            GameObject.Find("Garden Lift").GetComponent<ElevatorMoveHelper>().MoveHeroes(1.5f);
-            Assert.Equal(leaderAt + new Vector3(0f, 1.5f, 0f), Leader.transform.position);
-            Assert.Equal(followerAt + new Vector3(0f, 1.5f, 0f), Follower.transform.position);
+            Host.Wait(0.9f);
+            Assert.Equal(leaderAt, Leader.transform.position);
+            Host.Wait(0.2f);
+            Assert.Equal(leaderAt + new Vector3(0f, 3f, 0f), Leader.transform.position);
+            Assert.InRange(Follower.transform.position.y, followerAt.y + 2.9f, followerAt.y + 3.1f);
             Assert.Empty(Engine.Exceptions);
         }
 

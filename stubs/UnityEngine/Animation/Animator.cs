@@ -1,6 +1,8 @@
-// Stand-in for Unity's UnityEngine.Animator: parameters, a state machine run from the controller model each frame, StateMachineBehaviour callbacks (the engine is not available here).
+// Stand-in for Unity's UnityEngine.Animator: parameters, a state machine run from the controller model each frame, StateMachineBehaviour callbacks, the clips' animation events (the engine is not available here).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -182,6 +184,11 @@ namespace UnityEngine
             float prev = rt.fresh ? rt.time - 1e-4f : rt.time;
             rt.fresh = false;
             rt.time += Time.deltaTime * speed * rt.state.speed / Info(layer, rt.state, 0f).length;
+            RunEvents(layer, rt.state, prev, rt.time);
+            if (generation != m_Generation)
+            {
+                return;
+            }
             Raise(layer, rt.state, rt.time, 1);
             if (generation != m_Generation || rt.pending != null)
             {
@@ -244,6 +251,42 @@ namespace UnityEngine
                 {
                     b.OnStateExit(this, info, layer);
                 }
+            }
+        }
+
+        // The clip's events whose time the state's time passed this frame: prev < event <= now, once a loop in a looping clip.
+        private void RunEvents(int layer, AnimatorState state, float prev, float now)
+        {
+            AnimatorStateInfo info = Info(layer, state, now);
+            AnimationClip clip = m_Controller.Resolve(state.clip);
+            int generation = m_Generation;
+            foreach (AnimationEvent e in clip != null ? clip.events : new AnimationEvent[0])
+            {
+                float at = e.time / info.length;
+                if (generation == m_Generation && now >= at && Math.Floor(now - at) > Math.Floor(prev - at) && (info.loop || prev < at))
+                {
+                    Fire(e);
+                }
+            }
+        }
+
+        // As in Unity: the named method of every MonoBehaviour on this GameObject, given the argument of its parameter's type.
+        private void Fire(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (MonoBehaviour receiver in GetComponents<MonoBehaviour>())
+            {
+                MethodInfo method = Engine.FindMethod(receiver.GetType(), e.functionName, true);
+                if (method != null)
+                {
+                    received = true;
+                    Type type = method.GetParameters().Select(p => p.ParameterType).FirstOrDefault();
+                    Engine.Invoke(receiver, e.functionName, type == typeof(float) ? e.floatParameter : type == typeof(int) ? e.intParameter : (object)e.stringParameter);
+                }
+            }
+            if (!received)
+            {
+                Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!");
             }
         }
 

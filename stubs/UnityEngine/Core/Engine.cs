@@ -276,18 +276,7 @@ namespace UnityEngine
 
         internal static object Invoke(Object target, string methodName, object value)
         {
-            Type type = target.GetType();
-            string key = type.AssemblyQualifiedName + ":" + methodName + ":" + (value != null);
-            if (!s_Methods.TryGetValue(key, out MethodInfo method))
-            {
-                for (Type t = type; t != null && method == null; t = t.BaseType)
-                {
-                    MethodInfo[] candidates = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(m => m.Name == methodName && m.GetParameters().Length <= 1).ToArray();
-                    method = candidates.FirstOrDefault(m => m.GetParameters().Length == (value != null ? 1 : 0)) ?? candidates.FirstOrDefault();
-                }
-                s_Methods[key] = method;
-            }
+            MethodInfo method = FindMethod(target.GetType(), methodName, value != null);
             if (method == null)
             {
                 return null;
@@ -302,6 +291,23 @@ namespace UnityEngine
                 Report(e.InnerException);
                 return null;
             }
+        }
+
+        // The method SendMessage calls: by name, with one parameter when a value is given (else none), failing that the other.
+        internal static MethodInfo FindMethod(Type type, string methodName, bool withValue)
+        {
+            string key = type.AssemblyQualifiedName + ":" + methodName + ":" + withValue;
+            if (!s_Methods.TryGetValue(key, out MethodInfo method))
+            {
+                for (Type t = type; t != null && method == null; t = t.BaseType)
+                {
+                    MethodInfo[] candidates = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(m => m.Name == methodName && m.GetParameters().Length <= 1).ToArray();
+                    method = candidates.FirstOrDefault(m => m.GetParameters().Length == (withValue ? 1 : 0)) ?? candidates.FirstOrDefault();
+                }
+                s_Methods[key] = method;
+            }
+            return method;
         }
 
         private static void Guard(Action action)
