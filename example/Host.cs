@@ -170,6 +170,27 @@ namespace AdventureHost
             {
                 screen.AppendLine(Scenes.Describe(character));
             }
+            Scene active = SceneManager.GetActiveScene();
+            foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.gameObject.scene == active && a.runtimeAnimatorController != null))
+            {
+                screen.AppendLine("animator " + animator.name + ": " + animator.runtimeAnimatorController.name + " " + Scenes.StateName(animator) + (animator.speed != 1f ? " speed " + Number(animator.speed) : "")
+                    + string.Concat(animator.parameters.Select(p => " | " + p.name + " " + (p.type == AnimatorControllerParameterType.Int ? animator.GetInteger(p.name).ToString(CultureInfo.InvariantCulture)
+                    : p.type == AnimatorControllerParameterType.Float ? Number(animator.GetFloat(p.name)) : animator.GetBool(p.name) ? "on" : "off"))));
+            }
+            foreach (SpriteRenderer sprite in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.gameObject.scene == active))
+            {
+                screen.AppendLine("sprite " + sprite.name + " (" + Number(sprite.transform.position.x) + ", " + Number(sprite.transform.position.y) + "): " + (sprite.sprite != null ? sprite.sprite.name : "-")
+                    + " order " + sprite.sortingOrder + (sprite.flipX ? " flipX" : "") + (sprite.flipY ? " flipY" : "") + " colour " + Colour(sprite.color)
+                    + (sprite.material.mainTextureOffset != Vector2.zero ? " offset " + Number(sprite.material.mainTextureOffset.x) + ", " + Number(sprite.material.mainTextureOffset.y) : "") + (sprite.enabled ? "" : ", off"));
+            }
+            foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.gameObject.scene == active || i.sprite != null))
+            {
+                screen.AppendLine("image " + image.name + ": " + (image.sprite != null ? image.sprite.name : "-") + " colour " + Colour(image.color));
+            }
+            foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.gameObject.scene == active))
+            {
+                screen.AppendLine("text " + text.name + ": colour " + Colour(text.color) + " size " + Number(text.rectTransform.rect.width) + "x" + Number(text.rectTransform.rect.height));
+            }
             foreach (Animator vfx in UnityEngine.Object.FindObjectsOfType<ScreenVFXManager>().SelectMany(m => m.GetComponentsInChildren<Animator>()).Where(a => a.GetCurrentAnimatorStateInfo(0).IsName("Play")))
             {
                 screen.AppendLine("screen vfx: " + vfx.name);
@@ -182,6 +203,16 @@ namespace AdventureHost
                     blur != null && blur.BlurAmount > 0f ? string.Format(CultureInfo.InvariantCulture, " blur {0:0.##}", blur.BlurAmount) : "", blink != null && blink.Closed > 0f ? string.Format(CultureInfo.InvariantCulture, " blink {0:0.##}", blink.Closed) : ""));
             }
             return screen.ToString();
+        }
+
+        private static string Number(float value)
+        {
+            return value.ToString("0.##", CultureInfo.InvariantCulture);
+        }
+
+        private static string Colour(Color colour)
+        {
+            return "(" + Number(colour.r) + ", " + Number(colour.g) + ", " + Number(colour.b) + ", " + Number(colour.a) + ")";
         }
 
         // Runs one command line; false once the player quits.

@@ -71,13 +71,15 @@ namespace AdventureHost
             CounterData uses = GameData.Counter("Stage Lamp Uses");
             CounterData lit = GameData.Counter("Stage Lamp Lit");
             Behaviour<NextStateOnCounterValuesLoaded>(loading, "valuesToCheck", new[] { new NextStateOnCounterValuesLoaded.CounterValueCheck { dataToGet = uses, parameterValue = "Uses" } });
+            Behaviour<GetCounterValueToIntegerParameter>(loading, "objTag", "", "objName", "", "parameter", "Uses", "dataToGet", uses);
             loading.AddTransition(off, new AnimatorCondition(AnimatorConditionMode.If, "Loaded"));
             off.AddTransition(on, Trigger("Use"));
             on.AddTransition(off, Trigger("Use"));
             Behaviour<SetCounterOnEnterState>(on, "counter", uses, "op", SetCounterOnEnterState.OpType.Increment);
             Behaviour<SetCounterOnEnterState>(on, "counter", lit, "op", SetCounterOnEnterState.OpType.Set, "value", 1);
-            Behaviour<GetCounterValueToIntegerParameter>(on, "objTag", "", "objName", "", "parameter", "Uses", "dataToGet", uses);
             Behaviour<SetCounterOnExitState>(on, "counter", lit, "op", SetCounterOnExitState.OpType.Decrement);
+            Behaviour<TogglePortraitHighlightOnStateEnter>(on, "_highlightEnabled", true);
+            Behaviour<TogglePortraitHighlightOnStateExit>(on, "_highlightEnabled", false);
             return c;
         }
 
@@ -90,12 +92,10 @@ namespace AdventureHost
             show.AddTransition(closed, true, 1f);
             Behaviour<ToggleInputOnStateEnter>(show, "_inputEnabled", false);
             Behaviour<ToggleHUDOnStateEnter>(show, "_showHUD", false);
-            Behaviour<TogglePortraitHighlightOnStateEnter>(show, "_highlightEnabled", true);
             Behaviour<PausePlayerOnEnterState>(show, "_pausePlayer", true, "_unpauseOnExit", true);
             Behaviour<DebugBreakOnEnter>(show);
             Behaviour<ToggleInputOnStateExit>(show, "_inputEnabled", true);
             Behaviour<ToggleHUDOnStateExit>(show, "_showHUD", true);
-            Behaviour<TogglePortraitHighlightOnStateExit>(show, "_highlightEnabled", false);
             return c;
         }
 

@@ -23,6 +23,7 @@ namespace AdventureHost
             GameObject entrance = CameraKit.Point("Stage Entrance", env, -2f, -2f);
             CameraExtents extents = SceneExtents(env, 19.2f);
             Kit.Go("Stage Floor", env).AddComponent<PolyNav2D>();
+            OutcomeHotspot("Joey Room Door", env, OutcomeData.Canvas("Back To Joey", OutcomeData.Node("Go", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene))), new Vector3(8f, -3f, 0f));
 
             StageProp("Stage Lamp", env, new Vector3(-8f, 2f, 0f), AnimatorData.Lamp());
             StageProp("Stage Curtain", env, new Vector3(-6f, 2f, 0f), AnimatorData.Curtain());
@@ -70,7 +71,9 @@ namespace AdventureHost
             GameObject cart = StageProp("Stage Cart", env, new Vector3(-2f, -3f, 0f), AnimatorData.Cart());
             Kit.Add<PolyNavAgent>(cart, "maxSpeed", 4f);
             Kit.Go("Cart Stop", env).transform.position = new Vector3(4f, -3f, 0f);
-            Kit.Go("Cart Flag", env).transform.position = new Vector3(-2f, -2f, 0f);
+            GameObject flag = Kit.Go("Cart Flag", env);
+            flag.transform.position = new Vector3(-2f, -2f, 0f);
+            flag.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Cart Flag");
             Kit.Go("Flag Pole", env).transform.position = new Vector3(4f, -1f, 0f);
 
             GameObject crate = Kit.Go("Stage Crate", env);
@@ -82,6 +85,7 @@ namespace AdventureHost
             Kit.Add<SpriteOrderSwap>(pillar, "swapPoint", -1f, "lowerValue", 10, "upperValue", -10);
             GameObject backdrop = Kit.Go("Stage Backdrop", env);
             backdrop.transform.position = new Vector3(0f, 0f, 5f);
+            backdrop.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Stage Backdrop");
             Kit.Add<BGMover>(backdrop, "XDistPerTick", 2f, "YDistPerTick", 0f, "XLength", 4f);
             Kit.Add<BGMoverWithAutoSetup>(Kit.Go("Stage Clouds", env), "XDistPerTick", 0.1f);
             Kit.Add<DecalDetection>(Kit.Go("Stage Mop", env));
@@ -93,6 +97,7 @@ namespace AdventureHost
             puddle.AddComponent<Collider>();
 
             BuildStageCanvas();
+            BuildSoundOverlay("Stage Lamp Uses", "Stage Lamp Lit", "Stage Gong Begun", "Stage Gong Rung", "Stage Gong Ended", "Stage Gong Triggered", "Stage Gong Left");
 
             GameSceneManager(sceneManager, environment, extents,
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
@@ -131,6 +136,14 @@ namespace AdventureHost
             Kit.Add<MultiAxisContentSizeFitter>(sign, "m_HorizontalFit", MultiAxisContentSizeFitter.FitMode.PreferredSize, "m_VerticalFit", MultiAxisContentSizeFitter.FitMode.MinSize, "m_maxWidth", 200f);
             Kit.Add<BoxCollider2D>(sign, "size", new Vector2(200f, 40f));
             sign.AddComponent<Collider2DRaycastFilter>();
+
+            GameObject cord = Kit.Ui("Curtain Cord", canvas.transform);
+            ((RectTransform)cord.transform).anchoredPosition = new Vector2(-600f, 0f);
+            cord.AddComponent<Image>();
+            Kit.Add<BoxCollider2D>(cord, "size", new Vector2(20f, 200f));
+            cord.AddComponent<Collider2DRaycastFilter>();
+            Animator curtain = GameObject.Find("Stage Curtain").GetComponent<Animator>();
+            cord.AddComponent<Button>().onClick.AddListener(() => curtain.SetTrigger("Use"));
 
             GameObject program = Kit.Ui("Stage Program", canvas.transform);
             program.AddComponent<Image>();

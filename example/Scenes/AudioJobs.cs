@@ -177,11 +177,14 @@ namespace AdventureHost
             go.SetActive(false);
         }
 
-        static void BuildSoundOverlay()
+        // The sound readout, with the scene's own counters in place of the music room's when it names them.
+        static void BuildSoundOverlay(params string[] counters)
         {
             GameObject canvas = Kit.Ui("Sound Overlay", null);
             canvas.AddComponent<Canvas>();
-            canvas.AddComponent<SoundOverlay>().Text = Kit.Text("Sound", canvas.transform);
+            SoundOverlay overlay = canvas.AddComponent<SoundOverlay>();
+            overlay.Text = Kit.Text("Sound", canvas.transform);
+            overlay.Counters = counters.Length > 0 ? counters : overlay.Counters;
         }
     }
 
@@ -189,13 +192,14 @@ namespace AdventureHost
     public class SoundOverlay : MonoBehaviour
     {
         public TMP_Text Text;
+        public string[] Counters = { "Stop Music", "Mute Music", "Music Room Party", "Music Room Movie", "Movies Started", "Movies Finished", "Dance Movie Plays", "Chime Echoes", "TV On" };
 
         private void LateUpdate()
         {
             Text.text = Describe();
         }
 
-        private static string Describe()
+        private string Describe()
         {
             GameManager game = GameManager.instance;
             StringBuilder s = new StringBuilder();
@@ -220,8 +224,7 @@ namespace AdventureHost
                 .Append(" | camera ").Append(FollowCamera.Instance.enabled ? "on" : "off")
                 .Append(" | click catcher ").Append(hud.IsClickCatcherActive() ? "on" : "off")
                 .Append(" | pause menu ").AppendLine(hud.disablePauseMenu ? "off" : "on");
-            s.Append("counters ").Append(string.Join(", ", new[] { "Stop Music", "Mute Music", "Music Room Party", "Music Room Movie", "Movies Started", "Movies Finished", "Dance Movie Plays", "Chime Echoes", "TV On" }
-                .Select(c => c + " " + GameData.Counter(c).GetValue())));
+            s.Append("counters ").Append(string.Join(", ", Counters.Select(c => c + " " + GameData.Counter(c).GetValue())));
             return s.ToString();
         }
     }

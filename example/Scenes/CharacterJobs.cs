@@ -257,6 +257,13 @@ namespace AdventureHost
             return controller;
         }
 
+        // The current state of each layer of an animator, by name.
+        public static string StateName(Animator animator)
+        {
+            return animator.runtimeAnimatorController == null ? "-" : string.Join(" + ", animator.runtimeAnimatorController.layers.Select((layer, i) =>
+                layer.states.Select(s => s.name).FirstOrDefault(n => animator.GetCurrentAnimatorStateInfo(i).IsName(n))));
+        }
+
         public static string Describe(Character character)
         {
             Vector3 position = character.transform.position;
@@ -265,8 +272,7 @@ namespace AdventureHost
             {
                 return string.Format(CultureInfo.InvariantCulture, "{0}: ({1:F2}, {2:F2})", character.name, position.x, position.y);
             }
-            string states = string.Join(" + ", character.GetComponentsInChildren<Animator>().Select(animator =>
-                animator.runtimeAnimatorController == null ? "-" : animator.runtimeAnimatorController.layers[0].states.Select(s => s.name).FirstOrDefault(n => animator.GetCurrentAnimatorStateInfo(0).IsName(n))));
+            string states = string.Join(" + ", character.GetComponentsInChildren<Animator>().Select(StateName));
             return string.Format(CultureInfo.InvariantCulture, "{0}: ({1:F2}, {2:F2}) facing {3}, scale {4:F2}, depth {5:F2}, order {6}, {7}{8}", character.name, position.x, position.y,
                 character.GetFacing(), character.transform.localScale.y, character.SpriteTransform.localPosition.z, sprite.sortingOrder, states, character.IsMoving() ? ", moving" : "");
         }

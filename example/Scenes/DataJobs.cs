@@ -128,6 +128,7 @@ namespace AdventureHost
             });
             Kit.Add<AnimSwitcher>(figure, "_counter", dial, "_animator", figureAnimator, "_parameter", "Dial");
             GameObject speaker = Kit.Go("Dial Speaker", environment.transform);
+            speaker.tag = "SFX";
             speaker.AddComponent<AudioSource>().playOnAwake = false;
             Kit.Add<AudioSwitcher>(speaker, "_counter", dial, "clips", Enumerable.Range(0, 4).Select(i => AudioClip.Create("Dial Tone " + i, 22050, 1, 44100, false)).ToArray());
             RuntimeAnimatorController puppetController = new RuntimeAnimatorController { name = "Dial Puppet" };
@@ -150,6 +151,7 @@ namespace AdventureHost
                 new CounterAbilitySwap { Counter = GameData.Counter("Telekinesis Charged"), AbilityName = "Telekinesis", swapIcons = new[] { telekinesis.Icon, Kit.Sprite("Telekinesis Charged") } }
             });
             BuildDataCat(environment.transform);
+            BuildSoundOverlay("Dial");
 
             UnityEvent chime = new UnityEvent();
             chime.AddListener(GameData.Counter("Dial Chimes").Increment);

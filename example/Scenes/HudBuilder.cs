@@ -209,7 +209,9 @@ namespace AdventureHost
             Kit.Button("Look", go.transform, "Look", bar.Look);
             GameObject frames = Kit.Ui("Portrait Frames", go.transform);
             Kit.Add<HudChildSwapper>(frames, "childViews", new[] { Kit.Image("Earth Portrait Frame", frames.transform).gameObject, Kit.Image("Alternia Portrait Frame", frames.transform).gameObject });
-            highlight = Kit.Image("Portrait Highlight", go.transform, false).gameObject;
+            Image highlightImage = Kit.Image("Portrait Highlight", go.transform, false);
+            highlightImage.sprite = Kit.Sprite("Portrait Highlight");
+            highlight = highlightImage.gameObject;
             return bar;
         }
 

@@ -69,10 +69,14 @@ namespace AdventureHost
             GameObject background = Kit.Go("Hive Background", env);
             background.tag = "MainBackgroundImage";
             background.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Xefros Hive");
-            Kit.Go("PolyNav Map", env).AddComponent<PolyNav2D>();
+            Walkable("Hive Floor", env, new Vector2(-9f, -5f), new Vector2(9f, 1f));
             Transform fromJoey = FlowPoint("Spawn From Joey Start", env, 5f, -3f);
             Transform fromLoader = FlowPoint("Spawn From Loader", env, 0f, -4f);
             CameraExtents extents = SceneExtents(env);
+            Transform rear = FlowPoint("Rear Floor Marker", env, 0f, 2f);
+            rear.localScale = new Vector3(0.6f, 0.6f, 1f);
+            Transform front = FlowPoint("Front Floor Marker", env, 0f, -5f);
+            front.localScale = new Vector3(1.2f, 1.2f, 1f);
 
             FlowThing("Joey Hatch", env, 6f, -1f, true, FlowVerb("Climb Down", SceneFlowData.ToJoeyStart));
             FlowThing("Hive Lights", env, -6f, 2f, true, FlowVerb("Switch", SceneFlowData.SwitchLights));
@@ -96,6 +100,7 @@ namespace AdventureHost
             Kit.Add<UIHeader>(header, "_lines", new[] { HudLabel("Banner Line 1", header.transform), HudLabel("Banner Line 2", header.transform), HudLabel("Banner Line 3", header.transform) }, "_animator", banner);
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
+                "_rearMarker", rear, "_frontMarker", front, "_leftMarker", FlowPoint("Left Scene Marker", env, -9.6f, 0f), "_perspectiveMap", HivePerspectiveMap(),
                 "_heroColorControlCounter", SceneFlowData.HiveLights,
                 "_heroTint", new[] { Color.white, new Color(0.7f, 0.8f, 1f), new Color(0.4f, 0.4f, 0.6f) },
                 "ambientSounds", new[] { SceneFlowData.HiveHum },
@@ -109,6 +114,21 @@ namespace AdventureHost
                 "setOrthoSize", true,
                 "_hudIndex", 1,
                 "debugHero", "");
+        }
+
+        // The hive's perspective map, two pixels a unit from the left marker and the front marker up: red runs from the rear scale (0) to the front scale (1),
+        // nearer the front and towards the hatch on the right, where the floor drops.
+        static Texture2D HivePerspectiveMap()
+        {
+            Texture2D map = new Texture2D(40, 16) { name = "Hive Perspective Map" };
+            for (int x = 0; x < map.width; x++)
+            {
+                for (int y = 0; y < map.height; y++)
+                {
+                    map.SetPixel(x, y, new Color(Mathf.Clamp01(1f - y / 14f) * (x + 1) / map.width, 0f, 0f));
+                }
+            }
+            return map;
         }
 
         // The debug loader a debug new game lands in: a button per game scene, as its loader script offers them.

@@ -34,13 +34,8 @@ namespace AdventureCore.Tests
             return GameData.Counter(counter).GetValue();
         }
 
-        private static void SetParam(string objectName, string param, AnimatorControllerParameterType type, string value = "")
-        {
-            GameManager.instance.SetAnimParams(new AnimParamSet { ObjectName = objectName, ParamName = param, Type = type, Value = value });
-        }
-
         [Fact]
-        public void L1_LampCountersFollowItsStatesAndLoadingWaitsForCounterValues()
+        public void L1_LampCountersAndHighlightFollowItsStatesAndLoadingWaitsForCounterValues()
         {
             EnterStage();
             Assert.True(In("Stage Lamp", "Off"));
@@ -50,34 +45,34 @@ namespace AdventureCore.Tests
             Assert.True(In("Stage Lamp", "On"));
             Assert.Equal(1, Count("Stage Lamp Uses"));
             Assert.Equal(1, Count("Stage Lamp Lit"));
-            Assert.Equal(1, Anim("Stage Lamp").GetInteger("Uses"));
+            Assert.Contains("image Portrait Highlight: Portrait Highlight", Host.Screen());
 
             Host.Click("Stage Lamp");
             Host.Wait(0.1f);
             Assert.True(In("Stage Lamp", "Off"));
             Assert.Equal(0, Count("Stage Lamp Lit"));
             Assert.Equal(1, Count("Stage Lamp Uses"));
+            Assert.DoesNotContain("image Portrait Highlight", Host.Screen());
 
-            GameManager.instance._dynamicDataManager.CounterManager.SetCounterValue(GameData.Counter("Stage Lamp Uses"), 3);
-            Anim("Stage Lamp").Play("Loading");
-            Host.Wait(0.5f);
-            Assert.True(In("Stage Lamp", "Loading"));
-            Assert.False(Anim("Stage Lamp").GetBool("Loaded"));
-            SetParam("Stage Lamp", "Uses", AnimatorControllerParameterType.Int, "3");
+            Assert.True(Host.Click("Joey Room Door"));
+            Host.Wait(3f);
+            Assert.True(Host.Click("Stage Door"));
+            Host.Wait(3f);
+            Assert.Contains("animator Stage Lamp: Lamp Off | Use off | Uses 1 | Loaded on", Host.Screen());
+            Host.Click("Stage Lamp");
             Host.Wait(0.1f);
-            Assert.True(Anim("Stage Lamp").GetBool("Loaded"));
-            Assert.True(In("Stage Lamp", "Off"));
+            Assert.True(In("Stage Lamp", "On"));
+            Assert.Equal(2, Count("Stage Lamp Uses"));
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void L1_CurtainShowTurnsInputHudHighlightAndHeroOffUntilItEnds()
+        public void L1_CurtainShowTurnsInputHudAndHeroOffUntilItEnds()
         {
             EnterStage();
             Hud hud = GameManager.instance.Hud;
             GameObject fixtures = hud.transform.Find("Fixtures").gameObject;
             GameObject showUi = hud.transform.Find("Show UI").gameObject;
-            GameObject highlight = Kit.Get<GameObject>(hud, "_portraitClickyHighlight");
             Hero hero = SceneManager.instance.CurrentHero;
 
             Assert.True(Host.Click("Stage Curtain"));
@@ -85,7 +80,6 @@ namespace AdventureCore.Tests
             Assert.True(In("Stage Curtain", "Show"));
             Assert.False(fixtures.activeSelf);
             Assert.False(showUi.activeSelf);
-            Assert.True(highlight.activeSelf);
             Assert.False(hero.CanMove);
             Host.Click("Stage Lamp");
             Host.Wait(0.1f);
@@ -95,7 +89,6 @@ namespace AdventureCore.Tests
             Assert.True(In("Stage Curtain", "Closed"));
             Assert.True(fixtures.activeSelf);
             Assert.False(showUi.activeSelf);
-            Assert.False(highlight.activeSelf);
             Assert.True(hero.CanMove);
             Host.Click("Stage Lamp");
             Host.Wait(0.1f);

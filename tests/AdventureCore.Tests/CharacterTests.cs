@@ -31,10 +31,12 @@ namespace AdventureCore.Tests
             Host.Wait(3f);
         }
 
-        // A click on the backyard's (or street's) floor at a world point: the camera shows x -9.6..9.6, y -5.4..5.4 on 1920x1080 pixels.
+        // A click on a scene's floor at a world point: the main camera shows its orthographic size either side of its position on 1920x1080 pixels.
         private static void ClickFloor(string floor, float x, float y)
         {
-            Host.Click(floor, new Vector2(960f + x * 100f, 540f + y * 100f));
+            Camera camera = Camera.main;
+            float pixelsPerUnit = 540f / camera.orthographicSize;
+            Host.Click(floor, new Vector2(960f + (x - camera.transform.position.x) * pixelsPerUnit, 540f + (y - camera.transform.position.y) * pixelsPerUnit));
         }
 
         private static void AssertAt(float x, float y, Component thing, float tolerance = 0.15f)
@@ -114,33 +116,32 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void G1_ScaleFollowsTheThreePointHandlerOrThePerspectiveMapsRedChannel()
+        public void G1_ScaleFollowsTheThreePointHandlerInTheStreet()
         {
             EnterBackyard();
-            Texture2D map = new Texture2D(40, 14);
-            for (int x = 0; x < 40; x++)
-            {
-                for (int y = 0; y < 14; y++)
-                {
-                    map.SetPixel(x, y, x < 20 ? Color.black : Color.red);
-                }
-            }
-            SceneManager.instance._perspectiveMap = map;
-            SceneManager.instance.ClearOverrideFloorMarkers();
-            Host.Wait(0.1f);
-            Assert.Equal(0.6f, Leader.transform.localScale.y, 3);
-            ClickFloor("Backyard", 5f, -3f);
-            Host.Wait(4f);
-            Assert.Equal(1.2f, Leader.transform.localScale.y, 3);
-
             Host.Click("Yard Gate");
-            Host.Wait(5f);
+            Host.Wait(12f);
             Assert.Equal(Scenes.Street, SceneWrangler.instance.ActiveScene);
             AssertAt(-7f, -3f, Leader);
             Assert.Equal(1.02f, Leader.transform.localScale.y, 3);
             ClickFloor("Street", 0f, -1f);
             Host.Wait(3f);
             Assert.InRange(Leader.transform.localScale.y, 0.81f, 0.83f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // Xefros's hive holds a perspective map: its red channel, not the floor markers' straight line, gives the scale where the hero stands.
+        [Fact]
+        public void G1_ScaleFollowsThePerspectiveMapsRedChannelInTheHive()
+        {
+            NewGame();
+            Host.Click("Hive Hatch");
+            Host.Wait(3f);
+            Assert.Contains("Joey(Clone): (5.00, -3.00) facing Left, scale 0.93,", Host.Screen());
+            ClickFloor("Hive Floor", -3f, -4f);
+            Host.Wait(7f);
+            AssertAt(-3f, -4f, Leader);
+            Assert.InRange(Leader.transform.localScale.y, 0.77f, 0.8f);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -130,7 +130,7 @@ namespace UnityEngine.EventSystems
             m_PressClickHandler = null;
         }
 
-        // What Unity's raycasters would hit: an active object not under a CanvasGroup that blocks raycasts;
+        // What Unity's raycasters would hit: an active object not under a CanvasGroup that blocks raycasts, where its raycast filters take the pointer;
         // an object outside the UI (no RectTransform, no Canvas above it) only while an enabled Physics2DRaycaster exists.
         private static bool CanTakePointer(GameObject target)
         {
@@ -142,7 +142,14 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            return target.transform is RectTransform || target.GetComponentInParent<Canvas>() != null || FindObjectOfType<Physics2DRaycaster>() != null;
+            if (!(target.transform is RectTransform || target.GetComponentInParent<Canvas>() != null))
+            {
+                return FindObjectOfType<Physics2DRaycaster>() != null;
+            }
+            // Unity's GraphicRaycaster: the element counts only where each ICanvasRaycastFilter on it and above it takes the pointer's position.
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            Camera eventCamera = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
+            return target.GetComponentsInParent<ICanvasRaycastFilter>().All(f => (f is Behaviour b && !b.enabled) || f.IsRaycastLocationValid(Input.mousePosition, eventCamera));
         }
 
         private PointerEventData NewPointerData(PointerEventData.InputButton button)
