@@ -391,7 +391,7 @@ namespace AdventureHost
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("commands: click NAME, hover NAME, key KEYCODE, wait SECONDS, screen, quit");
+                    output.WriteLine("commands: click NAME, hover NAME, key KEYCODE, wait SECONDS, screen, type TEXT, set NAME VALUE, edit NAME, menu X Y, press LABEL, pick ITEM, confirm, cancel, quit");
                     break;
             }
             return !Application.IsQuitRequested;

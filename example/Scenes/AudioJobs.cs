@@ -28,7 +28,7 @@ namespace AdventureHost
             MediaPlayer screen = tv.GetComponentInChildren<MediaPlayer>();
             screen.gameObject.AddComponent<AudioSource>();
             screen.gameObject.AddComponent<AudioAutoVolume>();
-            BuildSoundOverlay();
+            BuildSoundOverlay(MusicRoomCounters);
         }
 
         static void BuildMusicRoom()
@@ -94,7 +94,7 @@ namespace AdventureHost
                 "ambientSounds", new[] { AudioData.Wind, AudioData.Fountain },
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Left, Outcome = new OutcomeSequence() } },
                 "SceneMoviePlayer", sceneMovie);
-            BuildSoundOverlay();
+            BuildSoundOverlay(MusicRoomCounters);
         }
 
         static void Switch(Transform parent, string name, string counter, CounterChangeType type, int value)
@@ -177,14 +177,16 @@ namespace AdventureHost
             go.SetActive(false);
         }
 
-        // The sound readout, with the scene's own counters in place of the music room's when it names them.
+        static readonly string[] MusicRoomCounters = { "Stop Music", "Mute Music", "Music Room Party", "Music Room Movie", "Movies Started", "Movies Finished", "Dance Movie Plays", "Chime Echoes", "TV On" };
+
+        // The sound readout, with the counters that the scene shows beside it.
         static void BuildSoundOverlay(params string[] counters)
         {
             GameObject canvas = Kit.Ui("Sound Overlay", null);
             canvas.AddComponent<Canvas>();
             SoundOverlay overlay = canvas.AddComponent<SoundOverlay>();
             overlay.Text = Kit.Text("Sound", canvas.transform);
-            overlay.Counters = counters.Length > 0 ? counters : overlay.Counters;
+            overlay.Counters = counters;
         }
     }
 
@@ -192,7 +194,7 @@ namespace AdventureHost
     public class SoundOverlay : MonoBehaviour
     {
         public TMP_Text Text;
-        public string[] Counters = { "Stop Music", "Mute Music", "Music Room Party", "Music Room Movie", "Movies Started", "Movies Finished", "Dance Movie Plays", "Chime Echoes", "TV On" };
+        public string[] Counters;
 
         private void LateUpdate()
         {
@@ -209,7 +211,7 @@ namespace AdventureHost
             s.Append("music ").Append(music == null ? "silence" : music.isPlaying ? music.clip.name : music.clip != null ? music.clip.name + " (not playing)" : "none")
                 .Append(" | snapshot ").Append(mixer.activeSnapshot != null ? mixer.activeSnapshot.name : "none")
                 .Append(" | volume ").Append(game.MusicManager.ActiveSources[0].volume.ToString("0.00")).AppendLine();
-            s.Append("sounds ").AppendLine(string.Join(", ", game.AudioSourceManager.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying)
+            s.Append("sounds ").AppendLine(string.Join(", ", game.AudioSourceManager.GetComponentsInChildren<AudioSource>().Concat(game.FootstepSFXManager.GetComponentsInChildren<AudioSource>()).Where(a => a.isPlaying)
                 .Select(a => a.clip.name + " [" + a.outputAudioMixerGroup.name + (a.loop ? ", loop" : "") + "]")));
             mixer.GetFloat("MasterVol", out float effects);
             s.Append("effects ").Append(effects.ToString("0.0")).Append(" dB | listener ").Append(AudioListener.volume)
@@ -224,7 +226,7 @@ namespace AdventureHost
                 .Append(" | camera ").Append(FollowCamera.Instance.enabled ? "on" : "off")
                 .Append(" | click catcher ").Append(hud.IsClickCatcherActive() ? "on" : "off")
                 .Append(" | pause menu ").AppendLine(hud.disablePauseMenu ? "off" : "on");
-            s.Append("counters ").Append(string.Join(", ", Counters.Select(c => c + " " + GameData.Counter(c).GetValue())));
+            s.Append(Counters.Length > 0 ? "counters " : "").Append(string.Join(", ", Counters.Select(c => c + " " + GameData.Counter(c).GetValue())));
             return s.ToString();
         }
     }

@@ -59,6 +59,7 @@ namespace AdventureHost
             Kit.Go("Sprinkler Left Head", sprinkler.transform).AddComponent<Animator>().runtimeAnimatorController = spray;
             Kit.Go("Sprinkler Right Head", sprinkler.transform).AddComponent<Animator>().runtimeAnimatorController = spray;
             BuildMarvus(env, new Vector3(4f, -1f, 0f));
+            BuildSoundOverlay();
 
             Transform fromStart = Place(Kit.Go("Spawn From Joey Start", env), -8f, -3f);
             Transform fromStreet = Place(Kit.Go("Spawn From Street", env), 7.5f, -1f);

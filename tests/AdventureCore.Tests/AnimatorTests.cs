@@ -434,11 +434,10 @@ namespace AdventureCore.Tests
             Engine.Step();
             Assert.Equal(140f, signRect.rect.width);
 
-            Camera camera = null;
-            Vector2 centre = sign.transform.position;
-            Collider2DRaycastFilter filter = sign.GetComponent<Collider2DRaycastFilter>();
-            Assert.True(filter.IsRaycastLocationValid(centre, camera));
-            Assert.False(filter.IsRaycastLocationValid(centre + new Vector2(0f, 30f), camera));
+            Assert.False(Host.Click("Curtain Cord", new Vector2(400f, 600f)));
+            Assert.True(In("Stage Curtain", "Closed"));
+            Assert.True(Host.Click("Curtain Cord", new Vector2(365f, 600f)));
+            Assert.True(In("Stage Curtain", "Show"));
 
             Text label = GameObject.Find("Stage Program Label").GetComponent<Text>();
             Assert.True(Host.Hover("Stage Program"));

@@ -191,8 +191,9 @@ namespace AdventureCore.Tests
             Use("Psionic Tome");
             Use("Light Torch");
             Use("Charge Telekinesis");
-            Assert.Equal("Torch Lit", GameManager.instance.Hud.InventoryBar.GetComponentsInChildren<Image>().First(i => i.name == "Icon" && i.sprite != null && i.sprite.name.StartsWith("Torch")).sprite.name);
-            Assert.Equal("Telekinesis Charged", GameManager.instance.Hud.AbilityBar.GetComponentsInChildren<Image>().First(i => i.name == "Icon" && i.sprite != null).sprite.name);
+            string screen = Host.Screen();
+            Assert.Contains("image Icon: Torch Lit colour", screen);
+            Assert.Contains("image Icon: Telekinesis Charged colour", screen);
             Assert.Empty(Engine.Exceptions);
         }
 
