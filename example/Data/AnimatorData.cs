@@ -167,7 +167,7 @@ namespace AdventureHost
             Behaviour<SwapAnimControllerOnStateEnter>(open, "objectTag", "Prop", "objectNameStartsWith", "Stage Mirror", "overrideController", mirror);
             Behaviour<ChangeAnimatorController>(open, "objectName", "Joey Sprite", "controller", costume);
             Behaviour<DeactivateSpriteOnExit>(open, "objsToDeactivate", new[] { "Wardrobe Coat" });
-            Behaviour<SetSortOrderOnStateExit>(open, "objName", "Wardrobe Ghost", "sortingOrder", 2);
+            Behaviour<SetSortOrderOnStateExit>(open, "objName", "Stage Wardrobe", "sortingOrder", 2);
             Behaviour<UpdatePositionOnStateExit>(open, "objectName", "Wardrobe Ghost", "newPosition", new Vector3(3f, -1f, 0f));
             Behaviour<DeactivateOnExit>(open, "objsToDeactivate", new[] { "Wardrobe Ghost" });
             return c;

@@ -22,7 +22,7 @@ namespace AdventureHost
             Transform env = environment.transform;
             GameObject entrance = CameraKit.Point("Stage Entrance", env, -2f, -2f);
             CameraExtents extents = SceneExtents(env, 19.2f);
-            Kit.Go("Stage Floor", env).AddComponent<PolyNav2D>();
+            Walkable("Stage Floor", env, new Vector2(-9f, -5f), new Vector2(9f, 1f));
             OutcomeHotspot("Joey Room Door", env, OutcomeData.Canvas("Back To Joey", OutcomeData.Node("Go", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene))), new Vector3(8f, -3f, 0f));
 
             StageProp("Stage Lamp", env, new Vector3(-8f, 2f, 0f), AnimatorData.Lamp());

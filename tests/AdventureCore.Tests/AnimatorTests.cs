@@ -209,7 +209,7 @@ namespace AdventureCore.Tests
             Assert.True(In("Stage Wardrobe", "Closed"));
             Assert.False(coat.enabled);
             Assert.False(ghost.activeSelf);
-            Assert.Equal(2, ghost.GetComponent<SpriteRenderer>().sortingOrder);
+            Assert.Equal(2, wardrobe.GetComponent<SpriteRenderer>().sortingOrder);
             Assert.Equal(new Vector3(3f, -1f, 0f), ghost.transform.position);
             Assert.False(wardrobe.GetComponent<SpriteRenderer>().flipX);
             Assert.Empty(Engine.Exceptions);
@@ -394,9 +394,6 @@ namespace AdventureCore.Tests
 
             SpriteRenderer pillar = GameObject.Find("Stage Pillar").GetComponent<SpriteRenderer>();
             Assert.Equal(10, pillar.sortingOrder);
-            SceneManager.instance.CurrentHero.transform.position = new Vector3(2f, 0f, 0f);
-            Engine.Step();
-            Assert.Equal(-10, pillar.sortingOrder);
 
             Transform backdrop = GameObject.Find("Stage Backdrop").transform;
             float x = backdrop.position.x;
@@ -405,6 +402,10 @@ namespace AdventureCore.Tests
             Host.Wait(2f);
             Assert.InRange(backdrop.position.x, 0f, 4f);
             Assert.Equal(Time.time * 0.1f, GameObject.Find("Stage Clouds").GetComponent<Renderer>().material.mainTextureOffset.x, 3);
+            Host.Click("Stage Floor", new Vector2(1360f, 540f));
+            Host.Wait(3f);
+            Assert.True(SceneManager.instance.CurrentHero.transform.position.y > -1f);
+            Assert.Equal(-10, pillar.sortingOrder);
 
             DecalDetection mop = GameObject.Find("Stage Mop").GetComponent<DecalDetection>();
             mop.gameObject.SendMessage("OnTriggerEnter", GameObject.Find("Puddle").GetComponent<Collider>());
