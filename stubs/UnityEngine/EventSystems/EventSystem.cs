@@ -142,12 +142,12 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            if (!(target.transform is RectTransform || target.GetComponentInParent<Canvas>() != null))
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            if (!(target.transform is RectTransform || canvas != null))
             {
                 return FindObjectOfType<Physics2DRaycaster>() != null;
             }
             // Unity's GraphicRaycaster: the element counts only where each ICanvasRaycastFilter on it and above it takes the pointer's position.
-            Canvas canvas = target.GetComponentInParent<Canvas>();
             Camera eventCamera = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
             return target.GetComponentsInParent<ICanvasRaycastFilter>().All(f => (f is Behaviour b && !b.enabled) || f.IsRaycastLocationValid(Input.mousePosition, eventCamera));
         }
