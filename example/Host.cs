@@ -188,7 +188,7 @@ namespace AdventureHost
             AdventureCore.Cursor cursor = UnityEngine.Object.FindObjectOfType<AdventureCore.Cursor>();
             if (cursor != null)
             {
-                screen.AppendLine("cursor: " + cursor.CursorState + (cursor.ItemSelected ? ", item selected" : "") + (cursor.visible ? "" : ", hidden"));
+                screen.AppendLine("cursor: " + cursor.CursorState + ", " + cursor.race + (cursor.ItemSelected ? ", item selected" : "") + (cursor.visible ? "" : ", hidden"));
             }
             foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
             {
@@ -276,8 +276,23 @@ namespace AdventureHost
             return "(" + Number(colour.r) + ", " + Number(colour.g) + ", " + Number(colour.b) + ", " + Number(colour.a) + ")";
         }
 
-        // Runs one command line; false once the player quits.
+        private const string Usage = "commands: click NAME, hover NAME, key KEYCODE, wait SECONDS, screen, type TEXT, set NAME VALUE, edit NAME, menu X Y, press LABEL, pick ITEM, confirm, cancel, quit";
+
+        // Runs one command line; false once the player quits. A malformed one (a missing or unreadable number) prints the usage line.
         public static bool Command(string line, TextWriter output)
+        {
+            try
+            {
+                return Execute(line, output);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                output.WriteLine(Usage);
+                return true;
+            }
+        }
+
+        private static bool Execute(string line, TextWriter output)
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 2);
             string argument = parts.Length > 1 ? parts[1].Trim() : "";
@@ -391,7 +406,7 @@ namespace AdventureHost
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("commands: click NAME, hover NAME, key KEYCODE, wait SECONDS, screen, type TEXT, set NAME VALUE, edit NAME, menu X Y, press LABEL, pick ITEM, confirm, cancel, quit");
+                    output.WriteLine(Usage);
                     break;
             }
             return !Application.IsQuitRequested;

@@ -13,8 +13,7 @@ namespace AdventureHost
             "JC: Hi! Who are you?\n" +
             "PG: I'm Polypa. I keep the clocks^1^ here.\n" +
             "PG: You signed up for winding duty! Splendid.\n" +
-            "PQ: Polypa dusts a clock.\n" +
-            "PG: Tick, [[FLASH N]]tock, and when the big hand finally reaches twelve, [[FLASH]]the hour strikes!\n" +
+            "PG: Tick, [[FLASH N]]tock, and when the big hand [[FLASH N]]finally reaches twelve, [[FLASH]]the hour strikes!\n" +
             "Choice 1: What do the clocks do?\n" +
             "Choice 2: Can I wind one?\n" +
             "Choice 3: I have to go.\n" +

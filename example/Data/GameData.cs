@@ -43,9 +43,9 @@ namespace AdventureHost
 
             Heroes = new[]
             {
-                Party(HeroNum.Joey, Scenes.FirstScene, Item("Flashlight")),
-                Party(HeroNum.Jude, "Jude Start"),
-                Party(HeroNum.Xefros, "Xefros Start")
+                Party(HeroNum.Joey, HeroRace.Human, Scenes.FirstScene, Item("Flashlight")),
+                Party(HeroNum.Jude, HeroRace.Human, "Jude Start"),
+                Party(HeroNum.Xefros, HeroRace.Troll, "Xefros Start")
             };
             NPCStartingStates = Kit.Asset<NPCStartingStates>("NPC Starting States");
             CharacterData.Build();
@@ -107,9 +107,9 @@ namespace AdventureHost
             return Find(Catalog.NamedThings, name) ?? Register(Catalog.NamedThings, Kit.Asset<NamedThing>(name, "ReplacementString", token, "ReplaceWithInitial", initial));
         }
 
-        private static StaticPartyData Party(HeroNum hero, string startScene, params ItemData[] equipment)
+        private static StaticPartyData Party(HeroNum hero, HeroRace race, string startScene, params ItemData[] equipment)
         {
-            StaticHeroData data = Kit.Asset<StaticHeroData>(hero.ToString(), "Hero", hero, "_startScene", startScene, "_prefab", Scenes.BuildHeroPrefab(hero.ToString()),
+            StaticHeroData data = Kit.Asset<StaticHeroData>(hero.ToString(), "Hero", hero, "Race", race, "_startScene", startScene, "_prefab", Scenes.BuildHeroPrefab(hero.ToString()),
                 "_startingEquipment", equipment, "_startingAbilities", new AbilityData[0], "_startingDevices", new AbilityData[0]);
             data.Guid = Guid(data.name);
             return new StaticPartyData { Leader = data, PartyMembers = new StaticHeroData[0] };

@@ -33,7 +33,7 @@ namespace AdventureHost
             DoorTarget = Kit.Asset<TargetId>("Door");
             CoinJarTarget = Kit.Asset<TargetId>("Coin Jar");
             BentCrowbarIcon = Kit.Sprite("Bent Crowbar");
-            PhoneCall = Kit.Asset<Conversation>("Phone Call");
+            PhoneCall = ConversationData.Import("Phone Call", "JC: Hello? Is anyone there?\nJC: Only static. I'll try again later.", new OutcomeSequence());
 
             ItemData crowbar = GameData.Item("Crowbar");
             ItemData coin = GameData.Item("Coin");

@@ -131,7 +131,7 @@ namespace AdventureHost
         {
             return Steps(Step(Talk(Convo("Proves Nothing", null, Line(Speaker.ZEBEDE, "Objection! That proves nothing!")))),
                 Step(OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Equals, 0)), Trial("HideCourtRecord", true)),
-                Step(Trial("ShowCourtRecord", true, "CourtRecordView", TrialWindow.TrialWindowViews.Evidence, "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true)));
+                Step(Trial("ShowCourtHintButton", true, "ShowCourtRecord", true, "CourtRecordView", TrialWindow.TrialWindowViews.Evidence, "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true)));
         }
 
         private static TestimonySequence.TestimonyStatement Statement(Condition condition, Conversation statement)

@@ -199,6 +199,10 @@ namespace AdventureHost
         {
             DynamicDataManager data = GameManager.instance._dynamicDataManager;
             AdventureCore.SceneManager scene = AdventureCore.SceneManager.instance;
+            if (scene == null)
+            {
+                return;
+            }
             string Value(string counter)
             {
                 return counter + " " + scene.GetCounterValue(GameData.Counter(counter));

@@ -190,7 +190,7 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void F1_FlashTagsFireWhenTheTypingReachesThem()
+        public void F1_FlashTagsFireWhenTheTypingReachesThemEvenWhenRepeated()
         {
             EnterParlor();
             Host.Click("Polypa");
@@ -204,6 +204,9 @@ namespace AdventureCore.Tests
             Assert.True(StepUntil(() => Flashing(minor)));
             Assert.Equal("Tick, ", Typed(line));
             Assert.False(Flashing(major));
+            Assert.True(StepUntil(() => !Flashing(minor)));
+            Assert.True(StepUntil(() => Flashing(minor)));
+            Assert.Equal("Tick, tock, and when the big hand ", Typed(line));
             Assert.True(StepUntil(() => Flashing(major)));
             Assert.Equal("Tick, tock, and when the big hand finally reaches twelve, ", Typed(line));
             Assert.Empty(Engine.Exceptions);

@@ -312,6 +312,17 @@ namespace AdventureCore.Tests
             Assert.True(device.frameEnabled.activeSelf);
             Assert.False(device.frameDisabled.activeSelf);
             Assert.Single(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name == "Phone Buzz");
+
+            Host.Click("Device");
+            Host.Wait(0.1f);
+            Assert.Equal(HudState.Conversation, Hud.State);
+            foreach (int step in new[] { 1, 2, 3 })
+            {
+                Host.Wait(2f);
+                Host.Key(KeyCode.Return);
+            }
+            Host.Wait(1f);
+            Assert.Equal(HudState.Explore, Hud.State);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -485,9 +496,8 @@ namespace AdventureCore.Tests
             Host.Key(KeyCode.Escape);
             Host.Click("Resume");
 
-            Leader.race = HeroRace.Troll;
             ToHallway();
-            Assert.True(CursorAnimator.GetCurrentAnimatorStateInfo(1).IsName("Troll"));
+            Assert.True(CursorAnimator.GetCurrentAnimatorStateInfo(1).IsName("Human"));
             Host.Click("Hallway Lamp");
             Host.Wait(0.1f);
             Assert.False(Cursor.instance.visible);
@@ -500,6 +510,24 @@ namespace AdventureCore.Tests
             Assert.False(CursorAnimator.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
             Assert.Empty(Engine.Exceptions);
             Input.mousePosition = Vector3.zero;
+        }
+
+        [Fact]
+        public void E8_TheCursorTakesTheRaceOfTheHeroSwitchedTo()
+        {
+            NewGame();
+            Host.Click("Outcome Hall Door");
+            Host.Wait(3f);
+            Host.Key(KeyCode.Space);
+            Host.Click("Mirror");
+            Host.Wait(2f);
+
+            Host.Click("Xefros Portrait");
+            Host.Wait(0.1f);
+
+            Assert.Equal(HeroRace.Troll, Leader.race);
+            Assert.True(CursorAnimator.GetCurrentAnimatorStateInfo(1).IsName("Troll"));
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]

@@ -256,7 +256,7 @@ namespace AdventureCore.Tests
             Vector3 upperLeft = GameObject.Find("Arrows Upper Left").transform.position, lowerRight = GameObject.Find("Arrows Lower Right").transform.position;
             Assert.All(arrows, a => Assert.InRange(a.GetPosition().x, upperLeft.x, lowerRight.x));
             Assert.All(arrows, a => Assert.InRange(a.GetPosition().y, lowerRight.y, upperLeft.y));
-            Assert.All(arrows, a => Assert.All(arrows.Where(b => b != a), b => Assert.True(Vector2.Distance(a.GetPosition(), b.GetPosition()) >= 2f)));
+            Assert.All(arrows, a => Assert.All(arrows.Where(b => b != a), b => Assert.True(Vector2.Distance(a.GetPosition(), b.GetPosition()) >= 4f)));
             mixer.GetFloat("MelodyVol", out float melody);
             Assert.Equal(-10f, melody);
 

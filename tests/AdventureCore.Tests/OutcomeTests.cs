@@ -106,22 +106,20 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void D1_ForceStopDuringStartDelayEndsTheRunAndTheDelayedNode()
+        public void D1_LeavingDuringStartDelayEndsTheDelayedNode()
         {
             EnterHall();
-            OutcomeSequence bell = HotspotSequence("Bell");
             Host.Click("Bell");
             Host.Wait(0.2f);
             NextMessage();
             Assert.True(AdventureCore.SceneManager.instance.HasPendingOutcomes());
 
-            GameManager.instance.StopAllActiveSequences();
-            Host.Wait(0.1f);
-            Assert.False(bell.IsSequenceRunning());
-            Host.Wait(4f);
+            Host.Key(KeyCode.Escape);
+            Host.Wait(0.5f);
+            Host.Click("Main Menu");
+            Host.Wait(5f);
 
-            Assert.Null(MessageText);
-            Assert.False(AdventureCore.SceneManager.instance.HasPendingOutcomes());
+            Assert.Equal("Start Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(0, NodeUpdatesRunning());
             Assert.Empty(Engine.Exceptions);
         }

@@ -232,6 +232,14 @@ namespace AdventureCore.Tests
             Assert.Equal("Select Two", Record.MultiSelectPrompt.text);
             Assert.False(Buttons.CourtTestimonyButtons.activeSelf);
             Assert.Equal(1, TrialData.IncorrectEvidence.GetValue());
+
+            TrialData.LampBlocked.Set(0);
+            Click("Evidence Item(Clone)", 0.2f);
+            Click("Present Evidence", 3f);
+            Assert.Equal("Proves Nothing", Talking.name);
+            Next();
+            Assert.True(Record.gameObject.activeSelf);
+            Assert.True(Buttons.CourtHintButton.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -49,6 +49,7 @@ namespace AdventureCore {
 			_heroPrefab.hero = _data.Hero;
 
 			Hero = _data.Hero;
+			race = _data.Race;
 
 			_displayName = _data.Hero.ToString();
 

@@ -7,6 +7,9 @@ namespace AdventureCore {
 		public HeroNum Hero;
 
 		[SerializeField]
+		public HeroRace Race;
+
+		[SerializeField]
 		private string _startScene;
 
 		[SerializeField]

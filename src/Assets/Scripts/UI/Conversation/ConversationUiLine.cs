@@ -117,7 +117,7 @@ namespace AdventureCore
 
                         tempTag.TagEndIndex = -1;
                         _savedColorTags.Add(tempTag);
-                        _currLineText = _currLineText.Replace(tempTag.Tag, "");
+                        _currLineText = _currLineText.Remove(tempTag.TagStartIndex, tempTag.Tag.Length);
                     } 
                 }
             }
@@ -186,7 +186,7 @@ namespace AdventureCore
 
                     tempTag.TagEndIndex = -1;
                     _savedColorTags.Add(tempTag);
-                    _currLineText = _currLineText.Replace(tempTag.Tag, "");
+                    _currLineText = _currLineText.Remove(tempTag.TagStartIndex, tempTag.Tag.Length);
                 }
             }
 

@@ -384,7 +384,7 @@ public class RockMinigameController : MonoBehaviour
 
         for (int i = 0; i < _num; i++)
         {
-            if ((ArrowObjects[i].GetPosition() - ArrowPositioner).sqrMagnitude < minArrowDistance)
+            if ((ArrowObjects[i].GetPosition() - ArrowPositioner).sqrMagnitude < minArrowDistance * minArrowDistance)
             {
                 return false;
             }

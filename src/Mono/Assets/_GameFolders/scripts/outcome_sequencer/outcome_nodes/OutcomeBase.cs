@@ -111,15 +111,15 @@ public class OutcomeBase : Node
         {
             SceneManager.instance.AddPendingOutcome(this);
             yield return new WaitForSeconds(StartDelay);
+            if (_abortNodeRun)
+            {
+                yield break;
+            }
             SceneManager.instance.RemovePendingOutcome(this);
         }
 
         // run actions, brah
         RunOutcomeActions();
-        if (_abortNodeRun)
-        {
-            yield break;
-        }
 
         // wait until all actions are finished
         while (true)
