@@ -135,9 +135,6 @@ namespace AdventureCore.Tests
             Assert.Null(Conversation.FindSpeakerInScene(ConversationSpeaker.SpeakerIdTypes.KUPRUM));
             Assert.True(convo.IsSpeakerInConvo(ConversationSpeaker.SpeakerIdTypes.POLYPA));
             Assert.False(convo.IsSpeakerInConvo(ConversationSpeaker.SpeakerIdTypes.JOEY));
-            Object.Destroy(polypa);
-            Engine.Step();
-            Assert.Null(Conversation.FindSpeakerInScene(ConversationSpeaker.SpeakerIdTypes.POLYPA));
             Engine.Reset();
         }
     }

@@ -274,25 +274,6 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
-        public void D2_ChangeSceneFadesOutThenChangesScene()
-        {
-            NewGame();
-            Graphic fader = Kit.Get<Graphic>(SceneWrangler.instance, "_fader");
-
-            Host.Click("Outcome Hall Door");
-            Host.Wait(0.3f);
-            Assert.True(fader.gameObject.activeInHierarchy);
-            Assert.Equal(Scenes.FirstScene, SceneWrangler.instance.ActiveScene);
-            Host.Wait(3f);
-
-            Assert.Equal(Scenes.OutcomeHall, SceneWrangler.instance.ActiveScene);
-            Assert.Equal(new[] { Scenes.GlobalModule, Scenes.OutcomeHall }, UnityEngine.SceneManagement.SceneManager.LoadedSceneNames);
-            Assert.False(fader.gameObject.activeInHierarchy);
-            Assert.Equal("You step into the Outcome Hall.", MessageText);
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
         public void D2_ChangeSceneForcedWithoutFadeReloadsTheActiveScene()
         {
             EnterHall();

@@ -158,8 +158,8 @@ namespace AdventureCore.Tests
             Use("Entry: " + autosave, 0f);
             Use("Delete", 0f);
             Assert.Empty(Directory.GetFiles(Saves, "*.sav", SearchOption.AllDirectories));
-            UnityEngine.Object.FindObjectOfType<SaveGameDialog>().OnSave();
-            Host.Wait(0.5f);
+            Assert.False(GameObject.Find("Save").GetComponent<Button>().IsInteractable());
+            Use("Save", 0.5f);
             Assert.Empty(Directory.GetFiles(Saves, "*.sav", SearchOption.AllDirectories));
             Assert.NotNull(GameObject.Find("Save Game Dialog"));
             Assert.Empty(Engine.Exceptions);

@@ -25,7 +25,7 @@ namespace AdventureCore
 
         public void Activate()
         {
-            if (CanActivate && SceneManager.instance != null)
+            if (CanActivate)
             {
                 SceneManager.instance.SelectThing(this);
             }
@@ -33,10 +33,7 @@ namespace AdventureCore
 
         protected void HUDHighlight()
         {
-            if (SceneManager.instance != null)
-            {
-                SceneManager.instance.HighlightThing(this);
-            }
+            SceneManager.instance.HighlightThing(this);
         }
 
         protected void ClearHUDHighlight()
@@ -80,7 +77,7 @@ namespace AdventureCore
             }
             foreach (Verb verb in verbs)
             {
-                if (verb != null && verb.IsVisible && match(verb))
+                if (verb.IsVisible && match(verb))
                 {
                     return verb;
                 }

@@ -21,10 +21,7 @@ namespace AdventureCore
         private void Start()
         {
             _sceneManager = SceneManager.instance;
-            if (_sceneManager != null)
-            {
-                _sceneManager.RegisterTarget(this);
-            }
+            _sceneManager.RegisterTarget(this);
         }
 
         private void OnDestroy()

@@ -103,7 +103,7 @@ namespace AdventureCore
 		private string RemoveSlashesFrom (string fileNameBase)
 		{
 			// remove any slashes the player entered
-			return fileNameBase?.Replace ("/", "");
+			return fileNameBase.Replace ("/", "");
 		}
 	}
 }

@@ -39,18 +39,12 @@ public class DebrisController : MonoBehaviour
 
     public void SetRockLifted(bool lifted)
     {
-        if (_animator != null)
-        {
-            _animator.SetBool("Lifted", lifted);
-        }
+        _animator.SetBool("Lifted", lifted);
     }
 
     public void SetRockStage(int stage)
     {
-        if (_animator != null)
-        {
-            _animator.SetInteger("RockStage", stage);
-        }
+        _animator.SetInteger("RockStage", stage);
     }
 
     public void OnLiftIncrement(float y)

@@ -72,11 +72,6 @@ public class RockArrow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     private void UpdateSprite()
     {
         RockMinigameController controller = RockMinigameController.instance;
-        if (_image == null || controller == null)
-        {
-            return;
-        }
-
         switch (_currentDirection)
         {
             case Direction.Up:
