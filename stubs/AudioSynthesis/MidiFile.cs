@@ -48,8 +48,6 @@ namespace AudioSynthesis.Midi.Event
         // First data byte (note number ...), or the meta event type.
         public int Data1 { get; protected set; }
 
-        public int Data2 { get; protected set; }
-
         public long AbsoluteTicks { get; protected set; }
 
         internal static MidiEvent From(NAudio.Midi.MidiEvent source)
@@ -66,7 +64,6 @@ namespace AudioSynthesis.Midi.Event
                 int message = source.GetAsShortMessage();
                 result.Command = (int)source.CommandCode;
                 result.Data1 = (message >> 8) & 0xFF;
-                result.Data2 = (message >> 16) & 0xFF;
             }
             return result;
         }

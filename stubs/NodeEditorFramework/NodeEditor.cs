@@ -9,14 +9,12 @@ namespace NodeEditorFramework
     public static class NodeEditor
     {
         public static NodeCanvas curNodeCanvas;
-        public static NodeEditorState curEditorState;
         public static event Action ClientRepaints;
 
         // The editor window's draw pass over a canvas: each node lays out its GUI (IMGUI draws nothing here).
         public static void DrawCanvas(NodeCanvas nodeCanvas, NodeEditorState editorState)
         {
             curNodeCanvas = nodeCanvas;
-            curEditorState = editorState;
             foreach (Node node in nodeCanvas.nodes.ToArray())
             {
                 node.DrawNode();

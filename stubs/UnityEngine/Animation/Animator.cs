@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -51,20 +50,6 @@ namespace UnityEngine
         public int parameterCount
         {
             get { return parameters.Length; }
-        }
-
-        public static int StringToHash(string name)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in Encoding.UTF8.GetBytes(name))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-                }
-            }
-            return (int)~crc;
         }
 
         public bool GetBool(string name)
@@ -127,7 +112,7 @@ namespace UnityEngine
                     return;
                 }
             }
-            Debug.LogWarning("Animator.GotoState: State could not be found");
+            Debug.LogWarning("Animator " + name + ": no state " + stateName + " to play.");
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -137,7 +122,7 @@ namespace UnityEngine
             {
                 return default(AnimatorStateInfo);
             }
-            return Info(layerIndex, m_Layers[layerIndex].state, m_Layers[layerIndex].time);
+            return Info(layerIndex, m_Layers[layerIndex].state);
         }
 
         internal override void EngineAwake()
@@ -169,7 +154,7 @@ namespace UnityEngine
                 rt.pending = null;
                 if (rt.entered)
                 {
-                    Raise(layer, rt.state, rt.time, 2);
+                    Raise(layer, rt.state, 2);
                 }
                 if (generation == m_Generation)
                 {
@@ -183,13 +168,13 @@ namespace UnityEngine
             }
             float prev = rt.fresh ? rt.time - 1e-4f : rt.time;
             rt.fresh = false;
-            rt.time += Time.deltaTime * speed * rt.state.speed / Info(layer, rt.state, 0f).length;
+            rt.time += Time.deltaTime * speed * rt.state.speed / Info(layer, rt.state).length;
             RunEvents(layer, rt.state, prev, rt.time);
             if (generation != m_Generation)
             {
                 return;
             }
-            Raise(layer, rt.state, rt.time, 1);
+            Raise(layer, rt.state, 1);
             if (generation != m_Generation || rt.pending != null)
             {
                 return;
@@ -208,11 +193,10 @@ namespace UnityEngine
                 }
             }
             AnimatorState old = rt.state;
-            float oldTime = rt.time;
             Enter(layer, t.destinationState, 0f);
             if (generation == m_Generation)
             {
-                Raise(layer, old, oldTime, 2);
+                Raise(layer, old, 2);
             }
         }
 
@@ -222,16 +206,16 @@ namespace UnityEngine
             m_Layers[layer].time = time;
             m_Layers[layer].fresh = true;
             m_Layers[layer].entered = true;
-            Raise(layer, state, time, 0);
+            Raise(layer, state, 0);
         }
 
-        private void Raise(int layer, AnimatorState state, float time, int kind)
+        private void Raise(int layer, AnimatorState state, int kind)
         {
             if (state == null || !m_Behaviours.TryGetValue(state, out StateMachineBehaviour[] list))
             {
                 return;
             }
-            AnimatorStateInfo info = Info(layer, state, time);
+            AnimatorStateInfo info = Info(layer, state);
             int generation = m_Generation;
             foreach (StateMachineBehaviour b in list)
             {
@@ -257,7 +241,7 @@ namespace UnityEngine
         // The clip's events whose time the state's time passed this frame: prev < event <= now, once a loop in a looping clip.
         private void RunEvents(int layer, AnimatorState state, float prev, float now)
         {
-            AnimatorStateInfo info = Info(layer, state, now);
+            AnimatorStateInfo info = Info(layer, state);
             AnimationClip clip = m_Controller.Resolve(state.clip);
             int generation = m_Generation;
             foreach (AnimationEvent e in clip != null ? clip.events : new AnimationEvent[0])
@@ -336,9 +320,9 @@ namespace UnityEngine
             return true;
         }
 
-        private AnimatorStateInfo Info(int layer, AnimatorState state, float time)
+        private AnimatorStateInfo Info(int layer, AnimatorState state)
         {
-            return new AnimatorStateInfo(state, m_Controller.layers[layer].name, time, m_Controller.Resolve(state.clip));
+            return new AnimatorStateInfo(state, m_Controller.layers[layer].name, m_Controller.Resolve(state.clip));
         }
 
         private AnimatorState FindState(int layer, string name)

@@ -6,16 +6,14 @@ namespace UnityEngine
         private readonly string m_Name;
         private readonly string m_FullPath;
 
-        internal AnimatorStateInfo(AnimatorState state, string layerName, float normalizedTime, AnimationClip clip)
+        internal AnimatorStateInfo(AnimatorState state, string layerName, AnimationClip clip)
         {
             m_Name = state.name;
             m_FullPath = layerName + "." + state.name;
-            this.normalizedTime = normalizedTime;
             length = clip != null && clip.length > 0f ? clip.length : 1f;
             loop = clip != null && clip.isLooping;
         }
 
-        public float normalizedTime { get; }
         public float length { get; }
         public bool loop { get; }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             if (original == null)
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate was given null.");
             }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (original is GameObject || original is Component)
@@ -123,7 +123,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
+            return !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
         }
 
         private static object Copy(object value, Dictionary<object, object> map)

@@ -337,7 +337,7 @@ namespace UnityEngine
             }
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on inactive object " + owner.name + ": not started.");
                 return null;
             }
             Coroutine co = new Coroutine(owner, routine);

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Object
     {
         private static int s_NextId;
-        private static readonly Dictionary<int, WeakReference<Object>> s_Live = new Dictionary<int, WeakReference<Object>>();
         internal int m_InstanceId;
         internal bool m_Destroyed;
         private string m_Name;
@@ -22,7 +21,6 @@ namespace UnityEngine
         internal void Renumber()
         {
             m_InstanceId = ++s_NextId;
-            s_Live[m_InstanceId] = new WeakReference<Object>(this);
         }
 
         public virtual string name
@@ -97,16 +95,6 @@ namespace UnityEngine
         internal virtual void DestroyNow()
         {
             m_Destroyed = true;
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-            {
-                SceneManagement.SceneManager.EnsureDontDestroyScene();
-                go.transform.root.gameObject.MoveToScene(SceneManagement.SceneManager.DontDestroyScene);
-            }
         }
 
         public static Object Instantiate(Object original)
@@ -196,11 +184,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        internal static Object FindObjectFromInstanceID(int id)
-        {
-            return s_Live.TryGetValue(id, out WeakReference<Object> weak) && weak.TryGetTarget(out Object o) && o ? o : null;
         }
 
         internal Object CloneShallow()

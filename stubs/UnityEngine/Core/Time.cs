@@ -12,11 +12,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
 
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
-
         internal static void Advance()
         {
             unscaledDeltaTime = FrameLength;

@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
         {
             if (alreadySelecting)
             {
-                Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
+                Debug.LogError("SetSelectedGameObject(" + selected + ") called during another selection change; ignored.");
                 return;
             }
             alreadySelecting = true;
@@ -157,7 +157,8 @@ namespace UnityEngine.EventSystems
             return new PointerEventData(this) { button = button, position = Input.mousePosition, pointerEnter = m_PointerEnter };
         }
 
-        // Unity's BaseInputModule.HandlePointerExitAndEnter.
+        // The pointer moves from the object it was over to target: exits for what it leaves, enters for what it reaches
+        // (their common parents get neither); a null target exits everything hovered.
         private void MovePointer(GameObject target, PointerEventData data)
         {
             if (target == null || m_PointerEnter == null)

@@ -58,7 +58,7 @@ namespace UnityEngine
         public static bool operator ==(Color lhs, Color rhs)
         {
             float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
-            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+            return dr * dr + dg * dg + db * db + da * da < 1e-9f;
         }
 
         public static bool operator !=(Color lhs, Color rhs)

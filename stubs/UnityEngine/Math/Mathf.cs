@@ -60,9 +60,11 @@ namespace UnityEngine
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
         }
 
+        // Apart by at most a millionth of the larger size (of 1 for sizes below 1).
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+            float size = Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
+            return Math.Abs(a - b) <= size * 1e-6f;
         }
 
         public static int FloorToInt(float f)

@@ -88,7 +88,7 @@ namespace UnityEngine
 
         public static bool operator ==(Vector2 a, Vector2 b)
         {
-            return (a - b).sqrMagnitude < 9.99999944E-11f;
+            return (a - b).sqrMagnitude < 1e-9f;
         }
 
         public static bool operator !=(Vector2 a, Vector2 b)

@@ -6,7 +6,7 @@ namespace UnityEngine
         // No asset bundles exist here: as Unity does for a missing or unreadable archive, the request ends with no bundle.
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
-            Debug.LogError("Unable to open archive file: " + path);
+            Debug.LogError("No asset bundle at " + path);
             AssetBundleCreateRequest request = new AssetBundleCreateRequest();
             request.Complete();
             return request;

@@ -51,7 +51,7 @@ namespace UnityEngine
             Type type = typeof(T);
             if (type.IsAbstract || typeof(Object).IsAssignableFrom(type))
             {
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+                throw new ArgumentException("FromJson cannot create a " + type.Name + ".");
             }
             return (T)ReadInto(Create(type), ParseRoot(json), 0);
         }
@@ -68,7 +68,7 @@ namespace UnityEngine
             }
             if (objectToOverwrite is Object && !(objectToOverwrite is MonoBehaviour || objectToOverwrite is ScriptableObject))
             {
-                throw new ArgumentException("Engine types cannot be overwritten from JSON outside of the Editor.");
+                throw new ArgumentException("FromJsonOverwrite takes only a MonoBehaviour or ScriptableObject among engine objects.");
             }
             ReadInto(objectToOverwrite, ParseRoot(json), 0);
         }
@@ -424,12 +424,12 @@ namespace UnityEngine
             SkipSpace(json, ref pos);
             if (pos < json.Length)
             {
-                throw new ArgumentException("JSON parse error: The document root must not follow by other values.");
+                throw new ArgumentException("JSON: text after the end of the value.");
             }
             Dictionary<string, object> result = root as Dictionary<string, object>;
             if (result == null)
             {
-                throw new ArgumentException("JSON must represent an object type.");
+                throw new ArgumentException("JSON: the value is not an object.");
             }
             return result;
         }
@@ -439,7 +439,7 @@ namespace UnityEngine
             SkipSpace(s, ref pos);
             if (pos >= s.Length)
             {
-                throw new ArgumentException("JSON parse error: " + (s.Trim().Length == 0 ? "The document is empty." : "Invalid value."));
+                throw new ArgumentException("JSON: " + (s.Trim().Length == 0 ? "the text is empty." : "the text ends where a value should be."));
             }
             char c = s[pos];
             if (c == '{')
@@ -457,11 +457,11 @@ namespace UnityEngine
                     SkipSpace(s, ref pos);
                     if (pos >= s.Length || s[pos] != '"')
                     {
-                        throw new ArgumentException("JSON parse error: Missing a name for object member.");
+                        throw new ArgumentException("JSON: expected a member name in quotes.");
                     }
                     string key = ParseString(s, ref pos);
                     SkipSpace(s, ref pos);
-                    Expect(s, ref pos, ':', "Missing a colon after a name of object member.");
+                    Expect(s, ref pos, ':', "expected ':' after a member name.");
                     obj[key] = Parse(s, ref pos);
                     SkipSpace(s, ref pos);
                     if (pos < s.Length && s[pos] == ',')
@@ -469,7 +469,7 @@ namespace UnityEngine
                         pos++;
                         continue;
                     }
-                    Expect(s, ref pos, '}', "Missing a comma or '}' after an object member.");
+                    Expect(s, ref pos, '}', "expected ',' or '}' after a member.");
                     return obj;
                 }
             }
@@ -492,7 +492,7 @@ namespace UnityEngine
                         pos++;
                         continue;
                     }
-                    Expect(s, ref pos, ']', "Missing a comma or ']' after an array element.");
+                    Expect(s, ref pos, ']', "expected ',' or ']' after an element.");
                     return list;
                 }
             }
@@ -514,7 +514,7 @@ namespace UnityEngine
             }
             if (!double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
             {
-                throw new ArgumentException("JSON parse error: Invalid value.");
+                throw new ArgumentException("JSON: not a value.");
             }
             return new JsonNumber { Text = token };
         }
@@ -527,7 +527,7 @@ namespace UnityEngine
             {
                 if (pos >= s.Length)
                 {
-                    throw new ArgumentException("JSON parse error: Missing a closing quotation mark in string.");
+                    throw new ArgumentException("JSON: a string has no closing quote.");
                 }
                 char c = s[pos++];
                 if (c == '"')
@@ -550,7 +550,7 @@ namespace UnityEngine
                     case 'u':
                         if (pos + 4 > s.Length || !int.TryParse(s.Substring(pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int code))
                         {
-                            throw new ArgumentException("JSON parse error: Incorrect hex digit after \\u escape in string.");
+                            throw new ArgumentException("JSON: \\u needs four hex digits.");
                         }
                         sb.Append((char)code);
                         pos += 4;
@@ -561,7 +561,7 @@ namespace UnityEngine
                         sb.Append(e);
                         break;
                     default:
-                        throw new ArgumentException("JSON parse error: Invalid escape character in string.");
+                        throw new ArgumentException("JSON: unknown escape in a string.");
                 }
             }
         }
@@ -578,7 +578,7 @@ namespace UnityEngine
         {
             if (pos >= s.Length || s[pos] != c)
             {
-                throw new ArgumentException("JSON parse error: " + error);
+                throw new ArgumentException("JSON: " + error);
             }
             pos++;
         }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 
         private float m_MinValue;
         private float m_MaxValue = 1f;
-        private bool m_WholeNumbers;
         private float m_Value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
@@ -30,12 +29,6 @@ namespace UnityEngine.UI
             set { m_MaxValue = value; Set(m_Value); }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; Set(m_Value); }
-        }
-
         public float value
         {
             get { return m_Value; }
@@ -45,10 +38,6 @@ namespace UnityEngine.UI
         private void Set(float input)
         {
             float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers)
-            {
-                clamped = (float)Math.Round(clamped);
-            }
             if (clamped == m_Value)
             {
                 return;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Video.VideoPlayer: prepares on the next frame, plays its clip for the clip's length of game time, then reports the loop point (the engine is not available here).
+// Stand-in for Unity's UnityEngine.Video.VideoPlayer: prepares on the next frame, plays its clip for the clip's length of game time, then loops or stops (the engine is not available here).
 namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
@@ -14,8 +14,6 @@ namespace UnityEngine.Video
         private bool m_Started;
 
         public event EventHandler prepareCompleted;
-        public event EventHandler started;
-        public event EventHandler loopPointReached;
 
         public bool isPrepared { get; private set; }
 
@@ -85,7 +83,6 @@ namespace UnityEngine.Video
             if (!m_Started)
             {
                 m_Started = true;
-                started?.Invoke(this);
                 return;
             }
             time += Time.deltaTime;
@@ -103,7 +100,6 @@ namespace UnityEngine.Video
                 m_Started = false;
                 time = 0.0;
             }
-            loopPointReached?.Invoke(this);
         }
     }
 }
