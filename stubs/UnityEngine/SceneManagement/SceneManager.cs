@@ -75,7 +75,6 @@ namespace UnityEngine.SceneManagement
         private static readonly Dictionary<int, string> s_Loaded = new Dictionary<int, string>();
         private static int s_NextHandle = 1;
         private static int s_Active;
-        internal static int DontDestroyScene;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -86,7 +85,7 @@ namespace UnityEngine.SceneManagement
 
         public static IEnumerable<string> LoadedSceneNames
         {
-            get { return s_Loaded.Where(p => p.Key != DontDestroyScene).Select(p => p.Value).ToArray(); }
+            get { return s_Loaded.Values.ToArray(); }
         }
 
         internal static string NameOf(int handle)
@@ -175,7 +174,7 @@ namespace UnityEngine.SceneManagement
             {
                 return true;
             }
-            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+            Debug.LogError("No scene registered as " + sceneName);
             return false;
         }
 
@@ -183,7 +182,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single)
             {
-                foreach (int handle in s_Loaded.Keys.Where(h => h != DontDestroyScene).ToArray())
+                foreach (int handle in s_Loaded.Keys.ToArray())
                 {
                     Unload(handle);
                 }
@@ -208,16 +207,7 @@ namespace UnityEngine.SceneManagement
             s_Loaded.Remove(sceneHandle);
             if (s_Active == sceneHandle)
             {
-                s_Active = s_Loaded.Keys.Where(h => h != DontDestroyScene).FirstOrDefault();
-            }
-        }
-
-        internal static void EnsureDontDestroyScene()
-        {
-            if (DontDestroyScene == 0)
-            {
-                DontDestroyScene = s_NextHandle++;
-                s_Loaded[DontDestroyScene] = "DontDestroyOnLoad";
+                s_Active = s_Loaded.Keys.FirstOrDefault();
             }
         }
 
@@ -226,7 +216,6 @@ namespace UnityEngine.SceneManagement
             s_Builders.Clear();
             s_Loaded.Clear();
             s_Active = 0;
-            DontDestroyScene = 0;
             sceneLoaded = null;
         }
     }
