@@ -78,7 +78,7 @@ namespace RenderHeads.Media.AVProVideo
         {
             if (string.IsNullOrEmpty(path))
             {
-                Debug.LogError("[AVProVideo] No file path specified");
+                Debug.LogError("MediaPlayer: no path to open");
                 return false;
             }
             m_VideoPath = path;

@@ -56,7 +56,7 @@ public class PolyNavAgent : MonoBehaviour
     {
         if (polyNav == null)
         {
-            Debug.LogError("No PolyNav2D assigned or in scene!");
+            Debug.LogError("PolyNavAgent: no PolyNav2D map");
             return false;
         }
         _reachedCallback = callback;

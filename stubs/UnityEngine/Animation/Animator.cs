@@ -270,7 +270,7 @@ namespace UnityEngine
             }
             if (!received)
             {
-                Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!");
+                Debug.LogError("Animator " + name + ": nothing on it takes the event " + e.functionName);
             }
         }
 
@@ -387,7 +387,7 @@ namespace UnityEngine
             }
             else if (i < 0)
             {
-                Debug.LogWarning("Parameter '" + name + "' does not exist.");
+                Debug.LogWarning("Animator: no parameter " + name);
             }
             return i;
         }

@@ -71,7 +71,7 @@ namespace UnityEngine
             AnimationClip clip = Clips().Find(c => c.name == name);
             if (clip == null)
             {
-                throw new System.ArgumentException("Could not find clip '" + name + "' in the controller.");
+                throw new System.ArgumentException("No clip " + name + " in the controller.");
             }
             return clip;
         }

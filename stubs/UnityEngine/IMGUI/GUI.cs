@@ -34,7 +34,7 @@ namespace UnityEngine
             GUIStyle style;
             if (!m_Styles.TryGetValue(styleName, out style))
             {
-                Debug.LogError("Unable to find style '" + styleName + "' in skin");
+                Debug.LogError("No GUI style " + styleName);
                 style = new GUIStyle();
             }
             return style;
