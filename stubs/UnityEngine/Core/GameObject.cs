@@ -117,7 +117,7 @@ namespace UnityEngine
                     }
                 }
             }
-            Component component = (Component)Activator.CreateInstance(type, true);
+            Component component = SerializedFields.Fill((Component)Activator.CreateInstance(type, true));
             if (component is Transform newTransform)
             {
                 m_Transform.ReplaceWith(newTransform);

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            ScriptableObject so = SerializedFields.Fill((ScriptableObject)Activator.CreateInstance(type, true));
             so.name = "";
             Engine.Invoke(so, "Awake", null);
             Engine.Invoke(so, "OnEnable", null);
