@@ -284,7 +284,7 @@ namespace AdventureHost
             Behaviour<OnAnimStateEnd>(ring);
             Behaviour<OnAnimStateEndString>(ring, "OutcomeType", "End");
             Behaviour<OutcomeOnStateExit>(ring, "Outcome", CounterOutcome("Stage Gong Left"));
-            Behaviour<DeactivateOnExit>(echo, "justDeactivateEverything", true, "objsToDeactivate", new string[0]);
+            Behaviour<DeactivateOnExit>(echo, "justDeactivateEverything", true);
             return c;
         }
 

@@ -68,8 +68,7 @@ namespace AdventureHost
 
         public static Condition When(params CounterTest[] tests)
         {
-            return Kit.Set(new Condition(), "_requiresOneOfTheseItems", new ItemData[0], "_requiresAllOfTheseItems", new ItemData[0], "_mustNotHaveTheseItems", new ItemData[0],
-                "_mustHaveTheseAbilities", new AbilityData[0], "_mustNotHaveTheseAbilities", new AbilityData[0], "_counterTests", tests);
+            return Kit.Set(new Condition(), "_counterTests", tests);
         }
 
         public static CounterChange Change(string counter, CounterChangeType type, int value = 0)

@@ -25,7 +25,7 @@ namespace AdventureHost
             SafeVisits = GameData.Counter("Safe Visits", 0, 9);
             SafeDialSet = GameData.Counter("Safe Dial Set");
             ConversationUi window = Scenes.BuildConversationWindow("Camera", "Next Line");
-            RadioChat = Convo("Radio Chat", window, new OutcomeSequence(),
+            RadioChat = Convo("Radio Chat", window, null,
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Testing, testing."),
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Is this thing on?"));
             RadioChat.ConvoZoomOffsetOverride = new Vector3(1f, 0.5f, 0f);
@@ -37,14 +37,14 @@ namespace AdventureHost
 
         private static Conversation Convo(string name, ConversationUi window, OutcomeSequence finalOutcome, params ConversationLine[] lines)
         {
-            Conversation convo = CameraKit.Fill(Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", finalOutcome, "ConversationUIOverride", window));
+            Conversation convo = Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", finalOutcome, "ConversationUIOverride", window);
             convo.Guid = GameData.Guid("Conversation/" + name);
             return convo;
         }
 
         private static ConversationLine Line(ConversationSpeaker.SpeakerIdTypes speaker, string text)
         {
-            return CameraKit.Fill(new ConversationLine { SpeakerId = speaker, LineText = text, EmotionIndex = 0, DisplaySpeed = ConversationLine.TextSpeed.Fast });
+            return new ConversationLine { SpeakerId = speaker, LineText = text, EmotionIndex = 0, DisplaySpeed = ConversationLine.TextSpeed.Fast };
         }
     }
 }

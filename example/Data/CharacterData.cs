@@ -62,13 +62,13 @@ namespace AdventureHost
                 new AnimParamSet { ObjectName = "Garden Lift", ParamName = "Ride", Type = AnimatorControllerParameterType.Trigger }
             })));
             OpenShed = OutcomeData.Canvas("Open The Shed", Node("Creak", 0f, OutcomeData.Message("The shed door creaks open.")));
-            MarvusChat = CameraKit.Fill(Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildConversationWindow("Camera", "Next Line"), "Lines", new List<ConversationLine>
+            MarvusChat = Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildConversationWindow("Camera", "Next Line"), "Lines", new List<ConversationLine>
             {
-                CameraKit.Fill(new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 0, LineText = "Honk.", DisplaySpeed = ConversationLine.TextSpeed.Fast }),
-                CameraKit.Fill(new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 1, LineText = "Honk honk!", DisplaySpeed = ConversationLine.TextSpeed.Fast })
-            }));
+                new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 0, LineText = "Honk.", DisplaySpeed = ConversationLine.TextSpeed.Fast },
+                new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 1, LineText = "Honk honk!", DisplaySpeed = ConversationLine.TextSpeed.Fast }
+            });
             MarvusChat.Guid = GameData.Guid("Conversation/Marvus Chat");
-            TalkToMarvus = OutcomeData.Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat, "ConditionalConversations", new ConditionalConversation[0])));
+            TalkToMarvus = OutcomeData.Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat)));
         }
 
         static MovementAction Move(string mover, string target, bool teleport, Facing endFacing, NPCId npc = null)

@@ -58,7 +58,7 @@ namespace AdventureHost
             lines[2].HideLineUntilOutcomeFinishes = true;
             lines[2].LinkMappings.Add(new ConversationLinkMapping { LinkIndex = 1, LinkDepth = 0, MessageText = ConversationLine.ParseFootnoteLinks("Seven clocks, all of them a little fast.^2^") });
             lines[2].LinkMappings.Add(new ConversationLinkMapping { LinkIndex = 2, LinkDepth = 1, MessageText = "Nobody has wound them in years." });
-            lines[3].Condition = CameraKit.Fill(new Condition(new CounterTest(NoticeSigned, ComparisonOp.GreaterThan, 0)));
+            lines[3].Condition = OutcomeData.When(new CounterTest(NoticeSigned, ComparisonOp.GreaterThan, 0));
             lines[4].DisplaySpeed = ConversationLine.TextSpeed.Normal;
             lines[4].EmotionIndex = 1;
             lines[5].NextLineIndex = 8;
@@ -71,14 +71,14 @@ namespace AdventureHost
             lines[9].TextColorOverride = ConversationSpeaker.BloodTypeTextColor.RUST;
             lines[9].LoopLineIndex = 5;
             lines[9].NextLineIndex = 10;
-            lines.Add(CameraKit.Fill(new ConversationLine { EndsConversation = true }));
+            lines.Add(Kit.Set(new ConversationLine(), "EndsConversation", true));
 
-            PolypaRefresher = Import("Polypa Refresher", "PG: Mind the clocks.\nJC: I will!", new OutcomeSequence());
+            PolypaRefresher = Import("Polypa Refresher", "PG: Mind the clocks.\nJC: I will!", null);
             PolypaRefresher.IsRefresher = true;
             TalkToPolypa = Sequence(CameraKit.Action<OutcomeActionConversation>("ConditionalConversations", new[]
             {
-                new ConditionalConversation { condition = CameraKit.Fill(new Condition(new CounterTest(PolypaChatDone, ComparisonOp.GreaterThan, 0))), conversation = PolypaRefresher },
-                new ConditionalConversation { condition = CameraKit.Fill(new Condition()), conversation = PolypaChat }
+                new ConditionalConversation { condition = OutcomeData.When(new CounterTest(PolypaChatDone, ComparisonOp.GreaterThan, 0)), conversation = PolypaRefresher },
+                new ConditionalConversation { condition = OutcomeData.When(), conversation = PolypaChat }
             }));
 
             NoticeText = ScriptableObject.CreateInstance<InteractionMessageData>();
@@ -106,9 +106,10 @@ namespace AdventureHost
 
         public static Conversation Import(string name, string script, OutcomeSequence finalOutcome)
         {
-            Conversation convo = CameraKit.Fill(Kit.Asset<Conversation>(name, "FinalOutcome", finalOutcome));
+            Conversation convo = Kit.Asset<Conversation>(name, "FinalOutcome", finalOutcome);
             convo.Guid = GameData.Guid("Conversation/" + name);
             convo.ConversationSource = new TextAsset(script);
+            List<ConversationLine> lines = new List<ConversationLine>();
             foreach (string text in script.Split('\n'))
             {
                 ConversationLine line = text.StartsWith(ConversationLoader.OptionPrefix) ? ConversationLine.ParseOptionLine(text) : ConversationLine.ParseRegularLine(text, convo.ConvoId);
@@ -117,9 +118,9 @@ namespace AdventureHost
                     Debug.LogWarning("Conversation " + name + ": line left out: " + text);
                     continue;
                 }
-                convo.Lines.Add(CameraKit.Fill(line));
+                lines.Add(line);
             }
-            return convo;
+            return Kit.Set(convo, "Lines", lines);
         }
 
         private static OutcomeActionCounters Counters(CounterData counter, CounterChangeType change, int value)

@@ -50,7 +50,7 @@ namespace AdventureHost
             NPCStartingStates = Kit.Asset<NPCStartingStates>("NPC Starting States");
             CharacterData.Build();
             NPCStartingStates.StartingStates.Add(OutcomeData.PorterStart);
-            SceneBackgrounds = Kit.Asset<LevelToBackgrounds>("Level To Backgrounds", "levelBackgrounds", new LevelToBackgrounds.LevelBackgroundEntry[0], "defaultSprite", Kit.Sprite("Default Save Preview"));
+            SceneBackgrounds = Kit.Asset<LevelToBackgrounds>("Level To Backgrounds", "defaultSprite", Kit.Sprite("Default Save Preview"));
             SaveData.Build();
 
             Ep1Import = new Ep1LoadData
@@ -94,12 +94,12 @@ namespace AdventureHost
 
         public static ItemData Item(string name)
         {
-            return Find(Catalog.Items, name) ?? Register(Catalog.Items, Kit.Asset<ItemData>(name, "_displayName", name, "_icon", Kit.Sprite(name), "_counterAnimDrivers", new CounterAnimParam[0], "_verbs", new Verb[0]));
+            return Find(Catalog.Items, name) ?? Register(Catalog.Items, Kit.Asset<ItemData>(name, "_displayName", name, "_icon", Kit.Sprite(name)));
         }
 
         public static AbilityData Ability(string name)
         {
-            return Find(Catalog.Abilities, name) ?? Register(Catalog.Abilities, Kit.Asset<AbilityData>(name, "_displayName", name, "_icon", Kit.Sprite(name), "_verbs", new Verb[0]));
+            return Find(Catalog.Abilities, name) ?? Register(Catalog.Abilities, Kit.Asset<AbilityData>(name, "_displayName", name, "_icon", Kit.Sprite(name)));
         }
 
         public static NamedThing Named(string name, string token = null, string initial = null)
@@ -110,9 +110,9 @@ namespace AdventureHost
         private static StaticPartyData Party(HeroNum hero, HeroRace race, string startScene, params ItemData[] equipment)
         {
             StaticHeroData data = Kit.Asset<StaticHeroData>(hero.ToString(), "Hero", hero, "Race", race, "_startScene", startScene, "_prefab", Scenes.BuildHeroPrefab(hero.ToString()),
-                "_startingEquipment", equipment, "_startingAbilities", new AbilityData[0], "_startingDevices", new AbilityData[0]);
+                "_startingEquipment", equipment);
             data.Guid = Guid(data.name);
-            return new StaticPartyData { Leader = data, PartyMembers = new StaticHeroData[0] };
+            return new StaticPartyData { Leader = data };
         }
 
         private static T Find<T>(List<T> list, string name) where T : StaticDataObj

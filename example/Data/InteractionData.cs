@@ -33,7 +33,7 @@ namespace AdventureHost
             DoorTarget = Kit.Asset<TargetId>("Door");
             CoinJarTarget = Kit.Asset<TargetId>("Coin Jar");
             BentCrowbarIcon = Kit.Sprite("Bent Crowbar");
-            PhoneCall = ConversationData.Import("Phone Call", "JC: Hello? Is anyone there?\nJC: Only static. I'll try again later.", new OutcomeSequence());
+            PhoneCall = ConversationData.Import("Phone Call", "JC: Hello? Is anyone there?\nJC: Only static. I'll try again later.", null);
 
             ItemData crowbar = GameData.Item("Crowbar");
             ItemData coin = GameData.Item("Coin");
@@ -51,17 +51,17 @@ namespace AdventureHost
                 MakeVerb("Use", null, "_defaultVerb", true, "_mustApproach", false,
                     "_interactableTargets", new[]
                     {
-                        new InteractableTarget { TargetId = BookshelfTarget, Conditions = new Condition[0], MustApproachOverride = true,
+                        new InteractableTarget { TargetId = BookshelfTarget, MustApproachOverride = true,
                             Outcome = Run(Message("You pry a loose board off the bookshelf."), Set(boardPried, 1)) },
                         new InteractableTarget { TargetId = DoorTarget, Conditions = new[] { When(lightsOn, 1) },
                             Outcome = Run(Message("You jimmy the door. The crowbar bends."), Set(crowbarBent, 1)) },
-                        new InteractableTarget { TargetId = WindowTarget, Conditions = new Condition[0], Outcome = new OutcomeSequence(),
+                        new InteractableTarget { TargetId = WindowTarget,
                             ImportedInteractMessage = new[] { "The window is painted shut." } },
-                        new InteractableTarget { TargetId = CoinJarTarget, Conditions = new Condition[0], Outcome = new OutcomeSequence(),
+                        new InteractableTarget { TargetId = CoinJarTarget,
                             ImportedInteractMessage = new[] { "You rattle the jar with the crowbar." }, ImportedAnimOneShot = OneShotAnimation.Id.Flail }
                     },
-                    "_itemTargets", new[] { new ItemTarget { Item = coin, Conditions = new Condition[0], Outcome = new OutcomeSequence(), ImportedInteractMessage = new[] { "You can't pry a coin." } } },
-                    "_abilityTargets", new[] { new AbilityTarget { Ability = strength, Conditions = new Condition[0], Outcome = Say("You squeeze the crowbar. Nothing happens.") } },
+                    "_itemTargets", new[] { new ItemTarget { Item = coin, ImportedInteractMessage = new[] { "You can't pry a coin." } } },
+                    "_abilityTargets", new[] { new AbilityTarget { Ability = strength, Outcome = Say("You squeeze the crowbar. Nothing happens.") } },
                     "_defaultTargetFail", Say("That won't work."))
             });
 
@@ -79,7 +79,6 @@ namespace AdventureHost
 
             OutcomeActionConversation call = ScriptableObject.CreateInstance<OutcomeActionConversation>();
             call.ConversationToTrigger = PhoneCall;
-            call.ConditionalConversations = new ConditionalConversation[0];
             Kit.Set(phone, "_iconPrefab", PhoneIconPrefab(), "_verbs", new[]
             {
                 MakeVerb("Call", Run(call), "_visibilityConditions", new[] { When(lightsOn, 1) }),
@@ -103,9 +102,7 @@ namespace AdventureHost
 
         public static Verb MakeVerb(string name, OutcomeSequence outcome, params object[] fields)
         {
-            Verb verb = Kit.Set(new Verb(name), "_mustApproach", false, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
-                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
-                "_heroTargets", new HeroTarget[0], "_defaultTargetFail", new OutcomeSequence(), "_outcome", outcome ?? new OutcomeSequence());
+            Verb verb = Kit.Set(new Verb(name), "_mustApproach", false, "_outcome", outcome);
             return Kit.Set(verb, fields);
         }
 
@@ -145,21 +142,12 @@ namespace AdventureHost
 
         public static OutcomeActionInventory Give(ItemData[] items, AbilityData[] abilities, AbilityData[] devices)
         {
-            OutcomeActionInventory inventory = ScriptableObject.CreateInstance<OutcomeActionInventory>();
-            inventory.ItemsToAdd = items;
-            inventory.ItemsToRemove = new ItemData[0];
-            inventory.AbilitiesToAdd = abilities;
-            inventory.AbilitiesToRemove = new AbilityData[0];
-            inventory.DevicesToAdd = devices;
-            inventory.DevicesToRemove = new AbilityData[0];
-            return inventory;
+            return Kit.Asset<OutcomeActionInventory>("Inventory", "ItemsToAdd", items, "AbilitiesToAdd", abilities, "DevicesToAdd", devices);
         }
 
         public static Condition MakeCondition(params object[] fields)
         {
-            Condition condition = Kit.Set(new Condition(), "_requiresOneOfTheseItems", new ItemData[0], "_requiresAllOfTheseItems", new ItemData[0], "_mustNotHaveTheseItems", new ItemData[0],
-                "_mustHaveTheseAbilities", new AbilityData[0], "_mustNotHaveTheseAbilities", new AbilityData[0], "_counterTests", new CounterTest[0]);
-            return Kit.Set(condition, fields);
+            return Kit.Set(new Condition(), fields);
         }
 
         public static Condition When(CounterData counter, int value)

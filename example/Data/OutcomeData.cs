@@ -81,7 +81,7 @@ namespace AdventureHost
             Kit.Set(GameData.Ability("Hall Radio"), "_iconPrefab", radioIcon);
             OutcomeBase supplies = Node("Supplies", Inventory(HeroNum.None, new[] { GameData.Item("Hall Lantern") }, new[] { GameData.Item("Flashlight") },
                 new[] { GameData.Ability("Hall Whistle") }, new[] { GameData.Ability("Hall Radio") }, new[] { HallEvidence }));
-            OutcomeBase forJude = Node("For Jude", Inventory(HeroNum.Jude, new[] { GameData.Item("Hall Map") }, new ItemData[0], new AbilityData[0], new AbilityData[0], new TrialItemData[0]));
+            OutcomeBase forJude = Node("For Jude", Inventory(HeroNum.Jude, new[] { GameData.Item("Hall Map") }, null, null, null, null));
             Connect(supplies, Immediate, forJude);
             SupplyChest = Canvas("Supply Chest", supplies, forJude);
 
@@ -202,16 +202,12 @@ namespace AdventureHost
 
         public static Verb Verb(string name, OutcomeCanvas canvas, bool approach = false)
         {
-            return Kit.Set(new Verb(name), "_mustApproach", approach, "_visibilityConditions", new Condition[0], "_activationConditions", new Condition[0],
-                "_interactableTargets", new InteractableTarget[0], "_itemTargets", new ItemTarget[0], "_abilityTargets", new AbilityTarget[0],
-                "_heroTargets", new HeroTarget[0], "_outcome", Sequence(canvas));
+            return Kit.Set(new Verb(name), "_mustApproach", approach, "_outcome", Sequence(canvas));
         }
 
         public static Condition When(params CounterTest[] tests)
         {
-            return Kit.Set(new Condition(), "_requiresOneOfTheseItems", new ItemData[0], "_requiresAllOfTheseItems", new ItemData[0],
-                "_mustNotHaveTheseItems", new ItemData[0], "_mustHaveTheseAbilities", new AbilityData[0], "_mustNotHaveTheseAbilities", new AbilityData[0],
-                "CurrentScene", "", "LastScene", "", "MustHaveTargetedObjs", new List<TargetId>(), "MustNotHaveTargetedObjs", new List<TargetId>(), "_counterTests", tests);
+            return Kit.Set(new Condition(), "_counterTests", tests);
         }
 
         public static OutcomeActionMessage Message(params string[] lines)
@@ -227,25 +223,24 @@ namespace AdventureHost
         public static OutcomeActionInventory Inventory(HeroNum hero, ItemData[] add, ItemData[] remove, AbilityData[] abilities, AbilityData[] devices, TrialItemData[] trialItems)
         {
             return Kit.Asset<OutcomeActionInventory>("Inventory", "HeroTarget", hero, "ItemsToAdd", add, "ItemsToRemove", remove, "AbilitiesToAdd", abilities,
-                "AbilitiesToRemove", new AbilityData[0], "DevicesToAdd", devices, "DevicesToRemove", new AbilityData[0], "TrialItemsToUnlock", trialItems);
+                "DevicesToAdd", devices, "TrialItemsToUnlock", trialItems);
         }
 
         public static OutcomeActionConversation Talk(string field, object value)
         {
-            return Kit.Asset<OutcomeActionConversation>("Conversation", "ConditionalConversations", new ConditionalConversation[0], field, value);
+            return Kit.Asset<OutcomeActionConversation>("Conversation", field, value);
         }
 
         public static Conversation Convo(string name, params ConversationLine[] lines)
         {
-            Conversation convo = Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", new OutcomeSequence(), "ConvoId", new ConversationId { IdString = name });
+            Conversation convo = Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "ConvoId", new ConversationId { IdString = name });
             convo.Guid = GameData.Guid("Conversation/" + name);
             return convo;
         }
 
         public static ConversationLine Line(ConversationSpeaker.SpeakerIdTypes speaker, string text, OutcomeSequence outcome = null)
         {
-            return new ConversationLine { SpeakerId = speaker, LineText = text, Condition = When(), DisplaySpeed = ConversationLine.TextSpeed.Fast,
-                Outcome = outcome ?? new OutcomeSequence(), OptionConvoId = new ConversationId() };
+            return new ConversationLine { SpeakerId = speaker, LineText = text, DisplaySpeed = ConversationLine.TextSpeed.Fast, Outcome = outcome };
         }
 
         public static CounterChange Change(CounterData counter, CounterChangeType type, int value = 0)

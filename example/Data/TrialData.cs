@@ -64,7 +64,7 @@ namespace AdventureHost
                 Line(Speaker.JOEY, "Hold it! Which window, exactly?"),
                 Line(Speaker.CHARUN, "The east one. A lamp was burning in the hive, so I saw everything."),
                 Line(Speaker.JOEY, "(The hive key was lying on the east garden path... I'll keep it in mind.)"));
-            window.PressOutcome = Steps(Step(OutcomeData.Inventory(HeroNum.None, new ItemData[0], new ItemData[0], new AbilityData[0], new AbilityData[0], new[] { HiveKey }),
+            window.PressOutcome = Steps(Step(OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { HiveKey }),
                 OutcomeData.Counters(OutcomeData.Change(LampMentioned, CounterChangeType.Equals, 1)), Trial("CenteredConvoImageToShow", HiveKey)));
 
             TestimonySequence.TestimonyStatement lamp = Statement(OutcomeData.When(new CounterTest(LampMentioned, ComparisonOp.GreaterThan, 0)),
@@ -98,14 +98,14 @@ namespace AdventureHost
             sleep.PressConversation = Convo("Press Sleep", null, Line(Speaker.JOEY, "Hold it! When did you go to bed?"), Line(Speaker.CHARUN, "At dawn, like everyone."));
             Testimony.Statements = new List<TestimonySequence.TestimonyStatement> { window, lamp, alibi, sleep };
 
-            Hint = Kit.Asset<TrialItemData>("Tyzias Hint", "TitleText", "Tyzias", "Descriptions", new string[0], "DefaultPresentOutcome", Steps(
+            Hint = Kit.Asset<TrialItemData>("Tyzias Hint", "TitleText", "Tyzias", "DefaultPresentOutcome", Steps(
                 Step(Trial("ShowTyziasTestimonyHint", true, "TyziasTrialItemHints", new List<TrialItemData> { MuddyBoots }),
                     Talk(Convo("Tyzias Testimony Hint", null, Line(Speaker.TYZIAS, "Psst! That alibi won't hold. Press it, then show her the boots."))))));
             Hint.PresentOutcomes.Add(new TrialItemData.PresentOutcomeData { TrialStateCounter = FinalPhase, Outcome = Steps(
                 Step(Talk(Convo("Tyzias Final Hint", null, Line(Speaker.TYZIAS, "Muddy boots, and a latch opened from inside. Put them together!")))),
                 Step(Trial("RestoreCourtRecord", true))) });
 
-            Arrival = Steps(Step(OutcomeData.Inventory(HeroNum.None, new ItemData[0], new ItemData[0], new AbilityData[0], new AbilityData[0], new[] { CrackedLamp, MuddyBoots, WindowLatch, Charun, Marsti }),
+            Arrival = Steps(Step(OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { CrackedLamp, MuddyBoots, WindowLatch, Charun, Marsti }),
                 Trial("Testimony", Testimony)));
         }
 
@@ -141,14 +141,14 @@ namespace AdventureHost
 
         public static Conversation Convo(string name, OutcomeSequence finalOutcome, params ConversationLine[] lines)
         {
-            Conversation convo = CameraKit.Fill(Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", finalOutcome ?? new OutcomeSequence()));
+            Conversation convo = Kit.Asset<Conversation>(name, "Lines", new List<ConversationLine>(lines), "FinalOutcome", finalOutcome);
             convo.Guid = GameData.Guid("Conversation/" + name);
             return convo;
         }
 
         private static ConversationLine Line(Speaker speaker, string text, ConversationLine.LineVFXTypes vfx = ConversationLine.LineVFXTypes.None)
         {
-            return CameraKit.Fill(new ConversationLine { SpeakerId = speaker, LineText = text, EmotionIndex = 0, DisplaySpeed = ConversationLine.TextSpeed.Fast, LineVFX = vfx });
+            return new ConversationLine { SpeakerId = speaker, LineText = text, EmotionIndex = 0, DisplaySpeed = ConversationLine.TextSpeed.Fast, LineVFX = vfx };
         }
 
         private static OutcomeSequence Steps(params OutcomeBase[] nodes)
@@ -177,7 +177,7 @@ namespace AdventureHost
 
         private static OutcomeActionConversation Talk(Conversation conversation)
         {
-            return Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", conversation, "ConditionalConversations", new ConditionalConversation[0]);
+            return Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", conversation);
         }
     }
 }

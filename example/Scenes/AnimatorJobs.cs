@@ -101,7 +101,7 @@ namespace AdventureHost
             BuildSoundOverlay("Stage Lamp Uses", "Stage Lamp Lit", "Stage Gong Begun", "Stage Gong Rung", "Stage Gong Ended", "Stage Gong Triggered", "Stage Gong Left");
 
             GameSceneManager(sceneManager, environment, extents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right } });
         }
 
         static GameObject StageProp(string name, Transform parent, Vector3 position, RuntimeAnimatorController controller, bool clickable = true)

@@ -40,8 +40,8 @@ namespace AdventureHost
 
             MoviePlayer sceneMovie = BuildMoviePlayer("Scene Movie", 3f, null, AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Started", CounterChangeType.Increment))),
                 AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Finished", CounterChangeType.Increment))));
-            MoviePlayer danceMovie = BuildMoviePlayer("Dance Movie", 2f, "Movies/Dance.mp4", new OutcomeSequence(), new OutcomeSequence());
-            OnMoviePlay onPlay = Kit.Add<OnMoviePlay>(danceMovie.gameObject, "OnPlayEvent", new UnityEvent());
+            MoviePlayer danceMovie = BuildMoviePlayer("Dance Movie", 2f, "Movies/Dance.mp4", null, null);
+            OnMoviePlay onPlay = Kit.Add<OnMoviePlay>(danceMovie.gameObject);
             Kit.Get<UnityEvent>(onPlay, "OnPlayEvent").AddListener(GameData.Counter("Dance Movie Plays").Increment);
             Kit.Add<MovieSwitcher>(Kit.Go("Movie Switcher"), "_counter", GameData.Counter("Music Room Movie"), "_movies", new MoviePlayer[] { null, danceMovie });
             GameObject movieCanvas = Kit.Ui("Movie Canvas", null);
@@ -71,7 +71,7 @@ namespace AdventureHost
 
             Button bell = Kit.Button("Bell Rope", props, "Bell");
             bell.onClick.AddListener(Kit.Add<SFXRandomizer>(bell.gameObject, "clips", AudioData.Bells).PlaySound);
-            OnSoundEnd chimeListener = Kit.Add<OnSoundEnd>(Kit.Go("Chime Listener", props), "EndOfSound", new UnityEvent());
+            OnSoundEnd chimeListener = Kit.Add<OnSoundEnd>(Kit.Go("Chime Listener", props));
             Kit.Get<UnityEvent>(chimeListener, "EndOfSound").AddListener(GameData.Counter("Chime Echoes").Increment);
             OutcomeActionSound chime = ScriptableObject.CreateInstance<OutcomeActionSound>();
             chime.WorldSoundPlay = AudioData.Chime;
@@ -92,7 +92,7 @@ namespace AdventureHost
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "ambientSounds", new[] { AudioData.Wind, AudioData.Fountain },
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Left, Outcome = new OutcomeSequence() } },
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Left } },
                 "SceneMoviePlayer", sceneMovie);
             BuildSoundOverlay(MusicRoomCounters);
         }

@@ -1,8 +1,5 @@
 // Camera jobs (H1-H5): camera props, close-ups and a popup zoom in the first scene, the "Camera Courtroom" trial-zoom scene, and the helpers they are built with.
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using AdventureCore;
 using NodeEditorFramework;
 using UnityEngine;
@@ -47,22 +44,22 @@ namespace AdventureHost
             CameraKit.Thing("Bunk Bed", environment, -3f, -3f, CameraKit.Action<OutcomeActionFade>("TypeOfFade", FadeType.FadeOut, "FadeDuration", 0.5f), CameraKit.Action<OutcomeActionFade>("TypeOfFade", FadeType.WakeUp, "FadeDuration", 1f));
             CameraKit.Thing("Courtroom Door", environment, -9f, -2f, CameraKit.Action<OutcomeActionChangeScene>("GoToScene", CameraCourtroom));
 
-            BuildCloseup("Writing Desk Closeup", 40f, 2f, false, new Condition[0],
+            BuildCloseup("Writing Desk Closeup", 40f, 2f, false,
                 "_zoomedSaveCounter", CameraData.DeskZoomed, "_enterCounters", new[] { CameraData.DeskVisits }, "_exitCounters", new[] { CameraData.DeskCandle },
                 "OnZoomInOutcome", CameraKit.Sequence(CameraKit.Action<OutcomeActionMessage>("Messages", new[] { "Notes cover the desk." })),
                 "OnZoomOutOutcome", CameraKit.Sequence(CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = CameraData.DeskNotesRead, ChangeType = CounterChangeType.Equals, Value = 1 } })));
-            GameObject safe = BuildCloseup("Wall Safe Closeup", 60f, 1.5f, true, new[] { CameraKit.Fill(new Condition(new CounterTest(CameraData.SafeDialSet, ComparisonOp.GreaterThan, 0))) },
-                "_enterCounters", new[] { CameraData.SafeVisits });
+            GameObject safe = BuildCloseup("Wall Safe Closeup", 60f, 1.5f, true,
+                "_backConditions", new[] { OutcomeData.When(new CounterTest(CameraData.SafeDialSet, ComparisonOp.GreaterThan, 0)) }, "_enterCounters", new[] { CameraData.SafeVisits });
             CameraKit.Thing("Wall Safe Dial", safe.transform, 60.5f, 0f, CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = CameraData.SafeDialSet } }));
         }
 
-        static GameObject BuildCloseup(string name, float x, float halfHeight, bool showHud, Condition[] backConditions, params object[] fields)
+        static GameObject BuildCloseup(string name, float x, float halfHeight, bool showHud, params object[] fields)
         {
             GameObject go = Kit.Go(name);
             go.transform.position = new Vector3(x, 0f, 0f);
             Kit.Add<ZoomTarget>(go, "_topExtent", CameraKit.Point(name + " Top", go.transform, x, halfHeight).transform, "_bottomExtent", CameraKit.Point(name + " Bottom", go.transform, x, -halfHeight).transform,
-                "_showHUD", showHud, "_backConditions", backConditions);
-            CameraKit.Fill(Kit.Set(go.GetComponent<ZoomTarget>(), fields));
+                "_showHUD", showHud);
+            Kit.Set(go.GetComponent<ZoomTarget>(), fields);
             return go;
         }
 
@@ -97,7 +94,7 @@ namespace AdventureHost
                 CameraKit.Action<OutcomeActionConversation>("ConversationToTrigger", CameraData.Hearing));
 
             GameSceneManager(managerGo, environment, courtExtents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } });
         }
 
         static void BuildTrialZoom(string name, Transform parent, TrialZoom.TrialZoomTargets target, float x, float y, float halfHeight, GameObject hide, ConversationSpeaker.SpeakerIdTypes speaker)
@@ -164,23 +161,23 @@ namespace AdventureHost
 
         public static Interactable Hotspot(GameObject go, OutcomeSequence outcome)
         {
-            Verb verb = Fill(Kit.Set(new Verb("Use"), "_mustApproach", false, "_outcome", outcome));
-            return Fill(Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { verb }));
+            Verb verb = Kit.Set(new Verb("Use"), "_mustApproach", false, "_outcome", outcome);
+            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { verb });
         }
 
         public static T Action<T>(params object[] fields) where T : OutcomeActionBase
         {
-            return Fill(Kit.Asset<T>(typeof(T).Name, fields));
+            return Kit.Asset<T>(typeof(T).Name, fields);
         }
 
         public static MovementAction Move(string target)
         {
-            return Fill(Kit.Set(new MovementAction(), "_object", "Hero", "_targetDestination", target, "_teleportMove", true, "_anim", ""));
+            return Kit.Set(new MovementAction(), "_object", "Hero", "_targetDestination", target, "_teleportMove", true, "_anim", "");
         }
 
         public static OutcomeBase Node(float startDelay, params OutcomeActionBase[] actions)
         {
-            OutcomeBase node = Fill(ScriptableObject.CreateInstance<OutcomeBase>());
+            OutcomeBase node = ScriptableObject.CreateInstance<OutcomeBase>();
             node.name = OutcomeBase.ID;
             node.StartDelay = startDelay;
             node.ActionsList.AddRange(actions);
@@ -216,73 +213,6 @@ namespace AdventureHost
                 ((RectTransform)text.transform).sizeDelta = textSize.Value;
             }
             return Kit.Add<ConversationUiLine>(go, "Content", text, "BackgroundImage", go.AddComponent<UnityEngine.UI.Image>());
-        }
-
-        public static T Fill<T>(T target)
-        {
-            Fill(target, 0);
-            return target;
-        }
-
-        private static void Fill(object target, int depth)
-        {
-            if (target == null || depth > 6)
-            {
-                return;
-            }
-            for (Type t = target.GetType(); t != null && t.Assembly != typeof(UnityEngine.Object).Assembly; t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
-                    {
-                        continue;
-                    }
-                    object value = f.GetValue(target);
-                    Type type = f.FieldType;
-                    if (value == null)
-                    {
-                        if (type.IsArray)
-                        {
-                            value = Array.CreateInstance(type.GetElementType(), 0);
-                        }
-                        else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                        {
-                            value = Activator.CreateInstance(type);
-                        }
-                        else if (IsPlain(type))
-                        {
-                            value = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
-                        }
-                        else
-                        {
-                            continue;
-                        }
-                        f.SetValue(target, value);
-                    }
-                    if (value is Array array)
-                    {
-                        foreach (object item in array)
-                        {
-                            if (item != null && IsPlain(item.GetType()))
-                            {
-                                Fill(item, depth + 1);
-                            }
-                        }
-                    }
-                    else if (IsPlain(type))
-                    {
-                        Fill(value, depth + 1);
-                    }
-                }
-            }
-        }
-
-        private static bool IsPlain(Type type)
-        {
-            return type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false)
-                && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
         }
     }
 }

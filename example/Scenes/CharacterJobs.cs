@@ -68,7 +68,7 @@ namespace AdventureHost
                 "_heroSpawnPoints", new[]
                 {
                     new HeroSpawnPoint { PreviousScene = FirstScene, Location = fromStart, Facing = Facing.Right, Outcome = new OutcomeSequence { Sequence = CharacterData.JudeJoins } },
-                    new HeroSpawnPoint { PreviousScene = Street, Location = fromStreet, Facing = Facing.Left, Outcome = new OutcomeSequence() }
+                    new HeroSpawnPoint { PreviousScene = Street, Location = fromStreet, Facing = Facing.Left }
                 });
         }
 
@@ -92,7 +92,7 @@ namespace AdventureHost
             BuildMarvus(env, new Vector3(0f, -2f, 0f));
             Transform fromBackyard = Place(Kit.Go("Spawn From Backyard", env), -7f, -3f);
             GameSceneManager(manager.gameObject, environment, SceneExtents(env), "_heroTint", new[] { new Color(1f, 0.8f, 0.6f) },
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = Backyard, Location = fromBackyard, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = Backyard, Location = fromBackyard, Facing = Facing.Right } });
         }
 
         static void Walkable(string name, Transform env, Vector2 min, Vector2 max)

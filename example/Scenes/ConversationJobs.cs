@@ -38,7 +38,7 @@ namespace AdventureHost
                 "OutcomeToRun", CameraKit.Sequence(CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = ConversationData.PolypaRefreshed } })));
 
             GameSceneManager(manager.gameObject, environment, extents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } });
         }
 
         static NPC BuildPolypa(Transform parent, Vector3 position)
@@ -202,7 +202,6 @@ namespace AdventureHost
                 "bloodType", Kit.Image("Blood Tab", go.transform),
                 "profileIcon", Kit.Image("Profile Icon", go.transform),
                 "fifImage", Kit.Image("FIF Picture", go.transform, false).gameObject,
-                "testImageIcon", new Image[0],
                 "tmpText", Kit.Text("Chirp Text", go.transform),
                 "NpcName", Kit.Text("Chirp Name", go.transform, name),
                 "handle", Kit.Text("Chirp Handle", go.transform, handle),

@@ -45,8 +45,8 @@ namespace AdventureHost
             }
             OutcomeActionInventory Pack(ItemData[] add = null, ItemData[] remove = null, AbilityData[] learn = null, AbilityData[] forget = null, AbilityData[] take = null, AbilityData[] drop = null)
             {
-                return Kit.Asset<OutcomeActionInventory>("Inventory", "ItemsToAdd", add ?? new ItemData[0], "ItemsToRemove", remove ?? new ItemData[0],
-                    "AbilitiesToAdd", learn ?? new AbilityData[0], "AbilitiesToRemove", forget ?? new AbilityData[0], "DevicesToAdd", take ?? new AbilityData[0], "DevicesToRemove", drop ?? new AbilityData[0]);
+                return Kit.Asset<OutcomeActionInventory>("Inventory", "ItemsToAdd", add, "ItemsToRemove", remove,
+                    "AbilitiesToAdd", learn, "AbilitiesToRemove", forget, "DevicesToAdd", take, "DevicesToRemove", drop);
             }
             OutcomeActionChangeHero Heroes(params object[] fields)
             {
@@ -164,7 +164,7 @@ namespace AdventureHost
                 "_localCounterChangeEvents", new[] { new CounterChangeEvent { Counter = dial, ChangeType = CounterChangedType.Incremented, Event = chime } },
                 "_heroColorControlCounter", lamp,
                 "_heroTint", new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.8f, 0.8f, 0.6f), new Color(1f, 0.9f, 0.7f), Color.white },
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right } });
         }
 
         // A cat NPC whose hotspot works only while its counter is above zero (Character.InteractableCounter).

@@ -15,7 +15,7 @@ namespace AdventureHost
             CameraExtents extents = SceneExtents(environment.transform);
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = StartMenu, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } });
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = StartMenu, Location = spawn.transform, Facing = Facing.Right } });
             BuildCameraContent(environment.transform);
             BuildAnimatorStageDoor(environment.transform);
             BuildBackyardDoor(environment.transform);
@@ -32,8 +32,7 @@ namespace AdventureHost
 
         static AdventureCore.SceneManager GameSceneManager(GameObject go, GameObject environment, CameraExtents extents, params object[] fields)
         {
-            object[] defaults = { "_environmentRoot", environment, "_localCounterChangeOutcomes", new CounterChangeOutcome[0], "_heroTint", new Color[0], "ambientSounds", new AudioClip[0],
-                "PreArrivalOutcome", new OutcomeSequence(), "_arrivalOutcome", new OutcomeSequence(), "extents", extents, "OnSceneEnd", new UnityEvent() };
+            object[] defaults = { "_environmentRoot", environment, "extents", extents };
             return Kit.Add<AdventureCore.SceneManager>(go, defaults.Concat(fields).ToArray());
         }
 
@@ -59,7 +58,7 @@ namespace AdventureHost
             hero.FollowerPos.localPosition = new Vector3(-1f, 0f, 0f);
             DressHeroPrefab(hero);
             DressHeroSpeaker(hero);
-            Kit.Add<Interactable>(go, "_verbs", new Verb[0]);
+            go.AddComponent<Interactable>();
             Engine.EndAssets();
             return hero;
         }

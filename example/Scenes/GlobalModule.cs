@@ -28,7 +28,7 @@ namespace AdventureHost
             DynamicDataManager dynamicData = Kit.Add<DynamicDataManager>(managers);
             NPCManager npcManager = Kit.Add<NPCManager>(managers);
             GameManager gameManager = Kit.Add<GameManager>(managers, "_saveManager", saveManager, "_staticDataManager", staticData,
-                "_dynamicDataManager", dynamicData, "NPCManager", npcManager, "_globalCounterChangeOutcomes", new CounterChangeOutcome[0],
+                "_dynamicDataManager", dynamicData, "NPCManager", npcManager,
                 "itemAddedSound", AudioClip.Create("Item Added", 22050, 1, 44100, false));
             Kit.Set(gameManager, "_globalCounterChangeOutcomes", DataJobsData.GlobalOutcomes);
 
@@ -55,7 +55,7 @@ namespace AdventureHost
             AudioSource[] musicSources = { music.AddComponent<AudioSource>(), music.AddComponent<AudioSource>(), music.AddComponent<AudioSource>(), music.AddComponent<AudioSource>() };
             MusicManager musicManager = Kit.Add<MusicManager>(music, "ActiveSources", new List<AudioSource> { musicSources[0], musicSources[1] },
                 "ReserveSources", new List<AudioSource> { musicSources[2], musicSources[3] },
-                "_sceneMusic", new SceneMusic[0], "_silence", mixer.AddSnapshot("Silence"),
+                "_silence", mixer.AddSnapshot("Silence"),
                 "_mixerSnapshots", new[] { mixer.AddSnapshot("Music A"), mixer.AddSnapshot("Music B") },
                 "StopMusicCounter", GameData.Counter("Stop Music"), "MuteMusicCounter", GameData.Counter("Mute Music"));
             AnimatorData.AddMusic(musicManager);

@@ -182,8 +182,7 @@ namespace AdventureHost
             go.AddComponent<Animator>().runtimeAnimatorController = AnimatorData.Toggle("Device Slot", "Empty", "Assigned", "Assigned");
             return Kit.Add<DeviceSlot>(go,
                 "frameDisabled", Kit.Image("Device Frame", go.transform).gameObject,
-                "frameEnabled", Kit.Image("Device Frame Lit", go.transform, false).gameObject,
-                "_sceneBlockers", new DeviceSlot.DeviceSceneBlocker[0]);
+                "frameEnabled", Kit.Image("Device Frame Lit", go.transform, false).gameObject);
         }
 
         private static HeroPortraitBar BuildPortraitBar(Transform parent, out GameObject highlight)
@@ -193,7 +192,7 @@ namespace AdventureHost
             controller.AddState("Idle", 1f, true);
             controller.AddParameter("HUD", AnimatorControllerParameterType.Int);
             Animator animator = go.AddComponent<Animator>();
-            HeroPortraitBar bar = Kit.Add<HeroPortraitBar>(go, "CustomSwitchOutcome", new OutcomeSequence());
+            HeroPortraitBar bar = Kit.Add<HeroPortraitBar>(go);
             string[] heroes = { HeroNum.Joey.ToString(), HeroNum.Jude.ToString(), HeroNum.Xefros.ToString() };
             HeroPortraitBar.HeroSlotData[] slots = new HeroPortraitBar.HeroSlotData[heroes.Length];
             for (int i = 0; i < heroes.Length; i++)

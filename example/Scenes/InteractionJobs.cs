@@ -34,7 +34,7 @@ namespace AdventureHost
             });
 
             Interactable coinJar = InteractionThing("Coin Jar", environment, new Vector3(-4f, -1f, 0f), InteractionData.CoinJarTarget, "_bypassMenu", true);
-            coinJar.Verbs[0] = InteractionData.MakeVerb("Take", InteractionData.Run(InteractionData.Give(new[] { GameData.Item("Coin") }, new AbilityData[0], new AbilityData[0])));
+            coinJar.Verbs[0] = InteractionData.MakeVerb("Take", InteractionData.Run(InteractionData.Give(new[] { GameData.Item("Coin") }, null, null)));
 
             Interactable lightSwitch = InteractionThing("Light Switch", environment, new Vector3(-6f, 0f, 0f), null);
             CounterChange flip = new CounterChange { counter = GameData.Counter("Lights On"), ChangeType = CounterChangeType.Increment };
@@ -46,8 +46,7 @@ namespace AdventureHost
             ZoomTarget windowCloseup = Kit.Add<ZoomTarget>(Kit.Go("Window Closeup", closeups.transform),
                 "_topExtent", Kit.Go("Window Closeup Top", closeups.transform).transform,
                 "_bottomExtent", Kit.Go("Window Closeup Bottom", closeups.transform).transform,
-                "_enterCounters", new CounterData[0], "_exitCounters", new CounterData[0], "_backConditions", new Condition[0], "_showHUD", true,
-                "OnBackEvent", new UnityEvent(), "OnZoomInOutcome", new OutcomeSequence(), "OnZoomOutOutcome", new OutcomeSequence());
+                "_showHUD", true);
             windowCloseup.transform.position = new Vector3(0f, 2f, 0f);
             Kit.Get<Transform>(windowCloseup, "_topExtent").position = new Vector3(0f, 3f, 0f);
             Kit.Get<Transform>(windowCloseup, "_bottomExtent").position = new Vector3(0f, 1f, 0f);
@@ -64,7 +63,7 @@ namespace AdventureHost
             fromHallway.transform.position = new Vector3(6f, -2f, 0f);
             AdventureCore.SceneManager manager = environment.scene.GetRootGameObjects().Select(root => root.GetComponent<AdventureCore.SceneManager>()).First(m => m != null);
             Kit.Set(manager, "_heroSpawnPoints", Kit.Get<HeroSpawnPoint[]>(manager, "_heroSpawnPoints").Append(
-                new HeroSpawnPoint { PreviousScene = HiveHallway, Location = fromHallway.transform, Facing = Facing.Left, Outcome = new OutcomeSequence() }).ToArray());
+                new HeroSpawnPoint { PreviousScene = HiveHallway, Location = fromHallway.transform, Facing = Facing.Left }).ToArray());
 
             Interactable cobweb = InteractionThing("Cobweb", environment, new Vector3(-7f, 3f, 0f), null);
             cobweb.Verbs[0] = InteractionData.MakeVerb("Brush", InteractionData.Say("Eww."), "_visibilityConditions", new[] { InteractionData.MakeCondition("_never", true) });
@@ -86,13 +85,12 @@ namespace AdventureHost
             GameObject darkness = Kit.Go("Darkness", environment.transform, false);
             darkness.AddComponent<DisableCursor>();
             OutcomeActionUtility lightsOut = ScriptableObject.CreateInstance<OutcomeActionUtility>();
-            lightsOut.EventOutcome = new UnityEvent();
             lightsOut.EventOutcome.AddListener(() => darkness.SetActive(true));
             Interactable lamp = InteractionThing("Hallway Lamp", environment, new Vector3(2f, 1f, 0f), null, "_bypassMenu", true);
             lamp.Verbs[0] = InteractionData.MakeVerb("Switch Off", InteractionData.Run(lightsOut, InteractionData.Message("It's pitch dark. The way back is to the left.")));
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } },
                 "_hudIndex", 1);
         }
 

@@ -34,7 +34,7 @@ namespace AdventureHost
         {
             GameObject environment = Kit.Go("Environment");
             CameraExtents extents = SceneExtents(environment.transform);
-            AdventureCore.SceneManager manager = GameSceneManager(Kit.Go("Scene Manager"), environment, extents, "_heroSpawnPoints", new HeroSpawnPoint[0]);
+            AdventureCore.SceneManager manager = GameSceneManager(Kit.Go("Scene Manager"), environment, extents);
             manager.HideHUDOnArrival = true;
             manager.ShowHUDOnArrival = false;
             manager.AllowPauseAnytime = true;
@@ -105,18 +105,17 @@ namespace AdventureHost
                 "OnGameEndSequence", new OutcomeSequence { Sequence = MinigameData.BeeDanceEnd },
                 "Stages", new List<RhythmMinigame.RhythmStageData>
                 {
-                    new RhythmMinigame.RhythmStageData { MainMusicClip = MinigameData.IntroMusic, StageNoteData = new RhythmNoteSheet(), HeaderMessages = MinigameData.Header("Bee Dance", "Follow the bees"),
-                        StageStartSequence = new OutcomeSequence(), StageEndSequence = new OutcomeSequence() },
+                    new RhythmMinigame.RhythmStageData { MainMusicClip = MinigameData.IntroMusic, HeaderMessages = MinigameData.Header("Bee Dance", "Follow the bees") },
                     new RhythmMinigame.RhythmStageData { MainMusicClip = MinigameData.Round1Music, AlternateMusicClip = MinigameData.Round1Alternate,
                         StageNoteData = new RhythmNoteSheet { BeatChartSource = MinigameData.Chart("BeatChartRound1", MinigameData.Round1Chart) }, HeaderMessages = MinigameData.Header("Round 1"),
                         LoopCount = 2, LoopNoteData = true, NoteSpeed = 4f, PassingScore = 4, ResultIndicator = results[0], StageScoreCounter = GameData.Counter("Bee Dance Round 1 Score"),
                         OnPassIncrementCounters = new List<CounterData> { passed }, OnFailIncrementCounters = new List<CounterData> { failed },
-                        StageStartSequence = new OutcomeSequence(), StageEndSequence = new OutcomeSequence { Sequence = MinigameData.StageEnd } },
+                        StageEndSequence = new OutcomeSequence { Sequence = MinigameData.StageEnd } },
                     new RhythmMinigame.RhythmStageData { MainMusicClip = MinigameData.Round2Music, AlternateMusicClip = MinigameData.Round2Alternate,
                         StageNoteData = new RhythmNoteSheet { BeatChartSource = MinigameData.Chart("BeatChartRound2", MinigameData.Round2Chart) }, HeaderMessages = MinigameData.Header("Round 2"),
                         LoopCount = 1, LoopNoteData = true, NoteSpeed = 4f, PassingScore = 9, ResultIndicator = results[1], StageScoreCounter = GameData.Counter("Bee Dance Round 2 Score"),
                         OnPassIncrementCounters = new List<CounterData> { passed }, OnFailIncrementCounters = new List<CounterData> { failed },
-                        StageStartSequence = new OutcomeSequence(), StageEndSequence = new OutcomeSequence { Sequence = MinigameData.StageEnd } }
+                        StageEndSequence = new OutcomeSequence { Sequence = MinigameData.StageEnd } }
                 });
 
             BuildRhythmDebugPanel(canvas.transform);

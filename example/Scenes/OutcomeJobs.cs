@@ -47,8 +47,8 @@ namespace AdventureHost
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "_heroSpawnPoints", new[]
                 {
-                    new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() },
-                    new HeroSpawnPoint { PreviousScene = OutcomeHall, Location = entrance.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() }
+                    new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right },
+                    new HeroSpawnPoint { PreviousScene = OutcomeHall, Location = entrance.transform, Facing = Facing.Right }
                 },
                 "_arrivalOutcome", OutcomeData.Sequence(OutcomeData.HallArrival),
                 "SceneMoviePlayer", BuildHallProjector(room),
@@ -154,8 +154,7 @@ namespace AdventureHost
             top.transform.position = new Vector3(40f, 2f, 0f);
             GameObject bottom = Kit.Go("Peephole Bottom", closeup.transform);
             bottom.transform.position = new Vector3(40f, -2f, 0f);
-            Kit.Add<ZoomTarget>(closeup, "_topExtent", top.transform, "_bottomExtent", bottom.transform, "_enterCounters", new[] { GameData.Counter("Outcome Peephole Looks", 0, 9) },
-                "_exitCounters", new CounterData[0], "_backConditions", new Condition[0], "OnBackEvent", new UnityEvent(), "OnZoomInOutcome", new OutcomeSequence(), "OnZoomOutOutcome", new OutcomeSequence());
+            Kit.Add<ZoomTarget>(closeup, "_topExtent", top.transform, "_bottomExtent", bottom.transform, "_enterCounters", new[] { GameData.Counter("Outcome Peephole Looks", 0, 9) });
             OutcomeHotspot("Peephole", room, OutcomeData.Canvas("Peephole", OutcomeData.Node("Peek", Kit.Asset<OutcomeActionZoom>("Zoom", "ZoomTargetName", "Peephole Closeup"))), new Vector3(-6f, -1f, 0f));
             OutcomeHotspot("Peephole Shutter", closeup.transform, OutcomeData.Canvas("Peephole Shutter", OutcomeData.Node("Shut", Kit.Asset<OutcomeActionZoom>("Zoom", "EndActiveZoom", true))), new Vector3(40f, 0f, 0f));
             GameObject postcard = Kit.Go("Postcard", room);
@@ -189,7 +188,7 @@ namespace AdventureHost
         {
             GameObject screen = Kit.Go("Hall Screen", room);
             Kit.Add<RenderHeads.Media.AVProVideo.MediaPlayer>(Kit.Go("Hall Screen Media", screen.transform), "Duration", 2f);
-            MoviePlayer movie = Kit.Add<MoviePlayer>(screen, "StartOutcome", new OutcomeSequence(), "FinalOutcome", new OutcomeSequence(), "_deletePlayerOnFinish", false);
+            MoviePlayer movie = Kit.Add<MoviePlayer>(screen, "_deletePlayerOnFinish", false);
             OutcomeBase roll = OutcomeData.Node("Roll", Kit.Asset<OutcomeActionCutscene>("Cutscene", "ClipToPlay", "Movies/Hall Reel.mp4"));
             OutcomeBase end = OutcomeData.Node("Reel Ends", OutcomeData.Message("The reel flaps to its end."));
             OutcomeData.Connect(roll, OutcomeData.ActionsFinished, end);

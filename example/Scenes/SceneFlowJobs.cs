@@ -56,8 +56,8 @@ namespace AdventureHost
             manager.debugHero = "";
             Kit.Set(manager, "_heroSpawnPoints", Kit.Get<HeroSpawnPoint[]>(manager, "_heroSpawnPoints").Concat(new[]
             {
-                new HeroSpawnPoint { PreviousScene = XefrosStart, Location = fromHive, Facing = Facing.Right, Outcome = new OutcomeSequence() },
-                new HeroSpawnPoint { PreviousScene = "", Location = fromLoader, Facing = Facing.Left, Outcome = new OutcomeSequence(), UseForLoader = true }
+                new HeroSpawnPoint { PreviousScene = XefrosStart, Location = fromHive, Facing = Facing.Right },
+                new HeroSpawnPoint { PreviousScene = "", Location = fromLoader, Facing = Facing.Left, UseForLoader = true }
             }).ToArray());
         }
 
@@ -107,7 +107,7 @@ namespace AdventureHost
                 "_heroSpawnPoints", new[]
                 {
                     new HeroSpawnPoint { PreviousScene = FirstScene, Location = fromJoey, Facing = Facing.Left, Outcome = new OutcomeSequence { Sequence = SceneFlowData.SpawnFromJoey } },
-                    new HeroSpawnPoint { PreviousScene = "", Location = fromLoader, Facing = Facing.Right, Outcome = new OutcomeSequence(), UseForLoader = true }
+                    new HeroSpawnPoint { PreviousScene = "", Location = fromLoader, Facing = Facing.Right, UseForLoader = true }
                 },
                 "_arrivalOutcome", new OutcomeSequence { Sequence = SceneFlowData.HiveArrival },
                 "orthoSize", 4.5f,

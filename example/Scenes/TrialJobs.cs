@@ -33,7 +33,7 @@ namespace AdventureHost
             TrialStand("Gallery", environment.transform, TrialZoom.TrialZoomTargets.Gallery, -3f, 3f, ConversationSpeaker.SpeakerIdTypes.TYZIAS, ConversationSpeaker.BloodTypeTextColor.TEAL, null);
 
             GameSceneManager(managerGo, environment, courtExtents,
-                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right, Outcome = new OutcomeSequence() } },
+                "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } },
                 "_arrivalOutcome", TrialData.Arrival);
         }
 
