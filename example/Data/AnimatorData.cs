@@ -25,7 +25,7 @@ namespace AdventureHost
 
         public static void AddMusic(MusicManager music)
         {
-            SceneMusic overture = new SceneMusic { SceneName = Scenes.AnimatorStage, Music = new[] { new Music { Clip = StageMusic, Conditions = OutcomeData.When() } } };
+            SceneMusic overture = new SceneMusic { SceneName = Scenes.AnimatorStage, Music = new[] { new Music { Clip = StageMusic, Conditions = Kit.Condition() } } };
             Kit.Set(music, "_sceneMusic", Kit.Get<SceneMusic[]>(music, "_sceneMusic").Concat(new[] { overture }).ToArray());
         }
 
@@ -279,11 +279,11 @@ namespace AdventureHost
             ring.AddTransition(echo, Trigger("Next"));
             echo.AddTransition(still, true, 1f);
             Behaviour<OnAnimStateBeginString>(ring, "OutcomeType", "Begin");
-            Behaviour<OutcomeOnStateEnter>(ring, "Outcome", CounterOutcome("Stage Gong Rung"));
+            Behaviour<OutcomeOnStateEnter>(ring, "Outcome", OutcomeData.CounterOutcome(GameData.Counter("Stage Gong Rung"), CounterChangeType.Increment, 0));
             Behaviour<SetHeaderOnState>(ring, "headerMessages", new[] { new HeaderMessage { DisplayText = "Gong!", time = 1f, fontSize = 60, fontColor = Color.white, fontColor2 = Color.white, strokeColor1 = Color.black, strokeColor2 = Color.black } }, "goToNextStateWhenFinished", true);
             Behaviour<OnAnimStateEnd>(ring);
             Behaviour<OnAnimStateEndString>(ring, "OutcomeType", "End");
-            Behaviour<OutcomeOnStateExit>(ring, "Outcome", CounterOutcome("Stage Gong Left"));
+            Behaviour<OutcomeOnStateExit>(ring, "Outcome", OutcomeData.CounterOutcome(GameData.Counter("Stage Gong Left"), CounterChangeType.Increment, 0));
             Behaviour<DeactivateOnExit>(echo, "justDeactivateEverything", true);
             return c;
         }
@@ -303,15 +303,10 @@ namespace AdventureHost
             return c;
         }
 
-        public static OutcomeSequence CounterOutcome(string counter)
-        {
-            return OutcomeData.Sequence(OutcomeData.Canvas(counter, OutcomeData.Node(counter, OutcomeData.Counters(OutcomeData.Change(GameData.Counter(counter), CounterChangeType.Increment)))));
-        }
-
         public static OutcomeCanvas Animate(string objectName, string param, AnimatorControllerParameterType type = AnimatorControllerParameterType.Trigger, string value = "")
         {
             OutcomeActionAnimation action = Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[] { new AnimParamSet { ObjectName = objectName, ParamName = param, Type = type, Value = value } });
-            return OutcomeData.Canvas(objectName + " " + param, OutcomeData.Node(param, action));
+            return Kit.OutcomeCanvas(objectName + " " + param, false, Kit.OutcomeNode(param, 0f, null, action));
         }
     }
 }

@@ -1,7 +1,6 @@
 // Static audio and video data of jobs I1-I4: clips, scene music entries (one with an intro, one with conditions), mixer groups, counters and the outcomes the music room runs.
 using System.Linq;
 using AdventureCore;
-using NodeEditorFramework;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -40,11 +39,11 @@ namespace AdventureHost
             }
             SceneMusic = new[]
             {
-                new SceneMusic { SceneName = Scenes.FirstScene, Music = new[] { new Music { Conditions = When(), IntroClip = JoeyIntro, Clip = JoeyTheme } } },
+                new SceneMusic { SceneName = Scenes.FirstScene, Music = new[] { new Music { Conditions = Kit.Condition(), IntroClip = JoeyIntro, Clip = JoeyTheme } } },
                 new SceneMusic { SceneName = Scenes.MusicRoom, Music = new[]
                 {
-                    new Music { Conditions = When(new CounterTest(GameData.Counter("Music Room Party"), ComparisonOp.GreaterThan, 0)), Clip = PartyTheme },
-                    new Music { Conditions = When(), Clip = CalmTheme }
+                    new Music { Conditions = Kit.Condition(new CounterTest(GameData.Counter("Music Room Party"), ComparisonOp.GreaterThan, 0)), Clip = PartyTheme },
+                    new Music { Conditions = Kit.Condition(), Clip = CalmTheme }
                 } }
             };
         }
@@ -64,44 +63,6 @@ namespace AdventureHost
         public static AudioClip Clip(string name, float seconds)
         {
             return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
-        }
-
-        public static Condition When(params CounterTest[] tests)
-        {
-            return Kit.Set(new Condition(), "_counterTests", tests);
-        }
-
-        public static CounterChange Change(string counter, CounterChangeType type, int value = 0)
-        {
-            return new CounterChange { counter = GameData.Counter(counter), ChangeType = type, Value = value };
-        }
-
-        public static OutcomeActionCounters Counters(params CounterChange[] changes)
-        {
-            OutcomeActionCounters action = ScriptableObject.CreateInstance<OutcomeActionCounters>();
-            action.counterChanges = changes;
-            return action;
-        }
-
-        public static OutcomeBase Node(float startDelay, params OutcomeActionBase[] actions)
-        {
-            OutcomeBase node = ScriptableObject.CreateInstance<OutcomeBase>();
-            node.StartDelay = startDelay;
-            node.ActionsList.AddRange(actions);
-            return node;
-        }
-
-        // An outcome sequence whose canvas holds the given nodes, each an input (they start together).
-        public static OutcomeSequence Outcome(params OutcomeBase[] nodes)
-        {
-            OutcomeCanvas canvas = ScriptableObject.CreateInstance<OutcomeCanvas>();
-            canvas.nodes.AddRange(nodes.Cast<Node>());
-            return new OutcomeSequence { Sequence = canvas };
-        }
-
-        public static OutcomeSequence Outcome(params OutcomeActionBase[] actions)
-        {
-            return Outcome(Node(0f, actions));
         }
     }
 }

@@ -29,7 +29,8 @@ namespace AdventureHost
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Testing, testing."),
                 Line(ConversationSpeaker.SpeakerIdTypes.TEGIRI, "Is this thing on?"));
             RadioChat.ConvoZoomOffsetOverride = new Vector3(1f, 0.5f, 0f);
-            Hearing = Convo("Hearing", window, CameraKit.Sequence(CameraKit.Action<OutcomeActionTrial>("EndTrialZoom", true)),
+            Hearing = Convo("Hearing", window, new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Hearing End", false,
+                Kit.OutcomeNode("Hearing End", 0f, null, Kit.Asset<OutcomeActionTrial>("Trial", "EndTrialZoom", true))) },
                 Line(ConversationSpeaker.SpeakerIdTypes.CHARUN, "I was at the window all night."),
                 Line(ConversationSpeaker.SpeakerIdTypes.ZEBEDE, "And what did you see there?"),
                 Line(ConversationSpeaker.SpeakerIdTypes.CHARUN, "A light in the old hive."));

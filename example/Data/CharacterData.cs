@@ -1,7 +1,6 @@
 // Static data of the character jobs (G1-G6): the NPC Marvus with his starting state and errand sequence, and the outcome canvases of the yard's hotspots.
 using System.Collections.Generic;
 using AdventureCore;
-using NodeEditorFramework;
 using UnityEngine;
 
 namespace AdventureHost
@@ -28,47 +27,52 @@ namespace AdventureHost
             Errands.Guid = GameData.Guid("NPCGoalSequence/Marvus Errands");
             GameData.Catalog.NPCGoalSequences.Add(Errands);
 
-            ToBackyard = OutcomeData.Canvas("To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
-            ToStreet = OutcomeData.Canvas("To The Street", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Street)));
-            BackToBackyard = OutcomeData.Canvas("Back To The Backyard", Node("Go", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
-            JudeJoins = OutcomeData.Canvas("Jude Joins", Node("Add Jude", 0.1f, Kit.Asset<OutcomeActionChangeHero>("Change Hero", "AddHeroToParty", HeroNum.Jude, "AddHeroSpawnLocation", "Jude Spawn", "AddHeroFacing", Facing.Right)));
-            RingBell = OutcomeData.Canvas("Ring The Dinner Bell", Node("Errands", 0f, Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "Sequence", Errands)));
+            ToBackyard = Kit.OutcomeCanvas("To The Backyard", false, Kit.OutcomeNode("Go", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
+            ToStreet = Kit.OutcomeCanvas("To The Street", false, Kit.OutcomeNode("Go", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Street)));
+            BackToBackyard = Kit.OutcomeCanvas("Back To The Backyard", false, Kit.OutcomeNode("Go", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.Backyard)));
+            JudeJoins = Kit.OutcomeCanvas("Jude Joins", false, Kit.OutcomeNode("Add Jude", 0.1f, null,
+                Kit.Asset<OutcomeActionChangeHero>("Change Hero", "AddHeroToParty", HeroNum.Jude, "AddHeroSpawnLocation", "Jude Spawn", "AddHeroFacing", Facing.Right)));
+            RingBell = Kit.OutcomeCanvas("Ring The Dinner Bell", false, Kit.OutcomeNode("Errands", 0f, null,
+                Kit.Asset<OutcomeActionNPCGoal>("NPC Goal", "Sequence", Errands)));
 
-            OutcomeBase walk = Node("Places Everyone", 0f, Kit.Asset<OutcomeActionMovement>("Movement", "LockFollowerFacing", true, "MovementActions", new[]
+            OutcomeBase walk = Kit.OutcomeNode("Places Everyone", 0f, null, Kit.Asset<OutcomeActionMovement>("Movement", "LockFollowerFacing", true, "MovementActions", new[]
             {
                 Move("Hero", "Garden Bench", false, Facing.Left),
                 Move("Follower", "Flower Bed", false, Facing.Right),
                 Move("", "Porch Steps", true, Facing.Right, Marvus),
                 Move("Wheelbarrow", "Lawn", true, Facing.None)
             }));
-            OutcomeBase open = Node("Open The Shed", 0f, Kit.Asset<OutcomeActionMovement>("Movement", "MovementActions", new[] { Kit.Set(Move("Hero", "Shed", false, Facing.None), "ForceInteractWithTarget", true) }));
-            Connect(walk, OutcomeConnectionType.Actions_Finished, open);
-            Whistle = OutcomeData.Canvas("Whistle", walk, open);
+            OutcomeBase open = Kit.OutcomeNode("Open The Shed", 0f, null,
+                Kit.Asset<OutcomeActionMovement>("Movement", "MovementActions", new[] { Kit.Set(Move("Hero", "Shed", false, Facing.None), "ForceInteractWithTarget", true) }));
+            Whistle = Kit.OutcomeCanvas("Whistle", true, walk, open);
 
-            OutcomeBase bounce = Node("Bounce", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "Animation", OneShotAnimation.Id.Flail));
-            OutcomeBase land = Node("Land", 0f, OutcomeData.Message("Joey lands in a heap."));
-            Connect(bounce, OutcomeConnectionType.Actions_Finished, land);
-            Trampoline = OutcomeData.Canvas("Trampoline", bounce, land);
+            OutcomeBase bounce = Kit.OutcomeNode("Bounce", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "Animation", OneShotAnimation.Id.Flail));
+            OutcomeBase land = Kit.OutcomeNode("Land", 0f, null, OutcomeData.Message("Joey lands in a heap."));
+            Trampoline = Kit.OutcomeCanvas("Trampoline", true, bounce, land);
 
-            SprinklerTap = OutcomeData.Canvas("Sprinkler Tap", Node("Spray", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
+            SprinklerTap = Kit.OutcomeCanvas("Sprinkler Tap", false, Kit.OutcomeNode("Spray", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
             {
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Running", Type = AnimatorControllerParameterType.Bool, Value = "true" },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Burst", Type = AnimatorControllerParameterType.Trigger },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Pressure", Type = AnimatorControllerParameterType.Float, Value = "2.5" },
                 new AnimParamSet { ObjectName = "Sprinkler", ParamName = "Heads", Type = AnimatorControllerParameterType.Int, Value = "3" }
             })));
-            RideLift = OutcomeData.Canvas("Ride The Garden Lift", Node("Ride", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
+            RideLift = Kit.OutcomeCanvas("Ride The Garden Lift", false, Kit.OutcomeNode("Ride", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[]
             {
                 new AnimParamSet { ObjectName = "Garden Lift", ParamName = "Ride", Type = AnimatorControllerParameterType.Trigger }
             })));
-            OpenShed = OutcomeData.Canvas("Open The Shed", Node("Creak", 0f, OutcomeData.Message("The shed door creaks open.")));
+            OpenShed = Kit.OutcomeCanvas("Open The Shed", false, Kit.OutcomeNode("Creak", 0f, null, OutcomeData.Message("The shed door creaks open.")));
             MarvusChat = Kit.Asset<Conversation>("Marvus Chat", "ConversationUIOverride", Scenes.BuildConversationWindow("Camera", "Next Line"), "Lines", new List<ConversationLine>
             {
                 new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 0, LineText = "Honk.", DisplaySpeed = ConversationLine.TextSpeed.Fast },
                 new ConversationLine { SpeakerId = ConversationSpeaker.SpeakerIdTypes.MARVUS, EmotionIndex = 1, LineText = "Honk honk!", DisplaySpeed = ConversationLine.TextSpeed.Fast }
             });
             MarvusChat.Guid = GameData.Guid("Conversation/Marvus Chat");
-            TalkToMarvus = OutcomeData.Canvas("Talk To Marvus", Node("Honk", 0f, Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat)));
+            TalkToMarvus = Kit.OutcomeCanvas("Talk To Marvus", false, Kit.OutcomeNode("Honk", 0f, null,
+                Kit.Asset<OutcomeActionConversation>("Conversation", "ConversationToTrigger", MarvusChat)));
         }
 
         static MovementAction Move(string mover, string target, bool teleport, Facing endFacing, NPCId npc = null)
@@ -77,21 +81,6 @@ namespace AdventureHost
             move.EndingFacingDir = endFacing;
             move.TargetNPC = npc;
             return move;
-        }
-
-        static OutcomeBase Node(string name, float startDelay, OutcomeActionBase action)
-        {
-            OutcomeBase node = (OutcomeBase)ScriptableObject.CreateInstance<OutcomeBase>().Create(Vector2.zero);
-            node.name = name;
-            node.StartDelay = startDelay;
-            node.ActionsList.Add(action);
-            return node;
-        }
-
-        static void Connect(OutcomeBase from, OutcomeConnectionType type, OutcomeBase to)
-        {
-            string id = OutcomeConnections.GetOutcomeConnectionID(type);
-            to.CreateInput(id, id).ApplyConnection(from.CreateOutput(id, id));
         }
     }
 }

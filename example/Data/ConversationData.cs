@@ -1,7 +1,6 @@
 // The conversation area's static data (F1-F5): Polypa's conversations imported from script text, the notice board and guest book messages, the Chittr conversations, their counters and sounds.
 using System.Collections.Generic;
 using AdventureCore;
-using NodeEditorFramework;
 using UnityEngine;
 
 namespace AdventureHost
@@ -26,7 +25,7 @@ namespace AdventureHost
         public static CounterData BroadcastUnlock, ReminderUnlock, RantUnlock, ChittrChatsFinished;
         public static Conversation PolypaChat, PolypaRefresher, TrizzaBroadcast, TrizzaReminder, CharunRant;
         public static InteractionMessageData NoticeText;
-        public static OutcomeSequence TalkToPolypa, ReadNotice, SignGuestBook, OpenChittr, BroadcastPing, ReminderPing, RantPing;
+        public static OutcomeCanvas TalkToPolypa, ReadNotice, SignGuestBook, OpenChittr, BroadcastPing, ReminderPing, RantPing;
         public static AudioClip PolypaVoice, ChirpSend, ChirpReceive, PaperRustle, QuillScratch;
 
         public static void Build()
@@ -50,20 +49,21 @@ namespace AdventureHost
             PaperRustle = AudioClip.Create("Paper Rustle", 22050, 1, 44100, false);
             QuillScratch = AudioClip.Create("Quill Scratch", 22050, 1, 44100, false);
 
-            PolypaChat = Import("Polypa Chat", PolypaScript, Sequence(Counters(PolypaChatDone, CounterChangeType.Increment, 0)));
+            PolypaChat = Import("Polypa Chat", PolypaScript, OutcomeData.CounterOutcome(PolypaChatDone, CounterChangeType.Increment, 0));
             PolypaChat.HasBeenPlayedCounter = PolypaChatPlayed;
             List<ConversationLine> lines = PolypaChat.Lines;
             lines[0].DisplaySpeed = ConversationLine.TextSpeed.Slow;
-            lines[2].Outcome = CameraKit.Chain(CameraKit.Node(1f, Counters(PolypaNameLearned, CounterChangeType.Equals, 1)));
+            lines[2].Outcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Name Learned", false,
+                Kit.OutcomeNode("Name Learned", 1f, null, OutcomeData.Counters(OutcomeData.Change(PolypaNameLearned, CounterChangeType.Equals, 1)))) };
             lines[2].HideLineUntilOutcomeFinishes = true;
             lines[2].LinkMappings.Add(new ConversationLinkMapping { LinkIndex = 1, LinkDepth = 0, MessageText = ConversationLine.ParseFootnoteLinks("Seven clocks, all of them a little fast.^2^") });
             lines[2].LinkMappings.Add(new ConversationLinkMapping { LinkIndex = 2, LinkDepth = 1, MessageText = "Nobody has wound them in years." });
-            lines[3].Condition = OutcomeData.When(new CounterTest(NoticeSigned, ComparisonOp.GreaterThan, 0));
+            lines[3].Condition = Kit.Condition(new CounterTest(NoticeSigned, ComparisonOp.GreaterThan, 0));
             lines[4].DisplaySpeed = ConversationLine.TextSpeed.Normal;
             lines[4].EmotionIndex = 1;
             lines[5].NextLineIndex = 8;
             lines[6].NextLineIndex = 9;
-            lines[6].Outcome = Sequence(Counters(ClocksWound, CounterChangeType.Increment, 0));
+            lines[6].Outcome = OutcomeData.CounterOutcome(ClocksWound, CounterChangeType.Increment, 0);
             lines[7].NextLineIndex = 11;
             lines[8].DisplaySpeed = ConversationLine.TextSpeed.Fastest;
             lines[8].LoopLineIndex = 5;
@@ -75,33 +75,39 @@ namespace AdventureHost
 
             PolypaRefresher = Import("Polypa Refresher", "PG: Mind the clocks.\nJC: I will!", null);
             PolypaRefresher.IsRefresher = true;
-            TalkToPolypa = Sequence(CameraKit.Action<OutcomeActionConversation>("ConditionalConversations", new[]
+            TalkToPolypa = Kit.OutcomeCanvas("Talk To Polypa", false, Kit.OutcomeNode("Talk To Polypa", 0f, null, Kit.Asset<OutcomeActionConversation>("Conversation", "ConditionalConversations", new[]
             {
-                new ConditionalConversation { condition = OutcomeData.When(new CounterTest(PolypaChatDone, ComparisonOp.GreaterThan, 0)), conversation = PolypaRefresher },
-                new ConditionalConversation { condition = OutcomeData.When(), conversation = PolypaChat }
-            }));
+                new ConditionalConversation { condition = Kit.Condition(new CounterTest(PolypaChatDone, ComparisonOp.GreaterThan, 0)), conversation = PolypaRefresher },
+                new ConditionalConversation { condition = Kit.Condition(), conversation = PolypaChat }
+            })));
 
             NoticeText = ScriptableObject.CreateInstance<InteractionMessageData>();
             NoticeText.name = "Notice Board Text";
             NoticeText.Add(HeroNum.Joey, "The parlor notice board. <link=\"smallprint INC: " + SmallPrintRead.name + "\">Read the small print</link>");
             NoticeText.Add(HeroNum.Joey, "Sign up to wind the clocks? <link=\"confirm\">Yes</link> / <link=\"cancel\">No</link>");
             NoticeText.Add(HeroNum.Xefros, "Xefros squints at the notice board. Too many clocks.");
-            OutcomeBase read = CameraKit.Node(0f, CameraKit.Action<OutcomeActionMessage>("interactionData", NoticeText));
-            OutcomeBase signed = CameraKit.Node(0f, Counters(NoticeSigned, CounterChangeType.Equals, 1), Message("You sign up for winding duty."));
-            OutcomeBase declined = CameraKit.Node(0f, Message("Maybe another time."));
-            Connect(read, OutcomeConnectionType.Confirm, signed);
-            Connect(read, OutcomeConnectionType.Cancel, declined);
-            ReadNotice = Sequence(read, signed, declined);
-            SignGuestBook = CameraKit.Sequence(Message("The guest book lies open. <link=\"sign INC: " + GuestBookSignatures.name + "\">Sign it</link>"));
+            OutcomeBase read = Kit.OutcomeNode("Read", 0f, null, Kit.Asset<OutcomeActionMessage>("Message", "interactionData", NoticeText));
+            OutcomeBase signed = Kit.OutcomeNode("Signed", 0f, null,
+                OutcomeData.Counters(OutcomeData.Change(NoticeSigned, CounterChangeType.Equals, 1)), OutcomeData.Message("You sign up for winding duty."));
+            OutcomeBase declined = Kit.OutcomeNode("Declined", 0f, null, OutcomeData.Message("Maybe another time."));
+            Kit.Connect(read, OutcomeConnectionType.Confirm, signed);
+            Kit.Connect(read, OutcomeConnectionType.Cancel, declined);
+            ReadNotice = Kit.OutcomeCanvas("Read Notice", false, read, signed, declined);
+            SignGuestBook = Kit.OutcomeCanvas("Sign Guest Book", false, Kit.OutcomeNode("Sign Guest Book", 0f, null,
+                OutcomeData.Message("The guest book lies open. <link=\"sign INC: " + GuestBookSignatures.name + "\">Sign it</link>")));
 
             TrizzaBroadcast = Import("Trizza Broadcast", "TRIZZA: Citizens of Alternia! Chittr is the finest network.\nXT: um ok\nTRIZZA: Chirp responsibly.",
-                Sequence(Counters(ChittrChatsFinished, CounterChangeType.Increment, 0)));
-            TrizzaReminder = Import("Trizza Reminder", "TRIZZA: Reminder: the hour strikes at twelve.\nXT: noted", Sequence(Counters(ChittrChatsFinished, CounterChangeType.Increment, 0)));
-            CharunRant = Import("Charun Rant", "CK: who keeps winding the clocks\nXT: not me\nCK: SOMEBODY is", Sequence(Counters(ChittrChatsFinished, CounterChangeType.Increment, 0)));
-            OpenChittr = CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("ShowChittr", true, "UpdateChittrHistory", true));
-            BroadcastPing = CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("ChittrConversation", TrizzaBroadcast));
-            ReminderPing = CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("ChittrConversation", TrizzaReminder));
-            RantPing = CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("ChittrConversation", CharunRant, "ShowAllTextImmediately", true));
+                OutcomeData.CounterOutcome(ChittrChatsFinished, CounterChangeType.Increment, 0));
+            TrizzaReminder = Import("Trizza Reminder", "TRIZZA: Reminder: the hour strikes at twelve.\nXT: noted", OutcomeData.CounterOutcome(ChittrChatsFinished, CounterChangeType.Increment, 0));
+            CharunRant = Import("Charun Rant", "CK: who keeps winding the clocks\nXT: not me\nCK: SOMEBODY is", OutcomeData.CounterOutcome(ChittrChatsFinished, CounterChangeType.Increment, 0));
+            OpenChittr = Kit.OutcomeCanvas("Open Chittr", false, Kit.OutcomeNode("Open Chittr", 0f, null,
+                Kit.Asset<OutcomeActionChittr>("Chittr", "ShowChittr", true, "UpdateChittrHistory", true)));
+            BroadcastPing = Kit.OutcomeCanvas("Broadcast Ping", false, Kit.OutcomeNode("Broadcast Ping", 0f, null,
+                Kit.Asset<OutcomeActionChittr>("Chittr", "ChittrConversation", TrizzaBroadcast)));
+            ReminderPing = Kit.OutcomeCanvas("Reminder Ping", false, Kit.OutcomeNode("Reminder Ping", 0f, null,
+                Kit.Asset<OutcomeActionChittr>("Chittr", "ChittrConversation", TrizzaReminder)));
+            RantPing = Kit.OutcomeCanvas("Rant Ping", false, Kit.OutcomeNode("Rant Ping", 0f, null,
+                Kit.Asset<OutcomeActionChittr>("Chittr", "ChittrConversation", CharunRant, "ShowAllTextImmediately", true)));
         }
 
         public static Conversation Import(string name, string script, OutcomeSequence finalOutcome)
@@ -121,34 +127,6 @@ namespace AdventureHost
                 lines.Add(line);
             }
             return Kit.Set(convo, "Lines", lines);
-        }
-
-        private static OutcomeActionCounters Counters(CounterData counter, CounterChangeType change, int value)
-        {
-            return CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = counter, ChangeType = change, Value = value } });
-        }
-
-        private static OutcomeActionMessage Message(string message)
-        {
-            return CameraKit.Action<OutcomeActionMessage>("Messages", new[] { message });
-        }
-
-        private static OutcomeSequence Sequence(OutcomeActionBase action)
-        {
-            return CameraKit.Sequence(action);
-        }
-
-        private static OutcomeSequence Sequence(params OutcomeBase[] nodes)
-        {
-            OutcomeCanvas canvas = ScriptableObject.CreateInstance<OutcomeCanvas>();
-            canvas.nodes.AddRange(nodes);
-            return new OutcomeSequence { Sequence = canvas };
-        }
-
-        private static void Connect(OutcomeBase from, OutcomeConnectionType type, OutcomeBase to)
-        {
-            string id = OutcomeConnections.GetOutcomeConnectionID(type);
-            to.CreateInput(id, id).ApplyConnection(from.CreateOutput(id, id));
         }
     }
 }

@@ -37,12 +37,11 @@ namespace AdventureHost
                 _namedCounter = GameData.Counter("Lusus Named", 0, 9)
             };
 
-            Condition holdingTorch = OutcomeData.When();
-            Kit.Set(holdingTorch, "_requiresOneOfTheseItems", new[] { torch });
+            Condition holdingTorch = Kit.Set(Kit.Condition(), "_requiresOneOfTheseItems", new[] { torch });
             GlobalOutcomes = new[]
             {
-                Tally(lamp, CounterChangedType.EqualsMax, 0, OutcomeData.When(), "Lamp Blazes"),
-                Tally(lamp, CounterChangedType.AtValue, 2, OutcomeData.When(), "Lamp Hums"),
+                Tally(lamp, CounterChangedType.EqualsMax, 0, Kit.Condition(), "Lamp Blazes"),
+                Tally(lamp, CounterChangedType.AtValue, 2, Kit.Condition(), "Lamp Hums"),
                 Tally(lamp, CounterChangedType.Incremented, 0, holdingTorch, "Lamp Brightened By Torch")
             };
         }
@@ -53,13 +52,8 @@ namespace AdventureHost
             return new CounterChangeOutcome
             {
                 Counter = counter, ChangeType = type, Value = value, Condition = condition,
-                Outcome = OutcomeData.Sequence(Canvas(tally, OutcomeData.Counters(OutcomeData.Change(GameData.Counter(tally), CounterChangeType.Increment))))
+                Outcome = OutcomeData.CounterOutcome(GameData.Counter(tally), CounterChangeType.Increment, 0)
             };
-        }
-
-        public static OutcomeCanvas Canvas(string name, params OutcomeActionBase[] actions)
-        {
-            return OutcomeData.Canvas(name, OutcomeData.Node(name, actions));
         }
     }
 }

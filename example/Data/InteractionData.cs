@@ -43,94 +43,74 @@ namespace AdventureHost
 
             Kit.Set(coin, "_animatorController", AnimatorData.Toggle("Coin", "Dull", "Shiny", "Shiny"),
                 "_counterAnimDrivers", new[] { new CounterAnimParam { Counter = lightsOn, ParamName = "Shiny" } },
-                "_verbs", new[] { MakeVerb("Look", Say("A coin from the jar.")), MakeVerb("Flip", Say("Heads.")) });
+                "_verbs", new[] { Kit.Verb("Look", Say("A coin from the jar.")), Kit.Verb("Flip", Say("Heads.")) });
 
             Kit.Set(crowbar, "_verbs", new[]
             {
-                MakeVerb("Look", Say("A sturdy crowbar.")),
-                MakeVerb("Use", null, "_defaultVerb", true, "_mustApproach", false,
+                Kit.Verb("Look", Say("A sturdy crowbar.")),
+                Kit.Verb("Use", null, "_defaultVerb", true, "_mustApproach", false,
                     "_interactableTargets", new[]
                     {
                         new InteractableTarget { TargetId = BookshelfTarget, MustApproachOverride = true,
-                            Outcome = Run(Message("You pry a loose board off the bookshelf."), Set(boardPried, 1)) },
-                        new InteractableTarget { TargetId = DoorTarget, Conditions = new[] { When(lightsOn, 1) },
-                            Outcome = Run(Message("You jimmy the door. The crowbar bends."), Set(crowbarBent, 1)) },
+                            Outcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Pry Board", false, Kit.OutcomeNode("Pry Board", 0f, null,
+                                OutcomeData.Message("You pry a loose board off the bookshelf."), Set(boardPried, 1))) } },
+                        new InteractableTarget { TargetId = DoorTarget, Conditions = new[] { Kit.Condition(new CounterTest(lightsOn, ComparisonOp.Equals, 1)) },
+                            Outcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Jimmy Door", false, Kit.OutcomeNode("Jimmy Door", 0f, null,
+                                OutcomeData.Message("You jimmy the door. The crowbar bends."), Set(crowbarBent, 1))) } },
                         new InteractableTarget { TargetId = WindowTarget,
                             ImportedInteractMessage = new[] { "The window is painted shut." } },
                         new InteractableTarget { TargetId = CoinJarTarget,
                             ImportedInteractMessage = new[] { "You rattle the jar with the crowbar." }, ImportedAnimOneShot = OneShotAnimation.Id.Flail }
                     },
                     "_itemTargets", new[] { new ItemTarget { Item = coin, ImportedInteractMessage = new[] { "You can't pry a coin." } } },
-                    "_abilityTargets", new[] { new AbilityTarget { Ability = strength, Outcome = Say("You squeeze the crowbar. Nothing happens.") } },
-                    "_defaultTargetFail", Say("That won't work."))
+                    "_abilityTargets", new[] { new AbilityTarget { Ability = strength, Outcome = new OutcomeSequence { Sequence = Say("You squeeze the crowbar. Nothing happens.") } } },
+                    "_defaultTargetFail", new OutcomeSequence { Sequence = Say("That won't work.") })
             });
 
             Kit.Set(strength, "_verbs", new[]
             {
-                MakeVerb("Look", Say("Joey is stronger than she looks.")),
-                MakeVerb("Use", null, "_defaultVerb", true, "_mustApproach", false,
-                    "_itemTargets", new[] { new ItemTarget { Item = crowbar, Conditions = new[] { When(crowbarBent, 1) }, Outcome = Run(Message("You bend the crowbar straight again."), Set(crowbarBent, 0)) } },
-                    "_defaultTargetFail", Say("Nothing to flex on."))
+                Kit.Verb("Look", Say("Joey is stronger than she looks.")),
+                Kit.Verb("Use", null, "_defaultVerb", true, "_mustApproach", false,
+                    "_itemTargets", new[] { new ItemTarget { Item = crowbar, Conditions = new[] { Kit.Condition(new CounterTest(crowbarBent, ComparisonOp.Equals, 1)) },
+                        Outcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Straighten Crowbar", false, Kit.OutcomeNode("Straighten Crowbar", 0f, null,
+                            OutcomeData.Message("You bend the crowbar straight again."), Set(crowbarBent, 0))) } } },
+                    "_defaultTargetFail", new OutcomeSequence { Sequence = Say("Nothing to flex on.") })
             });
             OutcomeActionChangeHero join = ScriptableObject.CreateInstance<OutcomeActionChangeHero>();
             join.AddHeroToParty = HeroNum.Jude;
             join.AddHeroSpawnLocation = "Spawn From Start Menu";
-            Kit.Set(whistle, "_verbs", new[] { MakeVerb("Whistle", Run(join, Set(judeJoined, 1), Message("Jude comes running.")), "_visibilityConditions", new[] { When(judeJoined, 0) }) });
+            Kit.Set(whistle, "_verbs", new[] { Kit.Verb("Whistle", Kit.OutcomeCanvas("Whistle", false, Kit.OutcomeNode("Whistle", 0f, null,
+                join, Set(judeJoined, 1), OutcomeData.Message("Jude comes running."))),
+                "_visibilityConditions", new[] { Kit.Condition(new CounterTest(judeJoined, ComparisonOp.Equals, 0)) }) });
 
             OutcomeActionConversation call = ScriptableObject.CreateInstance<OutcomeActionConversation>();
             call.ConversationToTrigger = PhoneCall;
             Kit.Set(phone, "_iconPrefab", PhoneIconPrefab(), "_verbs", new[]
             {
-                MakeVerb("Call", Run(call), "_visibilityConditions", new[] { When(lightsOn, 1) }),
-                MakeVerb("Look", Say("Joey's phone. No new messages."))
+                Kit.Verb("Call", Kit.OutcomeCanvas("Call", false, Kit.OutcomeNode("Call", 0f, null, call)), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(lightsOn, ComparisonOp.Equals, 1)) }),
+                Kit.Verb("Look", Say("Joey's phone. No new messages."))
             });
 
             JoeyHints = new[]
             {
                 Kit.Asset<Hints>("Joey Earth Hints", "_hintVerbs", new[]
                 {
-                    MakeVerb("Bookshelf", Say("That bookshelf looks loose. A crowbar might help."), "_visibilityConditions", new[] { When(boardPried, 0) }),
-                    MakeVerb("Lights", Say("It's dark in here. Try the light switch.")),
-                    MakeVerb("Door", Say("Now that the lights are on, try the crowbar on the door."), "_visibilityConditions", new[] { When(lightsOn, 1) })
+                    Kit.Verb("Bookshelf", Say("That bookshelf looks loose. A crowbar might help."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(boardPried, ComparisonOp.Equals, 0)) }),
+                    Kit.Verb("Lights", Say("It's dark in here. Try the light switch.")),
+                    Kit.Verb("Door", Say("Now that the lights are on, try the crowbar on the door."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(lightsOn, ComparisonOp.Equals, 1)) })
                 }),
-                Kit.Asset<Hints>("Joey Alternia Hints", "_hintVerbs", new[] { MakeVerb("Signal", Say("Phones don't work out here.")) })
+                Kit.Asset<Hints>("Joey Alternia Hints", "_hintVerbs", new[] { Kit.Verb("Signal", Say("Phones don't work out here.")) })
             };
-            JudeHints = new[] { Kit.Asset<Hints>("Jude Hints", "_hintVerbs", new[] { MakeVerb("Window", Say("Jude thinks the window is worth a closer look.")) }) };
-            XefrosHints = new[] { Kit.Asset<Hints>("Xefros Hints", "_hintVerbs", new[] { MakeVerb("Rest", Say("Xefros should rest a while.")) }) };
-            SwitchRefusal = new OutcomeSequence { Sequence = Canvas(When(judeBusy, 1), Message("Jude is busy right now.")) };
+            JudeHints = new[] { Kit.Asset<Hints>("Jude Hints", "_hintVerbs", new[] { Kit.Verb("Window", Say("Jude thinks the window is worth a closer look.")) }) };
+            XefrosHints = new[] { Kit.Asset<Hints>("Xefros Hints", "_hintVerbs", new[] { Kit.Verb("Rest", Say("Xefros should rest a while.")) }) };
+            SwitchRefusal = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Switch Refusal", false,
+                Kit.OutcomeNode("Switch Refusal", 0f, Kit.Condition(new CounterTest(judeBusy, ComparisonOp.Equals, 1)), OutcomeData.Message("Jude is busy right now."))) };
         }
 
-        public static Verb MakeVerb(string name, OutcomeSequence outcome, params object[] fields)
+        // A canvas that shows the message lines.
+        public static OutcomeCanvas Say(params string[] lines)
         {
-            Verb verb = Kit.Set(new Verb(name), "_mustApproach", false, "_outcome", outcome);
-            return Kit.Set(verb, fields);
-        }
-
-        public static OutcomeSequence Say(params string[] lines)
-        {
-            return Run(Message(lines));
-        }
-
-        public static OutcomeSequence Run(params OutcomeActionBase[] actions)
-        {
-            return new OutcomeSequence { Sequence = Canvas(null, actions) };
-        }
-
-        public static OutcomeCanvas Canvas(Condition condition, params OutcomeActionBase[] actions)
-        {
-            OutcomeCanvas canvas = ScriptableObject.CreateInstance<OutcomeCanvas>();
-            OutcomeBase node = ScriptableObject.CreateInstance<OutcomeBase>();
-            node.ActivateCondition = condition;
-            node.ActionsList.AddRange(actions);
-            canvas.nodes.Add(node);
-            return canvas;
-        }
-
-        public static OutcomeActionMessage Message(params string[] lines)
-        {
-            OutcomeActionMessage message = ScriptableObject.CreateInstance<OutcomeActionMessage>();
-            message.Messages = lines;
-            return message;
+            return Kit.OutcomeCanvas("Say", false, Kit.OutcomeNode("Say", 0f, null, OutcomeData.Message(lines)));
         }
 
         public static OutcomeActionCounters Set(CounterData counter, int value)
@@ -143,16 +123,6 @@ namespace AdventureHost
         public static OutcomeActionInventory Give(ItemData[] items, AbilityData[] abilities, AbilityData[] devices)
         {
             return Kit.Asset<OutcomeActionInventory>("Inventory", "ItemsToAdd", items, "AbilitiesToAdd", abilities, "DevicesToAdd", devices);
-        }
-
-        public static Condition MakeCondition(params object[] fields)
-        {
-            return Kit.Set(new Condition(), fields);
-        }
-
-        public static Condition When(CounterData counter, int value)
-        {
-            return MakeCondition("_counterTests", new[] { new CounterTest(counter, ComparisonOp.Equals, value) });
         }
 
         private static GameObject PhoneIconPrefab()

@@ -35,10 +35,14 @@ namespace AdventureHost
             Round1Alternate = Clip("Bee Dance Round 1 Off Beat", 4f);
             Round2Music = Clip("Bee Dance Round 2", 3f);
             Round2Alternate = Clip("Bee Dance Round 2 Off Beat", 3f);
-            StageEnd = Outcome("Bee Dance Stage End", Counters(GameData.Counter("Bee Dance Stages Ended"), CounterChangeType.Increment));
-            BeeDanceEnd = Outcome("Bee Dance End", Counters(GameData.Counter("Bee Dance Finished"), CounterChangeType.Equals, 1), ChangeScene(Scenes.FirstScene));
-            RockLeftWin = Outcome("Rock Moved Left Win", Counters(GameData.Counter("Rock Moved Left"), CounterChangeType.Equals, 1), ChangeScene(Scenes.FirstScene));
-            RockRightWin = Outcome("Rock Moved Right Win", Counters(GameData.Counter("Rock Moved Right"), CounterChangeType.Equals, 1), ChangeScene(Scenes.FirstScene));
+            StageEnd = Kit.OutcomeCanvas("Bee Dance Stage End", false, Kit.OutcomeNode("Bee Dance Stage End Node", 0f, null,
+                OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Bee Dance Stages Ended"), CounterChangeType.Increment))));
+            BeeDanceEnd = Kit.OutcomeCanvas("Bee Dance End", false, Kit.OutcomeNode("Bee Dance End Node", 0f, null,
+                OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Bee Dance Finished"), CounterChangeType.Equals, 1)), ChangeScene(Scenes.FirstScene)));
+            RockLeftWin = Kit.OutcomeCanvas("Rock Moved Left Win", false, Kit.OutcomeNode("Rock Moved Left Win Node", 0f, null,
+                OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Rock Moved Left"), CounterChangeType.Equals, 1)), ChangeScene(Scenes.FirstScene)));
+            RockRightWin = Kit.OutcomeCanvas("Rock Moved Right Win", false, Kit.OutcomeNode("Rock Moved Right Win Node", 0f, null,
+                OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Rock Moved Right"), CounterChangeType.Equals, 1)), ChangeScene(Scenes.FirstScene)));
         }
 
         public static TextAsset Chart(string name, string text)
@@ -54,20 +58,6 @@ namespace AdventureHost
                 messages.Add(new HeaderMessage { DisplayText = line, time = 1f, forceAllCaps = false, strokeCycleTime = 0f, fontColor = Color.white, fontColor2 = Color.white });
             }
             return messages;
-        }
-
-        public static OutcomeCanvas Outcome(string name, params OutcomeActionBase[] actions)
-        {
-            OutcomeBase node = Kit.Asset<OutcomeBase>(name + " Node");
-            node.ActionsList.AddRange(actions);
-            OutcomeCanvas canvas = Kit.Asset<OutcomeCanvas>(name);
-            canvas.nodes.Add(node);
-            return canvas;
-        }
-
-        private static OutcomeActionCounters Counters(CounterData counter, CounterChangeType change, int value = 0)
-        {
-            return Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges", new[] { new CounterChange { counter = counter, ChangeType = change, Value = value } });
         }
 
         private static OutcomeActionChangeScene ChangeScene(string scene)

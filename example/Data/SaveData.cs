@@ -10,8 +10,8 @@ namespace AdventureHost
         {
             GameData.SceneBackgrounds.levelBackgrounds = new[]
             {
-                Preview(Scenes.DataRoom, "Data Room By Torchlight", Kit.Set(OutcomeData.When(), "_requiresOneOfTheseItems", new[] { GameData.Item("Torch") })),
-                Preview(Scenes.DataRoom, "Data Room", OutcomeData.When())
+                Preview(Scenes.DataRoom, "Data Room By Torchlight", Kit.Set(Kit.Condition(), "_requiresOneOfTheseItems", new[] { GameData.Item("Torch") })),
+                Preview(Scenes.DataRoom, "Data Room", Kit.Condition())
             };
         }
 

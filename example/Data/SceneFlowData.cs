@@ -29,28 +29,32 @@ namespace AdventureHost
             {
                 Evidence[i] = GameData.Counter("Evidence " + EvidenceNames[i]);
                 EvidenceSlots[i] = GameData.Counter("Chalkboard Slot " + (i + 1), -1, EvidenceNames.Length - 1, -1);
-                NoteEvidence[i] = OutcomeData.Canvas("Note " + EvidenceNames[i], Node("Note", 0f, SetCounter(Evidence[i], 1)));
+                NoteEvidence[i] = Kit.OutcomeCanvas("Note " + EvidenceNames[i], false, Kit.OutcomeNode("Note", 0f, null, SetCounter(Evidence[i], 1)));
             }
             HiveTheme = AudioData.Clip("Hive Theme", 30f);
             HiveHum = AudioData.Clip("Hive Hum", 5f);
-            HiveMusic = new SceneMusic { SceneName = Scenes.XefrosStart, Music = new[] { new Music { Conditions = AudioData.When(), Clip = HiveTheme } } };
+            HiveMusic = new SceneMusic { SceneName = Scenes.XefrosStart, Music = new[] { new Music { Conditions = Kit.Condition(), Clip = HiveTheme } } };
 
-            ToHive = OutcomeData.Canvas("To Xefros's Hive", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.XefrosStart)));
-            ToJoeyStart = OutcomeData.Canvas("Back To Joey's Room", Node("Climb", 0f, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
-            HiveArrival = OutcomeData.Canvas("Hive Arrival", Node("Banner", 0f, Kit.Asset<OutcomeActionUI>("UI", "HeaderMessages", new List<HeaderMessage> { Header("XEFROS'S HIVE", "Alternia", 2f) })));
-            SpawnFromJoey = OutcomeData.Canvas("Spawn From Joey Start", Node("Count", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+            ToHive = Kit.OutcomeCanvas("To Xefros's Hive", false, Kit.OutcomeNode("Climb", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.XefrosStart)));
+            ToJoeyStart = Kit.OutcomeCanvas("Back To Joey's Room", false, Kit.OutcomeNode("Climb", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
+            HiveArrival = Kit.OutcomeCanvas("Hive Arrival", false, Kit.OutcomeNode("Banner", 0f, null,
+                Kit.Asset<OutcomeActionUI>("UI", "HeaderMessages", new List<HeaderMessage> { Header("XEFROS'S HIVE", "Alternia", 2f) })));
+            SpawnFromJoey = Kit.OutcomeCanvas("Spawn From Joey Start", false, Kit.OutcomeNode("Count", 0f, null, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
                 new[] { new CounterChange { counter = HiveVisits, ChangeType = CounterChangeType.Increment } })));
-            SwitchLights = OutcomeData.Canvas("Switch The Lights", Node("Switch", 0f, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
+            SwitchLights = Kit.OutcomeCanvas("Switch The Lights", false, Kit.OutcomeNode("Switch", 0f, null, Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges",
                 new[] { new CounterChange { counter = HiveLights, ChangeType = CounterChangeType.Increment } })));
-            Nap = OutcomeData.Canvas("Nap", Node("Doze", 0f, Fade(FadeType.FadeOut, 1f)), Node("Stir", 1.5f, Fade(FadeType.FadeIn, 1f)), Node("Wake", 3f, Fade(FadeType.WakeUp, 1f)));
-            ShowBoard = OutcomeData.Canvas("Study The Board", Node("Show", 0f, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
-            HideHud = OutcomeData.Canvas("Gaze Outside", Node("Hide", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
+            Nap = Kit.OutcomeCanvas("Nap", false, Kit.OutcomeNode("Doze", 0f, null, Fade(FadeType.FadeOut, 1f)), Kit.OutcomeNode("Stir", 1.5f, null, Fade(FadeType.FadeIn, 1f)), Kit.OutcomeNode("Wake", 3f, null, Fade(FadeType.WakeUp, 1f)));
+            ShowBoard = Kit.OutcomeCanvas("Study The Board", false, Kit.OutcomeNode("Show", 0f, null, Kit.Asset<OutcomeActionUI>("UI", "ShowChalkboard", true)));
+            HideHud = Kit.OutcomeCanvas("Gaze Outside", false, Kit.OutcomeNode("Hide", 0f, null, Kit.Asset<OutcomeActionUI>("UI", "HideHUD", true)));
             OutcomeActionMessage verdict = ScriptableObject.CreateInstance<OutcomeActionMessage>();
             verdict.Messages = new[] { "The lusus did it! The evidence on the board points to it." };
-            Accuse = OutcomeData.Canvas("Accuse", Node("Accuse", 0f, Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
+            Accuse = Kit.OutcomeCanvas("Accuse", false, Kit.OutcomeNode("Accuse", 0f, null,
+                Kit.Asset<OutcomeActionUI>("UI", "HideChalkboard", true), SetCounter(LususAccused, 1), verdict));
             OutcomeActionMessage welcome = ScriptableObject.CreateInstance<OutcomeActionMessage>();
             welcome.Messages = new[] { "Welcome to Xefros's hive. Mind the slime." };
-            ReadSign = OutcomeData.Canvas("Read The Sign", Node("Read", 0f, welcome));
+            ReadSign = Kit.OutcomeCanvas("Read The Sign", false, Kit.OutcomeNode("Read", 0f, null, welcome));
 
             Flash = Vfx(ConversationLine.LineVFXTypes.Flash);
             MinorFlash = Vfx(ConversationLine.LineVFXTypes.Flash_Minor);
@@ -60,7 +64,7 @@ namespace AdventureHost
             Objection = Vfx(ConversationLine.LineVFXTypes.Objection);
 
             Announcement = new[] { Header("HEAR YE", null, 1f), Header("THE HIVE IS OPEN", "all welcome", 1f) };
-            Announce = OutcomeData.Canvas("Blow The Horn", Node("Blow", 0f, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
+            Announce = Kit.OutcomeCanvas("Blow The Horn", false, Kit.OutcomeNode("Blow", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
                 new[] { new AnimParamSet { ObjectName = "Announcer Horn", ParamName = "Announce", Type = AnimatorControllerParameterType.Trigger } })));
         }
 
@@ -71,7 +75,7 @@ namespace AdventureHost
 
         private static OutcomeCanvas Vfx(ConversationLine.LineVFXTypes type)
         {
-            return OutcomeData.Canvas("VFX " + type, Node("Play", 0f, Kit.Asset<OutcomeActionVFX>("VFX", "LineVFXToTrigger", type)));
+            return Kit.OutcomeCanvas("VFX " + type, false, Kit.OutcomeNode("Play", 0f, null, Kit.Asset<OutcomeActionVFX>("VFX", "LineVFXToTrigger", type)));
         }
 
         private static OutcomeActionFade Fade(FadeType type, float seconds)
@@ -82,16 +86,6 @@ namespace AdventureHost
         private static OutcomeActionCounters SetCounter(CounterData counter, int value)
         {
             return Kit.Asset<OutcomeActionCounters>("Counters", "counterChanges", new[] { new CounterChange { counter = counter, ChangeType = CounterChangeType.Equals, Value = value } });
-        }
-
-        private static OutcomeBase Node(string name, float delay, params OutcomeActionBase[] actions)
-        {
-            OutcomeBase node = (OutcomeBase)ScriptableObject.CreateInstance<OutcomeBase>().Create(Vector2.zero);
-            node.name = name;
-            node.ActivateCondition = OutcomeData.When();
-            node.StartDelay = delay;
-            node.ActionsList.AddRange(actions);
-            return node;
         }
     }
 }

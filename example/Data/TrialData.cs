@@ -54,59 +54,66 @@ namespace AdventureHost
                 "LoopConversation", Convo("Testimony Loop", null, Line(Speaker.ZEBEDE, "You heard the witness. Defense, your cross-examination!")));
             Testimony.Guid = GameData.Guid("TestimonySequence/" + Testimony.name);
             GameData.Catalog.TestimonySequences.Add(Testimony);
-            Testimony.IncorrectEvidenceDefaultOutcome = Steps(Step(Trial("ShowLastItemPresented", true), Talk(Convo("Wrong Evidence", null,
-                Line(Speaker.ZEBEDE, "Objection! That has nothing to do with the testimony!", ConversationLine.LineVFXTypes.Objection)))), Step(Trial("HideConvoImage", true)));
-            Testimony.GameOverOutcome = Steps(Step(Talk(Convo("Guilty", null, Line(Speaker.DIEMEN, "Enough! The defense has tried this court's patience. Guilty!")))),
-                Step(Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene)));
+            Testimony.IncorrectEvidenceDefaultOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Trial("ShowLastItemPresented", true), Talk(Convo("Wrong Evidence", null,
+                    Line(Speaker.ZEBEDE, "Objection! That has nothing to do with the testimony!", ConversationLine.LineVFXTypes.Objection)))),
+                Kit.OutcomeNode("Step", 0f, null, Trial("HideConvoImage", true))) };
+            Testimony.GameOverOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Talk(Convo("Guilty", null, Line(Speaker.DIEMEN, "Enough! The defense has tried this court's patience. Guilty!")))),
+                Kit.OutcomeNode("Step", 0f, null, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Scenes.FirstScene))) };
 
             TestimonySequence.TestimonyStatement window = Statement(null, Convo("Statement Window", null, Line(Speaker.CHARUN, "I was at my window all night long.")));
-            window.PressConversation = Convo("Press Window", Steps(Step(Trial("HideConvoImage", true))),
+            window.PressConversation = Convo("Press Window", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Trial("HideConvoImage", true))) },
                 Line(Speaker.JOEY, "Hold it! Which window, exactly?"),
                 Line(Speaker.CHARUN, "The east one. A lamp was burning in the hive, so I saw everything."),
                 Line(Speaker.JOEY, "(The hive key was lying on the east garden path... I'll keep it in mind.)"));
-            window.PressOutcome = Steps(Step(OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { HiveKey }),
-                OutcomeData.Counters(OutcomeData.Change(LampMentioned, CounterChangeType.Equals, 1)), Trial("CenteredConvoImageToShow", HiveKey)));
+            window.PressOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { HiveKey }),
+                    OutcomeData.Counters(OutcomeData.Change(LampMentioned, CounterChangeType.Equals, 1)), Trial("CenteredConvoImageToShow", HiveKey))) };
 
-            TestimonySequence.TestimonyStatement lamp = Statement(OutcomeData.When(new CounterTest(LampMentioned, ComparisonOp.GreaterThan, 0)),
+            TestimonySequence.TestimonyStatement lamp = Statement(Kit.Condition(new CounterTest(LampMentioned, ComparisonOp.GreaterThan, 0)),
                 Convo("Statement Lamp", null, Line(Speaker.CHARUN, "The lamp burned the whole night. I'd have seen anyone leave.")));
             lamp.PressConversation = Convo("Press Lamp", null, Line(Speaker.JOEY, "Hold it! The whole night?"), Line(Speaker.CHARUN, "Every single hour of it."));
             lamp.HasSpecialPresentButtonOutcome = true;
-            lamp.SpecialPresentButtonOutcome = Steps(
-                Step(OutcomeData.When(new CounterTest(LampDoubted, ComparisonOp.Equals, 0)), Talk(Convo("Lamp Objection", null,
+            lamp.SpecialPresentButtonOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, Kit.Condition(new CounterTest(LampDoubted, ComparisonOp.Equals, 0)), Talk(Convo("Lamp Objection", null,
                     Line(Speaker.JOEY, "Objection! That lamp's reservoir was bone dry!", ConversationLine.LineVFXTypes.Objection),
                     Line(Speaker.CHARUN, "...Fine. Maybe it went out early.")))),
-                Step(OutcomeData.Counters(OutcomeData.Change(LampDoubted, CounterChangeType.Equals, 1), OutcomeData.Change(LampBlocked, CounterChangeType.Equals, 0)), Trial("Testimony", Testimony)));
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(LampDoubted, CounterChangeType.Equals, 1), OutcomeData.Change(LampBlocked, CounterChangeType.Equals, 0)), Trial("Testimony", Testimony))) };
 
             TestimonySequence.TestimonyStatement alibi = Statement(null, Convo("Statement Alibi", null, Line(Speaker.CHARUN, "And I never once left my hive.")));
             alibi.AlternateStatement = Convo("Statement Alibi Revised", null, Line(Speaker.CHARUN, "All right, I stepped out. Once. Only as far as the garden."));
             alibi.AlternateStatementCounter = AlibiPressed;
             alibi.PressConversation = Convo("Press Alibi", null, Line(Speaker.JOEY, "Hold it! Never? Not even once?"), Line(Speaker.CHARUN, "W-well..."));
-            alibi.PressOutcome = Steps(Step(OutcomeData.Counters(OutcomeData.Change(AlibiPressed, CounterChangeType.Increment), OutcomeData.Change(BootsExamined, CounterChangeType.Equals, 1))));
+            alibi.PressOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(AlibiPressed, CounterChangeType.Increment), OutcomeData.Change(BootsExamined, CounterChangeType.Equals, 1)))) };
             alibi.AlternatePressConversation = Convo("Press Garden", null, Line(Speaker.JOEY, "Hold it! Which part of the garden?"), Line(Speaker.CHARUN, "Just... the near part."));
             alibi.SuccessEvidence = MuddyBoots;
             alibi.SuccessRequiresAlternateStatement = true;
-            alibi.SuccessOutcome = Steps(
-                Step(Trial("ShowLastItemPresented", true), Talk(Convo("Boots Breakthrough", null,
+            alibi.SuccessOutcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Trial("ShowLastItemPresented", true), Talk(Convo("Boots Breakthrough", null,
                     Line(Speaker.JOEY, "Red mud from the east garden, all over your boots!"),
                     Line(Speaker.CHARUN, "Nngh!"),
                     Line(Speaker.DIEMEN, "Defense, show the court the two pieces of evidence that prove she went out.")))),
-                Step(OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 1)),
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 1)),
                     Trial("HideConvoImage", true, "EndTestimony", true, "ShowCourtHintButton", true, "ShowCourtRecord", true, "CourtRecordView", TrialWindow.TrialWindowViews.Evidence,
-                        "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true)));
+                        "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true))) };
 
             TestimonySequence.TestimonyStatement sleep = Statement(null, Convo("Statement Sleep", null, Line(Speaker.CHARUN, "Then I went to bed, and that is all I know.")));
             sleep.PressConversation = Convo("Press Sleep", null, Line(Speaker.JOEY, "Hold it! When did you go to bed?"), Line(Speaker.CHARUN, "At dawn, like everyone."));
             Testimony.Statements = new List<TestimonySequence.TestimonyStatement> { window, lamp, alibi, sleep };
 
-            Hint = Kit.Asset<TrialItemData>("Tyzias Hint", "TitleText", "Tyzias", "DefaultPresentOutcome", Steps(
-                Step(Trial("ShowTyziasTestimonyHint", true, "TyziasTrialItemHints", new List<TrialItemData> { MuddyBoots }),
-                    Talk(Convo("Tyzias Testimony Hint", null, Line(Speaker.TYZIAS, "Psst! That alibi won't hold. Press it, then show her the boots."))))));
-            Hint.PresentOutcomes.Add(new TrialItemData.PresentOutcomeData { TrialStateCounter = FinalPhase, Outcome = Steps(
-                Step(Talk(Convo("Tyzias Final Hint", null, Line(Speaker.TYZIAS, "Muddy boots, and a latch opened from inside. Put them together!")))),
-                Step(Trial("RestoreCourtRecord", true))) });
+            Hint = Kit.Asset<TrialItemData>("Tyzias Hint", "TitleText", "Tyzias", "DefaultPresentOutcome", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Trial("ShowTyziasTestimonyHint", true, "TyziasTrialItemHints", new List<TrialItemData> { MuddyBoots }),
+                    Talk(Convo("Tyzias Testimony Hint", null, Line(Speaker.TYZIAS, "Psst! That alibi won't hold. Press it, then show her the boots."))))) });
+            Hint.PresentOutcomes.Add(new TrialItemData.PresentOutcomeData { TrialStateCounter = FinalPhase, Outcome = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Talk(Convo("Tyzias Final Hint", null, Line(Speaker.TYZIAS, "Muddy boots, and a latch opened from inside. Put them together!")))),
+                Kit.OutcomeNode("Step", 0f, null, Trial("RestoreCourtRecord", true))) } });
 
-            Arrival = Steps(Step(OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { CrackedLamp, MuddyBoots, WindowLatch, Charun, Marsti }),
-                Trial("Testimony", Testimony)));
+            Arrival = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Inventory(HeroNum.None, null, null, null, null, new[] { CrackedLamp, MuddyBoots, WindowLatch, Charun, Marsti }),
+                    Trial("Testimony", Testimony))) };
         }
 
         private static TrialItemData Item(string name, TrialItemData.TrialItemType type, CounterData description, CounterData blocked, params string[] descriptions)
@@ -121,22 +128,24 @@ namespace AdventureHost
         // Final phase: each right proof counts; the second one brings the verdict.
         private static OutcomeSequence FinalProof()
         {
-            return Steps(Step(OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Increment))),
-                Step(OutcomeData.When(new CounterTest(FinalProofs, ComparisonOp.GreaterThan, 1)), Talk(Convo("Verdict", null,
+            return new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Increment))),
+                Kit.OutcomeNode("Step", 0f, Kit.Condition(new CounterTest(FinalProofs, ComparisonOp.GreaterThan, 1)), Talk(Convo("Verdict", null,
                     Line(Speaker.DIEMEN, "The witness left her hive that night. This court finds the defendant... not guilty!")))),
-                Step(OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 2)), Trial("EndTestimony", true, "HideConvoImage", true, "EndTrialZoom", true)));
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(FinalPhase, CounterChangeType.Equals, 2)), Trial("EndTestimony", true, "HideConvoImage", true, "EndTrialZoom", true))) };
         }
 
         private static OutcomeSequence ProvesNothing()
         {
-            return Steps(Step(Talk(Convo("Proves Nothing", null, Line(Speaker.ZEBEDE, "Objection! That proves nothing!")))),
-                Step(OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Equals, 0)), Trial("HideCourtRecord", true)),
-                Step(Trial("ShowCourtHintButton", true, "ShowCourtRecord", true, "CourtRecordView", TrialWindow.TrialWindowViews.Evidence, "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true)));
+            return new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Trial Steps", true,
+                Kit.OutcomeNode("Step", 0f, null, Talk(Convo("Proves Nothing", null, Line(Speaker.ZEBEDE, "Objection! That proves nothing!")))),
+                Kit.OutcomeNode("Step", 0f, null, OutcomeData.Counters(OutcomeData.Change(FinalProofs, CounterChangeType.Equals, 0)), Trial("HideCourtRecord", true)),
+                Kit.OutcomeNode("Step", 0f, null, Trial("ShowCourtHintButton", true, "ShowCourtRecord", true, "CourtRecordView", TrialWindow.TrialWindowViews.Evidence, "ForcePresentOnCourtRecordView", true, "AllowMultiplePresent", true))) };
         }
 
         private static TestimonySequence.TestimonyStatement Statement(Condition condition, Conversation statement)
         {
-            return new TestimonySequence.TestimonyStatement { ActivationCondition = condition ?? OutcomeData.When(), Statement = statement };
+            return new TestimonySequence.TestimonyStatement { ActivationCondition = condition ?? Kit.Condition(), Statement = statement };
         }
 
         public static Conversation Convo(string name, OutcomeSequence finalOutcome, params ConversationLine[] lines)
@@ -149,25 +158,6 @@ namespace AdventureHost
         private static ConversationLine Line(Speaker speaker, string text, ConversationLine.LineVFXTypes vfx = ConversationLine.LineVFXTypes.None)
         {
             return new ConversationLine { SpeakerId = speaker, LineText = text, EmotionIndex = 0, DisplaySpeed = ConversationLine.TextSpeed.Fast, LineVFX = vfx };
-        }
-
-        private static OutcomeSequence Steps(params OutcomeBase[] nodes)
-        {
-            for (int i = 1; i < nodes.Length; i++)
-            {
-                OutcomeData.Connect(nodes[i - 1], OutcomeData.ActionsFinished, nodes[i]);
-            }
-            return OutcomeData.Sequence(OutcomeData.Canvas("Trial Steps", nodes));
-        }
-
-        private static OutcomeBase Step(params OutcomeActionBase[] actions)
-        {
-            return OutcomeData.Node("Step", actions);
-        }
-
-        private static OutcomeBase Step(Condition condition, params OutcomeActionBase[] actions)
-        {
-            return OutcomeData.Node("Step", condition, actions);
         }
 
         private static OutcomeActionTrial Trial(params object[] fields)

@@ -12,7 +12,8 @@ namespace AdventureHost
 
         static void BuildAnimatorStageDoor(Transform environment)
         {
-            OutcomeHotspot("Stage Door", environment, OutcomeData.Canvas("To The Stage", OutcomeData.Node("Go", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", AnimatorStage))), new Vector3(7f, -2f, 0f));
+            Kit.Hotspot(Kit.Point("Stage Door", environment, 7f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("To The Stage", false, Kit.OutcomeNode("Go", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", AnimatorStage)))));
         }
 
         static void BuildAnimatorStage()
@@ -20,10 +21,11 @@ namespace AdventureHost
             GameObject sceneManager = Kit.Go("Scene Manager");
             GameObject environment = Kit.Go("Environment");
             Transform env = environment.transform;
-            GameObject entrance = CameraKit.Point("Stage Entrance", env, -2f, -2f);
+            GameObject entrance = Kit.Point("Stage Entrance", env, -2f, -2f);
             CameraExtents extents = SceneExtents(env, 19.2f);
             Walkable("Stage Floor", env, new Vector2(-9f, -5f), new Vector2(9f, 1f));
-            OutcomeHotspot("Joey Room Door", env, OutcomeData.Canvas("Back To Joey", OutcomeData.Node("Go", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene))), new Vector3(8f, -3f, 0f));
+            Kit.Hotspot(Kit.Point("Joey Room Door", env, 8f, -3f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Back To Joey", false, Kit.OutcomeNode("Go", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene)))));
 
             StageProp("Stage Lamp", env, new Vector3(-8f, 2f, 0f), AnimatorData.Lamp());
             StageProp("Stage Curtain", env, new Vector3(-6f, 2f, 0f), AnimatorData.Curtain());
@@ -57,10 +59,10 @@ namespace AdventureHost
             GameObject gong = StageProp("Stage Gong", env, new Vector3(-6f, -1f, 0f), AnimatorData.Gong());
             GameObject ripple = Kit.Go("Gong Ripple", gong.transform, false);
             ripple.AddComponent<SpriteRenderer>();
-            Kit.Add<global::EventTrigger>(gong, "ThingToTrigger", AnimatorData.CounterOutcome("Stage Gong Triggered"), "stringToOutcomes", new System.Collections.Generic.List<StringToOutcome>
+            Kit.Add<global::EventTrigger>(gong, "ThingToTrigger", OutcomeData.CounterOutcome(GameData.Counter("Stage Gong Triggered"), CounterChangeType.Increment, 0), "stringToOutcomes", new System.Collections.Generic.List<StringToOutcome>
             {
-                Kit.Set(new StringToOutcome { _Name = "Begin" }, "_outcome", AnimatorData.CounterOutcome("Stage Gong Begun")),
-                Kit.Set(new StringToOutcome { _Name = "End" }, "_outcome", AnimatorData.CounterOutcome("Stage Gong Ended"))
+                Kit.Set(new StringToOutcome { _Name = "Begin" }, "_outcome", OutcomeData.CounterOutcome(GameData.Counter("Stage Gong Begun"), CounterChangeType.Increment, 0)),
+                Kit.Set(new StringToOutcome { _Name = "End" }, "_outcome", OutcomeData.CounterOutcome(GameData.Counter("Stage Gong Ended"), CounterChangeType.Increment, 0))
             });
             Kit.Add<AnimChangePlaybackSpeed>(gong, "AnimatorToChange", gong.GetComponent<Animator>(), "AnimatorParamName", "Speed", "MaxSpeed", 3f);
             UnityEvent showRipple = new UnityEvent();
@@ -106,8 +108,12 @@ namespace AdventureHost
 
         static GameObject StageProp(string name, Transform parent, Vector3 position, RuntimeAnimatorController controller, bool clickable = true)
         {
-            GameObject go = clickable ? OutcomeHotspot(name, parent, AnimatorData.Animate(name, "Use"), position).gameObject : Kit.Go(name, parent);
+            GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
+            if (clickable)
+            {
+                Kit.Hotspot(go, true, Kit.Verb("Use", AnimatorData.Animate(name, "Use")));
+            }
             go.tag = "Prop";
             go.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
             go.AddComponent<Animator>().runtimeAnimatorController = controller;

@@ -21,9 +21,9 @@ namespace AdventureHost
         {
             AdventureCore.SceneManager sceneManager = Object.FindObjectsOfType<AdventureCore.SceneManager>().First(s => s.gameObject.scene == environment.scene);
             Kit.Set(sceneManager, "ambientSounds", new[] { AudioData.Wind, AudioData.Crickets });
-            Kit.Button("Music Room Door", environment.transform, "Music Room", AudioData.Outcome(ChangeSceneAction(MusicRoom)).RunSequence);
-            MoviePlayer tv = BuildMoviePlayer("TV", 2f, "Movies/TV Loop.mp4", AudioData.Outcome(AudioData.Counters(AudioData.Change("TV On", CounterChangeType.Equals, 1))),
-                AudioData.Outcome(AudioData.Counters(AudioData.Change("TV On", CounterChangeType.Equals, 0))));
+            Kit.Button("Music Room Door", environment.transform, "Music Room", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("To The Music Room", false, Kit.OutcomeNode("Go", 0f, null,
+                ChangeSceneAction(MusicRoom))) }.RunSequence);
+            MoviePlayer tv = BuildMoviePlayer("TV", 2f, "Movies/TV Loop.mp4", OutcomeData.CounterOutcome(GameData.Counter("TV On"), CounterChangeType.Equals, 1), OutcomeData.CounterOutcome(GameData.Counter("TV On"), CounterChangeType.Equals, 0));
             Kit.Set(tv, "_inWorld", true, "_autoPlay", true, "_loop", true, "_stopMusic", false, "_muteSFX", false, "_dontDisableEnvironment", true);
             MediaPlayer screen = tv.GetComponentInChildren<MediaPlayer>();
             screen.gameObject.AddComponent<AudioSource>();
@@ -35,11 +35,11 @@ namespace AdventureHost
         {
             GameObject environment = Kit.Go("Environment");
             environment.tag = "Environment";
-            GameObject spawn = CameraKit.Point("Spawn From Joey Start", environment.transform, 1f, -2f);
+            GameObject spawn = Kit.Point("Spawn From Joey Start", environment.transform, 1f, -2f);
             CameraExtents extents = SceneExtents(environment.transform);
 
-            MoviePlayer sceneMovie = BuildMoviePlayer("Scene Movie", 3f, null, AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Started", CounterChangeType.Increment))),
-                AudioData.Outcome(AudioData.Counters(AudioData.Change("Movies Finished", CounterChangeType.Increment))));
+            MoviePlayer sceneMovie = BuildMoviePlayer("Scene Movie", 3f, null, OutcomeData.CounterOutcome(GameData.Counter("Movies Started"), CounterChangeType.Increment, 0),
+                OutcomeData.CounterOutcome(GameData.Counter("Movies Finished"), CounterChangeType.Increment, 0));
             MoviePlayer danceMovie = BuildMoviePlayer("Dance Movie", 2f, "Movies/Dance.mp4", null, null);
             OnMoviePlay onPlay = Kit.Add<OnMoviePlay>(danceMovie.gameObject);
             Kit.Get<UnityEvent>(onPlay, "OnPlayEvent").AddListener(GameData.Counter("Dance Movie Plays").Increment);
@@ -76,7 +76,7 @@ namespace AdventureHost
             OutcomeActionSound chime = ScriptableObject.CreateInstance<OutcomeActionSound>();
             chime.WorldSoundPlay = AudioData.Chime;
             chime.OnWorldSoundEnd = chimeListener;
-            Kit.Button("Wind Chime", props, "Chime", AudioData.Outcome(chime).RunSequence);
+            Kit.Button("Wind Chime", props, "Chime", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Wind Chime", false, Kit.OutcomeNode("Ring", 0f, null, chime)) }.RunSequence);
             Kit.Button("Talk Blip", props, "Talk", () => GameManager.instance.PlayWorldSound(AudioData.TalkBlip, "Talk"));
             Kit.Button("Choir Blip", props, "Choir", () => GameManager.instance.PlayWorldSound(AudioData.TalkBlip, "Choir"));
             Kit.Button("Radio On", props, "Radio On", () => AdventureCore.SceneManager.instance.PlayLoopedSound(AudioData.RadioSong));
@@ -85,8 +85,10 @@ namespace AdventureHost
             soundOn.isOn = true;
             soundOn.onValueChanged.AddListener(soundOn.gameObject.AddComponent<MuteGame>().SwitchMute);
 
-            Kit.Button("Cinema Ticket", props, "Cinema", AudioData.Outcome(CutsceneAction("Movies/Music Room Story.mp4")).RunSequence);
-            Kit.Button("Travel Ticket", props, "Travel", AudioData.Outcome(AudioData.Node(0f, CutsceneAction("Movies/Travel.mp4")), AudioData.Node(1f, ChangeSceneAction(FirstScene))).RunSequence);
+            Kit.Button("Cinema Ticket", props, "Cinema", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Cinema", false, Kit.OutcomeNode("Story", 0f, null,
+                CutsceneAction("Movies/Music Room Story.mp4"))) }.RunSequence);
+            Kit.Button("Travel Ticket", props, "Travel", new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Travel", false,
+                Kit.OutcomeNode("Travel Movie", 0f, null, CutsceneAction("Movies/Travel.mp4")), Kit.OutcomeNode("Go", 1f, null, ChangeSceneAction(FirstScene))) }.RunSequence);
             TutorialTemplate tutorial = BuildRhythmTutorial();
             Kit.Button("Tutorial Poster", props, "Tutorial", () => GameManager.instance.Hud.SpawnTutorial(tutorial));
 
@@ -99,7 +101,7 @@ namespace AdventureHost
 
         static void Switch(Transform parent, string name, string counter, CounterChangeType type, int value)
         {
-            Kit.Button(name, parent, name, AudioData.Outcome(AudioData.Counters(AudioData.Change(counter, type, value))).RunSequence);
+            Kit.Button(name, parent, name, OutcomeData.CounterOutcome(GameData.Counter(counter), type, value).RunSequence);
         }
 
         static OutcomeActionCutscene CutsceneAction(string clip)

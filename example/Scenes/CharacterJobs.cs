@@ -16,7 +16,7 @@ namespace AdventureHost
 
         static void BuildBackyardDoor(Transform environment)
         {
-            Hotspot("Backyard Door", environment, new Vector3(-7f, -2f, 0f), "Go", false, CharacterData.ToBackyard);
+            Kit.Hotspot(Kit.Point("Backyard Door", environment, -7f, -2f), true, Kit.Verb("Go", CharacterData.ToBackyard));
         }
 
         static void BuildBackyard()
@@ -33,10 +33,10 @@ namespace AdventureHost
             FloorPatch("Porch Boards", env, Floor.Material.Wood, new Vector2(-6f, -2f), new Vector2(6f, 6f));
             FloorPatch("Lawn", env, Floor.Material.Grass, new Vector2(6f, -2f), new Vector2(6f, 6f));
 
-            Interactable shed = Hotspot("Shed", env, new Vector3(-6f, 1.5f, 0f), "Open", true, CharacterData.OpenShed);
+            Interactable shed = Kit.Hotspot(Kit.Point("Shed", env, -6f, 1.5f), true, Kit.Verb("Open", CharacterData.OpenShed, "_mustApproach", true));
             shed.InteractionPosition = Place(Kit.Go("Shed Door", shed.transform), -6f, 0f);
             shed.FollowerInteractPosition = Place(Kit.Go("Shed Side", shed.transform), -7.5f, -0.5f);
-            Interactable gate = Hotspot("Yard Gate", env, new Vector3(9f, 0f, 0f), "Go", true, CharacterData.ToStreet);
+            Interactable gate = Kit.Hotspot(Kit.Point("Yard Gate", env, 9f, 0f), true, Kit.Verb("Go", CharacterData.ToStreet, "_mustApproach", true));
             gate.InteractionPosition = Place(Kit.Go("Yard Gate Step", gate.transform), 8.5f, -0.5f);
             GameObject flowers = Kit.Go("Flower Bed", env);
             Place(flowers, -5f, -4.2f);
@@ -45,14 +45,14 @@ namespace AdventureHost
             Place(Kit.Go("Porch Steps", env), -4f, 0.5f);
             Place(Kit.Go("Garden Bench", env), 3f, -1.5f);
             Place(Kit.Go("Wheelbarrow", env), 0f, -4f).gameObject.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Wheelbarrow");
-            Interactable lift = Hotspot("Garden Lift", env, new Vector3(-2f, -4.5f, 0f), "Ride", true, CharacterData.RideLift);
+            Interactable lift = Kit.Hotspot(Kit.Point("Garden Lift", env, -2f, -4.5f), true, Kit.Verb("Ride", CharacterData.RideLift, "_mustApproach", true));
             lift.InteractionPosition = lift.transform;
             lift.gameObject.AddComponent<ElevatorMoveHelper>();
             lift.gameObject.AddComponent<Animator>().runtimeAnimatorController = LiftController();
-            Hotspot("Dinner Bell", env, new Vector3(-2f, 2f, 0f), "Ring", false, CharacterData.RingBell);
-            Hotspot("Whistle", env, new Vector3(-1f, 2f, 0f), "Blow", false, CharacterData.Whistle);
-            Hotspot("Trampoline", env, new Vector3(0f, 2f, 0f), "Bounce", false, CharacterData.Trampoline);
-            Hotspot("Sprinkler Tap", env, new Vector3(1f, 2f, 0f), "Turn", false, CharacterData.SprinklerTap);
+            Kit.Hotspot(Kit.Point("Dinner Bell", env, -2f, 2f), true, Kit.Verb("Ring", CharacterData.RingBell));
+            Kit.Hotspot(Kit.Point("Whistle", env, -1f, 2f), true, Kit.Verb("Blow", CharacterData.Whistle));
+            Kit.Hotspot(Kit.Point("Trampoline", env, 0f, 2f), true, Kit.Verb("Bounce", CharacterData.Trampoline));
+            Kit.Hotspot(Kit.Point("Sprinkler Tap", env, 1f, 2f), true, Kit.Verb("Turn", CharacterData.SprinklerTap));
             GameObject sprinkler = Kit.Go("Sprinkler", env);
             Place(sprinkler, 2f, -3f);
             RuntimeAnimatorController spray = SprinklerController();
@@ -87,7 +87,7 @@ namespace AdventureHost
             manager.ThreePointScaleObject = Kit.Add<HeroScaleHandler>(scale, "_rearMarker", rear, "_middleMarker", middle, "_frontMarker", front);
             Place(Kit.Go("Street Corner", env), -6f, -2f);
             Place(Kit.Go("Bus Stop", env), 6f, -2.5f);
-            Interactable gate = Hotspot("Street Gate", env, new Vector3(-9.2f, -1f, 0f), "Go", true, CharacterData.BackToBackyard);
+            Interactable gate = Kit.Hotspot(Kit.Point("Street Gate", env, -9.2f, -1f), true, Kit.Verb("Go", CharacterData.BackToBackyard, "_mustApproach", true));
             gate.InteractionPosition = Place(Kit.Go("Street Gate Step", gate.transform), -8.5f, -1.5f);
             BuildMarvus(env, new Vector3(0f, -2f, 0f));
             Transform fromBackyard = Place(Kit.Go("Spawn From Backyard", env), -7f, -3f);
@@ -122,13 +122,6 @@ namespace AdventureHost
             Kit.Add<Floor>(go, "mat", material);
         }
 
-        static Interactable Hotspot(string name, Transform parent, Vector3 position, string verb, bool approach, OutcomeCanvas canvas)
-        {
-            GameObject go = Kit.Go(name, parent);
-            go.transform.position = position;
-            return Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb(verb, canvas, approach) });
-        }
-
         static Transform Place(GameObject go, float x, float y, float z = 0f)
         {
             go.transform.position = new Vector3(x, y, z);
@@ -144,7 +137,7 @@ namespace AdventureHost
             sprite.AddComponent<Animator>().runtimeAnimatorController = MarvusTalkController();
             go.AddComponent<Animator>().runtimeAnimatorController = BrainController("NPC Brain");
             go.AddComponent<PolyNavAgent>().maxSpeed = 2f;
-            Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { OutcomeData.Verb("Talk", CharacterData.TalkToMarvus, true) });
+            Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Kit.Verb("Talk", CharacterData.TalkToMarvus, "_mustApproach", true) });
             interactable.InteractionPosition = Kit.Go("Marvus Interaction Position", go.transform).transform;
             interactable.InteractionPosition.localPosition = new Vector3(-1.5f, 0f, 0f);
             Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.MARVUS);

@@ -12,7 +12,8 @@ namespace AdventureHost
 
         static void BuildParlorDoor(Transform environment)
         {
-            CameraKit.Thing("Parlor Door", environment, 8.5f, 2f, CameraKit.Action<OutcomeActionChangeScene>("GoToScene", Parlor));
+            Kit.Hotspot(Kit.Point("Parlor Door", environment, 8.5f, 2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Parlor Door", false, Kit.OutcomeNode("Parlor Door", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", Parlor)))));
         }
 
         static void BuildParlor()
@@ -20,22 +21,22 @@ namespace AdventureHost
             AdventureCore.SceneManager manager = Kit.Go("Scene Manager").AddComponent<AdventureCore.SceneManager>();
             GameObject environment = Kit.Go("Environment");
             Transform env = environment.transform;
-            GameObject spawn = CameraKit.Point("Spawn From Joey Start", env, -5f, -2f);
+            GameObject spawn = Kit.Point("Spawn From Joey Start", env, -5f, -2f);
             CameraExtents extents = SceneExtents(env);
             Kit.Go("PolyNav Map", env).AddComponent<PolyNav2D>();
 
             BuildPolypa(env, new Vector3(3f, -1f, 0f));
-            CameraKit.Thing("Notice Board", env, -3f, 1f, ConversationData.ReadNotice);
-            CameraKit.Thing("Guest Book", env, -1f, -1f, ConversationData.SignGuestBook);
-            CameraKit.Thing("Tablet", env, 0f, -2f, ConversationData.OpenChittr);
-            CameraKit.Thing("Trizza Ping", env, 1f, 2f, ConversationData.BroadcastPing);
-            CameraKit.Thing("Reminder Ping", env, 2f, 2f, ConversationData.ReminderPing);
-            CameraKit.Thing("Charun Ping", env, 3f, 2f, ConversationData.RantPing);
+            Kit.Hotspot(Kit.Point("Notice Board", env, -3f, 1f), true, Kit.Verb("Use", ConversationData.ReadNotice));
+            Kit.Hotspot(Kit.Point("Guest Book", env, -1f, -1f), true, Kit.Verb("Use", ConversationData.SignGuestBook));
+            Kit.Hotspot(Kit.Point("Tablet", env, 0f, -2f), true, Kit.Verb("Use", ConversationData.OpenChittr));
+            Kit.Hotspot(Kit.Point("Trizza Ping", env, 1f, 2f), true, Kit.Verb("Use", ConversationData.BroadcastPing));
+            Kit.Hotspot(Kit.Point("Reminder Ping", env, 2f, 2f), true, Kit.Verb("Use", ConversationData.ReminderPing));
+            Kit.Hotspot(Kit.Point("Charun Ping", env, 3f, 2f), true, Kit.Verb("Use", ConversationData.RantPing));
             Kit.Add<ConversationCounterListener>(Kit.Go("Parlor Hush Listener", env),
                 "OnConvoStartCounters", new[] { new CounterChange { counter = ConversationData.ParlorHush, ChangeType = CounterChangeType.Equals, Value = 1 } },
                 "OnConvoEndCounters", new[] { new CounterChange { counter = ConversationData.ParlorHush, ChangeType = CounterChangeType.Equals, Value = 0 } });
             Kit.Add<RefresherConvoListener>(Kit.Go("Polypa Refresher Listener", env), "Speaker", ConversationSpeaker.SpeakerIdTypes.POLYPA,
-                "OutcomeToRun", CameraKit.Sequence(CameraKit.Action<OutcomeActionCounters>("counterChanges", new[] { new CounterChange { counter = ConversationData.PolypaRefreshed } })));
+                "OutcomeToRun", OutcomeData.CounterOutcome(ConversationData.PolypaRefreshed, CounterChangeType.Increment, 0));
 
             GameSceneManager(manager.gameObject, environment, extents,
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } });
@@ -43,7 +44,7 @@ namespace AdventureHost
 
         static NPC BuildPolypa(Transform parent, Vector3 position)
         {
-            GameObject go = CameraKit.Point("Polypa", parent, position.x, position.y);
+            GameObject go = Kit.Point("Polypa", parent, position.x, position.y);
             GameObject sprite = Kit.Go("Polypa Sprite", go.transform);
             sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Polypa");
             RuntimeAnimatorController talk = new RuntimeAnimatorController { name = "NPC Talk" };
@@ -68,8 +69,8 @@ namespace AdventureHost
             sprite.AddComponent<Animator>().runtimeAnimatorController = polypa;
             go.AddComponent<Animator>().runtimeAnimatorController = BrainController("Polypa Brain");
             go.AddComponent<PolyNavAgent>();
-            Interactable interactable = CameraKit.Hotspot(go, ConversationData.TalkToPolypa);
-            interactable.InteractionPosition = CameraKit.Point("Polypa Interaction Position", go.transform, position.x - 1.5f, position.y).transform;
+            Interactable interactable = Kit.Hotspot(go, true, Kit.Verb("Use", ConversationData.TalkToPolypa));
+            interactable.InteractionPosition = Kit.Point("Polypa Interaction Position", go.transform, position.x - 1.5f, position.y).transform;
             Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.POLYPA, "SpeakerColor", ConversationSpeaker.BloodTypeTextColor.JADE,
                 "NameLearnedCounter", ConversationData.PolypaNameLearned, "CharacterDisplaySound", ConversationData.PolypaVoice);
             return Kit.Add<NPC>(go, "SpriteTransform", sprite.transform, "RegisterWithNPCManager", false);
@@ -218,7 +219,8 @@ namespace AdventureHost
         {
             Engine.BeginAssets();
             Button button = Kit.Button(name, null, speaker.ToString());
-            EventTrigger trigger = Kit.Add<EventTrigger>(button.gameObject, "ThingToTrigger", CameraKit.Sequence(CameraKit.Action<OutcomeActionChittr>("SetActiveProfile", speaker)));
+            EventTrigger trigger = Kit.Add<EventTrigger>(button.gameObject, "ThingToTrigger", new OutcomeSequence { Sequence = Kit.OutcomeCanvas(name, false,
+                Kit.OutcomeNode(name, 0f, null, Kit.Asset<OutcomeActionChittr>("Chittr", "SetActiveProfile", speaker))) });
             button.onClick.AddListener(trigger.Trigger);
             Engine.EndAssets();
             return button.gameObject;

@@ -15,15 +15,16 @@ namespace AdventureHost
 
         static void BuildDataRoomDoor(Transform environment)
         {
-            OutcomeHotspot("Data Room Door", environment, DataJobsData.Canvas("To The Data Room", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", DataRoom)), new Vector3(-4f, -2f, 0f));
+            Kit.Hotspot(Kit.Point("Data Room Door", environment, -4f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("To The Data Room", false, Kit.OutcomeNode("To The Data Room", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", DataRoom)))));
         }
 
         static void BuildDataRoom()
         {
             AdventureCore.SceneManager sceneManager = Kit.Go("Scene Manager").AddComponent<AdventureCore.SceneManager>();
             GameObject environment = Kit.Go("Environment");
-            GameObject entrance = CameraKit.Point("Data Room Entrance", environment.transform, -3f, -2f);
-            CameraKit.Point("Jude Spot", environment.transform, -1f, -2f);
+            GameObject entrance = Kit.Point("Data Room Entrance", environment.transform, -3f, -2f);
+            Kit.Point("Jude Spot", environment.transform, -1f, -2f);
             CameraExtents extents = SceneExtents(environment.transform);
 
             CounterData lamp = GameData.Counter("Lamp Power");
@@ -36,7 +37,8 @@ namespace AdventureHost
             int spots = 0;
             void Spot(string name, params OutcomeActionBase[] actions)
             {
-                OutcomeHotspot(name, environment.transform, DataJobsData.Canvas(name, actions), new Vector3(-8f + 2f * (spots % 8), 4f - 1.5f * (spots / 8), 0f));
+                Kit.Hotspot(Kit.Point(name, environment.transform, -8f + 2f * (spots % 8), 4f - 1.5f * (spots / 8)), true, Kit.Verb("Use", Kit.OutcomeCanvas(name, false, Kit.OutcomeNode(name, 0f, null,
+                    actions))));
                 spots++;
             }
             OutcomeActionCounters Change(string counter, CounterChangeType type, int value = 0)
@@ -81,8 +83,9 @@ namespace AdventureHost
             Spot("Unlock Xefros", Heroes("UnlockHero", 2));
             Spot("Lock Xefros", Heroes("DisableHero", 2));
             Spot("Cat Bell", Change("Cat Awake", CounterChangeType.Increment));
-            OutcomeHotspot("Joey Room Door", environment.transform, DataJobsData.Canvas("Back To Joey", Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene)), new Vector3(-6f, -2f, 0f));
-            OutcomeHotspot("Old Door", environment.transform, OutcomeData.Canvas("Old Door",
+            Kit.Hotspot(Kit.Point("Joey Room Door", environment.transform, -6f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Back To Joey", false, Kit.OutcomeNode("Back To Joey", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene)))));
+            Kit.Hotspot(Kit.Point("Old Door", environment.transform, 6f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Old Door", false,
                 DoorNode("Torch Or Rope", "Light spills under the door.", "_requiresOneOfTheseItems", new[] { torch, rope }),
                 DoorNode("Torch And Rope", "You could climb over it.", "_requiresAllOfTheseItems", new[] { torch, rope }),
                 DoorNode("No Rope", "Nothing to climb with.", "_mustNotHaveTheseItems", new[] { rope }),
@@ -92,7 +95,7 @@ namespace AdventureHost
                 DoorNode("Jude Leads", "Jude knows this door.", "MustBeHero", HeroNum.Jude),
                 DoorNode("From Joey", "Joey's room is behind you.", "LastScene", FirstScene),
                 DoorNode("In The Data Room", "A plaque reads DATA ROOM.", "CurrentScene", DataRoom),
-                DoorNode("Alt Title", "The alternate title glows.", "AltTitleActive", true)), new Vector3(6f, -2f, 0f));
+                DoorNode("Alt Title", "The alternate title glows.", "AltTitleActive", true))));
 
             GameObject canvasGo = Kit.Ui("Data Room Canvas", null);
             Kit.Add<Canvas>(canvasGo, "renderMode", RenderMode.ScreenSpaceOverlay);
@@ -158,8 +161,8 @@ namespace AdventureHost
             GameSceneManager(sceneManager.gameObject, environment, extents,
                 "_localCounterChangeOutcomes", new[]
                 {
-                    DataJobsData.Tally(dial, CounterChangedType.Changed, 0, OutcomeData.When(), "Dial Clicks"),
-                    DataJobsData.Tally(dial, CounterChangedType.Value, 0, OutcomeData.When(), "Dial Home")
+                    DataJobsData.Tally(dial, CounterChangedType.Changed, 0, Kit.Condition(), "Dial Clicks"),
+                    DataJobsData.Tally(dial, CounterChangedType.Value, 0, Kit.Condition(), "Dial Home")
                 },
                 "_localCounterChangeEvents", new[] { new CounterChangeEvent { Counter = dial, ChangeType = CounterChangedType.Incremented, Event = chime } },
                 "_heroColorControlCounter", lamp,
@@ -170,7 +173,8 @@ namespace AdventureHost
         // A cat NPC whose hotspot works only while its counter is above zero (Character.InteractableCounter).
         static void BuildDataCat(Transform environment)
         {
-            GameObject cat = OutcomeHotspot("Sleepy Cat", environment, DataJobsData.Canvas("Pet Cat", OutcomeData.Message("The cat purrs.")), new Vector3(3f, -2f, 0f)).gameObject;
+            GameObject cat = Kit.Hotspot(Kit.Point("Sleepy Cat", environment, 3f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Pet Cat", false, Kit.OutcomeNode("Pet Cat", 0f, null,
+                OutcomeData.Message("The cat purrs."))))).gameObject;
             GameObject sprite = Kit.Go("Sleepy Cat Sprite", cat.transform);
             sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Sleepy Cat");
             sprite.AddComponent<Animator>();
@@ -186,7 +190,7 @@ namespace AdventureHost
 
         static OutcomeBase DoorNode(string name, string message, string field, object value)
         {
-            return OutcomeData.Node(name, Kit.Set(OutcomeData.When(), field, value), OutcomeData.Message(message));
+            return Kit.OutcomeNode(name, 0f, Kit.Set(Kit.Condition(), field, value), OutcomeData.Message(message));
         }
     }
 

@@ -11,7 +11,7 @@ namespace AdventureHost
         static void BuildFirstScene()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject spawn = CameraKit.Point("Spawn From Start Menu", environment.transform, -2f, -2f);
+            GameObject spawn = Kit.Point("Spawn From Start Menu", environment.transform, -2f, -2f);
             CameraExtents extents = SceneExtents(environment.transform);
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
@@ -39,8 +39,8 @@ namespace AdventureHost
         static CameraExtents SceneExtents(Transform parent, float halfWidth = 9.6f)
         {
             GameObject extents = Kit.Go("Camera Extents", parent);
-            return Kit.Add<CameraExtents>(extents, "LowerLeftExtent", CameraKit.Point("Lower Left Extent", extents.transform, -halfWidth, -5.4f),
-                "UpperRightExtent", CameraKit.Point("Upper Right Extent", extents.transform, halfWidth, 5.4f));
+            return Kit.Add<CameraExtents>(extents, "LowerLeftExtent", Kit.Point("Lower Left Extent", extents.transform, -halfWidth, -5.4f),
+                "UpperRightExtent", Kit.Point("Upper Right Extent", extents.transform, halfWidth, 5.4f));
         }
 
         // A hero prefab asset as StaticHeroData points to it: Hero with its sprite (renderer, animator), follower position and PolyNavAgent.

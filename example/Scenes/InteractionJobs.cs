@@ -16,31 +16,28 @@ namespace AdventureHost
             ItemData crowbar = GameData.Item("Crowbar");
             Kit.Go("PolyNav Map", environment.transform).AddComponent<PolyNav2D>();
 
-            Interactable backpack = InteractionThing("Backpack", environment, new Vector3(-3f, -2.5f, 0f), null, "_bypassMenu", true);
-            backpack.Verbs[0] = InteractionData.MakeVerb("Open", InteractionData.Run(
+            Kit.Hotspot(Kit.Point("Backpack", environment.transform, -3f, -2.5f), true, Kit.Verb("Open", Kit.OutcomeCanvas("Open Backpack", false, Kit.OutcomeNode("Open Backpack", 0f, null,
                 InteractionData.Give(new[] { crowbar }, new[] { GameData.Ability("Strength"), GameData.Ability("Whistle") }, new[] { GameData.Ability("Phone") }),
-                InteractionData.Message("Inside the backpack: a crowbar and Joey's phone.")),
-                "_visibilityConditions", new[] { InteractionData.MakeCondition("_mustNotHaveTheseItems", new[] { crowbar }) });
+                OutcomeData.Message("Inside the backpack: a crowbar and Joey's phone."))),
+                "_visibilityConditions", new[] { Kit.Set(Kit.Condition(), "_mustNotHaveTheseItems", new[] { crowbar }) }));
 
-            Interactable bookshelf = InteractionThing("Bookshelf", environment, new Vector3(4f, 0f, 0f), InteractionData.BookshelfTarget);
+            Interactable bookshelf = Kit.Hotspot(Kit.Point("Bookshelf", environment.transform, 4f, 0f), false,
+                Kit.Verb("Look", InteractionData.Say("Dusty books. One shelf is loose.")),
+                Kit.Verb("Search", InteractionData.Say("Nothing behind the books but dust."), "_mustApproach", true),
+                Kit.Verb("look", InteractionData.Say("Still dusty.")),
+                Kit.Verb("Read", InteractionData.Say("By the light you read: 'Property of Joey Claire'."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(GameData.Counter("Lights On"), ComparisonOp.Equals, 1)) }));
+            bookshelf.TargetId = InteractionData.BookshelfTarget;
             bookshelf.InteractionPosition = Kit.Go("Bookshelf Interaction Position", bookshelf.transform).transform;
             bookshelf.InteractionPosition.localPosition = new Vector3(-1f, -2f, 0f);
-            Kit.Set(bookshelf, "_verbs", new[]
-            {
-                InteractionData.MakeVerb("Look", InteractionData.Say("Dusty books. One shelf is loose.")),
-                InteractionData.MakeVerb("Search", InteractionData.Say("Nothing behind the books but dust."), "_mustApproach", true),
-                InteractionData.MakeVerb("look", InteractionData.Say("Still dusty.")),
-                InteractionData.MakeVerb("Read", InteractionData.Say("By the light you read: 'Property of Joey Claire'."), "_visibilityConditions", new[] { InteractionData.When(GameData.Counter("Lights On"), 1) })
-            });
 
-            Interactable coinJar = InteractionThing("Coin Jar", environment, new Vector3(-4f, -1f, 0f), InteractionData.CoinJarTarget, "_bypassMenu", true);
-            coinJar.Verbs[0] = InteractionData.MakeVerb("Take", InteractionData.Run(InteractionData.Give(new[] { GameData.Item("Coin") }, null, null)));
+            Kit.Hotspot(Kit.Point("Coin Jar", environment.transform, -4f, -1f), true, Kit.Verb("Take", Kit.OutcomeCanvas("Take Coin", false, Kit.OutcomeNode("Take Coin", 0f, null,
+                InteractionData.Give(new[] { GameData.Item("Coin") }, null, null))))).TargetId = InteractionData.CoinJarTarget;
 
-            Interactable lightSwitch = InteractionThing("Light Switch", environment, new Vector3(-6f, 0f, 0f), null);
             CounterChange flip = new CounterChange { counter = GameData.Counter("Lights On"), ChangeType = CounterChangeType.Increment };
             OutcomeActionCounters flipAction = ScriptableObject.CreateInstance<OutcomeActionCounters>();
             flipAction.counterChanges = new[] { flip };
-            lightSwitch.Verbs[0] = InteractionData.MakeVerb("Flip", InteractionData.Run(flipAction, InteractionData.Message("Click.")));
+            Kit.Hotspot(Kit.Point("Light Switch", environment.transform, -6f, 0f), false, Kit.Verb("Flip", Kit.OutcomeCanvas("Flip Switch", false, Kit.OutcomeNode("Flip Switch", 0f, null,
+                flipAction, OutcomeData.Message("Click.")))));
 
             GameObject closeups = Kit.Go("Closeups");
             ZoomTarget windowCloseup = Kit.Add<ZoomTarget>(Kit.Go("Window Closeup", closeups.transform),
@@ -52,21 +49,20 @@ namespace AdventureHost
             Kit.Get<Transform>(windowCloseup, "_bottomExtent").position = new Vector3(0f, 1f, 0f);
             OutcomeActionZoom zoom = ScriptableObject.CreateInstance<OutcomeActionZoom>();
             zoom.ZoomTarget = windowCloseup;
-            Interactable window = InteractionThing("Window", environment, new Vector3(0f, 2f, 0f), InteractionData.WindowTarget);
-            window.Verbs[0] = InteractionData.MakeVerb("Look Closer", InteractionData.Run(zoom));
+            Kit.Hotspot(Kit.Point("Window", environment.transform, 0f, 2f), false, Kit.Verb("Look Closer", Kit.OutcomeCanvas("Look Closer", false, Kit.OutcomeNode("Look Closer", 0f, null, zoom)))).TargetId = InteractionData.WindowTarget;
 
-            Interactable door = InteractionThing("Door", environment, new Vector3(7f, -1f, 0f), InteractionData.DoorTarget);
+            Interactable door = Kit.Hotspot(Kit.Point("Door", environment.transform, 7f, -1f), false, Kit.Verb("Leave", Kit.OutcomeCanvas("Leave", false, Kit.OutcomeNode("Leave", 0f, null,
+                InteractionExit(HiveHallway))), "_mustApproach", true));
+            door.TargetId = InteractionData.DoorTarget;
             door.InteractionPosition = Kit.Go("Door Interaction Position", door.transform).transform;
             door.InteractionPosition.localPosition = new Vector3(-0.5f, -1f, 0f);
-            door.Verbs[0] = InteractionData.MakeVerb("Leave", InteractionData.Run(InteractionExit(HiveHallway)), "_mustApproach", true);
             GameObject fromHallway = Kit.Go("Spawn From Hive Hallway", environment.transform);
             fromHallway.transform.position = new Vector3(6f, -2f, 0f);
             AdventureCore.SceneManager manager = environment.scene.GetRootGameObjects().Select(root => root.GetComponent<AdventureCore.SceneManager>()).First(m => m != null);
             Kit.Set(manager, "_heroSpawnPoints", Kit.Get<HeroSpawnPoint[]>(manager, "_heroSpawnPoints").Append(
                 new HeroSpawnPoint { PreviousScene = HiveHallway, Location = fromHallway.transform, Facing = Facing.Left }).ToArray());
 
-            Interactable cobweb = InteractionThing("Cobweb", environment, new Vector3(-7f, 3f, 0f), null);
-            cobweb.Verbs[0] = InteractionData.MakeVerb("Brush", InteractionData.Say("Eww."), "_visibilityConditions", new[] { InteractionData.MakeCondition("_never", true) });
+            Kit.Hotspot(Kit.Point("Cobweb", environment.transform, -7f, 3f), false, Kit.Verb("Brush", InteractionData.Say("Eww."), "_visibilityConditions", new[] { Kit.Set(Kit.Condition(), "_never", true) }));
 
             Kit.Add<CounterIconSwapper>(Kit.Go("Crowbar Icon Swapper", environment.transform), "_counterSwaps", new[]
             {
@@ -77,17 +73,18 @@ namespace AdventureHost
         static void BuildHiveHallway()
         {
             GameObject environment = Kit.Go("Environment");
-            GameObject spawn = CameraKit.Point("Spawn From Joey Start", environment.transform, -5f, -2f);
+            GameObject spawn = Kit.Point("Spawn From Joey Start", environment.transform, -5f, -2f);
             CameraExtents extents = SceneExtents(environment.transform);
             Kit.Go("PolyNav Map", environment.transform).AddComponent<PolyNav2D>();
-            Interactable door = InteractionThing("Hallway Door", environment, new Vector3(-7f, -1f, 0f), null);
-            door.Verbs[0] = InteractionData.MakeVerb("Go Back", InteractionData.Run(InteractionExit(FirstScene)));
+            Kit.Hotspot(Kit.Point("Hallway Door", environment.transform, -7f, -1f), false, Kit.Verb("Go Back", Kit.OutcomeCanvas("Go Back", false, Kit.OutcomeNode("Go Back", 0f, null,
+                InteractionExit(FirstScene)))));
             GameObject darkness = Kit.Go("Darkness", environment.transform, false);
             darkness.AddComponent<DisableCursor>();
             OutcomeActionUtility lightsOut = ScriptableObject.CreateInstance<OutcomeActionUtility>();
             lightsOut.EventOutcome.AddListener(() => darkness.SetActive(true));
-            Interactable lamp = InteractionThing("Hallway Lamp", environment, new Vector3(2f, 1f, 0f), null, "_bypassMenu", true);
-            lamp.Verbs[0] = InteractionData.MakeVerb("Switch Off", InteractionData.Run(lightsOut, InteractionData.Message("It's pitch dark. The way back is to the left.")));
+            Kit.Hotspot(Kit.Point("Hallway Lamp", environment.transform, 2f, 1f), true,
+                Kit.Verb("Switch Off", Kit.OutcomeCanvas("Switch Off", false, Kit.OutcomeNode("Switch Off", 0f, null,
+                    lightsOut, OutcomeData.Message("It's pitch dark. The way back is to the left.")))));
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = spawn.transform, Facing = Facing.Right } },
@@ -99,7 +96,7 @@ namespace AdventureHost
             DeviceSlot device = Kit.Get<DeviceSlot>(hud, "_deviceSlot");
             Kit.Set(device, "_messageSound", AudioClip.Create("Phone Buzz", 22050, 1, 44100, false), "_sceneBlockers", new[]
             {
-                new DeviceSlot.DeviceSceneBlocker { sceneName = HiveHallway, blockerVerbs = new[] { InteractionData.MakeVerb("Check Signal", InteractionData.Say("No signal in here.")) } }
+                new DeviceSlot.DeviceSceneBlocker { sceneName = HiveHallway, blockerVerbs = new[] { Kit.Verb("Check Signal", InteractionData.Say("No signal in here.")) } }
             });
             HeroPortraitBar portraits = Kit.Get<HeroPortraitBar>(hud, "_heroPortraitBar");
             foreach (HeroPortraitBar.HeroSlotData slot in Kit.Get<HeroPortraitBar.HeroSlotData[]>(portraits, "_heroSlots"))
@@ -153,14 +150,6 @@ namespace AdventureHost
                 race.AddAnyStateTransition(race.AddState(kind.ToString(), 1f, true), new AnimatorCondition(AnimatorConditionMode.Equals, "Troll", (int)kind));
             }
             return controller;
-        }
-
-        static Interactable InteractionThing(string name, GameObject environment, Vector3 position, TargetId target, params object[] fields)
-        {
-            GameObject go = Kit.Go(name, environment.transform);
-            go.transform.position = position;
-            Interactable thing = Kit.Add<Interactable>(go, "_verbs", new Verb[1], "TargetId", target);
-            return Kit.Set(thing, fields);
         }
 
         static OutcomeActionChangeScene InteractionExit(string scene)

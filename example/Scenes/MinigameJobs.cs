@@ -26,8 +26,8 @@ namespace AdventureHost
             GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
             go.AddComponent<BoxCollider2D>();
-            Verb enter = OutcomeData.Verb(verb, MinigameData.Outcome(name + " " + verb, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", scene)));
-            Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { enter });
+            Kit.Hotspot(go, true, Kit.Verb(verb, Kit.OutcomeCanvas(name + " " + verb, false,
+                Kit.OutcomeNode(name + " " + verb + " Node", 0f, null, Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", scene)))));
         }
 
         static Transform MinigameSceneManager()

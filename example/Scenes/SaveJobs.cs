@@ -10,14 +10,14 @@ namespace AdventureHost
     {
         static void BuildSaveContent(Transform environment)
         {
-            OutcomeHotspot("Checkpoint Stone", environment, Checkpoint("Set Checkpoint", "CreateCheckpointSave"), new Vector3(-8f, 2f, 0f));
-            OutcomeHotspot("Rewind Stone", environment, Checkpoint("Rewind To Checkpoint", "LoadCheckpointSave"), new Vector3(-7f, 2f, 0f));
-            OutcomeHotspot("Forget Stone", environment, Checkpoint("Clear Checkpoint", "ClearCheckpointSave"), new Vector3(-6f, 2f, 0f));
+            Kit.Hotspot(Kit.Point("Checkpoint Stone", environment, -8f, 2f), true, Kit.Verb("Use", Checkpoint("Set Checkpoint", "CreateCheckpointSave")));
+            Kit.Hotspot(Kit.Point("Rewind Stone", environment, -7f, 2f), true, Kit.Verb("Use", Checkpoint("Rewind To Checkpoint", "LoadCheckpointSave")));
+            Kit.Hotspot(Kit.Point("Forget Stone", environment, -6f, 2f), true, Kit.Verb("Use", Checkpoint("Clear Checkpoint", "ClearCheckpointSave")));
         }
 
         static OutcomeCanvas Checkpoint(string name, string flag)
         {
-            return OutcomeData.Canvas(name, OutcomeData.Node(name, Kit.Asset<OutcomeActionUtility>("Utility", flag, true)));
+            return Kit.OutcomeCanvas(name, false, Kit.OutcomeNode(name, 0f, null, Kit.Asset<OutcomeActionUtility>("Utility", flag, true)));
         }
     }
 

@@ -48,9 +48,9 @@ namespace AdventureHost
         // Joey's room: the hatch up to the hive, spawn points for coming back from it and for the loader (at the saved position), no debug hero.
         static void BuildSceneFlowContent(GameObject environment)
         {
-            FlowThing("Hive Hatch", environment.transform, 1f, 3f, true, FlowVerb("Climb Up", SceneFlowData.ToHive));
-            Transform fromHive = FlowPoint("Spawn From Xefros Start", environment.transform, 1f, -2.5f);
-            Transform fromLoader = FlowPoint("Spawn From Loader", environment.transform, 0f, -3f);
+            Kit.Hotspot(Kit.Point("Hive Hatch", environment.transform, 1f, 3f), true, Kit.Verb("Climb Up", SceneFlowData.ToHive));
+            Transform fromHive = Kit.Point("Spawn From Xefros Start", environment.transform, 1f, -2.5f).transform;
+            Transform fromLoader = Kit.Point("Spawn From Loader", environment.transform, 0f, -3f).transform;
             fromLoader.gameObject.AddComponent<LastPositionSpawner>();
             AdventureCore.SceneManager manager = environment.scene.GetRootGameObjects().Select(root => root.GetComponent<AdventureCore.SceneManager>()).First(m => m != null);
             manager.debugHero = "";
@@ -70,27 +70,27 @@ namespace AdventureHost
             background.tag = "MainBackgroundImage";
             background.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Xefros Hive");
             Walkable("Hive Floor", env, new Vector2(-9f, -5f), new Vector2(9f, 1f));
-            Transform fromJoey = FlowPoint("Spawn From Joey Start", env, 5f, -3f);
-            Transform fromLoader = FlowPoint("Spawn From Loader", env, 0f, -4f);
+            Transform fromJoey = Kit.Point("Spawn From Joey Start", env, 5f, -3f).transform;
+            Transform fromLoader = Kit.Point("Spawn From Loader", env, 0f, -4f).transform;
             CameraExtents extents = SceneExtents(env);
-            Transform rear = FlowPoint("Rear Floor Marker", env, 0f, 2f);
+            Transform rear = Kit.Point("Rear Floor Marker", env, 0f, 2f).transform;
             rear.localScale = new Vector3(0.6f, 0.6f, 1f);
-            Transform front = FlowPoint("Front Floor Marker", env, 0f, -5f);
+            Transform front = Kit.Point("Front Floor Marker", env, 0f, -5f).transform;
             front.localScale = new Vector3(1.2f, 1.2f, 1f);
 
-            FlowThing("Joey Hatch", env, 6f, -1f, true, FlowVerb("Climb Down", SceneFlowData.ToJoeyStart));
-            FlowThing("Hive Lights", env, -6f, 2f, true, FlowVerb("Switch", SceneFlowData.SwitchLights));
-            FlowThing("Recuperacoon", env, -4f, -2f, true, FlowVerb("Nap", SceneFlowData.Nap));
-            FlowThing("Hive Window", env, 0f, 3f, true, FlowVerb("Gaze", SceneFlowData.HideHud));
-            FlowThing("Chalkboard Easel", env, 2f, 0f, true, FlowVerb("Study", SceneFlowData.ShowBoard));
-            FlowThing("Hive Sign", env, 8f, 1f, true, FlowVerb("Read", SceneFlowData.ReadSign));
+            Kit.Hotspot(Kit.Point("Joey Hatch", env, 6f, -1f), true, Kit.Verb("Climb Down", SceneFlowData.ToJoeyStart));
+            Kit.Hotspot(Kit.Point("Hive Lights", env, -6f, 2f), true, Kit.Verb("Switch", SceneFlowData.SwitchLights));
+            Kit.Hotspot(Kit.Point("Recuperacoon", env, -4f, -2f), true, Kit.Verb("Nap", SceneFlowData.Nap));
+            Kit.Hotspot(Kit.Point("Hive Window", env, 0f, 3f), true, Kit.Verb("Gaze", SceneFlowData.HideHud));
+            Kit.Hotspot(Kit.Point("Chalkboard Easel", env, 2f, 0f), true, Kit.Verb("Study", SceneFlowData.ShowBoard));
+            Kit.Hotspot(Kit.Point("Hive Sign", env, 8f, 1f), true, Kit.Verb("Read", SceneFlowData.ReadSign));
             for (int i = 0; i < SceneFlowData.EvidenceNames.Length; i++)
             {
-                FlowThing(SceneFlowData.EvidenceNames[i], env, -2f + 2f * i, -4f, true, FlowVerb("Note", SceneFlowData.NoteEvidence[i]));
+                Kit.Hotspot(Kit.Point(SceneFlowData.EvidenceNames[i], env, -2f + 2f * i, -4f), true, Kit.Verb("Note", SceneFlowData.NoteEvidence[i]));
             }
-            FlowThing("Strobe Lamp", env, -2f, 2f, false, FlowVerb("Flash", SceneFlowData.Flash), FlowVerb("Flicker", SceneFlowData.MinorFlash), FlowVerb("Long Flash", SceneFlowData.LongFlash));
-            FlowThing("Megaphone", env, 4f, 2f, false, FlowVerb("Hold It", SceneFlowData.HoldIt), FlowVerb("Take That", SceneFlowData.TakeThat), FlowVerb("Objection", SceneFlowData.Objection));
-            FlowThing("Announcer Horn", env, -8f, 0f, true, FlowVerb("Blow", SceneFlowData.Announce)).gameObject.AddComponent<Animator>().runtimeAnimatorController = HornController();
+            Kit.Hotspot(Kit.Point("Strobe Lamp", env, -2f, 2f), false, Kit.Verb("Flash", SceneFlowData.Flash), Kit.Verb("Flicker", SceneFlowData.MinorFlash), Kit.Verb("Long Flash", SceneFlowData.LongFlash));
+            Kit.Hotspot(Kit.Point("Megaphone", env, 4f, 2f), false, Kit.Verb("Hold It", SceneFlowData.HoldIt), Kit.Verb("Take That", SceneFlowData.TakeThat), Kit.Verb("Objection", SceneFlowData.Objection));
+            Kit.Hotspot(Kit.Point("Announcer Horn", env, -8f, 0f), true, Kit.Verb("Blow", SceneFlowData.Announce)).gameObject.AddComponent<Animator>().runtimeAnimatorController = HornController();
 
             GameObject canvas = Kit.Ui("Hive Canvas", null);
             canvas.AddComponent<Canvas>();
@@ -100,7 +100,7 @@ namespace AdventureHost
             Kit.Add<UIHeader>(header, "_lines", new[] { HudLabel("Banner Line 1", header.transform), HudLabel("Banner Line 2", header.transform), HudLabel("Banner Line 3", header.transform) }, "_animator", banner);
 
             GameSceneManager(Kit.Go("Scene Manager"), environment, extents,
-                "_rearMarker", rear, "_frontMarker", front, "_leftMarker", FlowPoint("Left Scene Marker", env, -9.6f, 0f), "_perspectiveMap", HivePerspectiveMap(),
+                "_rearMarker", rear, "_frontMarker", front, "_leftMarker", Kit.Point("Left Scene Marker", env, -9.6f, 0f).transform, "_perspectiveMap", HivePerspectiveMap(),
                 "_heroColorControlCounter", SceneFlowData.HiveLights,
                 "_heroTint", new[] { Color.white, new Color(0.7f, 0.8f, 1f), new Color(0.4f, 0.4f, 0.6f) },
                 "ambientSounds", new[] { SceneFlowData.HiveHum },
@@ -172,25 +172,6 @@ namespace AdventureHost
                 controller.AddAnyStateTransition(exit, new AnimatorCondition(AnimatorConditionMode.If, type.ToString()));
             }
             return controller;
-        }
-
-        static Interactable FlowThing(string name, Transform parent, float x, float y, bool bypassMenu, params Verb[] verbs)
-        {
-            GameObject go = Kit.Go(name, parent);
-            go.transform.position = new Vector3(x, y, 0f);
-            return Kit.Add<Interactable>(go, "_verbs", verbs, "_bypassMenu", bypassMenu);
-        }
-
-        static Verb FlowVerb(string name, OutcomeCanvas outcome)
-        {
-            return InteractionData.MakeVerb(name, new OutcomeSequence { Sequence = outcome });
-        }
-
-        static Transform FlowPoint(string name, Transform parent, float x, float y)
-        {
-            Transform point = Kit.Go(name, parent).transform;
-            point.position = new Vector3(x, y, 0f);
-            return point;
         }
     }
 

@@ -13,7 +13,8 @@ namespace AdventureHost
 
         static void BuildTrialDoor(Transform environment)
         {
-            CameraKit.Thing("Courthouse Door", environment, -9f, 1f, CameraKit.Action<OutcomeActionChangeScene>("GoToScene", TrialScene));
+            Kit.Hotspot(Kit.Point("Courthouse Door", environment, -9f, 1f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Courthouse Door", false, Kit.OutcomeNode("Courthouse Door", 0f, null,
+                Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", TrialScene)))));
         }
 
         static void BuildTrialScene()
@@ -21,10 +22,10 @@ namespace AdventureHost
             GameObject managerGo = Kit.Go("Scene Manager");
             Kit.Add<TrialManager>(managerGo, "IncorrectEvidencePresentCounter", TrialData.IncorrectEvidence, "HintData", TrialData.Hint);
             GameObject environment = Kit.Go("Trial Courtroom");
-            GameObject spawn = CameraKit.Point("Defense Bench Spot", environment.transform, -6f, -2f);
+            GameObject spawn = Kit.Point("Defense Bench Spot", environment.transform, -6f, -2f);
             GameObject extents = Kit.Go("Trial Extents", environment.transform);
-            CameraExtents courtExtents = Kit.Add<CameraExtents>(extents, "LowerLeftExtent", CameraKit.Point("Trial Lower Left", extents.transform, -9.6f, -5.4f),
-                "UpperRightExtent", CameraKit.Point("Trial Upper Right", extents.transform, 9.6f, 5.4f));
+            CameraExtents courtExtents = Kit.Add<CameraExtents>(extents, "LowerLeftExtent", Kit.Point("Trial Lower Left", extents.transform, -9.6f, -5.4f),
+                "UpperRightExtent", Kit.Point("Trial Upper Right", extents.transform, 9.6f, 5.4f));
             GameObject gallery = Kit.Go("Gallery Benches", environment.transform);
             TrialStand("Witness Stand", environment.transform, TrialZoom.TrialZoomTargets.Witness, 0f, 0f, ConversationSpeaker.SpeakerIdTypes.CHARUN, ConversationSpeaker.BloodTypeTextColor.BRONZE, gallery);
             TrialStand("Prosecution Bench", environment.transform, TrialZoom.TrialZoomTargets.Prosecution, 6f, 0f, ConversationSpeaker.SpeakerIdTypes.ZEBEDE, ConversationSpeaker.BloodTypeTextColor.GOLD, null);
@@ -40,10 +41,10 @@ namespace AdventureHost
         // A speaker's place in the courtroom with the trial zoom that frames it.
         static void TrialStand(string name, Transform parent, TrialZoom.TrialZoomTargets target, float x, float y, ConversationSpeaker.SpeakerIdTypes speaker, ConversationSpeaker.BloodTypeTextColor color, GameObject hide)
         {
-            GameObject go = CameraKit.Point(name, parent, x, y);
+            GameObject go = Kit.Point(name, parent, x, y);
             Kit.Add<ConversationSpeaker>(go, "SpeakerId", speaker, "SpeakerColor", color);
             Kit.Add<TrialZoom>(go, "Target", target, "ObjectToHide", hide, "ObjectToShow", Kit.Go(name + " Spotlight", go.transform, false),
-                "TopExtent", CameraKit.Point(name + " Top", go.transform, x, y + 1.5f).transform, "BottomExtent", CameraKit.Point(name + " Bottom", go.transform, x, y - 1.5f).transform,
+                "TopExtent", Kit.Point(name + " Top", go.transform, x, y + 1.5f).transform, "BottomExtent", Kit.Point(name + " Bottom", go.transform, x, y - 1.5f).transform,
                 "AssignedSpeakers", new List<ConversationSpeaker.SpeakerIdTypes> { speaker });
         }
 

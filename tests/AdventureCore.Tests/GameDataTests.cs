@@ -224,7 +224,7 @@ namespace AdventureCore.Tests
             AbilityData telekinesis = GameData.Ability("Telekinesis");
             bool Holds(bool leaderOnly, string field, object value)
             {
-                Condition condition = Kit.Set(OutcomeData.When(), field, value);
+                Condition condition = Kit.Set(Kit.Condition(), field, value);
                 condition.CheckPartyLeaderOnly = leaderOnly;
                 return condition.IsSatisfied;
             }
@@ -244,7 +244,7 @@ namespace AdventureCore.Tests
             Use("Gather Courage");
             bool Test(string counter, ComparisonOp op, int value)
             {
-                return OutcomeData.When(new CounterTest(counter == null ? null : GameData.Counter(counter), op, value)).IsSatisfied;
+                return Kit.Condition(new CounterTest(counter == null ? null : GameData.Counter(counter), op, value)).IsSatisfied;
             }
 
             Assert.Equal((true, false), (Test("Lamp Power", ComparisonOp.Equals, 1), Test("Lamp Power", ComparisonOp.Equals, 2)));
@@ -261,7 +261,7 @@ namespace AdventureCore.Tests
             TargetId door = Kit.Asset<TargetId>("Door Target");
             bool Holds(params object[] fields)
             {
-                return Kit.Set(OutcomeData.When(), fields).IsSatisfied;
+                return Kit.Set(Kit.Condition(), fields).IsSatisfied;
             }
 
             Assert.Equal((true, false), (Holds("MustBeHero", HeroNum.Joey), Holds("MustBeHero", HeroNum.Jude)));
@@ -290,7 +290,7 @@ namespace AdventureCore.Tests
             Use("Forget Telekinesis");
             bool Holds(params object[] fields)
             {
-                return Kit.Set(OutcomeData.When(), fields).IsSatisfiedInGameState(saved);
+                return Kit.Set(Kit.Condition(), fields).IsSatisfiedInGameState(saved);
             }
 
             Assert.Equal((true, false), (Holds("_requiresOneOfTheseItems", new[] { GameData.Item("Rope") }), Holds("_requiresOneOfTheseItems", new[] { Kit.Asset<ItemData>("Ghost Item", "Guid", "ghost") })));

@@ -136,13 +136,13 @@ namespace AdventureCore.Tests
         {
             NewGame();
             CounterData gate = GameData.Counter("Outcome Bell Echoes");
-            OutcomeBase gated = OutcomeData.Node("Gated", OutcomeData.When(new CounterTest(gate, ComparisonOp.Equals, 1)),
+            OutcomeBase gated = Kit.OutcomeNode("Gated", 0f, Kit.Condition(new CounterTest(gate, ComparisonOp.Equals, 1)),
                 Kit.Asset<OutcomeActionChangeScene>("Exit", "GoToScene", Scenes.OutcomeHall),
                 Kit.Asset<OutcomeActionZoom>("Zoom", "ZoomTarget", new GameObject("Closeup").AddComponent<ZoomTarget>()),
                 Kit.Asset<OutcomeActionConversation>("Talk", "ConversationToTrigger", Kit.Asset<Conversation>("Chat")));
-            OutcomeBase open = OutcomeData.Node("Open", Kit.Asset<OutcomeActionChangeScene>("No Exit", "GoToScene", ""),
+            OutcomeBase open = Kit.OutcomeNode("Open", 0f, null, Kit.Asset<OutcomeActionChangeScene>("No Exit", "GoToScene", ""),
                 Kit.Asset<OutcomeActionZoom>("No Zoom"), Kit.Asset<OutcomeActionConversation>("No Talk"));
-            OutcomeSequence sequence = OutcomeData.Sequence(OutcomeData.Canvas("Queries", gated, open));
+            OutcomeSequence sequence = new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Queries", false, gated, open) };
 
             Assert.False(sequence.HasExitOutcome());
             Assert.False(sequence.HasCloseupOutcome());
@@ -155,7 +155,7 @@ namespace AdventureCore.Tests
             Assert.True(sequence.HasCloseupOutcome());
             Assert.True(sequence.HasConversation());
 
-            open.ActivateCondition = OutcomeData.When(new CounterTest(gate, ComparisonOp.Equals, 2));
+            open.ActivateCondition = Kit.Condition(new CounterTest(gate, ComparisonOp.Equals, 2));
             gate.Set(0);
             Assert.False(sequence.WillActivate());
             Assert.Empty(Engine.Exceptions);
