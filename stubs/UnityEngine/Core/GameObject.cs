@@ -89,11 +89,6 @@ namespace UnityEngine
             return m_Tag == tag;
         }
 
-        internal void MoveToScene(int handle)
-        {
-            m_SceneHandle = handle;
-        }
-
         internal void Attach(Component component)
         {
             component.m_GameObject = this;
