@@ -168,8 +168,9 @@ namespace UnityEngine
             }
             float prev = rt.fresh ? rt.time - 1e-4f : rt.time;
             rt.fresh = false;
-            rt.time += Time.deltaTime * speed * rt.state.speed / Info(layer, rt.state).length;
-            RunEvents(layer, rt.state, prev, rt.time);
+            AnimatorStateInfo info = Info(layer, rt.state);
+            rt.time += Time.deltaTime * speed * rt.state.speed / info.length;
+            RunEvents(info, rt.state, prev, rt.time);
             if (generation != m_Generation)
             {
                 return;
@@ -239,12 +240,11 @@ namespace UnityEngine
         }
 
         // The clip's events whose time the state's time passed this frame: prev < event <= now, once a loop in a looping clip.
-        private void RunEvents(int layer, AnimatorState state, float prev, float now)
+        private void RunEvents(AnimatorStateInfo info, AnimatorState state, float prev, float now)
         {
-            AnimatorStateInfo info = Info(layer, state);
             AnimationClip clip = m_Controller.Resolve(state.clip);
             int generation = m_Generation;
-            foreach (AnimationEvent e in clip != null ? clip.events : new AnimationEvent[0])
+            foreach (AnimationEvent e in clip != null ? clip.events : Array.Empty<AnimationEvent>())
             {
                 float at = e.time / info.length;
                 if (generation == m_Generation && now >= at && Math.Floor(now - at) > Math.Floor(prev - at) && (info.loop || prev < at))

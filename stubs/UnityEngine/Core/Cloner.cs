@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -163,9 +162,7 @@ namespace UnityEngine
             }
             if (type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType)
             {
-                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true)
-                    : RuntimeHelpers.GetUninitializedObject(type);
+                object copy = SerializedFields.Create(type);
                 map[value] = copy;
                 CopyFields(value, copy, map);
                 if (value is Events.UnityEventBase unityEvent)

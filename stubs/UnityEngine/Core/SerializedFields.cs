@@ -44,8 +44,7 @@ namespace UnityEngine
                     }
                     else if (IsPlain(type))
                     {
-                        value = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                            ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+                        value = Create(type);
                     }
                     else
                     {
@@ -68,6 +67,17 @@ namespace UnityEngine
                     Fill(value, depth + 1);
                 }
             }
+        }
+
+        // Unity calls a parameterless constructor when there is one, otherwise builds the object without one.
+        internal static object Create(Type t)
+        {
+            if (t.IsValueType)
+            {
+                return Activator.CreateInstance(t);
+            }
+            ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
         }
 
         // The serialized fields of the game's own classes; the engine's classes set their own.

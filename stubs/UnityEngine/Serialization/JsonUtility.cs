@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine.Serialization;
 
@@ -53,7 +52,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("FromJson cannot create a " + type.Name + ".");
             }
-            return (T)ReadInto(Create(type), ParseRoot(json), 0);
+            return (T)ReadInto(SerializedFields.Create(type), ParseRoot(json), 0);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -145,17 +144,6 @@ namespace UnityEngine
             return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !(t.IsValueType && IsEngineType(t));
         }
 
-        // Unity calls a parameterless constructor when there is one, otherwise builds the object without one.
-        static object Create(Type t)
-        {
-            if (t.IsValueType)
-            {
-                return Activator.CreateInstance(t);
-            }
-            ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
-        }
-
         // indent < 0 means compact output.
         static void WriteObject(StringBuilder sb, object obj, int indent, int depth)
         {
@@ -242,7 +230,7 @@ namespace UnityEngine
             }
             else
             {
-                WriteObject(sb, value ?? Create(t), indent, depth + 1);
+                WriteObject(sb, value ?? SerializedFields.Create(t), indent, depth + 1);
             }
         }
 
@@ -383,12 +371,12 @@ namespace UnityEngine
             {
                 if (node == null && existing == null && depth < MaxDepth)
                 {
-                    value = Create(t);
+                    value = SerializedFields.Create(t);
                     return true;
                 }
                 return false;
             }
-            value = ReadInto(existing ?? Create(t), fields, depth + 1);
+            value = ReadInto(existing ?? SerializedFields.Create(t), fields, depth + 1);
             return true;
         }
 
