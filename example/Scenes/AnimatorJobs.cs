@@ -50,10 +50,12 @@ namespace AdventureHost
             ghost.transform.position = new Vector3(2f, 1f, 0f);
             ghost.AddComponent<SpriteRenderer>().sortingOrder = 2;
             ghost.AddComponent<DisableRendererOnStart>();
-            StageProp("Stage Mirror", env, new Vector3(4f, 2f, 0f), AnimatorData.Mirror(), false);
+            Kit.Hotspot(Kit.Point("Stage Footlights", env, 6f, -1f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Curtain Call", true, CostumeMove("Wave"), Kit.OutcomeNode("Waved", 0f, null, OutcomeData.Message("Joey waves to the empty seats.")),
+                CostumeMove("Bow"), Kit.OutcomeNode("Bowed", 0f, null, OutcomeData.Message("Joey takes a bow.")))));
+            StageProp("Stage Mirror", env, new Vector3(4f, 2f, 0f), AnimatorData.Mirror(), null);
 
             StageProp("Stage Switchboard", env, new Vector3(6f, 2f, 0f), AnimatorData.Switchboard());
-            StageProp("Stage Bell", env, new Vector3(8f, 2f, 0f), AnimatorData.Bell(), false);
+            StageProp("Stage Bell", env, new Vector3(8f, 2f, 0f), AnimatorData.Bell(), "Hush");
             StageProp("Stage Pigeon", env, new Vector3(-8f, -1f, 0f), AnimatorData.Pigeon());
 
             GameObject gong = StageProp("Stage Gong", env, new Vector3(-6f, -1f, 0f), AnimatorData.Gong());
@@ -106,19 +108,26 @@ namespace AdventureHost
                 "_heroSpawnPoints", new[] { new HeroSpawnPoint { PreviousScene = FirstScene, Location = entrance.transform, Facing = Facing.Right } });
         }
 
-        static GameObject StageProp(string name, Transform parent, Vector3 position, RuntimeAnimatorController controller, bool clickable = true)
+        static GameObject StageProp(string name, Transform parent, Vector3 position, RuntimeAnimatorController controller, string trigger = "Use")
         {
             GameObject go = Kit.Go(name, parent);
             go.transform.position = position;
-            if (clickable)
+            if (trigger != null)
             {
-                Kit.Hotspot(go, true, Kit.Verb("Use", AnimatorData.Animate(name, "Use")));
+                Kit.Hotspot(go, true, Kit.Verb("Use", AnimatorData.Animate(name, trigger)));
             }
             go.tag = "Prop";
             go.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
             go.AddComponent<Animator>().runtimeAnimatorController = controller;
             go.AddComponent<BoxCollider2D>();
             return go;
+        }
+
+        // Sets the costume's trigger on Joey Sprite and waits until the costume's AnimFinishMessenger says the move is done.
+        static OutcomeBase CostumeMove(string trigger)
+        {
+            return Kit.OutcomeNode(trigger, 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "WaitForAnimFinish", true, "AnimParams",
+                new[] { new AnimParamSet { ObjectName = "Joey Sprite", ParamName = trigger, Type = AnimatorControllerParameterType.Trigger } }));
         }
 
         static void StageVfx(string name, Transform parent, Vector3 position, float delay)

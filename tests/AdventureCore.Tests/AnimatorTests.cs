@@ -221,23 +221,19 @@ namespace AdventureCore.Tests
             EnterStage();
             Host.Click("Stage Wardrobe");
             Host.Wait(0.1f);
-            Hero hero = SceneManager.instance.CurrentHero;
+            System.Func<string> message = () => GameManager.instance.Hud.IsShowingMessage ? GameObject.Find("Message").GetComponent<TMPro.TMP_Text>().text : null;
 
-            bool bowed = false;
-            GameManager.instance.SetAnimParams(new AnimParamSet { ObjectName = "Joey Sprite", ParamName = "Bow", Type = AnimatorControllerParameterType.Trigger }, () => bowed = true);
-            Host.Wait(0.3f);
-            Assert.True(In("Joey Sprite", "Bow"));
-            Assert.False(bowed);
-            Assert.NotNull(hero.GetAnimFinishAction());
-            Host.Wait(0.4f);
-            Assert.True(bowed);
-            Assert.Null(hero.GetAnimFinishAction());
-
-            bool waved = false;
-            GameManager.instance.SetAnimParams(new AnimParamSet { ObjectName = "Joey Sprite", ParamName = "Wave", Type = AnimatorControllerParameterType.Trigger }, () => waved = true);
-            Engine.Step();
+            Host.Click("Stage Footlights");
+            Host.Wait(0.1f);
             Assert.True(In("Joey Sprite", "Wave"));
-            Assert.True(waved);
+            Assert.Equal("Joey waves to the empty seats.", message());
+            Host.Key(KeyCode.Space);
+            Host.Wait(0.7f);
+            Assert.True(In("Joey Sprite", "Bow"));
+            Assert.Null(message());
+            Host.Wait(0.6f);
+            Assert.True(In("Joey Sprite", "Stand"));
+            Assert.Equal("Joey takes a bow.", message());
             Assert.Empty(Engine.Exceptions);
         }
 

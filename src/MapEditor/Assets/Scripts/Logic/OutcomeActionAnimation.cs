@@ -37,7 +37,7 @@ public class OutcomeActionAnimation : OutcomeActionBase
         {
             GameManager.instance.PlayOneShotAnimation( Animation, this.OnActionFinished );
         }
-        else
+        else if ( !WaitForAnimFinish )
         {
             this.OnActionFinished();
         }
