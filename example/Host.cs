@@ -248,6 +248,11 @@ namespace AdventureHost
             {
                 screen.AppendLine("text " + text.name + ": colour " + Colour(text.color) + " size " + Number(text.rectTransform.rect.width) + "x" + Number(text.rectTransform.rect.height));
             }
+            AdventureCore.ConversationUi conversation = AdventureCore.GameManager.instance.Hud.GetActiveConversationUI();
+            if (conversation != null)
+            {
+                screen.AppendLine("conversation window height " + Number(((RectTransform)conversation.DialogParent.transform).sizeDelta.y) + ", offset " + Number(conversation.ConversationAnimator.GetComponent<ConversationUIAnimHelper>().HeightOffset));
+            }
             foreach (Animator vfx in UnityEngine.Object.FindObjectsOfType<ScreenVFXManager>().SelectMany(m => m.GetComponentsInChildren<Animator>()).Where(a => a.GetCurrentAnimatorStateInfo(0).IsName("Play")))
             {
                 screen.AppendLine("screen vfx: " + vfx.name);

@@ -217,7 +217,7 @@ namespace AdventureHost
                 .Select(a => a.clip.name + " [" + a.outputAudioMixerGroup.name + (a.loop ? ", loop" : "") + "]")));
             mixer.GetFloat("MasterVol", out float effects);
             s.Append("effects ").Append(effects.ToString("0.0")).Append(" dB | listener ").Append(AudioListener.volume)
-                .Append(" | scene sfx ").AppendLine(string.Join(", ", Object.FindObjectsOfType<AudioSource>().Where(a => a.CompareTag("SFX") && a.isPlaying).Select(a => a.name + " " + a.volume.ToString("0.00"))));
+                .Append(" | scene sfx ").AppendLine(string.Join(", ", Object.FindObjectsOfType<AudioSource>().Where(a => a.CompareTag("SFX") && a.isPlaying).Select(a => a.name + " " + a.heardClip.name + " " + a.volume.ToString("0.00"))));
             s.Append("video ").Append(string.Join(", ", Object.FindObjectsOfType<MediaPlayer>().Where(m => m.IsPlaying()).Select(m => m.m_VideoPath + (m.m_Loop ? " (loop)" : ""))))
                 .Append(string.Join(", ", Object.FindObjectsOfType<VideoPlayer>().Where(v => v.isPlaying).Select(v => v.clip.name))).AppendLine();
             Hud hud = game.Hud;

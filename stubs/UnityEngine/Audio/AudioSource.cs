@@ -17,6 +17,13 @@ namespace UnityEngine
         private double m_Start;
         private float m_Offset;
         private double m_OneShotEnd;
+        private AudioClip m_OneShotClip;
+
+        // The clip heard now: the latest one-shot while it lasts, else the source's own clip (for the host's readout; Unity keeps no such member).
+        public AudioClip heardClip
+        {
+            get { return AudioSettings.dspTime < m_OneShotEnd ? m_OneShotClip : clip; }
+        }
 
         public bool isPlaying
         {
@@ -59,6 +66,7 @@ namespace UnityEngine
         {
             double end = AudioSettings.dspTime + clip.length / pitch;
             m_OneShotEnd = end > m_OneShotEnd ? end : m_OneShotEnd;
+            m_OneShotClip = clip;
         }
 
         public void Stop()
