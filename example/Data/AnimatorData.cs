@@ -162,6 +162,7 @@ namespace AdventureHost
             Behaviour<SetSpriteRendererOnEnter>(closed, "nameToGet", "", "flipX", false, "flipY", false);
             Behaviour<ActivateSpriteOnEnter>(open, "objectsToActivate", new[] { "Wardrobe Coat" });
             Behaviour<SetObjectEnabledInScene>(open, "objName", "Wardrobe Ghost", "objTag", "", "enable", true);
+            Behaviour<SetObjectEnabledInScene>(open, "objName", "Stage Footlights", "objTag", "", "enable", true);
             Behaviour<SetSortOrderOnStateEnter>(open, "objName", "Wardrobe Ghost", "sortingOrder", 7);
             Behaviour<SetSpriteRendererOnEnter>(open, "nameToGet", "", "flipX", true, "flipY", false);
             Behaviour<SwapAnimControllerOnStateEnter>(open, "objectTag", "Prop", "objectNameStartsWith", "Stage Mirror", "overrideController", mirror);

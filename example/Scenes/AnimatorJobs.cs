@@ -50,7 +50,9 @@ namespace AdventureHost
             ghost.transform.position = new Vector3(2f, 1f, 0f);
             ghost.AddComponent<SpriteRenderer>().sortingOrder = 2;
             ghost.AddComponent<DisableRendererOnStart>();
-            Kit.Hotspot(Kit.Point("Stage Footlights", env, 6f, -1f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Curtain Call", true, CostumeMove("Wave"), Kit.OutcomeNode("Waved", 0f, null, OutcomeData.Message("Joey waves to the empty seats.")),
+            GameObject footlights = Kit.Point("Stage Footlights", env, 6f, -1f);
+            footlights.SetActive(false);
+            Kit.Hotspot(footlights, true, Kit.Verb("Use", Kit.OutcomeCanvas("Curtain Call", true, CostumeMove("Wave"), Kit.OutcomeNode("Waved", 0f, null, OutcomeData.Message("Joey waves to the empty seats.")),
                 CostumeMove("Bow"), Kit.OutcomeNode("Bowed", 0f, null, OutcomeData.Message("Joey takes a bow.")))));
             StageProp("Stage Mirror", env, new Vector3(4f, 2f, 0f), AnimatorData.Mirror(), null);
 
