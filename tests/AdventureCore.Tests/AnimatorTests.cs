@@ -221,19 +221,18 @@ namespace AdventureCore.Tests
             EnterStage();
             Host.Click("Stage Wardrobe");
             Host.Wait(0.1f);
-            System.Func<string> message = () => GameManager.instance.Hud.IsShowingMessage ? GameObject.Find("Message").GetComponent<TMPro.TMP_Text>().text : null;
 
             Host.Click("Stage Footlights");
             Host.Wait(0.1f);
             Assert.True(In("Joey Sprite", "Wave"));
-            Assert.Equal("Joey waves to the empty seats.", message());
+            Assert.Equal("Joey waves to the empty seats.", MessageText);
             Host.Key(KeyCode.Space);
             Host.Wait(0.7f);
             Assert.True(In("Joey Sprite", "Bow"));
-            Assert.Null(message());
+            Assert.Null(MessageText);
             Host.Wait(0.6f);
             Assert.True(In("Joey Sprite", "Stand"));
-            Assert.Equal("Joey takes a bow.", message());
+            Assert.Equal("Joey takes a bow.", MessageText);
             Assert.Empty(Engine.Exceptions);
         }
 

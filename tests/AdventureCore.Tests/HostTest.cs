@@ -30,5 +30,11 @@ namespace AdventureCore.Tests
             Host.Click("Decline");
             Host.Wait(3f);
         }
+
+        // The text of the HUD's message box while it shows, else null.
+        protected static string MessageText
+        {
+            get { return GameManager.instance.Hud.IsShowingMessage ? UnityEngine.GameObject.Find("Message").GetComponent<TMPro.TMP_Text>().text : null; }
+        }
     }
 }

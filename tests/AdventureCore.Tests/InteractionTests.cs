@@ -26,11 +26,6 @@ namespace AdventureCore.Tests
             get { return GameManager.instance._dynamicDataManager.CurrentParty.PartyLeader; }
         }
 
-        private static string MessageText
-        {
-            get { return Hud.IsShowingMessage ? GameObject.Find("Message").GetComponent<TMP_Text>().text : null; }
-        }
-
         private static T Thing<T>(string name) where T : Component
         {
             return Host.Find(name).GetComponent<T>();

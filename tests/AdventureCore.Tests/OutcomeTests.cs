@@ -23,11 +23,6 @@ namespace AdventureCore.Tests
             Host.Wait(0.5f);
         }
 
-        private static string MessageText
-        {
-            get { return GameManager.instance.Hud.IsShowingMessage ? GameObject.Find("Message").GetComponent<TMP_Text>().text : null; }
-        }
-
         private static void ClickMessageLink(int index)
         {
             GameObject.Find("Message").GetComponent<TMP_Text>().PointerLinkIndex = index;
