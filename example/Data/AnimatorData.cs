@@ -304,10 +304,16 @@ namespace AdventureHost
             return c;
         }
 
-        public static OutcomeCanvas Animate(string objectName, string param, AnimatorControllerParameterType type = AnimatorControllerParameterType.Trigger, string value = "")
+        public static OutcomeCanvas Animate(string objectName, string trigger)
         {
-            OutcomeActionAnimation action = Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[] { new AnimParamSet { ObjectName = objectName, ParamName = param, Type = type, Value = value } });
-            return Kit.OutcomeCanvas(objectName + " " + param, false, Kit.OutcomeNode(param, 0f, null, action));
+            return Kit.OutcomeCanvas(objectName + " " + trigger, false, TriggerNode(objectName, trigger));
+        }
+
+        // A node that sets the trigger on the named object's animators; waiting, it finishes once the object's Character hears that the animation is done (AnimFinishMessenger).
+        public static OutcomeBase TriggerNode(string objectName, string trigger, bool wait = false)
+        {
+            return Kit.OutcomeNode(trigger, 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "WaitForAnimFinish", wait, "AnimParams",
+                new[] { new AnimParamSet { ObjectName = objectName, ParamName = trigger, Type = AnimatorControllerParameterType.Trigger } }));
         }
     }
 }

@@ -64,8 +64,7 @@ namespace AdventureHost
             Objection = Vfx(ConversationLine.LineVFXTypes.Objection);
 
             Announcement = new[] { Header("HEAR YE", null, 1f), Header("THE HIVE IS OPEN", "all welcome", 1f) };
-            Announce = Kit.OutcomeCanvas("Blow The Horn", false, Kit.OutcomeNode("Blow", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams",
-                new[] { new AnimParamSet { ObjectName = "Announcer Horn", ParamName = "Announce", Type = AnimatorControllerParameterType.Trigger } })));
+            Announce = AnimatorData.Animate("Announcer Horn", "Announce");
         }
 
         public static HeaderMessage Header(string line1, string line2, float time)

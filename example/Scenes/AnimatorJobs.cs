@@ -52,8 +52,8 @@ namespace AdventureHost
             ghost.AddComponent<DisableRendererOnStart>();
             GameObject footlights = Kit.Point("Stage Footlights", env, 6f, -1f);
             footlights.SetActive(false);
-            Kit.Hotspot(footlights, true, Kit.Verb("Use", Kit.OutcomeCanvas("Curtain Call", true, CostumeMove("Wave"), Kit.OutcomeNode("Waved", 0f, null, OutcomeData.Message("Joey waves to the empty seats.")),
-                CostumeMove("Bow"), Kit.OutcomeNode("Bowed", 0f, null, OutcomeData.Message("Joey takes a bow.")))));
+            Kit.Hotspot(footlights, true, Kit.Verb("Use", Kit.OutcomeCanvas("Curtain Call", true, AnimatorData.TriggerNode("Joey Sprite", "Wave", true), Kit.OutcomeNode("Waved", 0f, null, OutcomeData.Message("Joey waves to the empty seats.")),
+                AnimatorData.TriggerNode("Joey Sprite", "Bow", true), Kit.OutcomeNode("Bowed", 0f, null, OutcomeData.Message("Joey takes a bow.")))));
             StageProp("Stage Mirror", env, new Vector3(4f, 2f, 0f), AnimatorData.Mirror(), null);
 
             StageProp("Stage Switchboard", env, new Vector3(6f, 2f, 0f), AnimatorData.Switchboard());
@@ -123,13 +123,6 @@ namespace AdventureHost
             go.AddComponent<Animator>().runtimeAnimatorController = controller;
             go.AddComponent<BoxCollider2D>();
             return go;
-        }
-
-        // Sets the costume's trigger on Joey Sprite and waits until the costume's AnimFinishMessenger says the move is done.
-        static OutcomeBase CostumeMove(string trigger)
-        {
-            return Kit.OutcomeNode(trigger, 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "WaitForAnimFinish", true, "AnimParams",
-                new[] { new AnimParamSet { ObjectName = "Joey Sprite", ParamName = trigger, Type = AnimatorControllerParameterType.Trigger } }));
         }
 
         static void StageVfx(string name, Transform parent, Vector3 position, float delay)

@@ -88,8 +88,7 @@ namespace AdventureHost
             rumbling.behaviours.Add(Kit.Set(ScriptableObject.CreateInstance<ScreenShakeOnEnter>(), "ShakeMagnitude", 0.3f, "ShakeLength", 1f, "ShakeDelay", 0.5f));
             controller.AddAnyStateTransition(rumbling, new AnimatorCondition(AnimatorConditionMode.If, "Rumble"));
             rumbling.AddTransition(idle, true, 1f);
-            Interactable machine = Kit.Hotspot(Kit.Point("Rumble Machine", environment, 2f, 1f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Rumble Machine", false, Kit.OutcomeNode("Rumble Machine", 0f, null,
-                Kit.Asset<OutcomeActionAnimation>("Animation", "AnimParams", new[] { new AnimParamSet { ObjectName = "Rumble Machine", ParamName = "Rumble", Type = AnimatorControllerParameterType.Trigger } })))));
+            Interactable machine = Kit.Hotspot(Kit.Point("Rumble Machine", environment, 2f, 1f), true, Kit.Verb("Use", AnimatorData.Animate("Rumble Machine", "Rumble")));
             machine.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
         }
 
