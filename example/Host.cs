@@ -290,7 +290,7 @@ namespace AdventureHost
             {
                 return Execute(line, output);
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
             {
                 output.WriteLine(Usage);
                 return true;

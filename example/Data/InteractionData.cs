@@ -96,7 +96,7 @@ namespace AdventureHost
                 Kit.Asset<Hints>("Joey Earth Hints", "_hintVerbs", new[]
                 {
                     Kit.Verb("Bookshelf", Say("That bookshelf looks loose. A crowbar might help."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(boardPried, ComparisonOp.Equals, 0)) }),
-                    Kit.Verb("Lights", Say("It's dark in here. Try the light switch.")),
+                    Kit.Verb("Lights", Say("It's dark in here. Try the light switch."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(lightsOn, ComparisonOp.Equals, 0)) }),
                     Kit.Verb("Door", Say("Now that the lights are on, try the crowbar on the door."), "_visibilityConditions", new[] { Kit.Condition(new CounterTest(lightsOn, ComparisonOp.Equals, 1)) })
                 }),
                 Kit.Asset<Hints>("Joey Alternia Hints", "_hintVerbs", new[] { Kit.Verb("Signal", Say("Phones don't work out here.")) })

@@ -212,14 +212,14 @@ namespace AdventureHost
             AudioSource music = heard >= 0 ? game.MusicManager.ActiveSources[heard] : null;
             s.Append("music ").Append(music == null ? "silence" : music.isPlaying ? music.clip.name : music.clip != null ? music.clip.name + " (not playing)" : "none")
                 .Append(" | snapshot ").Append(mixer.activeSnapshot != null ? mixer.activeSnapshot.name : "none")
-                .Append(" | volume ").Append(game.MusicManager.ActiveSources[0].volume.ToString("0.00")).AppendLine();
+                .Append(" | volume ").Append((music ?? game.MusicManager.ActiveSources[0]).volume.ToString("0.00")).AppendLine();
             s.Append("sounds ").AppendLine(string.Join(", ", game.AudioSourceManager.GetComponentsInChildren<AudioSource>().Concat(game.FootstepSFXManager.GetComponentsInChildren<AudioSource>()).Where(a => a.isPlaying)
                 .Select(a => a.clip.name + " [" + a.outputAudioMixerGroup.name + (a.loop ? ", loop" : "") + "]")));
             mixer.GetFloat("MasterVol", out float effects);
             s.Append("effects ").Append(effects.ToString("0.0")).Append(" dB | listener ").Append(AudioListener.volume)
                 .Append(" | scene sfx ").AppendLine(string.Join(", ", Object.FindObjectsOfType<AudioSource>().Where(a => a.CompareTag("SFX") && a.isPlaying).Select(a => a.name + " " + a.heardClip.name + " " + a.volume.ToString("0.00"))));
-            s.Append("video ").Append(string.Join(", ", Object.FindObjectsOfType<MediaPlayer>().Where(m => m.IsPlaying()).Select(m => m.m_VideoPath + (m.m_Loop ? " (loop)" : ""))))
-                .Append(string.Join(", ", Object.FindObjectsOfType<VideoPlayer>().Where(v => v.isPlaying).Select(v => v.clip.name))).AppendLine();
+            s.Append("video ").Append(string.Join(", ", Object.FindObjectsOfType<MediaPlayer>().Where(m => m.IsPlaying()).Select(m => m.m_VideoPath + (m.m_Loop ? " (loop)" : ""))
+                .Concat(Object.FindObjectsOfType<VideoPlayer>().Where(v => v.isPlaying).Select(v => v.clip.name)))).AppendLine();
             Hud hud = game.Hud;
             Hero hero = AdventureCore.SceneManager.instance != null ? AdventureCore.SceneManager.instance.CurrentHero : null;
             s.Append("hud ").Append(hud.transform.Find("Fixtures").gameObject.activeSelf ? "shown" : "hidden")

@@ -206,6 +206,7 @@ namespace AdventureHost
             AnimatorState spraying = controller.AddState("Spraying", 1f, true);
             AnimatorState burst = controller.AddState("Burst", 0.5f);
             off.AddTransition(spraying, new AnimatorCondition(AnimatorConditionMode.If, "Running"));
+            spraying.AddTransition(off, new AnimatorCondition(AnimatorConditionMode.IfNot, "Running"));
             spraying.AddTransition(burst, new AnimatorCondition(AnimatorConditionMode.If, "Burst"));
             burst.AddTransition(spraying, true, 1f);
             return controller;

@@ -260,7 +260,7 @@ namespace AdventureHost
             Button audioTab = Kit.Button("Audio", go.transform, "Audio", options.OnAudioTabClick);
             Button videoTab = Kit.Button("Video", go.transform, "Video", options.OnVideoTabClick);
             Button close = Kit.Button("Close Options", go.transform, "Close", options.OnClose);
-            Kit.Add<HUDButtonColorSwapper>(close.gameObject, "buttonColors", new[] { new ColorBlock { normalColor = Color.white }, new ColorBlock { normalColor = Color.green } });
+            Kit.Add<HUDButtonColorSwapper>(close.gameObject, "buttonColors", new[] { Tint(Color.white), Tint(Color.green) });
 
             GameObject audioTabObjs = Kit.Ui("Audio Settings", go.transform);
             Toggle soundOn = HudToggle("Sound On", audioTabObjs.transform, _ => options.SoundOnToggleChanged());
@@ -513,11 +513,17 @@ namespace AdventureHost
             return menu;
         }
 
+        // A theme's colours for every state of a button or scrollbar.
+        private static ColorBlock Tint(Color colour)
+        {
+            return new ColorBlock { normalColor = colour, highlightedColor = colour, pressedColor = colour, disabledColor = colour };
+        }
+
         private static Transform HudSaveList(string prefix, Transform parent)
         {
             ScrollRect list = Kit.Ui(prefix + " Slots", parent).AddComponent<ScrollRect>();
             list.verticalScrollbar = Kit.Ui(prefix + " Scrollbar", list.transform).AddComponent<Scrollbar>();
-            Kit.Add<HUDScrollColorSwapper>(list.verticalScrollbar.gameObject, "colors", new[] { new ColorBlock { normalColor = Color.white }, new ColorBlock { normalColor = Color.green } });
+            Kit.Add<HUDScrollColorSwapper>(list.verticalScrollbar.gameObject, "colors", new[] { Tint(Color.white), Tint(Color.green) });
             Transform viewport = Kit.Ui(prefix + " Viewport", list.transform).transform;
             return Kit.Ui(prefix + " Entries", viewport).transform;
         }

@@ -470,8 +470,7 @@ namespace AdventureCore.Tests
 
             GameData.Counter("Lights On").Set(1);
             Host.Click("Hints");
-            Assert.Equal(3, list.VerbCount);
-            Assert.Equal(3 * 40 + 2 * 4 + 12, list.CalculatedHeight);
+            Assert.Equal(new[] { "Bookshelf", "Door" }, Enumerable.Range(1, 4).Select(i => GameObject.Find("Hint Verb " + i)).Where(b => b != null).Select(b => b.GetComponentInChildren<Text>().text));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -254,13 +254,14 @@ namespace AdventureCore.Tests
             Host.Key(KeyCode.Return);
             Assert.Equal(1, Hud.CurrentSpriteSetting);
             Assert.Equal(1, GameObject.Find("Hero Portraits").GetComponent<Animator>().GetInteger("HUD"));
-            Assert.Equal(Color.green, hud.GetComponentsInChildren<Button>(true).Single(b => b.name == "Close Options").colors.normalColor);
+            ColorBlock close = hud.GetComponentsInChildren<Button>(true).Single(b => b.name == "Close Options").colors;
+            Assert.Equal(new[] { Color.green, Color.green, Color.green, Color.green }, new[] { close.normalColor, close.highlightedColor, close.pressedColor, close.disabledColor });
             Assert.Equal(new Color(0.6f, 1f, 0.6f), hud.GetComponentsInChildren<Image>(true).Single(i => i.name == "Message Box").color);
             Assert.Equal("Alternia Inventory Background", GameObject.Find("Inventory Background").GetComponent<Image>().sprite.name);
             Button menu = GameObject.Find("Menu").GetComponent<Button>();
             Assert.Equal("Alternia Menu Button", menu.GetComponent<Image>().sprite.name);
             Assert.Equal("Alternia Menu Button Lit", menu.spriteState.highlightedSprite.name);
-            Assert.All(hud.GetComponentsInChildren<HUDScrollColorSwapper>(true), s => Assert.Equal(Color.green, s.GetComponent<Scrollbar>().colors.normalColor));
+            Assert.All(hud.GetComponentsInChildren<HUDScrollColorSwapper>(true), s => Assert.Equal(new[] { Color.green, Color.green }, new[] { s.GetComponent<Scrollbar>().colors.normalColor, s.GetComponent<Scrollbar>().colors.pressedColor }));
             Assert.Equal(hint + new Vector3(0f, 40f, 0f), GameObject.Find("Hint").transform.position);
             Assert.True(GameObject.Find("Alternia Portrait Frame") != null && GameObject.Find("Earth Portrait Frame") == null);
             Assert.Empty(Engine.Exceptions);

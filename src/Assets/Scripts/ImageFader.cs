@@ -47,6 +47,12 @@ namespace AdventureCore
                 // we're fading
                 currentImage.color = SetAlpha(currentImage.color, tween.Evaluate(tweenTime));
             }
+            else if (currentImage && tween != null && Time.time >= fadeEndTime)
+            {
+                // the fade is over: it ends on its curve's last value
+                currentImage.color = SetAlpha(currentImage.color, tween.Evaluate(fadeEndTime - fadeStartTime));
+                tween = null;
+            }
             else if (pendingImage != null && pendingAction != null)
             {
                 // we're done fading, do pending stuff

@@ -55,6 +55,12 @@ namespace AdventureCore
                 // we're fading
                 currentSprite.color = SetAlpha(currentSprite.color, tween.Evaluate(tweenTime));
             }
+            else if (currentSprite && tween != null && Time.time >= fadeEndTime)
+            {
+                // the fade is over: it ends on its curve's last value
+                currentSprite.color = SetAlpha(currentSprite.color, tween.Evaluate(fadeEndTime - fadeStartTime));
+                tween = null;
+            }
             else if (pendingSprite != null && pendingAction != null)
             {
                 // we're done fading, do pending stuff
