@@ -52,7 +52,14 @@ namespace AdventureCore
         {
             CloseupCamera.transform.position = gameObject.transform.position;
             CloseupCamera.TargetCamera.orthographicSize = (TopExtent - BottomExtent) / 2f;
-            StartCoroutine(CloseupCamera.blur.DoBlur(false, () => CloseupCamera.blur.BlurAmount == 0, onComplete));
+            if(CloseupCamera.blur)
+            {
+                StartCoroutine(CloseupCamera.blur.DoBlur(false, () => CloseupCamera.blur.BlurAmount == 0, onComplete));
+            }
+            else
+            {
+                onComplete?.Invoke();
+            }
         }
 
         public void BlurOut(Action _OnComplete = null)
