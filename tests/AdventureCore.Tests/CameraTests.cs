@@ -114,6 +114,24 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void H1_PanDuringAZoomStillFollowsTheHeroAfterReattaching()
+        {
+            NewGame();
+            Host.Click("Wide View Sign");
+            Host.Wait(0.1f);
+            FollowCamera.Instance.ZoomCamera(4f, 1f, Vector3.zero);
+            Host.Wait(0.2f);
+            Host.Click("Brass Telescope");
+            Host.Wait(4.8f);
+            Assert.Same(AdventureCore.SceneManager.instance.CurrentHero, FollowCamera.Instance._hero);
+
+            Host.Click("East Window");
+            Host.Wait(0.1f);
+            AssertAt(Main, 9.6f, 0f, 5.4f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void H1_ShakeWaitsForItsDelayLastsItsLengthAndNeedsTheCameraOn()
         {
             NewGame();
@@ -179,6 +197,23 @@ namespace AdventureCore.Tests
             Assert.True(HudFixturesShown);
             Assert.Equal(0f, Main.GetComponent<Blur>().BlurAmount);
             Assert.DoesNotContain("Back Label", Host.Screen());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void H2_CloseupWithoutBlurZoomsInAndOut()
+        {
+            NewGame();
+            Object.DestroyImmediate(Closeup.GetComponent<Blur>());
+            Host.Click("Writing Desk");
+            Host.Wait(0.3f);
+            Assert.True(AdventureCore.SceneManager.instance.isZoomed);
+            Assert.Contains("Back Label: Back", Host.Screen());
+            Host.Key(KeyCode.Space);
+            Host.Click("Back");
+            Host.Wait(0.1f);
+            Assert.False(AdventureCore.SceneManager.instance.isZoomed);
+            Assert.True(Main.enabled);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -147,6 +147,7 @@ namespace AdventureCore
                 StopCoroutine(_zoomCoroutine);
                 _zoomCoroutine = null;
                 _zoomOffset = Vector3.zero;
+                _isZooming = false;
             }
 
             _currentPanTime = 0;
