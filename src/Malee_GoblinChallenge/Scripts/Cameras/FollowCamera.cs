@@ -15,7 +15,8 @@ namespace AdventureCore
 
 		private Camera _camera;
 		private Physics2DRaycaster _mainRaycaster;
-		private float _shakeMagnitude = 0.25f;
+		private const float DefaultShakeMagnitude = 0.25f;
+		private float _shakeMagnitude = DefaultShakeMagnitude;
 		private float _shakeLength = 1f;
 		private float _shake;
 		private float _shakeDelay;
@@ -167,7 +168,7 @@ namespace AdventureCore
 
 		public void ScreenShake(float delay = 0f)
 		{
-			ScreenShake(_shakeMagnitude, _shakeLength, delay);
+			ScreenShake(DefaultShakeMagnitude, _shakeLength, delay);
 		}
 
 		public void ScreenShake(float magnitude, float length, float delay = 0f)
