@@ -496,6 +496,24 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void D2_AnimationFloatParameterReadsTheSameUnderACommaDecimalCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                EnterHall();
+                Host.Click("Puppet Strings");
+                Host.Wait(0.2f);
+                Assert.Equal(1.5f, GameObject.Find("Puppet Body").GetComponent<Animator>().GetFloat("Speed"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void D2_CameraPansToTheTargetWithExtentsOverrideThenTheCapReturnsToTheHero()
         {
             EnterHall();

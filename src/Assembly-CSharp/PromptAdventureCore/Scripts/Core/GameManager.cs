@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -546,7 +547,7 @@ namespace AdventureCore
                     case AnimatorControllerParameterType.Float:
                         float newFloat = 0.0f;
 
-                        if (float.TryParse(paramSet.Value, out newFloat))
+                        if (float.TryParse(paramSet.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out newFloat))
                         {
                             animator.SetFloat(paramSet.ParamName, newFloat);
                         }
