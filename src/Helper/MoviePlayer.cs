@@ -510,11 +510,11 @@ namespace AdventureCore
                             source.mute = false;
                     }
                 }
-
-                GameManager.instance.AmbientAudioManager.ContinueAmbientAudio();
-
-                GameManager.instance.AudioSourceManager.UnmuteSFX();
             }
+
+            GameManager.instance.AmbientAudioManager.ContinueAmbientAudio();
+
+            GameManager.instance.AudioSourceManager.UnmuteSFX();
         }
     }
 }

@@ -333,6 +333,19 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void I3_MovieThatStopsMusicButKeepsSfxUnmutedStillRestoresEffectsAndAmbience()
+        {
+            EnterMusicRoom();
+            Kit.Set(GameObject.Find("Dance Movie").GetComponent<MoviePlayer>(), "_muteSFX", false);
+            Host.Click("Dance Poster");
+            Host.Wait(0.5f);
+            Assert.Empty(PlayingSounds(AudioData.Wind));
+            Host.Wait(1.7f);
+            AssertGameRestored();
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void I4_TutorialShowsPagesThatSwitchVideosOncePreparedAndClosesRestoringTheHud()
         {
             EnterMusicRoom();
