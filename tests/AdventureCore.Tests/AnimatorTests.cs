@@ -413,6 +413,19 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void L2_BGMoverWithNoHorizontalSpeedOnlyScrollsVertically()
+        {
+            EnterStage();
+            BGMover rain = new GameObject("Stage Rain").AddComponent<BGMover>();
+            rain.YDistPerTick = -1f;
+            rain.XLength = 4f;
+            Host.Wait(0.5f);
+            Assert.Equal(0f, rain.transform.position.x);
+            Assert.InRange(rain.transform.position.y, -0.6f, -0.4f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void L2_StageScreenHelpersCapitaliseFitHighlightFilterAndShowTheCaret()
         {
             EnterStage();

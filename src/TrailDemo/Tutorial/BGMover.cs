@@ -42,7 +42,7 @@ public class BGMover : MonoBehaviour
                 currentPos = newPosition;
             }
         }
-        else
+        else if (XDistPerTick < 0.0f)
         {
             if (currentPos.x < stoppingPosX)
             {
