@@ -49,6 +49,7 @@ namespace AdventureCore {
                 AssetBundle bundle = loadRequest.assetBundle;
                 if (bundle == null) {
                     Debug.Log("Failed to load AssetBundle " + name);
+                    loadRequests.Remove(name);
                     yield break;
                 }
 
