@@ -14,6 +14,7 @@ namespace AdventureCore
         {
             if (_vfxToActivate != null)
             {
+                _vfxToActivate.SetDelay(_vfxDelay);
                 _vfxToActivate.StartCoroutine("Activate");
                 return;
             }

@@ -9,6 +9,7 @@ namespace AdventureCore {
         public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
             if (objectTag != null && objectTag != "" && objectTag.Length > 0) {
                 GameObject[] gameObjectsWithTag = GameObject.FindGameObjectsWithTag(objectTag);
+                animator = null;
                 for (int i = 0; i < gameObjectsWithTag.Length; ++i) {
                     if (gameObjectsWithTag[i].gameObject.name.StartsWith(objectNameStartsWith)) {
                         animator = gameObjectsWithTag[i].GetComponent<Animator>();

@@ -37,7 +37,10 @@ public class SetObjectEnabledInScene : StateMachineBehaviour {
             }
         }
 
-        objInScene.SetActive(enable);
+        if (objInScene != null)
+        {
+            objInScene.SetActive(enable);
+        }
     }
 
 }

@@ -12,7 +12,12 @@ public class SetSpriteRendererOnEnter : StateMachineBehaviour
         SpriteRenderer sprite;
         if (!string.IsNullOrEmpty(nameToGet))
         {
-            sprite = GameObject.Find(nameToGet).GetComponent<SpriteRenderer>();
+            GameObject target = GameObject.Find(nameToGet);
+            if (target == null)
+            {
+                return;
+            }
+            sprite = target.GetComponent<SpriteRenderer>();
         }
         else
         {

@@ -7,7 +7,8 @@ public class ChangeAnimatorController : StateMachineBehaviour
 
     override public void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
     {
-        animator = GameObject.Find(objectName).GetComponent<Animator>();
+        GameObject target = GameObject.Find(objectName);
+        animator = target != null ? target.GetComponent<Animator>() : null;
         if (animator != null)
         {
             animator.runtimeAnimatorController = controller;
