@@ -56,7 +56,7 @@ namespace AdventureCore.Tests
             Assert.True(FollowCamera.Instance.enabled);
             Assert.Equal(0, Counter("Stop Music"));
             Mixer.GetFloat("MasterVol", out float effects);
-            Assert.Equal(Mathf.Log(Options.EffectsVolume) * 20f, effects, 3);
+            Assert.Equal(Mathf.Log10(Options.EffectsVolume) * 20f, effects, 3);
             Assert.NotEmpty(PlayingSounds(AudioData.Wind));
         }
 
@@ -230,14 +230,14 @@ namespace AdventureCore.Tests
             Options.EffectsVolume = 0.25f;
             Sounds.VolumeChange();
             Mixer.GetFloat("MasterVol", out float volume);
-            Assert.Equal(Mathf.Log(0.25f) * 20f, volume, 3);
+            Assert.Equal(Mathf.Log10(0.25f) * 20f, volume, 3);
             Sounds.MuteSFX();
             Sounds.VolumeChange();
             Mixer.GetFloat("MasterVol", out float muted);
             Assert.Equal(-80f, muted);
             Sounds.UnmuteSFX();
             Mixer.GetFloat("MasterVol", out float unmuted);
-            Assert.Equal(Mathf.Log(0.25f) * 20f, unmuted, 3);
+            Assert.Equal(Mathf.Log10(0.25f) * 20f, unmuted, 3);
             Assert.Empty(Engine.Exceptions);
         }
 

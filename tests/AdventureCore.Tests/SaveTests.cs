@@ -366,7 +366,7 @@ namespace AdventureCore.Tests
             Assert.True(Host.Set("Effects Volume", "0.9"));
             Assert.Equal(0.3f, GameManager.instance.MusicManager.ActiveSources[0].volume, 3);
             Kit.Get<UnityEngine.Audio.AudioMixer>(GameManager.instance.AudioSourceManager, "mixer").GetFloat("MasterVol", out float master);
-            Assert.Equal(Mathf.Log(0.9f) * 20f, master, 3);
+            Assert.Equal(Mathf.Log10(0.9f) * 20f, master, 3);
             Use("Close Options", 0.5f);
             Assert.Contains("\"SoundOn\":true,\"MusicVolume\":0.3", File.ReadAllText(OptionsFile));
 

@@ -27,7 +27,7 @@ namespace AdventureCore.Tests
             Assert.Equal(HeroNum.Joey, GameManager.instance._dynamicDataManager.CurrentParty.PartyLeader.Hero);
             Assert.Equal(0.25f, GameManager.instance.MusicManager.ActiveSources[0].volume);
             Kit.Get<UnityEngine.Audio.AudioMixer>(GameManager.instance.AudioSourceManager, "mixer").GetFloat("MasterVol", out float masterVolume);
-            Assert.Equal(Mathf.Log(0.75f) * 20f, masterVolume, 3);
+            Assert.Equal(Mathf.Log10(0.75f) * 20f, masterVolume, 3);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(1280, Screen.width);
             Assert.False(Screen.fullScreen);

@@ -44,7 +44,7 @@ using UnityEngine.Audio;
 
         public void VolumeChange()
         {
-            float vol = Mathf.Log(GameManager.instance._saveManager.Options.EffectsVolume) * 20.0f;
+            float vol = Mathf.Log10(GameManager.instance._saveManager.Options.EffectsVolume) * 20.0f;
             if (_muteSFXAudio)
                 vol = -80;
 

@@ -86,5 +86,10 @@ namespace UnityEngine
         {
             return (float)Math.Log(f);
         }
+
+        public static float Log10(float f)
+        {
+            return (float)Math.Log10(f);
+        }
     }
 }
