@@ -94,6 +94,10 @@ public class Blur : MonoBehaviour
 
     private void OnValidate()
     {
+        if (rbMaterial != null)
+        {
+            DestroyImmediate(rbMaterial);
+        }
         rbMaterial = null;
     }
 
