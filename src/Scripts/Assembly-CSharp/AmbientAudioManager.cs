@@ -24,7 +24,7 @@ public class AmbientAudioManager : MonoBehaviour
             //if this clip isn't in the new clips list
             if (!_clips.Contains(((AudioSourceObject)activeAudioObjects[i]).GetComponent<AudioSource>().clip))
             {
-                sourceManager.StopSound(((AudioSourceObject)activeAudioObjects[i]).GetComponent<AudioSource>().clip);
+                ((AudioSourceObject)activeAudioObjects[i]).StopSound();
                 activeAudioObjects.RemoveAt(i);
             }
         }
@@ -62,7 +62,7 @@ public class AmbientAudioManager : MonoBehaviour
     {
         for(int i = activeAudioObjects.Count-1; i >= 0; --i)
         {
-            sourceManager.StopSound(((AudioSourceObject)activeAudioObjects[i]).GetComponent<AudioSource>().clip);
+            ((AudioSourceObject)activeAudioObjects[i]).StopSound();
             activeAudioObjects.RemoveAt(i);
         }
     }

@@ -145,6 +145,7 @@ namespace AdventureCore
 		public double UnpauseMusic()
 		{
 			double timePausedDuration = AudioSettings.dspTime - _pauseStartTimer;
+			_scheduledClipDelay += timePausedDuration;
 
             int alternateActiveIndex = _activeMixIndex == 0 ? 1 : 0;
 
@@ -162,13 +163,13 @@ namespace AdventureCore
 
 			if (_activeClipScheduled) 
 			{
-				ReserveSources[_scheduledClipActiveIndex].SetScheduledStartTime(_scheduledClipDelay + timePausedDuration);
+				ReserveSources[_scheduledClipActiveIndex].SetScheduledStartTime(_scheduledClipDelay);
 			}
 
 			if (_alternateClipScheduled) 
 			{
 				int reserveIndex = _scheduledClipActiveIndex == 0 ? 1 : 0;
-				ReserveSources[reserveIndex].SetScheduledStartTime(_scheduledClipDelay + timePausedDuration);
+				ReserveSources[reserveIndex].SetScheduledStartTime(_scheduledClipDelay);
 			}
 
 			return timePausedDuration;

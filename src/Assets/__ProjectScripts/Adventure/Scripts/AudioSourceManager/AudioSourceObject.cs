@@ -68,11 +68,19 @@ public class AudioSourceObject : MonoBehaviour {
     public void Pause()
     {
         source.Pause();
+        if (clearCoroutine != null)
+        {
+            StopCoroutine(clearCoroutine);
+        }
     }
 
     public void Continue()
     {
         source.Play();
+        if (!source.loop)
+        {
+            clearCoroutine = StartCoroutine(ClearWhenDone(source.clip.length - source.time));
+        }
     }
 }
 }
