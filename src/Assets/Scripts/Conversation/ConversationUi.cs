@@ -377,6 +377,9 @@ namespace AdventureCore
                     }
 
                     ++lineIndex;
+                    if (lineIndex >= _conversation.Lines.Count) {
+                        break;
+                    }
                     activeLine = _conversation.Lines[lineIndex];
                 }
 

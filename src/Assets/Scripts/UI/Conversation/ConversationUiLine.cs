@@ -331,7 +331,7 @@ namespace AdventureCore
             for (int i = 0; i < rawCharIndexes.Count; ++i)
             {
                 int charIndex = rawCharIndexes[i];
-                StoredColorTag removalTag = null;
+                List<StoredColorTag> removalTags = new List<StoredColorTag>();
 
                 //color our characters when we come to a color tag
                 foreach (StoredColorTag tag in _savedColorTags)
@@ -365,22 +365,25 @@ namespace AdventureCore
                         {
                             //self closing tag (we assume it's a line break), turn off color right now
                             colorTagActive = false;
-                            removalTag = tag;
+                            removalTags.Add(tag);
 
-                            //also if it's a line break, skip the appropriate amount of characters
-                            i += tag.Tag.Length;
+                            //also if it's a line break, skip the appropriate amount of characters (a flash is not in the text)
+                            if (!tag.Tag.Contains("FLASH"))
+                            {
+                                i += tag.Tag.Length;
+                            }
                         }
                         else if (tag.TagEndIndex <= charIndex)
                         {
                             //close our open color tag right at this moment
                             strippedLineText = strippedLineText.Insert(tag.TagEndIndex, "</color>");
                             colorTagActive = false;
-                            removalTag = tag;
+                            removalTags.Add(tag);
                         }
                     }
                 }
 
-                if (removalTag != null)
+                foreach (StoredColorTag removalTag in removalTags)
                 {
                     _savedColorTags.Remove(removalTag);
                 }
