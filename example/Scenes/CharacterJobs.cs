@@ -140,7 +140,7 @@ namespace AdventureHost
             Interactable interactable = Kit.Add<Interactable>(go, "_bypassMenu", true, "_verbs", new[] { Kit.Verb("Talk", CharacterData.TalkToMarvus, "_mustApproach", true) });
             interactable.InteractionPosition = Kit.Go("Marvus Interaction Position", go.transform).transform;
             interactable.InteractionPosition.localPosition = new Vector3(-1.5f, 0f, 0f);
-            Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.MARVUS);
+            Kit.Add<ConversationSpeaker>(go, "SpeakerId", ConversationSpeaker.SpeakerIdTypes.MARVUS, "TextColor", new Color32(255, 255, 255, 255));
             return Kit.Add<NPC>(go, "Id", CharacterData.Marvus, "SpriteTransform", sprite.transform, "UseOneShotOneAsIdleInterrupt", true, "AllowFacingChangeOnInteract", true);
         }
 

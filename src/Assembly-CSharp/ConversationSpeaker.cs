@@ -110,7 +110,10 @@ public class ConversationSpeaker : MonoBehaviour
 
 	void Awake()
 	{
-		TextColor = GetBloodColor(SpeakerColor);
+		if (SpeakerColor != BloodTypeTextColor.None)
+		{
+			TextColor = GetBloodColor(SpeakerColor);
+		}
 
 		_ownerChar = GetComponent<Character>();
 	}

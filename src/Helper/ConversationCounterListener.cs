@@ -7,7 +7,7 @@ namespace AdventureCore
         public CounterChange[] OnConvoStartCounters;
         public CounterChange[] OnConvoEndCounters;
 
-        void Start()
+        void OnEnable()
         {
             GameManager.instance.Hud.OnConversationStart += OnConversationStart;
             GameManager.instance.Hud.OnConversationEnd += OnConversationEnd;

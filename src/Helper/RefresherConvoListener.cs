@@ -7,7 +7,7 @@ namespace AdventureCore
         public OutcomeSequence OutcomeToRun;
         public ConversationSpeaker.SpeakerIdTypes Speaker = ConversationSpeaker.SpeakerIdTypes.Hero;
 
-        void Start()
+        void OnEnable()
         {
             GameManager.instance.Hud.OnConversationStart += OnConversationStart;
         }

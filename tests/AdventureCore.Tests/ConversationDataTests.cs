@@ -108,6 +108,7 @@ namespace AdventureCore.Tests
         {
             InteractionMessageData data = ScriptableObject.CreateInstance<InteractionMessageData>();
 
+            Assert.Empty(data.GetMessages(HeroNum.Joey).messages);
             Assert.Empty(data.GetText(HeroNum.Joey));
             data.Add(HeroNum.Joey, "A notice.");
             data.Add(HeroNum.Joey, "Sign up?");
@@ -127,12 +128,18 @@ namespace AdventureCore.Tests
             Engine.Reset();
             GameObject polypa = new GameObject("Polypa");
             polypa.AddComponent<ConversationSpeaker>().SpeakerId = ConversationSpeaker.SpeakerIdTypes.POLYPA;
-            new GameObject("Joey").AddComponent<ConversationSpeaker>().SpeakerId = ConversationSpeaker.SpeakerIdTypes.JOEY;
+            GameObject joey = new GameObject("Joey");
+            joey.SetActive(false);
+            ConversationSpeaker custom = joey.AddComponent<ConversationSpeaker>();
+            custom.SpeakerId = ConversationSpeaker.SpeakerIdTypes.JOEY;
+            custom.TextColor = new Color32(10, 20, 30, 255);
+            joey.SetActive(true);
             Conversation convo = ScriptableObject.CreateInstance<Conversation>();
             convo.Lines = new List<ConversationLine> { ConversationLine.ParseRegularLine("PG: Hi.", null), ConversationLine.ParseOptionLine("Choice 1: Bye.") };
 
             Assert.Same(polypa.GetComponent<ConversationSpeaker>(), Conversation.FindSpeakerInScene(ConversationSpeaker.SpeakerIdTypes.POLYPA));
             Assert.Null(Conversation.FindSpeakerInScene(ConversationSpeaker.SpeakerIdTypes.KUPRUM));
+            Assert.Equal((Color)new Color32(10, 20, 30, 255), (Color)custom.TextColor);
             Assert.True(convo.IsSpeakerInConvo(ConversationSpeaker.SpeakerIdTypes.POLYPA));
             Assert.False(convo.IsSpeakerInConvo(ConversationSpeaker.SpeakerIdTypes.JOEY));
             Engine.Reset();

@@ -14,6 +14,7 @@ namespace AdventureCore
 
 		public InteractionListWrapper GetMessages(HeroNum hero)
 		{
+			ValidateList();
 			return textList[(int)hero];
 		}
 
