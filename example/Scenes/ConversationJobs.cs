@@ -81,7 +81,7 @@ namespace AdventureHost
             if (System.Enum.TryParse(hero.name.ToUpperInvariant(), out ConversationSpeaker.SpeakerIdTypes id))
             {
                 System.Enum.TryParse(hero.name.ToUpperInvariant(), out ConversationSpeaker.BloodTypeTextColor colour);
-                Kit.Add<ConversationSpeaker>(hero.gameObject, "SpeakerId", id, "SpeakerColor", colour);
+                Kit.Add<ConversationSpeaker>(hero.gameObject, "SpeakerId", id, "SpeakerColor", colour, "TextColor", new Color32(255, 255, 255, 255));
             }
         }
 
@@ -115,7 +115,7 @@ namespace AdventureHost
                 "currentIcon", Kit.Image("Chirp Maker Icon", makerGo.transform),
                 "bloodTab", Kit.Image("Chirp Maker Tab", makerGo.transform),
                 "ChittrPostPrefab", ChittrPostTemplate(ConversationSpeaker.SpeakerIdTypes.None, "", "", ConversationSpeaker.BloodTypeTextColor.None).gameObject,
-                "ChittrPostParent", Kit.Ui("Chirp Maker Anchor", chittr.ChittrProfileShower.ChirpParent).gameObject,
+                "ChittrPostParent", chittr.ChittrProfileShower.ChirpParent.gameObject,
                 "Character_ID", ConversationSpeaker.SpeakerIdTypes.CHARUN,
                 "BloodColor", ChittrPostMaker.BloodHeaderColor.BRONZE,
                 "makeIntoFIF", true,

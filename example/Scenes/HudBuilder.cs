@@ -452,7 +452,7 @@ namespace AdventureHost
                 "ChittrConvoScrollRect", feed);
             handler.ChittrProfileShower = Kit.Add<ChittrProfileShower>(screen,
                 "ProfileParent", Kit.Ui("Chittr Profile", screen.transform).transform,
-                "ChirpParent", Kit.Ui("Chittr Chirps", screen.transform).transform);
+                "ChirpParent", Kit.Ui("Chittr Chirps", screen.transform).transform, "StartingProfile", ConversationSpeaker.SpeakerIdTypes.XEFROS);
             Kit.Button("Next Chirp", screen.transform, "Next", handler.ChittrConvoManager.OnAdvanceLineClick);
             Kit.Button("Close Chittr", screen.transform, "Close", () => handler.ActivateChittr(false));
             return handler;

@@ -203,6 +203,8 @@ namespace AdventureCore.Tests
 
             Assert.True(StepUntil(() => Flashing(minor)));
             Assert.Equal("Tick, ", Typed(line));
+            Assert.True(StepUntil(() => Typed(line) != "Tick, "));
+            Assert.Equal("Tick, t", Typed(line));
             Assert.False(Flashing(major));
             Assert.True(StepUntil(() => !Flashing(minor)));
             Assert.True(StepUntil(() => Flashing(minor)));
@@ -252,6 +254,37 @@ namespace AdventureCore.Tests
             Assert.Equal(1, ConversationData.PolypaChatDone.GetValue());
             Assert.True(StepUntil(() => Hud.State == HudState.Explore && Window == null, 2f));
             Assert.Equal(0, ConversationData.ClocksWound.GetValue());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void F1_AnOptionBlockThatEndsTheListEndsOnceAllAreChosenAndAColourBeforeABreakClosesOnce()
+        {
+            EnterParlor();
+            Conversation clocks = ConversationData.Import("Which Clock", "PG: Wind which clock?\nPG: The <color=#FF0000>big</color><br>one, then.\nPG: The small one, then.\n"
+                + "Choice 1: The big one.\nChoice 2: The small one.", null);
+            clocks.Lines[0].NextLineIndex = 3;
+            clocks.Lines[3].NextLineIndex = 1;
+            clocks.Lines[4].NextLineIndex = 2;
+            foreach (ConversationLine reply in clocks.Lines.GetRange(1, 2))
+            {
+                reply.LoopLineIndex = 3;
+                reply.NextLineIndex = 5;
+            }
+            Hud.ShowConversation(clocks);
+            Say("Wind which clock?");
+            Assert.True(StepUntil(() => Options().Length == 2));
+
+            Choose(1);
+            bool closedTwice = false;
+            Assert.True(StepUntil(() => (closedTwice |= Window.NPCUILine.Content.text.Contains("</color></color>")) || Showing(clocks.Lines[1].LineText) != null));
+            Assert.False(closedTwice);
+            Next();
+            Assert.True(StepUntil(() => Options().Length == 1));
+            Choose(1);
+            Say("The small one, then.");
+
+            Assert.True(StepUntil(() => Hud.State == HudState.Explore && Window == null, 2f));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -436,6 +469,23 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void F4_AContickClickedWhileAConversationRunsKeepsTheHistoryItLoads()
+        {
+            EnterParlor();
+            ConversationData.RantUnlock.Set(4);
+            Host.Click("Trizza Ping");
+            Host.Wait(0.1f);
+            Assert.Single(Posts());
+
+            Host.Click("Charun Contick(Clone)");
+            Host.Wait(0.2f);
+
+            Assert.Null(Chittr.GetActiveChittrConvo());
+            Assert.Equal(new[] { "CHARUN: who keeps winding the clocks", "XEFROS: not me", "CHARUN: SOMEBODY is" }, Posts());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void F4_ThePostMakerBuildsAPostFromTheSpeakersNameHandleAndBloodColour()
         {
             EnterParlor();
@@ -451,6 +501,13 @@ namespace AdventureCore.Tests
             Assert.Equal((Color)bronze, post.bloodType.color);
             Assert.Equal((Color)bronze, post.tmpText.color);
             Assert.True(post.fifImage.activeSelf);
+            ChittrPostMaker maker = GameObject.Find("Chirp Maker").GetComponent<ChittrPostMaker>();
+            maker.BloodColor = ChittrPostMaker.BloodHeaderColor.JUDE;
+            Host.Click("Make Chirp");
+            post = Hud.ChittrHandle.ChittrProfileShower.ChirpParent.GetChild(0).GetComponent<ChittrPostAttributes>();
+            Assert.Equal("CHARUN_Post_1", post.name);
+            Assert.Equal(Color.white, post.bloodType.color);
+            Assert.Equal(Color.white, post.tmpText.color);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -464,6 +521,12 @@ namespace AdventureCore.Tests
             Assert.True(StepUntil(() => Window == null, 3f));
             Assert.Equal(0, ConversationData.ParlorHush.GetValue());
             Assert.Equal(0, ConversationData.PolypaRefreshed.GetValue());
+            foreach (string name in new[] { "Parlor Hush Listener", "Polypa Refresher Listener" })
+            {
+                GameObject listener = GameObject.Find(name);
+                listener.SetActive(false);
+                listener.SetActive(true);
+            }
 
             Host.Click("Polypa");
 

@@ -171,6 +171,10 @@ public class ChittrConversationManager : MonoBehaviour
             }
         }
 
+        // The history is already sent: keep it out of the unsent posts that a stopped conversation destroys.
+        _existingPosts.AddRange(_newlyCreatedPosts);
+        _newlyCreatedPosts.Clear();
+
         // Force the convos to show at the newest message.
         _forceScrollToBottom = true;
     }

@@ -109,6 +109,7 @@ public class ChittrPostMaker : MonoBehaviour
                 break;
             case BloodHeaderColor.JUDE:
             default:
+                bloodColor = new Color32(255, 255, 255, 255);
                 break;
         }
     }
@@ -250,7 +251,7 @@ public class ChittrPostMaker : MonoBehaviour
         NameLibrary();
 
         // instantiate the prefab with these parameters/libraries,
-        GameObject _chittrPost = Instantiate(ChittrPostPrefab, ChittrPostParent.transform.parent);
+        GameObject _chittrPost = Instantiate(ChittrPostPrefab, ChittrPostParent.transform);
 
         // update the object with the current settings.
         ChittrPostAttributes cia = _chittrPost.GetComponent<ChittrPostAttributes>();

@@ -71,7 +71,7 @@ public class ChittrProfileShower : MonoBehaviour
         _activeEntry = null;
     }
 
-    public void ShowDefaultProfile() { ShowProfileEntry(ConversationSpeaker.SpeakerIdTypes.XEFROS); }
+    public void ShowDefaultProfile() { ShowProfileEntry(StartingProfile); }
 
     #endregion
 
