@@ -45,6 +45,10 @@ public class OutcomeActionMessage : OutcomeActionBase
             GameManager.instance.QueueMessages(messages,
                 this);
         }
+        else
+        {
+            OnActionFinished();
+        }
     }
 
 	public override void DrawAction ()

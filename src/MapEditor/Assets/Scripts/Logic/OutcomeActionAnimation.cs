@@ -37,7 +37,7 @@ public class OutcomeActionAnimation : OutcomeActionBase
         {
             GameManager.instance.PlayOneShotAnimation( Animation, this.OnActionFinished );
         }
-        else if ( !WaitForAnimFinish )
+        else if ( !WaitForAnimFinish || AnimParams == null || AnimParams.Length == 0 )
         {
             this.OnActionFinished();
         }

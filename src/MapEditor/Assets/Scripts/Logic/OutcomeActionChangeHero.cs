@@ -88,7 +88,10 @@ public class OutcomeActionChangeHero : OutcomeActionBase
         {
             GameObject front = GameObject.Find( FrontFloorMarkerOverride );
             GameObject rear = GameObject.Find( RearFloorMarkerOverride );
-            SceneManager.instance.SetOverrideFloorMarkers( front.transform, rear.transform );
+            if ( front != null && rear != null )
+            {
+                SceneManager.instance.SetOverrideFloorMarkers( front.transform, rear.transform );
+            }
         }
 
         if ( ClearFloorMarkerOverride )

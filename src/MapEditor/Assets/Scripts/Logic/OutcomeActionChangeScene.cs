@@ -37,6 +37,10 @@ public class OutcomeActionChangeScene : OutcomeActionBase
                 this.OnActionFinished();
             }
         }
+        else
+        {
+            this.OnActionFinished();
+        }
     }
 
     public void OnFadeOutComplete()
