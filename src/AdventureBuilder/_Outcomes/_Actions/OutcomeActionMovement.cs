@@ -82,13 +82,13 @@ public class OutcomeActionMovement : OutcomeActionBase
                 {
                     SceneManager.instance.ClearPendingVerb();
 
-                    if (!MovementActions[i].TeleportMove)
+                    if (!MovementActions[i].TeleportMove && !_waitingForMoveCallback)
                     {
                         hero.PolyNavAgent.OnDestinationReached += OnHeroMoveFinished;
                         hero.PolyNavAgent.OnDestinationInvalid += OnHeroMoveFinished;
                         _waitingForMoveCallback = true;
                     }
-                    if (ActivateClickCatcherForMove)
+                    if (ActivateClickCatcherForMove && !MovementActions[i].TeleportMove)
                     {
                         GameManager.instance.Hud.SetClickCatcherActive(true);
                     }
