@@ -51,7 +51,8 @@ public class OutcomeActionZoom : OutcomeActionBase
             }
         }
 
-        // Zoom to
+        // Zoom to; a zoom that starts finishes the action when it ends
+        bool zoomStarts = ZoomTarget != null && !SceneManager.instance.isZoomed;
         if (ZoomTarget != null)
         {
             SceneManager.instance.ZoomToTarget(ZoomTarget, OnActionFinished);
@@ -63,7 +64,10 @@ public class OutcomeActionZoom : OutcomeActionBase
             // Show target zoom part
             PopupZoom.ShowPopupZoom();
         }
-        OnActionFinished();
+        if (!zoomStarts)
+        {
+            OnActionFinished();
+        }
     }
 
     public override void DrawAction()
