@@ -113,6 +113,8 @@ public class OutcomeCanvas : NodeCanvas
             // early out
             if (_abortCanvas)
             {
+                _activeNodes.Clear();
+                _nodesToActivate.Clear();
                 break;
             }
         }

@@ -39,7 +39,7 @@ public class OutcomeBase : Node
     {
         foreach (var action in ActionsList)
         {
-            if (action.WasConfirmChosen())
+            if (action && action.WasConfirmChosen())
             {
                 return true;
             }
@@ -51,7 +51,7 @@ public class OutcomeBase : Node
     {
         foreach (var action in ActionsList)
         {
-            if (action.WasCancelChosen())
+            if (action && action.WasCancelChosen())
             {
                 return true;
             }
@@ -127,7 +127,7 @@ public class OutcomeBase : Node
             bool allActionsFinished = true;
             foreach (var action in ActionsList)
             {
-                if (!action.IsActionFinished())
+                if (action && !action.IsActionFinished())
                 {
                     allActionsFinished = false;
                     break;
