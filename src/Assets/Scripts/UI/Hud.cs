@@ -142,7 +142,10 @@ namespace AdventureCore
         private NameInputDialog _NameInputDialog;
 
         private readonly Queue<string> _messageQueue = new Queue<string>();
-        private readonly Dictionary<string, OutcomeActionBase> _finishOutcomes = new Dictionary<string, OutcomeActionBase>();
+        // finish outcomes by the number of the batch's last message, counted over all messages queued
+        private readonly Dictionary<int, OutcomeActionBase> _finishOutcomes = new Dictionary<int, OutcomeActionBase>();
+        private int _messagesQueued;
+        private int _messagesShown;
 
         public InventoryBar InventoryBar => this._inventoryBar;
         public AbilityBar AbilityBar => this._abilityBar;
@@ -254,7 +257,8 @@ namespace AdventureCore
             {
                 return;
             }
-            _finishOutcomes[messages[messages.Length - 1]] = outcome;
+            _messagesQueued += messages.Length;
+            _finishOutcomes[_messagesQueued] = outcome;
 
             foreach (string message in messages)
             {
@@ -553,7 +557,8 @@ namespace AdventureCore
             {
                 _messageBox.OnMouseClick();
             }
-            if (_messageQueue.Count <= 0)
+            bool lastMessage = _messageQueue.Count <= 0;
+            if (lastMessage)
             {
                 ChangeState(HudState.Explore);
             }
@@ -563,7 +568,8 @@ namespace AdventureCore
                 _finishOutcome = null;
                 curroutome.OnActionFinished();
             }
-            if (_messageQueue.Count > 0)
+            // after the last message, messages its outcome queues were shown by the state change
+            if (!lastMessage && _messageQueue.Count > 0)
             {
                 ShowNewMessage();
             }
@@ -590,10 +596,11 @@ namespace AdventureCore
         {
             string message = _messageQueue.Dequeue();
             _messageBox.Text = message;
-            if (_finishOutcomes.ContainsKey(message))
+            _messagesShown++;
+            if (_finishOutcomes.ContainsKey(_messagesShown))
             {
-                _finishOutcome = _finishOutcomes[message];
-                _finishOutcomes.Remove(message);
+                _finishOutcome = _finishOutcomes[_messagesShown];
+                _finishOutcomes.Remove(_messagesShown);
             }
         }
 
