@@ -23,5 +23,10 @@ namespace AdventureCore
             rectTrans.position += transformAdjustments[_number];
             previousAdjustment = transformAdjustments[_number];
         }
+
+        private void OnDestroy()
+        {
+            GameManager.instance.Hud.UnsubscribeHUDChange(HUDChange);
+        }
     }
 }
