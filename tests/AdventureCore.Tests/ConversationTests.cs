@@ -328,6 +328,34 @@ namespace AdventureCore.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // An outcome that queues two messages as the message it waits for is passed (generic, so the node editor does not list it).
+        private class QueueTwoOnFinish<T> : OutcomeActionBase
+        {
+            public override string ActionName { get { return "Queue Two"; } }
+            public override OutcomeActionBase Create() { return null; }
+            public override void RunAction() { }
+
+            public override void OnActionFinished()
+            {
+                base.OnActionFinished();
+                Hud.QueueMessages(new[] { "Second.", "Third." }, null);
+            }
+        }
+
+        [Fact]
+        public void F3_MessagesQueuedAsTheLastMessageFinishesShowInTurn()
+        {
+            NewGame();
+            Hud.QueueMessages(new[] { "First." }, ScriptableObject.CreateInstance<QueueTwoOnFinish<int>>());
+            Host.Wait(0.2f);
+            Host.Key(KeyCode.Space);
+            Assert.Equal("Second.", MessageText);
+            Host.Wait(0.2f);
+            Host.Key(KeyCode.Space);
+            Assert.Equal("Third.", MessageText);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void F3_CancelTakesTheCancelBranch()
         {

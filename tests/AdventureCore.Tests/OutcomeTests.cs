@@ -156,6 +156,26 @@ namespace AdventureCore.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Fact]
+        public void D1_ANodeSkipsANullActionAndAnAbortedCanvasRunsAgain()
+        {
+            EnterHall();
+            OutcomeCanvas canvas = Kit.OutcomeCanvas("Again", true, Kit.OutcomeNode("Say", 0f, null, OutcomeData.Message("Once more."), null),
+                Kit.OutcomeNode("Tally", 0f, null, OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Outcome Tally"), CounterChangeType.Increment))));
+            canvas.RunOutcomeCanvas(null);
+            Host.Wait(0.2f);
+            canvas.AbortCanvasRun();
+            NextMessage();
+            Assert.Null(MessageText);
+
+            canvas.RunOutcomeCanvas(null);
+            Host.Wait(0.2f);
+            Assert.Equal("Once more.", MessageText);
+            NextMessage();
+            Assert.Equal(1, Value("Outcome Tally"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         // Runs host command lines as the designer types them; returns what they print.
         private static string Commands(params string[] lines)
         {
@@ -228,6 +248,26 @@ namespace AdventureCore.Tests
 
             Assert.Null(MessageText);
             Assert.Equal(1, Value("Outcome Notice Read"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void D2_ActionsWithNothingToWaitForFinishAndATeleportLeavesNoClickCatcher()
+        {
+            EnterHall();
+            MovementAction teleport = Kit.Set(new MovementAction(), "_object", "Hero", "_targetDestination", "Hall Entrance", "_anim", "", "_teleportMove", true);
+            foreach (OutcomeActionBase action in new OutcomeActionBase[] { OutcomeData.Message(),
+                Kit.Asset<OutcomeActionChangeHero>("Change Hero", "FrontFloorMarkerOverride", "No Front", "RearFloorMarkerOverride", "No Rear"),
+                Kit.Asset<OutcomeActionMovement>("Movement", "ActivateClickCatcherForMove", true, "MovementActions", new[] { teleport }) })
+            {
+                new OutcomeSequence { Sequence = Kit.OutcomeCanvas("Then Tally", true, Kit.OutcomeNode("Act", 0f, null, action),
+                    Kit.OutcomeNode("Tally", 0f, null, OutcomeData.Counters(OutcomeData.Change(GameData.Counter("Outcome Tally"), CounterChangeType.Increment)))) }.RunSequence();
+            }
+            Host.Wait(0.2f);
+
+            Assert.Equal(3, Value("Outcome Tally"));
+            Assert.Equal(-3f, AdventureCore.SceneManager.instance.CurrentHero.transform.position.x, 1);
+            Assert.False(GameManager.instance.Hud.IsClickCatcherActive());
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -522,6 +562,8 @@ namespace AdventureCore.Tests
             OutcomeSequence peephole = HotspotSequence("Peephole");
 
             Host.Click("Peephole");
+            Host.Wait(0.1f);
+            Assert.True(peephole.IsSequenceRunning());
             Host.Wait(2f);
             Assert.True(AdventureCore.SceneManager.instance.isZoomed);
             Assert.Equal(1, Value("Outcome Peephole Looks"));

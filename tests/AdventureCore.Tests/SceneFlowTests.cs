@@ -267,6 +267,23 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void M1_ADestroyedTransformSwapperNoLongerFollowsTheTheme()
+        {
+            NewGame();
+            GameObject badge = Kit.Ui("Badge", Hud.transform, false);
+            Kit.Add<HUDTransformSwapper>(badge, "transformAdjustments", new[] { Vector3.zero, new Vector3(0f, 40f, 0f) });
+            badge.SetActive(true);
+            Object.Destroy(badge);
+            Host.Wait(0.1f);
+            Vector3 at = badge.transform.position;
+
+            Hud.UpdateHUD(1);
+
+            Assert.Equal(at, badge.transform.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void M1_StatesMoveTheShieldsAndUnpauseTheHeroAndTheHudShowsHidesAndToggles()
         {
             ToHive();
