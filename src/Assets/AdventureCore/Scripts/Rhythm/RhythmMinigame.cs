@@ -426,7 +426,7 @@ public class RhythmMinigame : MonoBehaviour
 
         ScoreBar.AddPoints(score);
 
-        for (int i = 0; i < Mathf.Abs(score); i++)
+        for (int i = 0; i < Mathf.Abs(score) && _activeStageData.StageScoreCounter != null; i++)
         {
             if (score > 0)
             {
@@ -616,7 +616,7 @@ public class RhythmMinigame : MonoBehaviour
                 if (finalIndex == -1)
                 {
                     finalIndex = UnityEngine.Random.Range(1, _mouseTargets.Count);
-                    while (finalIndex == prevIndex)
+                    while (finalIndex == prevIndex && _mouseTargets.Count > 2)
                     {
                         finalIndex = UnityEngine.Random.Range(1, _mouseTargets.Count);
                     }
