@@ -41,6 +41,7 @@ public class RockMinigameController : MonoBehaviour
     [SerializeField]
     private float RockUpVol = -10f, RockMoveVolDifference = 20f;
     private bool VolumeDown = false;
+    private float _masterVolBeforeWin;
 
     //In buffers, how many times do you have to move in a direction to
     //count as a move on the X axis
@@ -146,7 +147,7 @@ public class RockMinigameController : MonoBehaviour
                 moveX = -moveX;
 
             DebrisObject.OnDebrisMoveX(moveX);
-			mixer.SetFloat("MelodyVol", RockUpVol + percentMovedXAxis*RockMoveVolDifference);
+			mixer.SetFloat("MelodyVol", (lifted ? RockUpVol : -80) + percentMovedXAxis*RockMoveVolDifference);
 
             if(Mathf.Abs(rockMovedDirection) >= GameSettings.HoverNumClicks)
             {
@@ -160,7 +161,10 @@ public class RockMinigameController : MonoBehaviour
                 }
                
                 EndXAxisMovement();
+                mixer.GetFloat("MasterVol", out _masterVolBeforeWin);
                 VolumeDown = true;
+                RockFallCheck = 0;
+                _clickHoldMouseDown = false;
             }
         }
     }
@@ -190,6 +194,11 @@ public class RockMinigameController : MonoBehaviour
 	public void RestartGame()
 	{
 		DebrisObject.ResetDebris();
+		if (VolumeDown)
+		{
+			mixer.SetFloat("MasterVol", _masterVolBeforeWin);
+			VolumeDown = false;
+		}
 
 		BeginGame();
 	}
