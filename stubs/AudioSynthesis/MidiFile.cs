@@ -48,6 +48,9 @@ namespace AudioSynthesis.Midi.Event
         // First data byte (note number ...), or the meta event type.
         public int Data1 { get; protected set; }
 
+        // Second data byte (velocity ...).
+        public int Data2 { get; protected set; }
+
         public long AbsoluteTicks { get; protected set; }
 
         internal static MidiEvent From(NAudio.Midi.MidiEvent source)
@@ -64,6 +67,7 @@ namespace AudioSynthesis.Midi.Event
                 int message = source.GetAsShortMessage();
                 result.Command = (int)source.CommandCode;
                 result.Data1 = (message >> 8) & 0xFF;
+                result.Data2 = (message >> 16) & 0xFF;
             }
             return result;
         }

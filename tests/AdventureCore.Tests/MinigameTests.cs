@@ -1,11 +1,13 @@
 // Jobs K1-K3 (rhythm bee dance, its debug panel, rock lift) played through the host's minigame scenes, reached from the first scene.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using AdventureHost;
 using NAudio.Midi;
 using RockMinigame;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -234,6 +236,37 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void K2_MidiNotesEndedByZeroVelocityNoteOnsLoadOnceWithTheirTimesInACommaLocale()
+        {
+            MidiEventCollection midi = new MidiEventCollection(0, 96);
+            midi.AddEvent(new TempoEvent(600000, 0), 0);
+            for (int i = 0; i < 3; i++)
+            {
+                midi.AddEvent(new NoteEvent(48 * (i + 1), 1, MidiCommandCode.NoteOn, 60 + 2 * i, 100), 0);
+                midi.AddEvent(new NoteEvent(48 * (i + 1) + 24, 1, MidiCommandCode.NoteOn, 60 + 2 * i, 0), 0);
+            }
+            midi.PrepareForExport();
+            MidiFile.Export(Path.Combine(OverrideFolder, "BeatChartRound1.mid"), midi);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                EnterBeeDance();
+                Assert.True(Host.Click("Load Override Beat Charts"));
+                Host.Wait(0.1f);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            RhythmNoteSheet.NoteEntry[] round1 = Game.Stages[1].StageNoteData.NoteEntries.ToArray();
+            Assert.Equal(new[] { 1, 2, 3 }, round1.Select(n => n.NoteTargetIndex));
+            Assert.Equal(new[] { 0.3f, 0.6f, 0.9f }, round1.Select(n => (float)Math.Round(n.NoteTime, 3)));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void K3_RockLiftsHoversAndWinsOnTheSideItIsMovedTo()
         {
             RockMinigameController rock = EnterRockLift();
@@ -281,6 +314,42 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void K3_AWinByHoldingEndsTheHoverForGoodAndARestartGivesBackTheVolume()
+        {
+            RockMinigameController rock = EnterRockLift();
+            UnityEngine.Audio.AudioMixer mixer = Kit.Get<UnityEngine.Audio.AudioMixer>(rock, "mixer");
+            mixer.GetFloat("MasterVol", out float master);
+            rock.GameSettings.HoverClickAndHold = true;
+            rock.GameSettings.HoverRockFallTime = 0.2f;
+            for (int i = 0; i < 3; i++)
+            {
+                Host.Click("Up Arrow");
+            }
+            RockArrow arrow = Kit.Get<RockArrow[]>(rock, "ArrowObjects").First(a => a.currentDirection != Direction.Down);
+            StringWriter log = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                EventSystem.current.SendPointerDown(arrow.gameObject);
+                StepUntil(() => Counter("Rock Moved " + arrow.currentDirection) == 1, 3f);
+                Host.Wait(0.3f);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.DoesNotContain("Trying to run outcome canvas while canvas still running", log.ToString());
+            Assert.True(rock.Lifted);
+            rock.RestartGame();
+            Host.Wait(0.1f);
+            mixer.GetFloat("MasterVol", out float restarted);
+            Assert.Equal(master, restarted);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void K3_DownArrowOrTimeOutDropsTheRockAndTheLiftStartsOver()
         {
             RockMinigameController rock = EnterRockLift();
@@ -294,6 +363,8 @@ namespace AdventureCore.Tests
 
             ClickArrow(rock, Direction.Down);
             Assert.False(rock.Lifted);
+            Kit.Get<UnityEngine.Audio.AudioMixer>(rock, "mixer").GetFloat("MelodyVol", out float melody);
+            Assert.Equal(-80f, melody);
             Assert.Equal(0, animator.GetInteger("RockStage"));
             Assert.Null(GameObject.Find("Arrow 1"));
             Assert.Null(GameObject.Find("Up Arrow"));

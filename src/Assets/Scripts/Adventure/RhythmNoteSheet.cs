@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -41,7 +42,7 @@ public class RhythmNoteSheet
             if (cols.Length > 1)
             {
                 NoteEntry entry = new NoteEntry();
-                if (!float.TryParse(cols[0], out entry.NoteTime))
+                if (!float.TryParse(cols[0], NumberStyles.Float, CultureInfo.InvariantCulture, out entry.NoteTime))
                 {
                     Debug.LogWarning("Failed to parse note time on line " + index);
                     continue;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using AudioSynthesis.Midi;
 using AudioSynthesis.Midi.Event;
@@ -216,17 +217,17 @@ public class RhythmDebugManager : MonoBehaviour
         List<RhythmMinigame.RhythmStageData> stages = RhythmMinigame.instance.Stages;
 
         RhythmMinigame.RhythmStageData stageData = stages[_stageEditIndex];
-        float.TryParse(NoteSpeed.text, out stageData.NoteSpeed);
-        float.TryParse(PerfectWindow.text, out stageData.NotePerfectWindow);
-        float.TryParse(GoodWindow.text, out stageData.NoteGoodWindow);
-        float.TryParse(MissWindow.text, out stageData.NoteMissWindow);
-        int.TryParse(PerfectPoints.text, out stageData.NotePerfectScore);
-        int.TryParse(GoodPoints.text, out stageData.NoteGoodScore);
-        int.TryParse(MissPenalty.text, out stageData.NoteMissPenalty);
-        int.TryParse(PassingScore.text, out stageData.PassingScore);
+        stageData.NoteSpeed = float.TryParse(NoteSpeed.text, out float noteSpeed) ? noteSpeed : stageData.NoteSpeed;
+        stageData.NotePerfectWindow = float.TryParse(PerfectWindow.text, out float perfectWindow) ? perfectWindow : stageData.NotePerfectWindow;
+        stageData.NoteGoodWindow = float.TryParse(GoodWindow.text, out float goodWindow) ? goodWindow : stageData.NoteGoodWindow;
+        stageData.NoteMissWindow = float.TryParse(MissWindow.text, out float missWindow) ? missWindow : stageData.NoteMissWindow;
+        stageData.NotePerfectScore = int.TryParse(PerfectPoints.text, out int perfectPoints) ? perfectPoints : stageData.NotePerfectScore;
+        stageData.NoteGoodScore = int.TryParse(GoodPoints.text, out int goodPoints) ? goodPoints : stageData.NoteGoodScore;
+        stageData.NoteMissPenalty = int.TryParse(MissPenalty.text, out int missPenalty) ? missPenalty : stageData.NoteMissPenalty;
+        stageData.PassingScore = int.TryParse(PassingScore.text, out int passingScore) ? passingScore : stageData.PassingScore;
         stageData.EndStageEarly = EndingStageEarly.isOn;
-        float.TryParse(StageDuration.text, out stageData.StageDuration);
-        int.TryParse(LoopCount.text, out stageData.LoopCount);
+        stageData.StageDuration = float.TryParse(StageDuration.text, out float stageDuration) ? stageDuration : stageData.StageDuration;
+        stageData.LoopCount = int.TryParse(LoopCount.text, out int loopCount) ? loopCount : stageData.LoopCount;
         stageData.LoopNoteData = LoopNotes.isOn;
 
         Directory.CreateDirectory(_overrideDataPath);
@@ -306,7 +307,7 @@ public class RhythmDebugManager : MonoBehaviour
                         bpmVal = System.Math.Round((60000000.0 / metaEvent.Value), 2);
                     }
 
-                    if (events[j].Command == 0x90)
+                    if (events[j].Command == 0x90 && events[j].Data2 > 0)
                     {
                         float beatTime = (float)(events[j].AbsoluteTicks * (60.0 / (bpmVal * mf.Division)));
 
@@ -322,7 +323,7 @@ public class RhythmDebugManager : MonoBehaviour
                             default: { Debug.LogWarning("Unknown note found in MIDI file: " + events[j].Data1); break; }
                         }
 
-                        line += beatTime + "," + markerID + "\n";
+                        line += beatTime.ToString(CultureInfo.InvariantCulture) + "," + markerID + "\n";
                     }
                 }
             }
