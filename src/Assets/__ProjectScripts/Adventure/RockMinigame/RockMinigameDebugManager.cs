@@ -75,15 +75,15 @@ public class RockMinigameDebugManager : MonoBehaviour
 		RockMinigameController.RockGameData gameData = RockMinigameController.instance.GameSettings;
 
 		gameData.LiftClickAndHold = ClickToHoldLift.isOn;
-		int.TryParse(LiftClicks.text, out gameData.LiftNumClicks);
-		float.TryParse(LiftClickHoldTime.text, out gameData.LiftClickTimeToHold);
-		float.TryParse(LiftRockFallTime.text, out gameData.LiftRockFallTime);
+		gameData.LiftNumClicks = int.TryParse(LiftClicks.text, out int liftClicks) ? liftClicks : gameData.LiftNumClicks;
+		gameData.LiftClickTimeToHold = float.TryParse(LiftClickHoldTime.text, out float liftClickHoldTime) ? liftClickHoldTime : gameData.LiftClickTimeToHold;
+		gameData.LiftRockFallTime = float.TryParse(LiftRockFallTime.text, out float liftRockFallTime) ? liftRockFallTime : gameData.LiftRockFallTime;
 
 		gameData.HoverClickAndHold = ClickToHoldHover.isOn;
-		int.TryParse(HoverClicks.text, out gameData.HoverNumClicks);
-		float.TryParse(HoverClickHoldTime.text, out gameData.HoverClickTimeToHold);
-		float.TryParse(HoverRockFallTime.text, out gameData.HoverRockFallTime);
-		float.TryParse(HoverArrowChangeTime.text, out gameData.HoverArrowChangeTime);
+		gameData.HoverNumClicks = int.TryParse(HoverClicks.text, out int hoverClicks) ? hoverClicks : gameData.HoverNumClicks;
+		gameData.HoverClickTimeToHold = float.TryParse(HoverClickHoldTime.text, out float hoverClickHoldTime) ? hoverClickHoldTime : gameData.HoverClickTimeToHold;
+		gameData.HoverRockFallTime = float.TryParse(HoverRockFallTime.text, out float hoverRockFallTime) ? hoverRockFallTime : gameData.HoverRockFallTime;
+		gameData.HoverArrowChangeTime = float.TryParse(HoverArrowChangeTime.text, out float hoverArrowChangeTime) ? hoverArrowChangeTime : gameData.HoverArrowChangeTime;
 
 		string overridePath = _overrideDataPath;
 
