@@ -280,7 +280,7 @@ public class TrialWindow : MonoBehaviour
         _keepPresentedItems = true;
         _presentedItems = new List<TrialItemView>(presentedItems);
 
-        OpenCourtRecord(_lastViewOpen, _forcePresent, _allowPresent, _multiplePresent);
+        OpenCourtRecord(viewToOpen, forcePresent, allowPresent, multiplePresent);
     }
 
     /// <summary>

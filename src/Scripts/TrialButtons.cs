@@ -34,7 +34,7 @@ namespace AdventureCore
         private float _buttonCooldown;
 
         private List<Image> _testimonyIndicators = new List<Image>();
-        private float _testimonyIndicatorStartX;
+        private float? _testimonyIndicatorStartX;
 
         private Coroutine _pressButtonCoroutine;
         public bool IsPressSequenceRunning { get { return _pressButtonCoroutine != null; } }
@@ -156,7 +156,7 @@ namespace AdventureCore
         public void ShowCourtArrowButtons(int numStatementsInTestimony)
         {
             RectTransform dotParent = TestimonyIndicatorParent.GetComponent<RectTransform>();
-            if (_testimonyIndicatorStartX == 0.0f)
+            if (_testimonyIndicatorStartX == null)
                 _testimonyIndicatorStartX = dotParent.anchoredPosition.x;
 
             CourtArrowButtons.SetActive(true);
@@ -174,7 +174,7 @@ namespace AdventureCore
 
             // Move to the left by half the width of each indicator per new indicator
             float indicatorWidth = _testimonyIndicators[0].GetComponent<RectTransform>().sizeDelta.x;
-            float newX = _testimonyIndicatorStartX - indicatorWidth * numStatementsInTestimony / 2.0f;
+            float newX = _testimonyIndicatorStartX.Value - indicatorWidth * numStatementsInTestimony / 2.0f;
             dotParent.anchoredPosition = new Vector2(newX, dotParent.anchoredPosition.y);
         }
 

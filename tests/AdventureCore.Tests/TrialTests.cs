@@ -98,6 +98,7 @@ namespace AdventureCore.Tests
             Assert.Equal("o,A,o", Dots());
             Click("Previous Statement");
             Assert.Same(Window.Statement, Talking);
+            Assert.Equal(-36f, ((RectTransform)Buttons.TestimonyIndicatorParent.transform).anchoredPosition.x);
 
             Click("Press", 0.2f);
             Assert.Contains("screen vfx: Hold It", Host.Screen());
@@ -193,6 +194,19 @@ namespace AdventureCore.Tests
             Assert.False(Record.gameObject.activeSelf);
             Assert.Equal("Verdict", Talking.name);
             Assert.Equal(2, TrialData.FinalProofs.GetValue());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void J2_RestoreOpensTheRecordInTheViewAndModeItIsGiven()
+        {
+            NewGame();
+            EnterTrial();
+
+            GameManager.instance.Hud.RestoreCourtRecord(TrialWindow.TrialWindowViews.Suspects, false, true, true, new List<TrialItemView>());
+            Host.Wait(0.2f);
+            Assert.True(Record.SuspectsView.gameObject.activeSelf);
+            Assert.True(Record.MultiSelectPrompt.gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
 
