@@ -366,7 +366,13 @@ namespace AdventureCore {
 
 							GameManager.instance.Hud.CourtTrialButtons.ShowCourtArrowButtons(numStatements);
 							GameManager.instance.Hud.CourtTrialButtons.SetActiveTestimonyStatement(activeStatementIndex, tyziasHintIndex);
-							bool isAnotherEarlierStatement = (_testimonyIndex > 0);
+							bool isAnotherEarlierStatement = false;
+							for (int ctr = _testimonyIndex - 1; ctr >= 0; ctr--) {
+								if (_activeTestimony.Statements[ctr].ActivationCondition.IsSatisfied) {
+									isAnotherEarlierStatement = true;
+									break;
+								}
+							}
 							GameManager.instance.Hud.CourtTrialButtons.SetLeftArrowActive(isAnotherEarlierStatement);
 							bool isAnotherLaterStatement = false;
 							for (int ctr = _testimonyIndex + 1; ctr < _activeTestimony.Statements.Count; ctr++) {
