@@ -239,6 +239,25 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void C3_LoadingACorruptSaveKeepsTheGameAsItIs()
+        {
+            NewGame();
+            string slot = SaveAsOffered();
+            string path = Path.Combine(Saves, slot + ".sav");
+            byte[] bytes = File.ReadAllBytes(path);
+            File.WriteAllBytes(path, bytes.Take(bytes.Length / 2).ToArray());
+            Use("Data Room Door", 3f);
+            Use("Supply Crate");
+
+            OpenFromPauseMenu("Load Game");
+            Use("Entry: " + slot, 0f);
+            Use("Load", 4f);
+            Assert.Equal(Scenes.DataRoom, SceneWrangler.instance.ActiveScene);
+            Assert.Contains("Torch", Readout("Pack Readout"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void C3_SubmittingAStartMenuEntryLoadsThatSaveFromItsOwnFolder()
         {
             NewGame();
@@ -271,6 +290,7 @@ namespace AdventureCore.Tests
             Host.Key(KeyCode.F2);
             string quick = Assert.Single(Directory.GetFiles(Autosaves, "QUICKSAVE - *.sav"));
             Assert.NotEqual(old, quick);
+            Assert.Contains("\"LastSave\":\"" + Path.GetFileNameWithoutExtension(quick) + "\"", File.ReadAllText(OptionsFile));
             Use("Dial Turn");
             Use("Supply Crate");
             Host.Key(KeyCode.F9);
@@ -319,6 +339,25 @@ namespace AdventureCore.Tests
             Assert.Single(after.Except(kept));
             Assert.True(saves.IsAutosaveTimerRunning());
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void C4_NoAutosaveAtAnAutosavedCheckpointDeletesNoOlderOne()
+        {
+            for (int day = 1; day <= 5; day++)
+            {
+                WriteSave(Path.Combine(Autosaves, "AUTOSAVE - 2020-01-0" + day + " 00.00.00.sav"), new DateTime(2020, 1, day));
+            }
+            NewGame();
+            Use("Checkpoint Stone");
+            SaveManager saves = GameManager.instance._saveManager;
+            Thread.Sleep(1100);
+            for (int fire = 0; fire < 2; fire++)
+            {
+                Kit.Set(saves, "_autosaveTimer", 0.1f);
+                Host.Wait(0.3f);
+            }
+            Assert.Equal(5, AutosaveNames().Length);
         }
 
         [Fact]

@@ -146,28 +146,41 @@ namespace AdventureCore
 		{
 			string savedState = "";
 			Thread loadThread =	new Thread(new ParameterizedThreadStart ((o) => {
-				using (FileStream fs = File.OpenRead(fullPath))
+				try
 				{
-					using (MemoryStream ms = new MemoryStream())
+					using (FileStream fs = File.OpenRead(fullPath))
 					{
-						using (GZipStream gz = new GZipStream(fs, CompressionMode.Decompress))
+						using (MemoryStream ms = new MemoryStream())
 						{
-							CopyTo(gz, ms);
-							savedState = Encoding.UTF8.GetString(ms.ToArray());
+							using (GZipStream gz = new GZipStream(fs, CompressionMode.Decompress))
+							{
+								CopyTo(gz, ms);
+								savedState = Encoding.UTF8.GetString(ms.ToArray());
+							}
 						}
+
 					}
 
+					//rebuild the object
+					JsonUtility.FromJsonOverwrite(savedState, loadedGameState);
+				}
+				catch(Exception e)
+				{
+					savedState = null;
+					Debug.LogError("Failed to read Save Game from " + fileName + ": " + e);
 				}
 			}
 			));
 			loadThread.Start();
 			loadThread.Join();
 
+			if (string.IsNullOrEmpty(savedState))
+			{
+				return;
+			}
+
             //NOTE: This needs to happen before we melt the game state because when we melt custom scenes loaded may set a checkpoint
             ClearCheckpointSave();
-			
-            //rebuild the object
-			JsonUtility.FromJsonOverwrite(savedState, loadedGameState);
             
 			ResetAutosaveTimer();
 			_skipNextAutosave = true;
@@ -252,12 +265,6 @@ namespace AdventureCore
 
 		string autosaveString = cAutosavePrefix + DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss");
         bool shouldDoSave = true;
-		if (_autosaveList.Count >= cMaxNumAutosaves) {
-			//overrite last save. delete from file.
-			string fileToOverwrite = _autosaveList[_autosaveList.Count-1];
-			DeleteSaveFile(fileToOverwrite, true);
-			_autosaveList.Remove(fileToOverwrite);
-		}
 
         //Do not do an autosave if we've autosaved once at this checkpoint already
         if (HasCheckpointSave() && _checkpointSaveAutosaved) {
@@ -265,6 +272,12 @@ namespace AdventureCore
         }
         
         if (shouldDoSave) {
+			if (_autosaveList.Count >= cMaxNumAutosaves) {
+				//overrite last save. delete from file.
+				string fileToOverwrite = _autosaveList[_autosaveList.Count-1];
+				DeleteSaveFile(fileToOverwrite, true);
+				_autosaveList.Remove(fileToOverwrite);
+			}
             if(HasCheckpointSave()) {
                 _checkpointSaveAutosaved = true;
             }
@@ -330,8 +343,6 @@ namespace AdventureCore
 	{
 		_dynamicData.FreezeGameState(ref _gameState);
 
- 		SaveOptions();
-
 		string stateJson;
         if(!HasCheckpointSave()) { 
 		    stateJson = JsonUtility.ToJson (_gameState);
@@ -366,6 +377,8 @@ namespace AdventureCore
 
 		newThread.Start ();
 		newThread.Join ();
+
+ 		SaveOptions();
 		
 		Debug.Log("Finished saving");
 

@@ -160,7 +160,7 @@ public class GameFileDialog : MonoBehaviour
 	private Sprite GetBackgroundFromScene(CrystalGameState gameState)
 	{
 		Editor.LevelToBackgrounds _sceneNameToBackgrounds = GameManager.instance._staticDataManager.SceneNameToBackgrounds;
-		if (!_actOneLoad)
+		if (!_actOneLoad && gameState != null)
 		{
 			// get the scene name
 			string _sceneName = gameState.Parties[gameState.CurrentParty].Leader.Scene;
