@@ -322,6 +322,18 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void E4_MoreAbilitiesThanSlotsFillTheSlotsAndSelectionWraps()
+        {
+            NewGameWithBackpack();
+            GameManager.instance._dynamicDataManager.AddAbilities(new[] { GameData.Ability("Telekinesis"), GameData.Ability("Chirpbox"), GameData.Ability("Phone") });
+            Hud.UpdateAbilities();
+            Hud.ChangeState(HudState.Ability);
+            Assert.Equal("Earth Ability Bar 4", Thing<Image>("Ability Background").sprite.name);
+            Assert.Equal("Chirpbox", Thing<AbilitySlot>("Ability 4").Ability.name);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void E4_DeviceSlotOffersSceneBlockerVerbsInItsScene()
         {
             NewGameWithBackpack();
@@ -450,6 +462,10 @@ namespace AdventureCore.Tests
             Host.Click("Jude Portrait");
             Host.Wait(0.3f);
             Assert.Equal(new[] { "Window" }, hint.Verbs.Select(v => v.Name));
+            Kit.Set(hint, "_judeHints", new Hints[0]);
+            Assert.Null(hint.Verbs);
+            Host.Click("Hint");
+            Host.Wait(0.3f);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -161,6 +161,7 @@ namespace AdventureCore
             animator.SetBool($"{_selectedHero}Available", true);
             _selectedHero = i;
             animator.SetBool($"{_selectedHero}Available", false);
+            SetupHeroPortraitVisibility();
             GameManager.instance.ChangeHero(i);
 
             UpdateLeaderCounters();

@@ -52,7 +52,7 @@ namespace AdventureCore
                         hintsSet = _xefrosHints;
                     }
 
-                    if (hintsSet != null)
+                    if (hintsSet != null && hintsSet.Length > 0)
                     {
                         int index = GameManager.instance.Hud.CurrentSpriteSetting;
                         if (hintsSet.Length > index && hintsSet[index] != null) //This is a bit of a backup

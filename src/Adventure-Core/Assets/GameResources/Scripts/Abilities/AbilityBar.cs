@@ -29,7 +29,7 @@ namespace AdventureCore
 
             // Assign values
             _selectables.Clear();
-            _abilityCount = _leaderAbilities.Count;
+            _abilityCount = Mathf.Min(_leaderAbilities.Count, _abilitySlots.Length);
             for (int i = 0; i < _abilityCount; ++i)
             {
                 if (i < _abilitySlots.Length)
