@@ -252,6 +252,10 @@ namespace AdventureCore.Tests
             Assert.Equal((true, false), (Test("Lamp Power", ComparisonOp.LessThan, 2), Test("Lamp Power", ComparisonOp.LessThan, 1)));
             Assert.Equal((true, false), (Test("Courage", ComparisonOp.GreaterThan, 0), Test("Courage", ComparisonOp.GreaterThan, 1)));
             Assert.False(Test(null, ComparisonOp.Equals, 0));
+            Condition built = new Condition(new CounterTest(GameData.Counter("Courage"), ComparisonOp.GreaterThan, 0));
+            CrystalGameState state = new CrystalGameState();
+            Data.FreezeGameState(ref state);
+            Assert.True(built.IsSatisfied && built.IsSatisfiedInGameState(state));
         }
 
         [Fact]
@@ -393,6 +397,9 @@ namespace AdventureCore.Tests
             Assert.Equal(Scenes.DataRoom, Data.CurrentParty.Followers.Single().Scene);
             Use("Unlock Xefros");
             Assert.True(xefrosPortrait.interactable && Data.GetHero(2).Unlocked);
+            SwitchTo(HeroNum.Joey);
+            Assert.True(GameObject.Find("Hero Portraits").GetComponent<Animator>().GetBool("2Available"));
+            SwitchTo(HeroNum.Jude);
             Use("Lock Xefros");
             Assert.False(xefrosPortrait.interactable || Data.GetHero(2).Unlocked);
             Use("Dismiss Jude");
@@ -404,6 +411,36 @@ namespace AdventureCore.Tests
             Assert.Equal(HeroNum.Jude, scene.OtherParties.Single().Leader.hero);
             Assert.False(Data.GetHero(1).Unlocked || judePortrait.interactable);
             Assert.Contains("Party: Joey | others: Xefros locked, Jude locked", Host.Screen());
+            Data.RemoveFollower(HeroNum.None);
+            Assert.Equal(3, Data.Parties.Length);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void B6_AHeroFrozenAndMeltedBackKeepsItsItemsAndTheFrozenCopyStaysPut()
+        {
+            EnterDataRoom();
+            Use("Supply Crate");
+            LiveHeroData joey = Data.CurrentParty.PartyLeader;
+            StaticDataManager catalogs = GameManager.instance._staticDataManager;
+            CrystalHeroData frozen = new CrystalHeroData();
+            joey.FreezeHero(frozen);
+            Use("Rope Coil");
+            Assert.Equal(1, frozen.Inventory[0].Quantity);
+            joey.MeltHero(frozen, catalogs._counterCatalog, catalogs._itemCatalog, catalogs._abilityCatalog);
+            Assert.Equal(new[] { "Rope", "Torch", "Ep1 Keepsake", "Flashlight" }, joey.Inventory.Select(r => r.Data.name));
+        }
+
+        [Fact]
+        public void B2_TheCatFollowsItsCounterAgainAfterBeingDisabledAndEnabled()
+        {
+            EnterDataRoom();
+            GameObject cat = GameObject.Find("Sleepy Cat");
+            cat.SetActive(false);
+            Host.Wait(0.1f);
+            cat.SetActive(true);
+            Use("Cat Bell");
+            Assert.True(cat.GetComponent<Interactable>().enabled);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -536,6 +536,11 @@ namespace AdventureCore
                 }
             }
 
+            if (foundFollower == null)
+            {
+                return;
+            }
+
             //Add back to a new party to be reachable
             List<LivePartyData> newParties = new List<LivePartyData>(Parties);
             LivePartyData party = new LivePartyData();

@@ -58,9 +58,11 @@ namespace AdventureCore
         private InteractableTarget[] _interactableTargets;
 
         [Tooltip("If we should be running the default interactable outcome")]
+        [SerializeField]
         private bool runDefaultInteractable;
 
         [Tooltip("When we interact with an interactable and find that there is not a specific one for that interactable, do this.")]
+        [SerializeField]
         private InteractableTarget _defaultInteractableOutcome;
 
         [Tooltip("A list of item targets this verb can interact with. Primarily used with items and abilities.")]
@@ -337,7 +339,7 @@ namespace AdventureCore
         /// <summary> Determine if I have a target that is the right type</summary>
         public bool HasTarget(AbstractInteractable interactable)
         {
-            return (GetInteractableTarget(interactable) != null || GetItemTarget(interactable) != null);
+            return (GetInteractableTarget(interactable) != null || GetItemTarget(interactable) != null || GetAbilityTarget(interactable) != null);
         }
 
         /// <summary> Do action on a specific target</summary>

@@ -54,12 +54,14 @@ namespace AdventureCore {
 			_displayName = _data.Hero.ToString();
 
 			_abilities.Clear();
+			_abilityIndex.Clear();
 			for(int i=0; i<_data.StartingAbilities.Length; i++) {
 				_abilities.Add(_data.StartingAbilities[i]);
 				_abilityIndex.Add(_data.StartingAbilities[i]);
 			}
 
 			_devices.Clear();
+			_deviceIndex.Clear();
 			for(int i=0; i<_data.StartingDevices.Length; i++) {
 				_devices.Add(_data.StartingDevices[i]);
 				_deviceIndex.Add(_data.StartingDevices[i]);
@@ -159,7 +161,7 @@ namespace AdventureCore {
 
 			// Freeze basic data.
 			FreezeCounters(crystalHero.Counters);
-			crystalHero.Inventory = _inventory;
+			crystalHero.Inventory = _inventory.ConvertAll(r => new InventoryRecord(r.Data) { Quantity = r.Quantity });
 			FreezeAbilities(crystalHero.Abilities);
 			FreezeDevices(crystalHero.Devices);
 			crystalHero.Scene = Scene;
@@ -218,6 +220,9 @@ namespace AdventureCore {
 		public void AddItems(ItemData[] items) {
 			for(int i=0; i<items.Length; i++) {
 				ItemData item = items[i];
+				if(item == null) {
+					continue;
+				}
 				if(_inventoryIndex.ContainsKey(item)) {
 					_inventoryIndex[item].Quantity++;
 				}
@@ -232,6 +237,9 @@ namespace AdventureCore {
 		public void RemoveItems(ItemData[] items) {
 			for(int i=0; i<items.Length; i++) {
 				ItemData item = items[i];
+				if(item == null) {
+					continue;
+				}
 				if(_inventoryIndex.ContainsKey(item)) {
 					InventoryRecord record = _inventoryIndex[item];
 					if(record.Quantity > 1) {

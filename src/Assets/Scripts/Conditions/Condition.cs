@@ -14,19 +14,19 @@ namespace AdventureCore
 		bool _never;
 
 		[DontAllowSceneObject] [SerializeField]
-		ItemData[] _requiresOneOfTheseItems;
+		ItemData[] _requiresOneOfTheseItems = new ItemData[0];
 		
 		[DontAllowSceneObject] [SerializeField]
-		ItemData[] _requiresAllOfTheseItems;
+		ItemData[] _requiresAllOfTheseItems = new ItemData[0];
 		
 		[DontAllowSceneObject] [SerializeField]
-		ItemData[] _mustNotHaveTheseItems;
+		ItemData[] _mustNotHaveTheseItems = new ItemData[0];
 		
 		[DontAllowSceneObject] [SerializeField]
-		AbilityData[] _mustHaveTheseAbilities;
+		AbilityData[] _mustHaveTheseAbilities = new AbilityData[0];
 
 		[DontAllowSceneObject] [SerializeField]
-		AbilityData[] _mustNotHaveTheseAbilities;
+		AbilityData[] _mustNotHaveTheseAbilities = new AbilityData[0];
 
 		[DontAllowSceneObject] [SerializeField]
 		string CurrentScene;
@@ -377,7 +377,10 @@ namespace AdventureCore
 					}
 				}
 
-				sb.Remove(sb.Length - 2, 2);
+				if(sb[sb.Length - 2] == ',')
+				{
+					sb.Remove(sb.Length - 2, 2);
+				}
 			}
 
 			if( MustNotHaveTargetedObjs != null && MustNotHaveTargetedObjs.Count > 0)
@@ -391,7 +394,10 @@ namespace AdventureCore
 					}
 				}
 
-				sb.Remove(sb.Length - 2, 2);
+				if(sb[sb.Length - 2] == ',')
+				{
+					sb.Remove(sb.Length - 2, 2);
+				}
 			}
 
 			return sb.ToString();

@@ -35,7 +35,7 @@ namespace AdventureCore {
             }
             for (int i = 0; i < _counterSwaps.Length; i++) {
                 CounterAbilitySwap param = _counterSwaps[i];
-                if (!_counterAbilitySwaps.ContainsKey(param.Counter)) {
+                if (param.Counter != null && !_counterAbilitySwaps.ContainsKey(param.Counter)) {
                     _counterAbilitySwaps.Add(param.Counter, param);
                 }
             }

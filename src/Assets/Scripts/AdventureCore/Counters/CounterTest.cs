@@ -69,6 +69,7 @@ namespace AdventureCore {
                     }
                 } catch {
                     Debug.LogWarning("Could not find counter " + Counter.name + " in static data catalog");
+                    return false;
                 }
             } else {
                 return false;
