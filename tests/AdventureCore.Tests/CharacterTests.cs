@@ -142,6 +142,9 @@ namespace AdventureCore.Tests
             Host.Wait(7f);
             AssertAt(-3f, -4f, Leader);
             Assert.InRange(Leader.transform.localScale.y, 0.77f, 0.8f);
+            Leader.transform.position = new Vector3(-9.9f, -5.5f, 0f);
+            Host.Wait(0.1f);
+            Assert.InRange(Leader.transform.localScale.y, 0.6f, 0.65f);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -261,6 +264,17 @@ namespace AdventureCore.Tests
             Host.Wait(4f);
             AssertAt(-6f, 0f, Leader);
             AssertAt(-7.5f, -0.5f, Follower);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void G2_AHideHeroSceneHidesTheLeaderWithoutFollowersOnArrival()
+        {
+            NewGame();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Kit.Set(SceneManager.instance, "_hideHero", true);
+            Host.Click("Data Room Door");
+            Host.Wait(3f);
+            Assert.False(Leader.gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -397,6 +411,24 @@ namespace AdventureCore.Tests
             Assert.Equal(Facing.Left, Leader.GetFacing());
             Assert.Equal(new Vector3(1.5f, 0f, 0f), Marvus.CharInteractable.InteractionPosition.localPosition);
             Assert.Same(CharacterData.MarvusChat, GameManager.instance.Hud.GetActiveConversation());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void G4_EntriesWithoutAMoveEndAtTheirPlaceAndFinishTheSequence()
+        {
+            EnterBackyard();
+            NPCGoalSequence stay = ScriptableObject.CreateInstance<NPCGoalSequence>();
+            stay.NPCTarget = CharacterData.Marvus;
+            stay.Entries = new System.Collections.Generic.List<NPCGoalSequence.GoalEntry>
+            {
+                new NPCGoalSequence.GoalEntry { SceneName = Scenes.Backyard, SequenceDuration = 0.5f, StartingLocation = "" },
+                new NPCGoalSequence.GoalEntry { SceneName = Scenes.Street, SequenceDuration = 0.5f, StartingLocation = "Street Corner", EndFacingDir = Facing.Left }
+            };
+            stay.StartSequence();
+            Host.Wait(2f);
+            Assert.Equal(2, stay.GetSequenceStatus().ActiveEntryIndex);
+            Assert.Equal("Street Corner", Kit.Get<System.Collections.Generic.Dictionary<NPCId, NPCStateData>>(GameManager.instance.NPCManager, "_currentNPCData")[CharacterData.Marvus].StartPosObject);
             Assert.Empty(Engine.Exceptions);
         }
 

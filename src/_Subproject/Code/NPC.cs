@@ -266,7 +266,7 @@ namespace AdventureCore {
             _isSpeaking = true;
             _lastEmotionIndex = aEmotionIndex;
 
-            if (Animator.GetBool("Walk")) {
+            if (Animator.GetBool(UseHeroAnimator ? "Moving" : "Walk")) {
                 _walkInterruptedTalk = true;
                 return;
             }
@@ -334,6 +334,10 @@ namespace AdventureCore {
                     }
                     else if (validOptions[_lastEmotionIndex] == 3) {
                         Animator.SetTrigger("TalkThree");
+                        return;
+                    }
+                    else {
+                        Animator.SetTrigger("Talk" + new[] { "Four", "Five", "Six", "Seven", "Eight", "Nine" }[validOptions[_lastEmotionIndex] - 4]);
                         return;
                     }
                 }

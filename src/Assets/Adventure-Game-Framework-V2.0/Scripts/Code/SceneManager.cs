@@ -524,6 +524,10 @@ namespace AdventureCore
                     break;
                 }
             }
+            if (followToRemove == null)
+            {
+                return;
+            }
             var list = new List<Hero>(CurrentParty.PartyMembers);
             list.Remove(followToRemove);
             CurrentParty.PartyMembers = list.ToArray();
@@ -681,7 +685,10 @@ namespace AdventureCore
             if (_hideHero)
             {
                 _currentParty.Leader.gameObject.SetActive(false);
-                _currentParty.PartyMembers[0].gameObject.SetActive(false);
+                foreach (Hero member in _currentParty.PartyMembers)
+                {
+                    member.gameObject.SetActive(false);
+                }
             }
         }
 

@@ -160,6 +160,7 @@ namespace AdventureCore {
 
 			// find interactable relating to this char data
 			if (InteractableCounter != null) {
+				SceneManager.instance.UnregisterCounterListener(InteractableCounter, this);
 				SceneManager.instance.RegisterCounterListener(InteractableCounter, this);
 				CounterChanged(InteractableCounter, InteractableCounter.GetValue());
 			}
@@ -185,6 +186,12 @@ namespace AdventureCore {
 
 			if (GameManager.instance != null) {
 				Init();
+			}
+
+			if (SceneManager.instance && InteractableCounter != null) {
+				SceneManager.instance.UnregisterCounterListener(InteractableCounter, this);
+				SceneManager.instance.RegisterCounterListener(InteractableCounter, this);
+				CounterChanged(InteractableCounter, InteractableCounter.GetValue());
 			}
 
 		}
@@ -449,8 +456,8 @@ namespace AdventureCore {
 
 			if (_perspectiveMap != null) {
 
-				float x = (_pos.x - _sceneLeft.x) * 2f;
-				float y = (-_frontFloorMarker.y + _pos.y) * 2f;
+				float x = Mathf.Clamp((_pos.x - _sceneLeft.x) * 2f, 0f, _perspectiveMap.GetLength(0) - 1);
+				float y = Mathf.Clamp((-_frontFloorMarker.y + _pos.y) * 2f, 0f, _perspectiveMap.GetLength(1) - 1);
 				int floorX = Mathf.Max(Mathf.FloorToInt(x), 0);
 				int cielX = Mathf.Min(Mathf.CeilToInt(x) + 1, _perspectiveMap.GetLength(0));
 				int floorY = Mathf.Max(Mathf.FloorToInt(y), 0);

@@ -216,7 +216,7 @@ namespace AdventureCore {
 
 		// Cleans up the entry after it is determined that it's done.
 		private void EndEntry() {
-			string positionTarget = _activeEntry.MoveAction.Target;
+			string positionTarget = _activeEntry.MoveAction != null ? _activeEntry.MoveAction.Target : _activeEntry.StartingLocation;
 			Vector3 position = Vector3.zero;
 
 			if(_activeEntry.SceneName == _activeScene) {
@@ -245,7 +245,7 @@ namespace AdventureCore {
 			}
 
 			// Start the move action if we haven't yet.
-			if(_sequenceStatus.MoveStarted == false) {
+			if(_sequenceStatus.MoveStarted == false && _activeEntry.MoveAction != null) {
 				_activeEntry.MoveAction.StartMovementAction(OnMoveActionEnd);
 				_sequenceStatus.MoveStarted = true;
 			}
