@@ -432,6 +432,18 @@ namespace AdventureCore.Tests
         }
 
         [Fact]
+        public void B2_AnIconSwapWithoutACounterLeavesTheOtherSwapsRegistered()
+        {
+            EnterDataRoom();
+            GameObject go = new GameObject("Loose Swapper");
+            go.SetActive(false);
+            CounterIconSwapper swapper = Kit.Add<CounterIconSwapper>(go, "_counterSwaps", new[] { new CounterAbilitySwap(), new CounterAbilitySwap { Counter = GameData.Counter("Torch Lit") } });
+            go.SetActive(true);
+            Assert.Contains(GameData.Counter("Torch Lit"), swapper.Counters);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void B2_TheCatFollowsItsCounterAgainAfterBeingDisabledAndEnabled()
         {
             EnterDataRoom();
