@@ -236,8 +236,7 @@ public class OutcomeBase : Node
 
     public override ScriptableObject[] GetScriptableObjects()
     {
-        ScriptableObject[] outputs = ActionsList.ToArray();
-        return outputs;
+        return ActionsList.ToArray();
     }
 
     protected override void CopyScriptableObjects(Func<ScriptableObject, ScriptableObject> replaceSerializableObject)
@@ -364,8 +363,7 @@ public class OutcomeBase : Node
 
     private void UpdateNodeSize()
     {
-        Rect newNodeRect = CalcNodeSize(new Vector2(rect.x, rect.y));
-        rect = newNodeRect;
+        rect = CalcNodeSize(new Vector2(rect.x, rect.y));
     }
 
     private Rect CalcNodeSize(Vector2 pos)
