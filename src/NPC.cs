@@ -444,7 +444,7 @@ namespace AdventureCore {
             _activeGoalSequence = newSequence;
 
             if (_brainAnimator != null) {
-                _brainAnimator.enabled = ((bool)_activeGoalSequence ? false : true);
+                _brainAnimator.enabled = (_activeGoalSequence ? false : true);
             }
         }
 
