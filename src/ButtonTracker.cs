@@ -38,7 +38,7 @@ namespace AdventureCore {
 				Vector2 newState = GamePad.GetStick((CStick)i, PlayerIndex.Any);
 
 				bool active = false;
-				if (i == 2) {
+				if (i == (int)CStick.DPad) {
 					//DPad
 					if(newState.x > DeadZone) {
 						active = true;
