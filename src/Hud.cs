@@ -564,9 +564,9 @@ namespace AdventureCore
             }
             if (_finishOutcome != null)
             {
-                OutcomeActionBase curroutome = _finishOutcome;
+                OutcomeActionBase outcome = _finishOutcome;
                 _finishOutcome = null;
-                curroutome.OnActionFinished();
+                outcome.OnActionFinished();
             }
             // after the last message, messages its outcome queues were shown by the state change
             if (!lastMessage && _messageQueue.Count > 0)
