@@ -116,7 +116,7 @@ namespace AdventureCore
 
 		private void OnDisable ()
 		{
-			if ((bool)EventSystem.current) {
+			if (EventSystem.current) {
 				EventSystem.current.SetSelectedGameObject(null);
 			}
 
