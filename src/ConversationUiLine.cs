@@ -280,10 +280,10 @@ namespace AdventureCore
 
             //get the character indexes after we've removed our own tags
             List<int> rawCharIndexes = new List<int>();
-            TMP_TextInfo linkInfo = Content.GetTextInfo(_currLineText);
-            for (int i = 0; i < linkInfo.characterCount; ++i)
+            TMP_TextInfo textInfo = Content.GetTextInfo(_currLineText);
+            for (int i = 0; i < textInfo.characterCount; ++i)
             {
-                rawCharIndexes.Add(linkInfo.characterInfo[i].index);
+                rawCharIndexes.Add(textInfo.characterInfo[i].index);
             }
 
             //find all color changes after character indexes
