@@ -48,10 +48,10 @@ namespace AdventureCore
 			int buttonIndex = 0;
 			for(int i = 0; i < verbs.Length; ++i)
 			{
-				string trimmedName = verbs[i].Name.ToUpper();
-				if (verbs[i].IsVisible && !_verbNames.Contains(trimmedName))
+				string upperName = verbs[i].Name.ToUpper();
+				if (verbs[i].IsVisible && !_verbNames.Contains(upperName))
 				{
-					_verbNames.Add(trimmedName);
+					_verbNames.Add(upperName);
 
 					//Initialize the text and parent interactable
 					_buttons[buttonIndex++].Init(_interactable, verbs[i]);
