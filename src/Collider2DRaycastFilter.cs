@@ -15,14 +15,14 @@ public class Collider2DRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
 
     public bool IsRaycastLocationValid(Vector2 screenPos, Camera eventCamera)
     {
-        Vector3 localPointerPos = Vector3.zero;
+        Vector3 worldPointerPos = Vector3.zero;
 
-        bool isInCollider = RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, screenPos, eventCamera, out localPointerPos);
+        bool isInCollider = RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, screenPos, eventCamera, out worldPointerPos);
 
         if (isInCollider)
         {
             // We use overlap point as it should return true for a collider that the point is inside of. CircleCast is unneeded for what I'm using this for.
-            isInCollider = myCollider.OverlapPoint(localPointerPos);
+            isInCollider = myCollider.OverlapPoint(worldPointerPos);
         }
 
         return isInCollider;
