@@ -121,12 +121,11 @@ namespace AdventureCore
             {
                 TryAddResolution(filteredResolutions, res);
             }
-            List<Resolution> finalResolutions = filteredResolutions;
 
             _resolutionDropdown.ClearOptions();
             List<string> resOptions = new List<string>();
             int matchedResIndex = -1, currentResIndex = -1;
-            foreach (Resolution res in finalResolutions)
+            foreach (Resolution res in filteredResolutions)
             {
                 resOptions.Add(res.width + "x" + res.height);
                 if (_options.ScreenWidth == res.width && _options.ScreenHeight == res.height)

@@ -88,7 +88,7 @@ public class RockMinigameController : MonoBehaviour
 
 	private Direction _heldDirection;
 
-	private bool _gameStated = false;
+	private bool _gameStarted = false;
 
 	public bool ClickAndHoldActive
 	{
@@ -188,7 +188,7 @@ public class RockMinigameController : MonoBehaviour
 		InitializeValues();
 		StartLiftSequence();
 
-		_gameStated = true;
+		_gameStarted = true;
 	}
 
 	public void RestartGame()
@@ -223,7 +223,7 @@ public class RockMinigameController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-		if(!_gameStated)
+		if(!_gameStarted)
 		{
 			//Start Game
 			BeginGame();

@@ -85,10 +85,8 @@ public class RockMinigameDebugManager : MonoBehaviour
 		gameData.HoverRockFallTime = float.TryParse(HoverRockFallTime.text, out float hoverRockFallTime) ? hoverRockFallTime : gameData.HoverRockFallTime;
 		gameData.HoverArrowChangeTime = float.TryParse(HoverArrowChangeTime.text, out float hoverArrowChangeTime) ? hoverArrowChangeTime : gameData.HoverArrowChangeTime;
 
-		string overridePath = _overrideDataPath;
-
 		// Put current debug information onto file
-		using(System.IO.StreamWriter file = new System.IO.StreamWriter(System.IO.Path.Combine(overridePath, _rockDataFileName), false))
+		using(System.IO.StreamWriter file = new System.IO.StreamWriter(System.IO.Path.Combine(_overrideDataPath, _rockDataFileName), false))
 		{
 			string json = JsonUtility.ToJson(gameData);
 			file.WriteLine(json);
@@ -98,10 +96,8 @@ public class RockMinigameDebugManager : MonoBehaviour
     void LoadPsychicData() {
 		RockMinigameController.RockGameData gameData = RockMinigameController.instance.GameSettings;
 
-		string overridePath = _overrideDataPath;
-
 		// Load current debug information from file
-		string path = System.IO.Path.Combine(overridePath, _rockDataFileName);
+		string path = System.IO.Path.Combine(_overrideDataPath, _rockDataFileName);
 		if (System.IO.File.Exists(path))
 		{
 			// Read the entire file and save its contents.
