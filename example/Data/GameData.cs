@@ -45,7 +45,7 @@ namespace AdventureHost
             {
                 Party(HeroNum.Joey, HeroRace.Human, Scenes.FirstScene, Item("Flashlight")),
                 Party(HeroNum.Jude, HeroRace.Human, "Jude Start"),
-                Party(HeroNum.Xefros, HeroRace.Troll, "Xefros Start")
+                Party(HeroNum.Xefros, HeroRace.Troll, Scenes.XefrosStart)
             };
             NPCStartingStates = Kit.Asset<NPCStartingStates>("NPC Starting States");
             CharacterData.Build();

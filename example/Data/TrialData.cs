@@ -116,10 +116,10 @@ namespace AdventureHost
                     Trial("Testimony", Testimony))) };
         }
 
-        private static TrialItemData Item(string name, TrialItemData.TrialItemType type, CounterData description, CounterData blocked, params string[] descriptions)
+        private static TrialItemData Item(string name, TrialItemData.TrialItemType type, CounterData descriptionCounter, CounterData blocked, params string[] descriptions)
         {
             TrialItemData item = Kit.Asset<TrialItemData>(name, "ItemType", type, "UnlockOrderCounter", GameData.Counter(name + " Unlock Order", 0, 20), "IconSprite", Kit.Sprite(name),
-                "TitleText", name, "DescriptionCounter", description, "Descriptions", descriptions, "DefaultPresentOutcome", ProvesNothing(), "BlockPresentCounter", blocked);
+                "TitleText", name, "DescriptionCounter", descriptionCounter, "Descriptions", descriptions, "DefaultPresentOutcome", ProvesNothing(), "BlockPresentCounter", blocked);
             item.Guid = GameData.Guid("TrialItemData/" + name);
             GameData.Catalog.TrialItems.Add(item);
             return item;

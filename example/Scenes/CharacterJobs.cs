@@ -149,9 +149,9 @@ namespace AdventureHost
         static AnimatorOverrideController MarvusTalkController()
         {
             RuntimeAnimatorController npc = new RuntimeAnimatorController { name = "NPC Talk" };
-            foreach (string bool_ in new[] { "Walk", "_IdleActive", "BlockTalk" })
+            foreach (string parameter in new[] { "Walk", "_IdleActive", "BlockTalk" })
             {
-                npc.AddParameter(bool_, AnimatorControllerParameterType.Bool);
+                npc.AddParameter(parameter, AnimatorControllerParameterType.Bool);
             }
             npc.AddParameter("OneshotOne", AnimatorControllerParameterType.Trigger);
             npc.AddParameter("TalkDone", AnimatorControllerParameterType.Trigger);
@@ -188,10 +188,10 @@ namespace AdventureHost
             RuntimeAnimatorController brain = new RuntimeAnimatorController { name = name };
             brain.AddParameter("Abort", AnimatorControllerParameterType.Trigger);
             brain.AddParameter("Pause", AnimatorControllerParameterType.Bool);
-            AnimatorState idle = brain.AddState("Wander", 1f, true);
+            AnimatorState wander = brain.AddState("Wander", 1f, true);
             AnimatorState paused = brain.AddState("Paused", 1f, true);
-            idle.AddTransition(paused, new AnimatorCondition(AnimatorConditionMode.If, "Pause"));
-            paused.AddTransition(idle, new AnimatorCondition(AnimatorConditionMode.IfNot, "Pause"));
+            wander.AddTransition(paused, new AnimatorCondition(AnimatorConditionMode.If, "Pause"));
+            paused.AddTransition(wander, new AnimatorCondition(AnimatorConditionMode.IfNot, "Pause"));
             return brain;
         }
 

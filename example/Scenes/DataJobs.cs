@@ -80,8 +80,8 @@ namespace AdventureHost
             Spot("Note From Lusus", OutcomeData.Message("A note in {lusus}'s scrawl: COME HOME SOON, LOVE {lusus}."));
             Spot("Call Jude", Heroes("AddHeroToParty", HeroNum.Jude, "AddHeroSpawnLocation", "Jude Spot", "AddHeroFacing", Facing.Left));
             Spot("Dismiss Jude", Heroes("RemoveHeroFromParty", HeroNum.Jude));
-            Spot("Unlock Xefros", Heroes("UnlockHero", 2));
-            Spot("Lock Xefros", Heroes("DisableHero", 2));
+            Spot("Unlock Xefros", Heroes("UnlockHero", (int)HeroNum.Xefros));
+            Spot("Lock Xefros", Heroes("DisableHero", (int)HeroNum.Xefros));
             Spot("Cat Bell", Change("Cat Awake", CounterChangeType.Increment));
             Kit.Hotspot(Kit.Point("Joey Room Door", environment.transform, -6f, -2f), true, Kit.Verb("Use", Kit.OutcomeCanvas("Back To Joey", false, Kit.OutcomeNode("Back To Joey", 0f, null,
                 Kit.Asset<OutcomeActionChangeScene>("Change Scene", "GoToScene", FirstScene)))));
