@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems.EventSystem with the work of its input module and ExecuteEvents
 // (the engine is not available here). The host passes the player's pointer on to a named GameObject through
-// SendPointerEnter / SendPointerExit / SendPointerDown / SendPointerUp / SendPointerClick instead of raycasting a mouse position.
+// SendPointerEnter / SendPointerDown / SendPointerUp / SendPointerClick instead of raycasting a mouse position.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,15 +68,6 @@ namespace UnityEngine.EventSystems
             }
             MovePointer(target, NewPointerData(PointerEventData.InputButton.Left));
             return true;
-        }
-
-        // Host stand-in: the pointer leaves target (and the parents it was over).
-        public void SendPointerExit(GameObject target)
-        {
-            if (target != null && m_Hovered.Contains(target))
-            {
-                MovePointer(null, NewPointerData(PointerEventData.InputButton.Left));
-            }
         }
 
         // Host stand-in: a press and release of button over target (see SendPointerDown and SendPointerUp).

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.InputField (the engine is not available here): the text with its character
-// limit and events, shown in its text component. There is no keyboard focus: the host types with TypeText and EndEdit.
+// limit and events, shown in its text component. There is no keyboard focus: the host types with TypeText.
 using System;
 using UnityEngine.Events;
 
@@ -76,12 +76,6 @@ namespace UnityEngine.UI
             {
                 text = m_Text + typed;
             }
-        }
-
-        // Host stand-in: the player finishes editing (Enter or leaving the field).
-        public void EndEdit()
-        {
-            onEndEdit.Invoke(m_Text);
         }
     }
 }
