@@ -325,7 +325,7 @@ namespace AdventureCore.Tests
             Host.Click("Bunk Bed");
             float half = 0f;
             float full = 0f;
-            for (float t = 0f; t < 2f; t += 1f / 60f)
+            for (float t = 0f; t < 2f; t += Time.FrameLength)
             {
                 Engine.Step();
                 if (t < 1f)

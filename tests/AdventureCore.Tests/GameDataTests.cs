@@ -396,12 +396,12 @@ namespace AdventureCore.Tests
             Assert.Equal((HeroNum.Jude, HeroNum.Joey), (scene.CurrentHero.hero, scene.CurrentParty.PartyMembers.Single().hero));
             Assert.Equal(Scenes.DataRoom, Data.CurrentParty.Followers.Single().Scene);
             Use("Unlock Xefros");
-            Assert.True(xefrosPortrait.interactable && Data.GetHero(2).Unlocked);
+            Assert.True(xefrosPortrait.interactable && Data.GetHero((int)HeroNum.Xefros).Unlocked);
             SwitchTo(HeroNum.Joey);
             Assert.True(GameObject.Find("Hero Portraits").GetComponent<Animator>().GetBool("2Available"));
             SwitchTo(HeroNum.Jude);
             Use("Lock Xefros");
-            Assert.False(xefrosPortrait.interactable || Data.GetHero(2).Unlocked);
+            Assert.False(xefrosPortrait.interactable || Data.GetHero((int)HeroNum.Xefros).Unlocked);
             Use("Dismiss Jude");
             Assert.Equal(HeroNum.Jude, scene.CurrentHero.hero);
 
@@ -409,7 +409,7 @@ namespace AdventureCore.Tests
             Use("Dismiss Jude");
             Assert.Empty(scene.CurrentParty.PartyMembers);
             Assert.Equal(HeroNum.Jude, scene.OtherParties.Single().Leader.hero);
-            Assert.False(Data.GetHero(1).Unlocked || judePortrait.interactable);
+            Assert.False(Data.GetHero((int)HeroNum.Jude).Unlocked || judePortrait.interactable);
             Assert.Contains("Party: Joey | others: Xefros locked, Jude locked", Host.Screen());
             Data.RemoveFollower(HeroNum.None);
             Assert.Equal(3, Data.Parties.Length);

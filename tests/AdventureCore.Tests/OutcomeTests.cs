@@ -114,7 +114,7 @@ namespace AdventureCore.Tests
             Host.Click("Main Menu");
             Host.Wait(5f);
 
-            Assert.Equal("Start Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(Scenes.StartMenu, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(0, NodeUpdatesRunning());
             Assert.Empty(Engine.Exceptions);
         }
