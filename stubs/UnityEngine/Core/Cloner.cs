@@ -86,13 +86,13 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
-                copy.Attach(cc);
+                Component componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.Attach(componentCopy);
                 if (c is Behaviour b)
                 {
-                    ((Behaviour)cc).enabled = b.enabled;
+                    ((Behaviour)componentCopy).enabled = b.enabled;
                 }
-                map[c] = cc;
+                map[c] = componentCopy;
             }
             foreach (Transform child in source.transform.m_Children)
             {

@@ -391,7 +391,7 @@ namespace UnityEngine
             }
             else if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l))
             {
-                result = target == typeof(char) ? (object)(char)l : target == typeof(ulong) ? (object)unchecked((ulong)l) : Convert.ChangeType(unchecked(l), target, CultureInfo.InvariantCulture);
+                result = target == typeof(char) ? (object)(char)l : target == typeof(ulong) ? (object)unchecked((ulong)l) : Convert.ChangeType(l, target, CultureInfo.InvariantCulture);
             }
             else if (ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out ulong u))
             {
