@@ -114,17 +114,17 @@ namespace AdventureHost
 
         static void BuildHallViews(Transform room)
         {
-            RuntimeAnimatorController strings = new RuntimeAnimatorController { name = "Puppet" };
-            strings.AddParameter("Waving", AnimatorControllerParameterType.Bool);
-            strings.AddParameter("Pose", AnimatorControllerParameterType.Int);
-            strings.AddParameter("Speed", AnimatorControllerParameterType.Float);
-            strings.AddParameter("Bow", AnimatorControllerParameterType.Trigger);
-            AnimatorState stand = strings.AddState("Stand", 1f, true);
-            AnimatorState bow = strings.AddState("Bow", 1f);
+            RuntimeAnimatorController puppetController = new RuntimeAnimatorController { name = "Puppet" };
+            puppetController.AddParameter("Waving", AnimatorControllerParameterType.Bool);
+            puppetController.AddParameter("Pose", AnimatorControllerParameterType.Int);
+            puppetController.AddParameter("Speed", AnimatorControllerParameterType.Float);
+            puppetController.AddParameter("Bow", AnimatorControllerParameterType.Trigger);
+            AnimatorState stand = puppetController.AddState("Stand", 1f, true);
+            AnimatorState bow = puppetController.AddState("Bow", 1f);
             stand.AddTransition(bow, new AnimatorCondition(AnimatorConditionMode.If, "Bow"));
             bow.AddTransition(stand, true, 1f);
             GameObject puppet = Kit.Go("Puppet", room);
-            Kit.Go("Puppet Body", puppet.transform).AddComponent<Animator>().runtimeAnimatorController = strings;
+            Kit.Go("Puppet Body", puppet.transform).AddComponent<Animator>().runtimeAnimatorController = puppetController;
             OutcomeBase pose = Kit.OutcomeNode("Pose", 0f, null, Kit.Asset<OutcomeActionAnimation>("Animation", "WaitForAnimFinish", true, "Animation", OneShotAnimation.Id.Throw, "AnimParams", new[]
             {
                 new AnimParamSet { ObjectName = "Puppet", ParamName = "Waving", Type = AnimatorControllerParameterType.Bool, Value = "true" },
