@@ -37,7 +37,7 @@ public class PolyNav2D : MonoBehaviour
 // The game imports the PolyNav namespace; the stand-in's types sit in the global namespace, as PolyNavAgent does.
 namespace PolyNav
 {
-    internal static class Namespace
+    internal static class NamespaceAnchor
     {
     }
 }

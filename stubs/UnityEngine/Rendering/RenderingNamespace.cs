@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Rendering namespace (the engine is not available here): src imports it but uses none of its types.
 namespace UnityEngine.Rendering
 {
-    internal static class NamespacePlaceholder
+    internal static class NamespaceAnchor
     {
     }
 }
