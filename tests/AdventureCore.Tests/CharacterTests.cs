@@ -23,7 +23,7 @@ namespace AdventureCore.Tests
             get { return GameManager.instance.NPCManager.FindNPCInScene(CharacterData.Marvus); }
         }
 
-        // New game, then through the first scene's back door: Joey arrives at the backyard's spawn point and Jude joins him.
+        // New game, then through the first scene's back door: Joey arrives at the backyard's spawn point and Jude joins her.
         private static void EnterBackyard()
         {
             NewGame();
