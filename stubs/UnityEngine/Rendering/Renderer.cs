@@ -10,7 +10,7 @@ namespace UnityEngine
         // Unity gives each renderer its own material instance on first access.
         public Material material
         {
-            get { return m_Material ?? (m_Material = new Material((Shader)null)); }
+            get { return m_Material ?? (m_Material = new Material(null)); }
         }
     }
 
