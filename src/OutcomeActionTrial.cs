@@ -49,7 +49,7 @@ public class OutcomeActionTrial : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeActionTrial)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeActionTrial>();
     }
 
     public override void RunAction()

@@ -24,7 +24,7 @@ public class OutcomeActionUI : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeActionUI)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeActionUI>();
     }
 
     public override void RunAction()

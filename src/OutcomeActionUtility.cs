@@ -40,7 +40,7 @@ public class OutcomeActionUtility : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeActionUtility)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeActionUtility>();
     }
 
     public override void RunAction()

@@ -25,7 +25,7 @@ public class OutcomeActionVFX : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeActionVFX)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeActionVFX>();
     }
 
     public override void RunAction()

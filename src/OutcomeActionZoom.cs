@@ -19,7 +19,7 @@ public class OutcomeActionZoom : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeActionZoom)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeActionZoom>();
     }
 
     public override void RunAction()

@@ -37,7 +37,7 @@ public class OutcomeSwitchCameraTarget : OutcomeActionBase
     #region Methods
     public override OutcomeActionBase Create()
     {
-        return ScriptableObject.CreateInstance(typeof(OutcomeSwitchCameraTarget)) as OutcomeActionBase;
+        return ScriptableObject.CreateInstance<OutcomeSwitchCameraTarget>();
     }
 
     public override void RunAction()
