@@ -17,11 +17,11 @@ public class EventTrigger : MonoBehaviour
 
     public void TriggerString(string _EventType)
     {
-        foreach(StringToOutcome byoot in stringToOutcomes)
+        foreach(StringToOutcome stringToOutcome in stringToOutcomes)
         {
-            if(byoot._Name == _EventType)
+            if(stringToOutcome._Name == _EventType)
             {
-                byoot.PerformOutcome();
+                stringToOutcome.PerformOutcome();
                 break;
             }
         }
