@@ -92,8 +92,7 @@ namespace AdventureCore
 
         bool IsTroll(int heroIdx)
         {
-            // 2 is Xefros
-            return (heroIdx == 2);
+            return (heroIdx == (int)HeroNum.Xefros);
         }
 
         public void SwitchToCharacter(int i)
@@ -187,16 +186,14 @@ namespace AdventureCore
             }
             else if (activeAbilitySlot != null)
             {
-                AbilitySlot abilitySlot = activeAbilitySlot;
-
-                Verb verb = abilitySlot.Ability.Verbs.Where(v => v.Name == "Look").FirstOrDefault();
+                Verb verb = activeAbilitySlot.Ability.Verbs.Where(v => v.Name == "Look").FirstOrDefault();
                 if (verb == null)
                 {
                     return;
                 }
 
-                SceneManager.instance.DoVerb(abilitySlot, verb);
-                abilitySlot.Deselected();
+                SceneManager.instance.DoVerb(activeAbilitySlot, verb);
+                activeAbilitySlot.Deselected();
                 SceneManager.instance.CancelTarget();
             }
             else

@@ -40,14 +40,14 @@ namespace AdventureCore
                 }
                 else
                 {
-                    var hero = (int)GameManager.instance._dynamicDataManager.CurrentParty.PartyLeader.Hero;
+                    var hero = GameManager.instance._dynamicDataManager.CurrentParty.PartyLeader.Hero;
 
                     var hintsSet = _hints;
-                    if (hero == 1)
+                    if (hero == HeroNum.Jude)
                     {
                         hintsSet = _judeHints;
                     }
-                    else if (hero == 2)
+                    else if (hero == HeroNum.Xefros)
                     {
                         hintsSet = _xefrosHints;
                     }
