@@ -34,9 +34,9 @@ namespace AdventureCore {
                 return;
             }
             for (int i = 0; i < _counterSwaps.Length; i++) {
-                CounterAbilitySwap param = _counterSwaps[i];
-                if (param.Counter != null && !_counterAbilitySwaps.ContainsKey(param.Counter)) {
-                    _counterAbilitySwaps.Add(param.Counter, param);
+                CounterAbilitySwap swap = _counterSwaps[i];
+                if (swap.Counter != null && !_counterAbilitySwaps.ContainsKey(swap.Counter)) {
+                    _counterAbilitySwaps.Add(swap.Counter, swap);
                 }
             }
         }

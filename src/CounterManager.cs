@@ -97,9 +97,9 @@ namespace AdventureCore {
             int dataLength = 0;
             foreach (GuidValue pair in data) {
                 dataLength++;
-                CounterData guid;
-                if (counterCatalog.TryGetValue(pair.Guid, out guid)) {
-                    _counters[guid] = pair.Value;
+                CounterData counter;
+                if (counterCatalog.TryGetValue(pair.Guid, out counter)) {
+                    _counters[counter] = pair.Value;
                     meltCounters++;
                 }
             }

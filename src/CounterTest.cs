@@ -42,25 +42,25 @@ namespace AdventureCore {
         public bool TestCounterValue() {
             if (Counter != null) {
                 try {
-                    int counter = GetCounterFromGameManager(Counter); 
+                    int counterValue = GetCounterFromGameManager(Counter); 
                     switch (Comparison) {
                         case ComparisonOp.Equals:
-                            if (counter != Value) {
+                            if (counterValue != Value) {
                                 return false;
                             }
                             break;
                         case ComparisonOp.DoesNotEqual:
-                            if (counter == Value) {
+                            if (counterValue == Value) {
                                 return false;
                             }
                             break;
                         case ComparisonOp.LessThan:
-                            if (counter >= Value) {
+                            if (counterValue >= Value) {
                                 return false;
                             }
                             break;
                         case ComparisonOp.GreaterThan:
-                            if (counter <= Value) {
+                            if (counterValue <= Value) {
                                 return false;
                             }
                             break;

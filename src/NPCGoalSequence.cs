@@ -259,15 +259,15 @@ namespace AdventureCore {
 			if(fastForwardTime > 0f) {
 				// Fast forward the accrued time from when we didn't have a path yet.
 				float deltaTime = 1/30f;
-				float timeLeft = 0;
+				float timeSimulated = 0;
 
-				while(timeLeft < fastForwardTime) {
+				while(timeSimulated < fastForwardTime) {
 					_targetNPC.PolyNavAgent.UpdateAgent(deltaTime);
 					if(_targetNPC.PolyNavAgent.hasPath == false && _targetNPC.PolyNavAgent.pathPending == false) {
 						break;
 					}
 
-					timeLeft += deltaTime;
+					timeSimulated += deltaTime;
 				}
 			}
 
