@@ -138,8 +138,6 @@ namespace AdventureCore
 
         Selectable FindPrevItem(int index)
         {
-            var starting = index;
-
             do
             {
                 index--;
@@ -155,8 +153,6 @@ namespace AdventureCore
 
         Selectable FindNextItem(int index)
         {
-            var starting = index;
-
             do
             {
                 index++;
