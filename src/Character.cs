@@ -160,9 +160,7 @@ namespace AdventureCore {
 
 			// find interactable relating to this char data
 			if (InteractableCounter != null) {
-				SceneManager.instance.UnregisterCounterListener(InteractableCounter, this);
-				SceneManager.instance.RegisterCounterListener(InteractableCounter, this);
-				CounterChanged(InteractableCounter, InteractableCounter.GetValue());
+				ListenToInteractableCounter();
 			}
 
 			CounterAnimationParamDriver[] _driverComps = GetComponents<CounterAnimationParamDriver>();
@@ -189,11 +187,16 @@ namespace AdventureCore {
 			}
 
 			if (SceneManager.instance && InteractableCounter != null) {
-				SceneManager.instance.UnregisterCounterListener(InteractableCounter, this);
-				SceneManager.instance.RegisterCounterListener(InteractableCounter, this);
-				CounterChanged(InteractableCounter, InteractableCounter.GetValue());
+				ListenToInteractableCounter();
 			}
 
+		}
+
+		// Listens to the interactable counter once, and follows its value now.
+		private void ListenToInteractableCounter() {
+			SceneManager.instance.UnregisterCounterListener(InteractableCounter, this);
+			SceneManager.instance.RegisterCounterListener(InteractableCounter, this);
+			CounterChanged(InteractableCounter, InteractableCounter.GetValue());
 		}
 
 		private void OnDisable() {
